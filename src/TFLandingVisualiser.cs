@@ -1,0 +1,47 @@
+using UnityEngine;
+
+public class TFLandingVisualiser : MonoBehaviour {
+    /// <summary>
+    /// Number of seconds the slider stays visible, though Update compares against the literal 2f.
+    /// </summary>
+    private const float totalVisibleTime = 2f;
+    public FESliderBar slider;
+    private bool displayingSlider;
+    private float sliderVisibleTime;
+    public TFLandingVisualiser() {
+    }
+    private void Start() {
+        this.Reset();
+    }
+    private void Update() {
+        if (this.displayingSlider) {
+            this.sliderVisibleTime = this.sliderVisibleTime + Time.deltaTime;
+            if (this.sliderVisibleTime >= 2f) {
+                this.HideSlider();
+            }
+        }
+    }
+    private void OnEnable() {
+        // Subscribing on enable and removing on disable keeps a disabled visualiser from holding a
+        // reset handler.
+        TFGameMgr.ResetLevelEvent += new TFGameMgr.ResetLevel(this.Reset);
+    }
+    private void OnDisable() {
+        TFGameMgr.ResetLevelEvent -= new TFGameMgr.ResetLevel(this.Reset);
+    }
+    public void DisplaySlider(float amountFilled) {
+        this.slider.gameObject.SetActiveRecursively(true);
+        // The argument is scaled by 10 for the slider, which fits GetLandingMultiplier's 0..1
+        // input giving 0..10.
+        this.slider.CurrentValue = amountFilled * 10f;
+        this.displayingSlider = true;
+        this.sliderVisibleTime = 0f;
+    }
+    private void HideSlider() {
+        this.slider.gameObject.SetActiveRecursively(false);
+        this.displayingSlider = false;
+    }
+    public void Reset() {
+        this.HideSlider();
+    }
+} 

@@ -1,0 +1,37 @@
+[UnityEngine.RequireComponent(typeof(UnityEngine.Camera))]
+[UnityEngine.ExecuteInEditMode]
+public class TFSubCamera : UnityEngine.MonoBehaviour
+{
+    private UnityEngine.Camera ourCamera;
+
+    public float percentageHeight = 0.5f;
+
+    public float fullHeightInPixels = 1536f;
+
+    private float lastPercentHeight = -1f;
+
+    private void Start()
+    {
+        ourCamera = GetComponent<UnityEngine.Camera>();
+        UpdateCamera();
+    }
+
+    public void UpdateCamera()
+    {
+        // This only recomputes when the percentage changes. A change in screen size alone does not
+        // trigger it.
+        if (lastPercentHeight != percentageHeight)
+        {
+            lastPercentHeight = percentageHeight;
+            // The height is rounded to an even number of pixels, so the letterbox bars above and
+            // below are whole and equal.
+            float num = UnityEngine.Mathf.Round(percentageHeight * UnityEngine.Screen.height * 0.5f);
+            num *= 2f;
+            float num2 = num / UnityEngine.Screen.height;
+            ourCamera.rect = new UnityEngine.Rect(0f, (1f - num2) / 2f, 1f, num2);
+            // Orthographic size is half of the visible height in design pixels, scaled by the kept
+            // fraction.
+            ourCamera.orthographicSize = num2 * fullHeightInPixels * 0.5f;
+        }
+    }
+}

@@ -1,0 +1,14 @@
+using UnityEngine;
+
+public class TrackMouseMovement : MonoBehaviour
+{
+    void Start()
+    {
+
+    }
+
+    void Update()
+    {
+	
+    }
+}
