@@ -334,9 +334,9 @@ public class Advertising : UtilsMonoSingleton<Advertising>
 
 	public override void Init()
 	{
-		// Provider setup runs only when DeviceSupported returns NoneSupport. For any other result
+		// Provider setup runs only on a supported device (DeviceSupported returns null). Otherwise
 		// nothing is added and UserTotal stays 0.
-		if (TFMetrics.DeviceSupported() != TFMetrics.DeviceSupportBreakdown.NoneSupport)
+		if (TFMetrics.DeviceSupported() != null)
 		{
 			return;
 		}
@@ -439,7 +439,7 @@ public class Advertising : UtilsMonoSingleton<Advertising>
 		TDPlayerPrefs.SetInt("ADCurrent" + type.ToString() + "_" + location, val);
 	}
 
-	public void ShowFullScreen(string location, bool requireASync)
+	public void ShowFullScreen(string location, bool requireASync = false)
 	{
 		if (!this.InternetAvailiable())
 		{
@@ -560,7 +560,7 @@ public class Advertising : UtilsMonoSingleton<Advertising>
 		}
 	}
 
-	public int IsV4VCAvailiable(string location, bool alsoTryNonV4VC, int expectedCoins)
+	public int IsV4VCAvailiable(string location, bool alsoTryNonV4VC = false, int expectedCoins = 0)
 	{
 		int providerMask;
 		location = this.ABTestLocation(location, out providerMask);
@@ -598,7 +598,7 @@ public class Advertising : UtilsMonoSingleton<Advertising>
 		return num2;
 	}
 
-	public void ShowV4VC(string location, bool alsoTryNonV4VC, int expectedCoins, Advertising.V4VCCallBack callback, object userData)
+	public void ShowV4VC(string location, bool alsoTryNonV4VC, int expectedCoins, Advertising.V4VCCallBack callback, object userData = null)
 	{
 		Debug.LogError("ShowV4VC " + location);
 		if (this.providers.Count <= 0)
@@ -766,7 +766,7 @@ public class Advertising : UtilsMonoSingleton<Advertising>
 		this.SetCurrent(type, location, num);
 	}
 
-	public void CacheFullScreen(string location, bool requireASync)
+	public void CacheFullScreen(string location, bool requireASync = false)
 	{
 		if (!this.InternetAvailiable())
 		{

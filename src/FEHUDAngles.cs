@@ -256,7 +256,7 @@ public class FEHUDAngles :MonoBehaviour {
         }
     }
     //Show or Hide the adjust function, hut will only show if there is a rampAdjust active
-    public void ShowAdjust(bool show,System.Action<AbstractGoTween> onComplete)
+    public void ShowAdjust(bool show,System.Action<AbstractGoTween> onComplete = null)
     {
         //Set show
         showing = show;

@@ -106,7 +106,7 @@ public class FEHUDButtons : MonoBehaviour
 			pauseBtn.SetPauseHUD(currentPauseHUD);
 		}
 
-		if (TFBikeRotation.GetRotationControl() == TFBikeRotation.RotationControl.NONE)
+		if (TFBikeRotation.GetRotationControl() == TFBikeRotation.RotationControl.Swipe)
 		{
 			ShowRotationBtns(false);
 		}
@@ -143,7 +143,7 @@ public class FEHUDButtons : MonoBehaviour
 			if (currPowerUp.enabled)
 			{
 				Type theType = currComp.GetType();
-				if (currPowerUp.GetAvailability() == TFPowerUpBase.Availability.POWER_UP)
+				if (currPowerUp.GetAvailability() != TFPowerUpBase.btnAvailability.none)
 				{
 					AssignePowerUpToButton(currPowerUp, powerUpNum);
 					powerUpNum++;

@@ -221,7 +221,7 @@ public class FEHUDRequirements : UtilsMonoSceneSingleton<FEHUDRequirements> {
 				TutorialSlowMo.FlagAsSetupRequired();
 				// With no pop-up open the help shows directly; otherwise the open one is closed
 				// first and the help opens in its close callback.
-				if( UtilsMonoSceneSingleton<FEHUDPopUps>.Instance.CurrentType == FEHUDPopUps.CurrentTypes.None ) { //show
+				if( UtilsMonoSceneSingleton<FEHUDPopUps>.Instance.CurrentType == FEHUDPopUps.PopUpTypes.Max ) { //show
 					UtilsMonoSceneSingleton<FEHUDPopUps>.Instance.ShowPopUp(popupDef, new System.Action(HideHelp), false);
 				}
 				else { //hide

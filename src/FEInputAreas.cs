@@ -25,7 +25,7 @@ public class FEInputAreas : MonoBehaviour {
 		Vector3 rotation = defaultRotation;
 		Vector3 scale = Vector3.one;
 		// Backward rotation mirrors the whole area on x and flips the finger angle.
-		if( rotationType == TFBikeRotation.RotationType.back ) {
+		if( rotationType == TFBikeRotation.RotationType.backward ) {
 			rotation.z = -rotation.z;
 			scale.x = -1.0f;
 		}

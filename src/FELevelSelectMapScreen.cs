@@ -624,7 +624,7 @@ public class FELevelSelectMapScreen : UtilsMonoSceneSingleton<FELevelSelectMapSc
 						openShopData.needed.Add(FEShop.GetStunt(needToUnlock));
 						// Only stage one of this stunt gets the extra affordability check when the
 						// shop opens.
-						if(needToUnlock.stunt == TFStunts.StuntType.SUPERMAN && !needToUnlock.Stage2)
+						if(needToUnlock.stunt == TFStunts.Stunts.superman && !needToUnlock.Stage2)
 						{
 							openShopData.callOnOpen = TestIfWeCanAffordSuperman;
 						}

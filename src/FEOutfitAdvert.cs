@@ -22,9 +22,9 @@ public class FEOutfitAdvert : FEShopItemAdvert
 
     public override bool CanShow()
     {
-        // Checks outfits from Full_Set up to MAX in enum order and suggests the first locked one
+        // Checks outfits from premium up to max in enum order and suggests the first locked one
         // with a positive bonus for the current bike.
-        for (int i = (int)TFBikeSetup.RiderOutfit.Full_Set; i < (int)TFBikeSetup.RiderOutfit.MAX; i++)
+        for (int i = (int)TFBikeSetup.RiderOutfit.premium; i < (int)TFBikeSetup.RiderOutfit.max; i++)
         {
             TFBikeSetup.RiderOutfit outfit = (TFBikeSetup.RiderOutfit)i;
             Debug.Log(outfit + "=" + ShopItemOutfit.IsUnlocked(outfit));

@@ -38,7 +38,7 @@ public class FERewardHint : MonoBehaviour
 
 				if (quad)
 				{
-					quad.Color = quad.Color.ReplaceAlpha(visible);
+					quad.Color = UtilsColor.ReplaceAlpha(quad.Color, visible);
 				}
 			}
 		}

@@ -126,7 +126,7 @@ public class FlurryAndroidProvider : AdvertProvider
 		EnsureLocationValid(ref location);
 		bool ok = false;
 		
-		if(type == Advertising.AdvertTypes.FullScreen || type == Advertising.AdvertTypes.VirtualCurrency)
+		if(type == Advertising.AdvertTypes.FullScreen || type == Advertising.AdvertTypes.V4VC)
 		{
 			if(fullScreen.ContainsKey(location))
 			{

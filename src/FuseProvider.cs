@@ -221,7 +221,7 @@ public class FuseProvider : AdvertProvider
 	
 	public override Advertising.States IsShowing()
 	{
-		return (interstatialShowing || showingMoreGames) ? Advertising.States.Showing : Advertising.States.Closed;
+		return (interstatialShowing || showingMoreGames) ? Advertising.States.Showing : Advertising.States.Canceled;
 	}	
 	
 

@@ -42,7 +42,7 @@ public class ShopItemOutfit : ShopItem {
 	}
 	
 	public static bool IsUnlocked(TFBikeSetup.RiderOutfit outfit) {
-		if (outfit == TFBikeSetup.RiderOutfit.standard) return true;
+		if (outfit == TFBikeSetup.RiderOutfit.normal) return true;
 		// The selected outfit counts as owned even without an unlock key.
 		if (outfit == CurrentOutfit()) return true;
 		return TDPlayerPrefs.GetInt("OutfitUnlock" + ((int) outfit).ToString(), 0) != 0;

@@ -208,7 +208,7 @@ public class TFChallengeObstacle : TFChallengeBase
 		switch (type)
 		{
 		// Only rings and glass panes have text; other obstacle types return an empty string.
-		case TFObstacleTriggerBase.ObstacleType.ring:
+		case TFObstacleTriggerBase.ObstacleType.ringOfFire:
 			if (numberOfObstacles > 1)
 			{
 				// The base key is extended below with suffixes such as "_Stunt_Any_Rotation" to

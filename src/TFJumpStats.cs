@@ -318,7 +318,7 @@ public class TFJumpStats : UtilsMonoSceneSingleton<TFJumpStats>
 		}
 	}
 
-	public void StartTrick( TrickType trickType, PlayMakerFSM fsm ) {
+	public void StartTrick( TrickType trickType, PlayMakerFSM fsm = null ) {
 		inTricks[(int)trickType] = true;
 
 		SetMultiplier(false);

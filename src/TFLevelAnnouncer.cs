@@ -202,7 +202,7 @@ public class TFLevelAnnouncer : UtilsMonoSingleton<TFLevelAnnouncer>
 			UtilsMonoSceneSingleton<TFSoundMgr>.Instance.PlayAnnouncerSound("VO_FX_Jump_LetGo");
 		else if(stunt == TFStunts.Stunts.cliff&& stage2)
 			UtilsMonoSceneSingleton<TFSoundMgr>.Instance.PlayAnnouncerSound("VO_FX_Jump_DeathDefying");
-		else if(stunt == TFStunts.Stunts.stayon&& stage2)
+		else if(stunt == TFStunts.Stunts.superman&& stage2)
 			UtilsMonoSceneSingleton<TFSoundMgr>.Instance.PlayAnnouncerSound("VO_FX_Jump_StayOn");
 	}
 	

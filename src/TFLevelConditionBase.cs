@@ -40,7 +40,7 @@ public abstract class TFLevelConditionBase : MonoBehaviour
     /// Level components are checked first and the first non-null result wins; the series tier check
     /// runs only when none of them objects.
     /// </summary>
-    public static FEShop.OpenShopData CanStartLevel(UIUser user, FEShop.OpenShopData inProgress)
+    public static FEShop.OpenShopData CanStartLevel(UIUser user, FEShop.OpenShopData inProgress = null)
     {
         Init();
         TFLevelConditionBase[] components = UtilsMonoSceneSingleton<TFLevelManager>.Instance.CurrentLevel.gameObject.GetComponents<TFLevelConditionBase>();

@@ -372,7 +372,7 @@ public class TFRampAdjust : MonoBehaviour
 		UpdateParticles(true);
 	}	
 
-	public void HideAdjustFinished(AbstractGoTween tween)
+	public void HideAdjustFinished(AbstractGoTween tween = null)
 	{
 		PlayMakerFSM.BroadcastEvent("AdjustRampFinished");
 	}

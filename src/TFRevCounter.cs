@@ -135,7 +135,7 @@ public class TFRevCounter : MonoBehaviour
 		}
 	}
 
-	public bool AreRevsInNotifyRange(float minMargin, float maxMargin) {
+	public bool AreRevsInNotifyRange(float minMargin, float maxMargin = 0f) {
 		if(playingHint) {
 			return false;
 		}

@@ -1094,6 +1094,28 @@ public class TFStuntInput : MonoBehaviour {
 		return swipeRect;
 	}
 	
+	/// <summary>
+	/// The left and right rotation columns, each with the swipe start that gives the prompted
+	/// rotation: forward is a swipe up on the left or down on the right (see DoRotation).
+	/// </summary>
+	public void GetRotationAreas(out Rect leftArea, out bool leftStartTopLeft, out Rect rightArea, out bool rightStartTopLeft)
+	{
+		leftArea = GetTouchAreaRect(VertSwipeArea.left);
+		rightArea = GetTouchAreaRect(VertSwipeArea.right);
+		leftStartTopLeft = introRotation == TFBikeRotation.RotationType.backward;
+		rightStartTopLeft = !leftStartTopLeft;
+	}
+	
+	/// <summary>
+	/// The area and swipe start of a stunt stage, from its stuntControls entry.
+	/// </summary>
+	public void GetStuntSwipeArea(TFStunts.Stunts stunt, int stuntStage, out Rect touchArea, out bool startTopLeftSwipe)
+	{
+		StuntControl control = FindStunt(stunt, stuntStage);
+		touchArea = control.isVerticalSwipe ? GetTouchAreaRect(control.vertSwipeArea) : GetTouchAreaRect(control.horSwipeArea);
+		startTopLeftSwipe = control.startTopLeft;
+	}
+	
 	public string GetRotationText()
 	{
 		return Language.Get("StuntSchoolRotationHelp");

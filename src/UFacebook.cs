@@ -58,6 +58,13 @@ public class UFacebook : UtilsMonoSingleton<UFacebook>
 	{
 	}
 
+	/// <summary>
+	/// Called on Instance, which creates the singleton when it does not exist yet.
+	/// </summary>
+	public void EnsureInstanced()
+	{
+	}
+
 	//
 	// Login Functions delegates
 	//
@@ -486,7 +493,7 @@ public class UFacebook : UtilsMonoSingleton<UFacebook>
 		
 	}
 	
-	public static void ShowDialog(string dialog, Dictionary<string, string> parameters, DialogCompleteDelegate paramDialogCompleteCallBack, object paramDialogCompleteUserData)
+	public static void ShowDialog(string dialog, Dictionary<string, string> parameters, DialogCompleteDelegate paramDialogCompleteCallBack, object paramDialogCompleteUserData = null)
 	{
 		if (dialogCompleteCallBack != null)
 		{
