@@ -24,6 +24,11 @@ public class ShopItemStunt : ShopItem {
 	public override void Unlock() {
 		// Also records the base unlock key and achievement.
 		base.Unlock();
+		// A rotation item (stunt left at max) unlocks the rotation that IsUnlocked reads.
+		if (rotation != TFBikeRotation.RotationType.none) {
+			TFStunts.UnlockRotation(rotation);
+			return;
+		}
 		// Stage 1 is always unlocked, and the chosen stage as well when higher.
 		TFStunts.UnlockStunt(stunt, 1);
 		if (stuntStage > 1) {

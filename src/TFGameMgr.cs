@@ -2185,7 +2185,7 @@ public class TFGameMgr : UtilsMonoSceneSingleton<TFGameMgr>
 					// If no saved bike resolves, the bike with ID 0 becomes current.
 					if (TFBikeManager.Instance.CurrentBike == null)
 					{
-						ShopItemBike bike = TFBikeManager.Instance.GetBikeByID(0);
+						TFBikeDefinition bike = TFBikeManager.Instance.GetBikeByID(0);
 						TFBikeManager.Instance.CurrentBike = bike;
 					}
 				}

@@ -10,7 +10,7 @@ public class UIPopUp : UtilsMonoSceneSingleton<UIPopUp> {
 	/// One stack entry: the height to open to, the input mask to restore when it closes, and the
 	/// hide callback stored by Hide.
 	/// </summary>
-	private class PopUpDetails	{
+	public class PopUpDetails	{
 		public float height;
 		public LayerMask restoreLayerMask;
 		public GameObject showHide;
@@ -206,7 +206,7 @@ public class UIPopUp : UtilsMonoSceneSingleton<UIPopUp> {
 		animating = false;
 	}
 	
-	public void Hide( HideCompleted callback, object userData ) {
+	public void Hide( HideCompleted callback, object userData = null ) {
 		animating = true;
 		visible = false;
 		
@@ -298,5 +298,14 @@ public class UIPopUp : UtilsMonoSceneSingleton<UIPopUp> {
 	}
 	public bool IsPopUpVisible() {
 		return visible;
+	}
+	/// <summary>
+	/// The top entry of the pop-up stack, or null when no pop-up is shown.
+	/// </summary>
+	public static PopUpDetails GetCurrentPopupDetails() {
+		if (!Exists() || Instance.popUpStack.Count == 0) {
+			return null;
+		}
+		return Instance.popUpStack[Instance.popUpStack.Count-1];
 	}
 }

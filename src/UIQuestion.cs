@@ -81,7 +81,7 @@ public class UIQuestion : UtilsMonoSceneSingleton<UIQuestion> {
 	public override void Init()	{
 	}
 	
-	public void Ask( string question, string button1, QuestionCallBack callback, object userData ) {
+	public void Ask( string question, string button1 = null, QuestionCallBack callback = null, object userData = null ) {
 		Ask(question, button1, null, callback, userData, true, Characters.None);
 	}
 	public void Ask( string question, string button1, QuestionCallBack callback, object userData, bool autoClose ) {
@@ -91,7 +91,7 @@ public class UIQuestion : UtilsMonoSceneSingleton<UIQuestion> {
 		Ask(question, button1, button2, callback, userData, true, Characters.None);
 	}		
 	
-	public void Ask( string question, string button1, string button2, QuestionCallBack callback, object userData, bool autoClose, Characters character  ) {
+	public void Ask( string question, string button1, string button2, QuestionCallBack callback, object userData, bool autoClose, Characters character = Characters.None ) {
 		// An empty third button means at most two buttons are shown.
 		Ask(question,button1,button2,string.Empty,callback,userData,autoClose,character, false, null);
 	}
@@ -227,7 +227,7 @@ public class UIQuestion : UtilsMonoSceneSingleton<UIQuestion> {
 		}
 	}
 	
-	public void Close( QuestionCallBack callback, object userData ) {
+	public void Close( QuestionCallBack callback, object userData = null ) {
 		if (IsOpen()) {
 			this.callback = callback;
 			this.userData = userData;

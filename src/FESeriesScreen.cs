@@ -1,0 +1,31 @@
+using UnityEngine;
+
+/// <summary>
+/// The series (tour) screen: a run of consecutive levels.
+/// </summary>
+public class FESeriesScreen : MonoBehaviour
+{
+	/// <summary>
+	/// A retry in a series costs fuel; without it the fuel shop opens and the retry is refused.
+	/// </summary>
+	public static void ChargeToRetry(System.Action<bool> answered, bool retrying)
+	{
+		FEInfoBar infoBar = UtilsMonoSceneSingleton<FEInfoBar>.Instance;
+		bool charged = infoBar.UsePetrol(1, retrying);
+		if (!charged)
+		{
+			infoBar.OutOfFuelResponse(0, null);
+		}
+		answered(charged);
+	}
+
+	/// <summary>
+	/// Challenges friends to beat the series score.
+	/// </summary>
+	public void OnChalleneg()
+	{
+		TFLevelDefinition def = UtilsMonoSceneSingleton<TFLevelManager>.Instance.CurrentLevel;
+		string leaderboardKey = UtilsMonoSceneSingleton<TFLevelManager>.Instance.GetLeaderboardID(def.LevelSeries, def.LevelArea, -1);
+		UtilsMonoSceneSingleton<FESendChallengeScreen>.Instance.Open(DLeaderboard.GetLeaderboard(leaderboardKey), FESendChallengeScreen.Modes.SendChallenge);
+	}
+}

@@ -1,0 +1,80 @@
+// Stands in for the Unity engine: Resources and TextAsset. A text asset is read from the Resources/
+// folder beside the running assembly; any other asset (prefab, texture, material, ...) is art that
+// is not here, so it loads as a blank placeholder of the asked type named after the asset.
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Text;
+
+namespace UnityEngine
+{
+	public class TextAsset : Object
+	{
+		internal byte[] m_bytes = new byte[0];
+		public string text { get { return Encoding.UTF8.GetString(m_bytes).TrimStart('\uFEFF'); } }
+		public byte[] bytes { get { return (byte[])m_bytes.Clone(); } }
+		public override string ToString() { return text; }
+	}
+
+	public sealed class Resources
+	{
+		static readonly string[] s_textExtensions = { ".txt", ".bytes", ".json", ".xml", ".csv", ".html", ".htm", ".yaml" };
+		static readonly Dictionary<string, Object> s_cache = new Dictionary<string, Object>();
+
+		internal static IEnumerable<Object> Loaded() { return s_cache.Values.Where(o => o); }
+		internal static void ResetState() { s_cache.Clear(); }
+
+		public static Object Load(string path) { return Load(path, typeof(Object)); }
+		public static T Load<T>(string path) where T : Object { return Load(path, typeof(T)) as T; }
+		public static Object Load(string path, Type systemTypeInstance)
+		{
+			string key = path + "|" + systemTypeInstance.FullName;
+			Object o;
+			if (s_cache.TryGetValue(key, out o) && o) return o;
+			o = Make(path, systemTypeInstance);
+			if (o is not null) s_cache[key] = o;
+			return o;
+		}
+
+		static Object Make(string path, Type type)
+		{
+			string assetName = Path.GetFileName(path);
+			if (type.IsAssignableFrom(typeof(TextAsset)))
+			{
+				string baseName = Path.Combine(AppContext.BaseDirectory, "Resources", path);
+				foreach (string ext in s_textExtensions)
+					if (File.Exists(baseName + ext)) return new TextAsset { name = assetName, m_bytes = File.ReadAllBytes(baseName + ext) };
+				if (type == typeof(TextAsset)) return null;
+			}
+			if (type == typeof(Object) || type == typeof(GameObject))
+				return new GameObject(assetName, false);
+			if (typeof(Component).IsAssignableFrom(type))
+			{
+				if (type.IsAbstract) return null;
+				GameObject go = new GameObject(assetName, false);
+				return go.AddComponent(type);
+			}
+			if (typeof(ScriptableObject).IsAssignableFrom(type))
+			{
+				if (type.IsAbstract) return null;
+				ScriptableObject so = ScriptableObject.CreateInstance(type); so.name = assetName; return so;
+			}
+			if (typeof(Object).IsAssignableFrom(type) && !type.IsAbstract)
+			{
+				Object obj = type == typeof(Material) ? new Material((Shader)null) : (Object)Activator.CreateInstance(type, true);
+				obj.name = assetName;
+				return obj;
+			}
+			return null;
+		}
+
+		/// <summary>Every live object of the type: inactive ones and loaded assets too.</summary>
+		public static Object[] FindObjectsOfTypeAll(Type type) { return EngineLoop.FindObjects(type, true); }
+		public static void UnloadAsset(Object assetToUnload)
+		{
+			foreach (string k in s_cache.Where(kv => ReferenceEquals(kv.Value, assetToUnload)).Select(kv => kv.Key).ToList()) s_cache.Remove(k);
+		}
+		public static AsyncOperation UnloadUnusedAssets() { return new AsyncOperation { m_done = true }; }
+	}
+}

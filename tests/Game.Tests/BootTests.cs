@@ -1,0 +1,164 @@
+using System;
+using System.IO;
+using System.Linq;
+using System.Security.Cryptography;
+using System.Text;
+using UnityEngine;
+
+// The jobs of the boot and the framework through the game's classes: J1 boot, splash and device
+// gate; J2 screen navigation; J34 support email; J40 analytics.
+[Collection("Engine")]
+public class BootTests
+{
+	public BootTests()
+	{
+		EngineLoop.Reset();
+		SdkStandIns.ResetForTest();
+		Environment.SetEnvironmentVariable("GAME_DATA_PATH", Path.Combine(Path.GetTempPath(), "boot-" + Guid.NewGuid().ToString("N")));
+	}
+
+	static GameObject Child(string name, GameObject parent)
+	{
+		GameObject go = new GameObject(name);
+		go.transform.parent = parent.transform;
+		return go;
+	}
+
+	// The splash as the first scene holds it (made inactive, woken once every field is set).
+	static SplashScreen Splash()
+	{
+		GameObject go = new GameObject("SplashScreen");
+		go.SetActive(false);
+		SplashScreen splash = go.AddComponent<SplashScreen>();
+		splash.loadScene = "MainMenu";
+		splash.smallFont = Child("SmallFont", go).AddComponent<CCText>();
+		splash.message = Child("Message", go).AddComponent<CCText>();
+		splash.notSupported = Child("NotSupported", go);
+		splash.notSupportedReason = Child("Reason", splash.notSupported).AddComponent<CCText>();
+		return splash;
+	}
+
+	static void Boot<T>() where T : MonoBehaviour
+	{
+		new GameObject(typeof(T).Name).AddComponent<T>();
+	}
+
+	[Fact]
+	public void Boot_ShowsTheSplashLoadsTheFrontEndAndFadesOut()
+	{
+		Boot<RenrivanTF>();
+		Boot<RenrivanGame>();
+		Boot<TFStartup>();
+		Boot<InitAdvertising>();
+		Boot<FirstScene>();
+		SplashScreen splash = Splash();
+		splash.gameObject.SetActive(true);
+		EngineLoop.Step(10);
+
+		Assert.Contains("MainMenu", Application.LoadedScenes);
+		Assert.False(splash.notSupported.activeSelf);
+		Assert.True(splash.message.gameObject.activeSelf);
+
+		// The front end, once loaded, asks for the splash to close (FEMainMenuScreen.OnLoaded).
+		FirstScene.CloseSplashScreen();
+		EngineLoop.Step(90);
+		Assert.True(FirstScene.IsSplashClosed());
+		Assert.True(splash == null);
+		Assert.Contains(FlurryAndroid.LoggedEvents, e => e.Name == "HideSplash");
+	}
+
+	[Fact]
+	public void DeviceGate_RefusesADeviceWithTooLittleMemory()
+	{
+		SystemInfo.systemMemorySize = 256;
+		SplashScreen splash = Splash();
+		splash.gameObject.SetActive(true);
+		EngineLoop.Step(10);
+
+		Assert.DoesNotContain("MainMenu", Application.LoadedScenes);
+		Assert.True(splash.notSupported.activeSelf);
+		Assert.Equal("256", splash.notSupportedReason.Text);
+		Assert.False(splash.message.gameObject.activeSelf);
+	}
+
+	static GameObject Screen(string name)
+	{
+		GameObject root = new GameObject(name);
+		Child(name + "Content", root);
+		root.AddComponent<FEScreenTransition>();
+		root.AddComponent<UtilsScene>();
+		return root;
+	}
+
+	[Fact]
+	public void Navigation_ButtonsSlideToTheScreenAndBack()
+	{
+		GameObject menu = Screen("MainMenu");
+		GameObject shop = Screen("Shop");
+		GameObject buttons = new GameObject("Buttons");
+		buttons.AddComponent<UtilsHistoryGoToButton>().gotoScene = "Shop";
+		buttons.AddComponent<UtilsHistoryBackButton>();
+		UtilsHistory.Instance.ResetAndTransitionTo("MainMenu");
+		EngineLoop.Step(30);
+
+		buttons.GetComponent<UtilsHistoryGoToButton>().OnRelease(null);
+		EngineLoop.Step(60);
+		Assert.Same(shop, UtilsHistory.Instance.CurrentHistory());
+		Assert.Equal(0f, shop.transform.position.x, 3);
+		Assert.Equal(-3200f, menu.transform.position.x, 3);
+		Assert.False(menu.transform.GetChild(0).gameObject.activeSelf);
+
+		buttons.GetComponent<UtilsHistoryBackButton>().OnRelease(null);
+		EngineLoop.Step(60);
+		Assert.Same(menu, UtilsHistory.Instance.CurrentHistory());
+		Assert.Equal(0f, menu.transform.position.x, 3);
+		Assert.Equal(3200f, shop.transform.position.x, 3);
+		Assert.True(menu.transform.GetChild(0).gameObject.activeSelf);
+	}
+
+	[Fact]
+	public void SupportEmail_OpensTheMailWithSignedDiagnostics()
+	{
+		GameObject button = new GameObject("EmailSupport");
+		FEEmailSupport support = button.AddComponent<FEEmailSupport>();
+		EngineLoop.Step(1);
+		button.SendMessage("OnRelease", null);
+
+		string url = Application.OpenedURLs.Last();
+		Assert.StartsWith("mailto:" + support.email + "?subject=", url);
+		string body = Uri.UnescapeDataString(url.Substring(url.IndexOf("&body=") + 6));
+		int start = body.IndexOf("|DiagStart|");
+		int end = body.IndexOf("|DiagEnd|");
+		Assert.True(start >= 0 && end > start);
+		Assert.Contains(SystemInfo.deviceModel, body);
+		// The block ends with the SHA-1 of the diagnostics and "Support", in hex.
+		string diag = body.Substring(start, end - 40 - start);
+		string hash = Convert.ToHexString(SHA1.HashData(Encoding.ASCII.GetBytes(diag + "Support"))).ToLowerInvariant();
+		Assert.Equal(hash, body.Substring(end - 40, 40));
+	}
+
+	[Fact]
+	public void Metrics_ScreensAndOnceOnlyEventsReachTheAnalytics()
+	{
+		Boot<TFStartup>();
+		new GameObject("MainMenu").AddComponent<UtilsScene>();
+		new GameObject("Shop").AddComponent<UtilsScene>();
+		EngineLoop.Step(2);
+		Assert.True(TFMetrics.IsFlurryConnected());
+
+		UtilsHistory.Instance.ResetAndTransitionTo("MainMenu");
+		UtilsHistory.Instance.GoTo("Shop");
+		EngineLoop.Step(30);
+		// Once-only events are kept as done in the saved progress, which lives as long as the process.
+		string once = "Once" + Guid.NewGuid().ToString("N");
+		TFMetrics.LogOnceOnly(once);
+		TFMetrics.LogOnceOnly(once);
+
+		string[] names = FlurryAndroid.LoggedEvents.Select(e => e.Name).ToArray();
+		Assert.True(Array.IndexOf(names, "MainMenu") >= 0 && Array.IndexOf(names, "MainMenu") < Array.IndexOf(names, "Shop"));
+		Assert.True(FlurryAndroid.LoggedEvents.First(e => e.Name == "Shop").Timed);
+		Assert.Single(names, once);
+		Assert.Equal(1, TDPlayerPrefs.GetInt("LOO" + once));
+		Assert.Contains("MainMenu", FlurryAndroid.EndedTimedEvents);
+	}
+}

@@ -1,0 +1,357 @@
+using System;
+using System.IO;
+using UnityEngine;
+using HutongGames.PlayMaker;
+
+// Levels, bikes, player stats and achievements: the LevelDefinitions scene as it holds them
+// (series > areas > levels, and the bikes), driven through the map, the level conditions, the
+// results screen and the achievement components.
+[Collection("Engine")]
+public class ProgressTests
+{
+	public ProgressTests()
+	{
+		EngineLoop.Reset();
+		Environment.SetEnvironmentVariable("GAME_DATA_PATH", Path.Combine(Path.GetTempPath(), "lvl-" + Guid.NewGuid().ToString("N")));
+		TDPlayerPrefs.filename = Path.Combine(Application.persistentDataPath, "TDPlayerPrefs.dat");
+		TDPlayerPrefs.DeleteAll();
+		TFLevelManager.SetConsecutiveModeProgress(0);
+	}
+
+	internal static TFLevelArea Area(int series, TFLevelManager.AreaType type, params int[] targets)
+	{
+		GameObject s = GameObject.Find("Series" + series);
+		if (s == null)
+		{
+			s = new GameObject("Series" + series);
+			s.AddComponent<TFLevelSeries>().seriesNum = series;
+		}
+		GameObject a = new GameObject(type.ToString());
+		a.transform.parent = s.transform;
+		TFLevelArea area = a.AddComponent<TFLevelArea>();
+		area.areaType = type;
+		for (int i = 0; i < targets.Length; i++)
+		{
+			GameObject l = new GameObject("Level" + (i + 1));
+			l.SetActive(false);
+			l.transform.parent = a.transform;
+			TFLevelDefinition ld = l.AddComponent<TFLevelDefinition>();
+			ld.LevelNumber = i + 1;
+			ld.targetScore = targets[i];
+			l.SetActive(true);
+		}
+		return area;
+	}
+
+	// A bike with the four upgradeable parts; level 2 of a part adds power and costs 300 coins.
+	internal static TFBikeDefinition Bike(int id, int tier, bool owned)
+	{
+		TFBikeDefinition b = new GameObject("Bike" + id).AddComponent<TFBikeDefinition>();
+		b.id = id;
+		b.tier = tier;
+		b.stats = new TFBikeDefinition.BikeStats { power = 1, grip = 1, suspension = 1, weight = 1, cost = 500 };
+		b.parts = new TFBikeDefinition.BikePart[4];
+		for (int p = 0; p < 4; p++)
+		{
+			b.parts[p] = new TFBikeDefinition.BikePart { id = (TFBikeDefinition.BikePart.Parts)p, levels = new[] {
+				new TFBikeDefinition.BikeStats(), new TFBikeDefinition.BikeStats { power = 0.5f, cost = 300 } } };
+		}
+		b.IsOwned = owned;
+		return b;
+	}
+
+	static T Child<T>(GameObject parent, string name) where T : Component
+	{
+		GameObject go = new GameObject(name);
+		go.transform.parent = parent.transform;
+		return go.AddComponent<T>();
+	}
+
+	// The front end's input user, pop-up stack and question dialog.
+	static void Dialogs()
+	{
+		GameObject cam = new GameObject("GUI_Camera");
+		cam.AddComponent<Camera>().orthographic = true;
+		cam.AddComponent<UtilsPrefabSingleton>();
+		GameObject u = new GameObject("UIUser");
+		u.AddComponent<UIUser>();
+		u.AddComponent<UtilsPrefabSingleton>();
+		GameObject popUps = new GameObject("PopUp");
+		popUps.AddComponent<UtilsScene>();
+		UIPopUp popUp = popUps.AddComponent<UIPopUp>();
+		popUp.topBoarder = Child<TDQuad>(popUps, "Top");
+		popUp.bottomBoarder = Child<TDQuad>(popUps, "Bottom");
+		popUp.topAlpha = Child<TDQuad>(popUps, "TopAlpha");
+		popUp.bottomAlpha = Child<TDQuad>(popUps, "BottomAlpha");
+		popUp.popUpBackgroundCamera = Child<Camera>(popUps, "PopUpCamera");
+		GameObject question = new GameObject("Question");
+		question.AddComponent<UtilsShowHide>();
+		UIQuestion q = question.AddComponent<UIQuestion>();
+		q.questionText = Child<CCText>(question, "Text");
+		q.button1Text = Child<CCText>(question, "B1");
+		q.button2AText = Child<CCText>(question, "B2A");
+		q.button2BText = Child<CCText>(question, "B2B");
+		q.button3AText = Child<CCText>(question, "B3A");
+		q.button3BText = Child<CCText>(question, "B3B");
+		q.button3CText = Child<CCText>(question, "B3C");
+		q.customIcon = Child<TDQStretch>(question, "Icon");
+		q.coinQuad = Child<TDQStretch>(question, "Coin");
+		q.charactersParent = new GameObject("Characters");
+		q.hideButtons = new[] { new GameObject("One"), new GameObject("Two"), new GameObject("Three") };
+	}
+
+	// The level map screen with a group for each area given, as the front end scene holds them.
+	static FELevelSelectMapScreen Map(params TFLevelManager.AreaType[] areas)
+	{
+		Dialogs();
+		GameObject map = new GameObject("LevelSelectMap");
+		new GameObject("Backdrop").transform.parent = map.transform;
+		map.transform.GetChild(0).gameObject.SetActive(false);
+		FELevelSelectMapScreen screen = map.AddComponent<FELevelSelectMapScreen>();
+		screen.scrollMap = new GameObject("ScrollMap").AddComponent<FEScrollMap>();
+		screen.mainRoute = new GameObject("Route").AddComponent<RageSpline>();
+		screen.mapPoints = new FELevelSelectMapScreen.MapPoint[0];
+		screen.shopButton = map.AddComponent<FEMapShopButton>();
+		foreach (TFLevelManager.AreaType area in areas)
+		{
+			FEMapGroup group = new GameObject("Group" + area).AddComponent<FEMapGroup>();
+			group.transform.parent = map.transform;
+			group.series = 1;
+			group.area = area;
+		}
+		return UtilsMonoSceneSingleton<FELevelSelectMapScreen>.Instance;
+	}
+
+	static TFLevelManager Levels()
+	{
+		return UtilsMonoSceneSingleton<TFLevelManager>.Instance;
+	}
+
+	static TFLevelDefinition L(TFLevelArea area, int level)
+	{
+		return Levels().GetLevel(1, area.areaType, level);
+	}
+
+	static void Ride(TFBikeDefinition bike)
+	{
+		UtilsMonoSceneSingleton<TFBikeManager>.Instance.CurrentBike = bike;
+	}
+
+	// J3: a level picked on the map becomes the current level, is saved as current and in progress,
+	// and is current again when the manager starts anew.
+	[Fact]
+	public void PickingALevelOnTheMap_MakesItCurrentAndSavesIt()
+	{
+		TFLevelArea area = Area(1, TFLevelManager.AreaType.group1, 50, 60, 70);
+		Ride(Bike(0, 1, true));
+		Map(TFLevelManager.AreaType.group1).StartLevel(null, 1, TFLevelManager.AreaType.group1, 2, false);
+
+		Assert.Same(L(area, 2), Levels().CurrentLevel);
+		Assert.Equal(TFLevelManager.AreaType.group1, Levels().CurrentArea);
+		Assert.Equal("S1group1L2", TDPlayerPrefs.GetString("CurrentLevel"));
+		Assert.Equal("S1group1L2", TDPlayerPrefs.GetString("LevelInProgress"));
+
+		UnityEngine.Object.DestroyImmediate(Levels().gameObject);
+		Assert.Same(L(area, 2), Levels().CurrentLevel);
+	}
+
+	// The area button picks the first open level not yet completed.
+	[Fact]
+	public void AreaButton_PicksTheFirstOpenLevelNotCompleted()
+	{
+		TFLevelArea area = Area(1, TFLevelManager.AreaType.group1, 50, 60, 70);
+		Levels().UnlockLevel(1, TFLevelManager.AreaType.group1, 1);
+		Levels().UnlockLevel(1, TFLevelManager.AreaType.group1, 2);
+		Ride(Bike(0, 1, true));
+		Levels().SetCurrentLevel(1, TFLevelManager.AreaType.group1, 1);
+		Levels().SaveScore(true, true, 55, 1f, 1f);
+
+		Levels().SetLevelToNextInArea(1, TFLevelManager.AreaType.group1);
+		Assert.Same(L(area, 2), Levels().CurrentLevel);
+		Assert.Equal(1f, Levels().GetNumLevelsCompleted(1, TFLevelManager.AreaType.group1));
+		Assert.Equal(0, Levels().GetNumLevels(2, TFLevelManager.AreaType.group1));
+	}
+
+	// J4: a star on level 1 opens level 2 (the default previous-level rule); the map plays the
+	// unlock on the level's icon, and the unlock keys are written.
+	[Fact]
+	public void AStarOnALevel_UnlocksTheNextOne_OnTheMap()
+	{
+		TFLevelArea area = Area(1, TFLevelManager.AreaType.group1, 50, 60);
+		L(area, 1).SetUnlocked(true);
+		Ride(Bike(0, 1, true));
+		Map(TFLevelManager.AreaType.group1);
+
+		Levels().CheckUnlocks();
+		Assert.False(Levels().AreUnlocksPending());
+		Levels().SetCurrentLevel(1, TFLevelManager.AreaType.group1, 1);
+		Levels().SaveScore(true, true, 51, 1f, 1f);
+		Levels().CheckUnlocks();
+		Assert.Equal(1, Levels().GetNumPendingUnlocks());
+
+		Levels().ShowUnlock();
+		Assert.True(L(area, 2).GetNewlyUnlocked());
+		EngineLoop.Step(60);
+		Assert.True(Levels().IsLevelUnLocked(1, TFLevelManager.AreaType.group1, 2));
+		Assert.False(Levels().IsLevelNewlyUnLocked(1, TFLevelManager.AreaType.group1, 2));
+		Assert.Equal(2, TDPlayerPrefs.GetInt("NumUnlockedLevels"));
+		Assert.Equal("S1group1L2", TFLevelManager.GetLastLevelUnlocked());
+		Assert.True(Levels().UnlockingFinished());
+		Assert.False(Levels().UnlockingFinished());
+	}
+
+	// An area that needs a number of stars stays shut one star short.
+	[Fact]
+	public void StarUnlock_NeedsTheFullNumberOfStars()
+	{
+		TFLevelArea area = Area(1, TFLevelManager.AreaType.group1, 50);
+		TFLevelArea next = Area(1, TFLevelManager.AreaType.group2, 50);
+		L(next, 1).gameObject.AddComponent<TFLevelUnlockNumLevelsStars>().numLevelStarsNeeded = 3;
+		Ride(Bike(0, 1, true));
+		Levels().SetCurrentLevel(1, TFLevelManager.AreaType.group1, 1);
+
+		Levels().SaveScore(true, true, 120, 1f, 1f);
+		Assert.Equal(2f, Levels().GetNumLevelStars());
+		Levels().CheckUnlocks();
+		Assert.False(Levels().AreUnlocksPending());
+
+		Levels().SaveScore(true, true, 151, 1f, 1f);
+		Assert.Equal(3f, Levels().GetNumLevelStars());
+		Levels().CheckUnlocks();
+		Assert.True(Levels().AreUnlocksPending());
+	}
+
+	// J5: a level that needs an upgraded engine is refused with the shop data for the part; with the
+	// part bought and fitted the level starts.
+	[Fact]
+	public void LevelNeedingAnUpgradedPart_StartsOnceThePartIsFitted()
+	{
+		TFLevelArea area = Area(1, TFLevelManager.AreaType.group2, 50);
+		TFLevelConditionBike condition = L(area, 1).gameObject.AddComponent<TFLevelConditionBike>();
+		condition.bikeTier = 1;
+		condition.buyPartMessageID = "NeedPart";
+		condition.minimumConditions = new[] { new TFLevelConditionBike.BikePartLevel { part = TFBikeDefinition.BikePart.Parts.Engine, level = 2, bikeID = -1 } };
+		TFBikeDefinition bike = Bike(0, 1, true);
+		Ride(bike);
+		FELevelSelectMapScreen screen = Map(TFLevelManager.AreaType.group2);
+
+		screen.StartLevel(null, 1, TFLevelManager.AreaType.group2, 1, false);
+		Assert.Equal(string.Empty, TDPlayerPrefs.GetString("LevelInProgress"));
+		FEShop.OpenShopData need = TFLevelConditionBase.CanStartLevel(null);
+		Assert.Equal(TFBikeDefinition.BikePart.Parts.Engine, need.parts[0].part.id);
+		Assert.Equal(300, need.parts[0].part.Cost(2));
+
+		bike.GetPartByID(TFBikeDefinition.BikePart.Parts.Engine).Unlock(bike, 2);
+		Assert.True(UtilsMonoSceneSingleton<TFBikeManager>.Instance.GetNormalizedStats().power > 0.5f);
+		screen.CheckCanStartLevelAgain(null);
+		Assert.Equal("S1group2L1", TDPlayerPrefs.GetString("LevelInProgress"));
+	}
+
+	// J13: the run's coins are paid out when the results are left, and the score is kept as the
+	// level's personal best with the bike it was made on.
+	[Fact]
+	public void Results_PayTheRunsCoins_AndSaveThePersonalBest()
+	{
+		TFLevelArea area = Area(1, TFLevelManager.AreaType.group1, 50);
+		Ride(Bike(0, 1, true));
+		Levels().SetCurrentLevel(1, TFLevelManager.AreaType.group1, 1);
+		FEResultsScreen results = ResultsScreen();
+		results.CoinPickedUp();
+		results.CoinPickedUp();
+		int coins = FEInfoBar.GetCoins();
+
+		results.SetResults(true, true, 1f, 140f, null, 140f, new System.Collections.Generic.List<TFJumpStats.ScoreElement>(), true, 0, 0);
+		Levels().SaveScore(true, true, 140, 6f, 2.5f);
+		results.AwardCoins();
+
+		Assert.Equal(coins + 2, FEInfoBar.GetCoins());
+		Assert.Equal(140, L(area, 1).GetScore());
+		Assert.Equal(140, TDPlayerPrefs.GetInt("S1group1L1Sco"));
+		Assert.Equal(0, L(area, 1).GetPBBikeID());
+		Assert.Equal(2.5f, L(area, 1).GetPBRamp());
+		Assert.True(Levels().IsLevelCompleted(1, TFLevelManager.AreaType.group1, 1));
+	}
+
+	static FEResultsScreen ResultsScreen()
+	{
+		GameObject go = new GameObject("ScoreHUD2");
+		go.AddComponent<FEScreenTransition>();
+		FEResultsScreen r = go.AddComponent<FEResultsScreen>();
+		r.screenFSM = go.AddComponent<PlayMakerFSM>();
+		foreach (string f in new[] { "scoreLandingTar", "scoreCurrentTar", "scoreTarget", "scoreCoinsTar", "bonusCoinsTar" })
+			r.screenFSM.FsmVariables.Add(new FsmFloat(f));
+		foreach (string b in new[] { "newPersonalBest", "showStars", "showMultiplier", "scoreValid" })
+			r.screenFSM.FsmVariables.Add(new FsmBool(b));
+		r.starsFsm = new GameObject("Stars").AddComponent<PlayMakerFSM>();
+		foreach (string f in new[] { "score1Star", "score2Star", "score3Star" })
+			r.starsFsm.FsmVariables.Add(new FsmFloat(f));
+		r.challengeButton = new GameObject("Challenge");
+		return UtilsMonoSceneSingleton<FEResultsScreen>.Instance;
+	}
+
+	// A lower score keeps the best; a better one replaces it and tells the beat-your-best goals
+	// with the parts of both runs.
+	[Fact]
+	public void LowerScore_KeepsTheBest_HigherOneRaisesNewHighScore()
+	{
+		TFLevelArea area = Area(1, TFLevelManager.AreaType.group1, 50);
+		TFBikeDefinition bike = Bike(0, 1, true);
+		Ride(bike);
+		Levels().SetCurrentLevel(1, TFLevelManager.AreaType.group1, 1);
+		int[] before = null, after = null;
+		TFLevelManager.NewHighScoreDelegate seen = (pb, pp, nb, np) => { before = pp; after = np; };
+		TFLevelManager.NewHighScoreEvent += seen;
+		try
+		{
+			Levels().SaveScore(true, true, 100, 1f, 1f);
+			Assert.Null(after);
+			Levels().SaveScore(true, true, 80, 1f, 1f);
+			Levels().SaveScore(false, true, 300, 1f, 1f);
+			Assert.Equal(100, L(area, 1).GetScore());
+			Assert.Null(after);
+
+			bike.parts[0].Unlock(bike, 2);
+			Levels().SaveScore(true, true, 120, 1f, 1f);
+			Assert.Equal(120, L(area, 1).GetScore());
+			Assert.Equal(1, before[0]);
+			Assert.Equal(2, after[0]);
+		}
+		finally
+		{
+			TFLevelManager.NewHighScoreEvent -= seen;
+		}
+	}
+
+	// J29: an achievement that follows a stat rises with the stat, never falls, and completes at
+	// the amount required.
+	[Fact]
+	public void StatAchievement_FollowsTheStat_UntilComplete()
+	{
+		GameObject go = new GameObject("Achievement7");
+		go.AddComponent<TFAchievement>().id = 7;
+		TFPlayerStatAchievement follow = go.AddComponent<TFPlayerStatAchievement>();
+		follow.stat = TFPlayerStats.StatType.goodJumps;
+		follow.amountRequired = 4;
+		EngineLoop.Step(1);
+
+		TFPlayerStats.IncreaseStat(TFPlayerStats.StatType.goodJumps, 1);
+		Assert.Equal(25f, TDPlayerPrefs.GetFloat("AchievementPercent7"));
+		TFAchievementManager.SetProgress(7, 10f);
+		Assert.Equal(25f, TDPlayerPrefs.GetFloat("AchievementPercent7"));
+		TFPlayerStats.IncreaseStat(TFPlayerStats.StatType.goodJumps, 3);
+		Assert.Equal(100f, TDPlayerPrefs.GetFloat("AchievementPercent7"));
+	}
+
+	// Best and top stats keep the highest value; a stat counted per type counts in the total too.
+	[Fact]
+	public void Stats_BestKeepsHighest_TypedCountsAddToTotal()
+	{
+		TFPlayerStats.IncreaseStat(TFPlayerStats.StatType.bestDistance, 120);
+		TFPlayerStats.IncreaseStat(TFPlayerStats.StatType.bestDistance, 80);
+		Assert.Equal(120f, TFPlayerStats.GetStat(TFPlayerStats.StatType.bestDistance));
+		TFPlayerStats.IncreaseStat(TFPlayerStats.StatType.pickups, 1, 2);
+		TFPlayerStats.IncreaseStat(TFPlayerStats.StatType.pickups, 1, 3);
+		Assert.Equal(1f, TFPlayerStats.GetStat(TFPlayerStats.StatType.pickups, 2));
+		Assert.Equal(2f, TFPlayerStats.GetStat(TFPlayerStats.StatType.pickups));
+	}
+}

@@ -1,0 +1,182 @@
+using System;
+using System.IO;
+using UnityEngine;
+
+// The ride as the game's classes drive it (power-ups, coins, the ragdoll, endless mode), in a level
+// scene built by the test, with the engine values physics would produce set by the test.
+[Collection("Engine")]
+public class RideGameTests
+{
+	public RideGameTests()
+	{
+		EngineLoop.Reset();
+		Environment.SetEnvironmentVariable("GAME_DATA_PATH", Path.Combine(Path.GetTempPath(), "ridegame-" + Guid.NewGuid().ToString("N")));
+		Time.timeScale = 1f;
+	}
+
+	[Fact]
+	public void PowerUp_SlowMo_SlowsTimeWhileHeld_AndChargesOneOwnedOnce()
+	{
+		// J14: an equipped slow-mo on the bike; the owned count goes down on its first use only.
+		TFPowerUpManager.Instance.RewardPowerUps(TFPowerUpBase.powerUpType.slowmo, 2);
+		CarControl bike = RideTests.Bike();
+		TFPowerUpSlowMo slowMo = bike.gameObject.AddComponent<TFPowerUpSlowMo>();
+		slowMo.Activate(true);
+		EngineLoop.Step(1);
+
+		slowMo.PowerUpBtnPressed();
+		Assert.True(Time.timeScale < 1f);
+		Assert.Equal(1, TFPowerUpManager.Instance.GetNumPowerUpsOwned(TFPowerUpBase.powerUpType.slowmo));
+		EngineLoop.Step(10);
+		slowMo.PowerUpBtnReleased();
+		Assert.Equal(1f, Time.timeScale);
+		slowMo.PowerUpBtnPressed();
+		Assert.Equal(1, TFPowerUpManager.Instance.GetNumPowerUpsOwned(TFPowerUpBase.powerUpType.slowmo));
+
+		// Held until the tank is empty, time comes back to normal; a pick-up refills it.
+		EngineLoop.Step(200);
+		Assert.Equal(1f, Time.timeScale);
+		Assert.False(slowMo.CanBeUsed());
+		slowMo.ReFuel();
+		Assert.True(slowMo.CanBeUsed());
+		slowMo.Stop();
+	}
+
+	[Fact]
+	public void PowerUp_Stabilize_KeepsTheBikeFlat_OncePerRun()
+	{
+		TFPowerUpManager.Instance.RewardPowerUps(TFPowerUpBase.powerUpType.stabalize, 1);
+		CarControl bike = RideTests.Bike();
+		TFBikeRotation rotation = bike.gameObject.AddComponent<TFBikeRotation>();
+		TFPowerUpStabilize stabilize = bike.gameObject.AddComponent<TFPowerUpStabilize>();
+		EngineLoop.Step(1);
+		float defaultDrag = bike.rigidbody.angularDrag;
+		bike.rigidbody.angularVelocity = new Vector3(0, 0, 5);
+
+		stabilize.PowerUpBtnPressed();
+		Assert.Equal(0, TFPowerUpManager.Instance.GetNumPowerUpsOwned(TFPowerUpBase.powerUpType.stabalize));
+		EngineLoop.Step(2);
+		Assert.True(rotation.stabalize);
+		Assert.Equal(2f, bike.rigidbody.angularDrag);
+		Assert.False(stabilize.PowerUpExpired());
+
+		// Once the spin has died down the bike rotation lets go; the power-up is spent.
+		bike.rigidbody.angularVelocity = Vector3.zero;
+		EngineLoop.Step(2);
+		Assert.False(rotation.stabalize);
+		Assert.Equal(defaultDrag, bike.rigidbody.angularDrag);
+		Assert.True(stabilize.PowerUpExpired());
+		Assert.False(stabilize.CanBeUsed());
+	}
+
+	[Fact]
+	public void EndlessCoin_CollectedOnceByTheBike_GoesToThePayout()
+	{
+		// J12: a coin the terrain placed, touched by the bike (layer 30).
+		int events = 0;
+		EndlessCoins.CoinCollected listener = () => events++;
+		EndlessCoins.CoinCollectedEvent += listener;
+		try
+		{
+			GameObject coin = new GameObject("Coin");
+			coin.AddComponent<SphereCollider>().isTrigger = true;
+			coin.AddComponent<EndlessCoins>();
+			coin.SendMessage("Reset", 0.5f);
+			Collider bikeCollider = RideTests.Bike().collider;
+			int before = FEResultsScreen.Instance.GetNumCoinsPickedUp();
+
+			coin.SendMessage("OnTriggerEnter", bikeCollider);
+			coin.SendMessage("OnTriggerEnter", bikeCollider);
+			Assert.Equal(before + 1, FEResultsScreen.Instance.GetNumCoinsPickedUp());
+			Assert.Equal(1, events);
+			Assert.Equal(Vector3.zero, coin.transform.localScale);
+
+			// Re-used by the terrain, it can be collected again; other layers don't collect it.
+			coin.SendMessage("Reset", 0.5f);
+			coin.SendMessage("OnTriggerEnter", RideTests.Block("Rock", Vector3.zero, Vector3.one));
+			Assert.Equal(1, events);
+			coin.SendMessage("OnTriggerEnter", bikeCollider);
+			Assert.Equal(2, events);
+		}
+		finally
+		{
+			EndlessCoins.CoinCollectedEvent -= listener;
+		}
+	}
+
+	[Fact]
+	public void RagdollHeadInTheSea_Floats()
+	{
+		// J11: the ragdoll's head falls into the sea: TFOcean makes it float.
+		GameObject sea = new GameObject("Sea");
+		sea.AddComponent<BoxCollider>().size = new Vector3(100, 10, 10);
+		sea.transform.position = new Vector3(0, -5, 0);
+		TFOcean ocean = sea.AddComponent<TFOcean>();
+		ocean.waterSplashPrefab = ocean.smallSplashPrefab = ocean.steamPrefab = new GameObject("Splash");
+		GameObject head = new GameObject("Head");
+		head.AddComponent<SphereCollider>();
+		head.AddComponent<Rigidbody>().velocity = new Vector3(0, -10, 0);
+		head.AddComponent<TFRagdollHead>();
+		head.transform.position = new Vector3(0, -3, 0);
+		EngineLoop.Step(1);
+
+		sea.SendMessage("OnTriggerEnter", head.collider);
+		BuoyancyForBike buoyancy = head.GetComponent<BuoyancyForBike>();
+		Assert.NotNull(buoyancy);
+		Assert.Equal(-1.5f, buoyancy.waterLevel, 3);
+		EngineLoop.Step(30);
+		Assert.True(head.rigidbody.velocity.magnitude < 1f);
+	}
+
+	[Fact]
+	public void RagdollHead_ReportsTheDropOnce_AndStopsFallingWhenStill()
+	{
+		GameObject head = new GameObject("Head");
+		head.AddComponent<Rigidbody>().velocity = new Vector3(0, -8, 0);
+		TFRagdollHead ragdollHead = head.AddComponent<TFRagdollHead>();
+		float dropped = -1f;
+		int calls = 0;
+		TFRagdollHead.RagdollLanded listener = d => { dropped = d; calls++; };
+		TFRagdollHead.RagdollLandedEvent += listener;
+		try
+		{
+			head.transform.position = new Vector3(0, 12, 0);
+			ragdollHead.SetStartFallPosition();
+			head.transform.position = new Vector3(3, 2, 0);
+			head.SendMessage("OnCollisionEnter", new Collision());
+			head.SendMessage("OnCollisionEnter", new Collision());
+			Assert.Equal(1, calls);
+			Assert.Equal(10f, dropped, 3);
+
+			EngineLoop.Step(20);
+			Assert.False(ragdollHead.HasStoppedFalling());
+			head.rigidbody.velocity = Vector3.zero;
+			EngineLoop.Step(40);
+			Assert.True(ragdollHead.HasStoppedFalling());
+
+			ragdollHead.Reset();
+			Assert.False(ragdollHead.HasStoppedFalling());
+		}
+		finally
+		{
+			TFRagdollHead.RagdollLandedEvent -= listener;
+		}
+	}
+
+	[Fact]
+	public void Endless_TerrainPieceShowsItsCollectablesAgain()
+	{
+		// J37: a terrain piece's "Collectables" with a used fuel can, placed again.
+		GameObject collectables = new GameObject("Collectables");
+		GameObject can = new GameObject("Fuel");
+		can.transform.parent = collectables.transform;
+		can.AddComponent<EndlessFuel>();
+		collectables.AddComponent<EndlessCollectables>();
+		EngineLoop.Step(1);
+		can.transform.localScale = Vector3.zero;
+		can.SetActive(false);
+		collectables.GetComponent<EndlessCollectables>().ResetCollectables();
+		Assert.True(can.activeSelf);
+		Assert.Equal(Vector3.one, can.transform.localScale);
+	}
+}
