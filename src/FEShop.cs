@@ -94,7 +94,14 @@ public class FEShop : MonoBehaviour
 		openData = data;
 		shopRoot = data.root;
 		openIAPArea = IAPItem.Areas.None;
-		UtilsMonoSingleton<UtilsHistory>.Instance.GoTo("Shop", 0.0f, 0.5f);
+		if (Shop.showing)
+		{
+			Shop.OnEnter();
+		}
+		else
+		{
+			UtilsMonoSingleton<UtilsHistory>.Instance.GoTo("Shop", 0.0f, 0.5f);
+		}
 	}
 
 	/// <summary>
@@ -288,8 +295,8 @@ public class FEShop : MonoBehaviour
 	}
 
 	/// <summary>
-	/// Selects the first needed item (a bike or stunt), or opens the current bike's upgrades on the
-	/// first needed part level.
+	/// Selects the needed bike or stunt, or opens the current bike's upgrades on the first needed
+	/// part level.
 	/// </summary>
 	void ShowNeeded()
 	{
@@ -311,9 +318,14 @@ public class FEShop : MonoBehaviour
 				}
 			}
 		}
-		else if (openData.needed != null && openData.needed.Count > 0 && items.Contains(openData.needed[0]))
+		else
 		{
-			currentItem = openData.needed[0];
+			// The bike the request names (the owned or first one of a tier), else the first need.
+			ShopItem wanted = openData.bike != null ? GetBike(openData.bike.id) : (openData.needed != null && openData.needed.Count > 0 ? openData.needed[0] : null);
+			if (wanted != null && items.Contains(wanted))
+			{
+				currentItem = wanted;
+			}
 		}
 	}
 

@@ -16,7 +16,6 @@ public class TFBikeManager : UtilsMonoSceneSingleton<TFBikeManager>
 	public override void Init()
 	{
 		FindBikes();
-		SetBikeToSavedBike();
 	}
 
 	void FindBikes()
@@ -70,7 +69,15 @@ public class TFBikeManager : UtilsMonoSceneSingleton<TFBikeManager>
 	/// </summary>
 	public TFBikeDefinition CurrentBike
 	{
-		get { return currentBike; }
+		get
+		{
+			// The saved bike is picked once the bikes' scene is loaded
+			if (currentBike == null)
+			{
+				SetBikeToSavedBike();
+			}
+			return currentBike;
+		}
 		set
 		{
 			currentBike = value;

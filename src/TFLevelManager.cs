@@ -72,12 +72,6 @@ public class TFLevelManager : UtilsMonoSceneSingleton<TFLevelManager>
 	public override void Init()
 	{
 		FindSeries();
-		// The last level set as current is picked again
-		string key = TDPlayerPrefs.GetString("CurrentLevel", string.Empty);
-		if (key.Length > 3)
-		{
-			currentLevel = GetLevel(TFLevelDefinition.GetSeriesFromLevelNameKey(key), (AreaType)TFLevelDefinition.GetAreaFromLevelNameKey(key), TFLevelDefinition.GetLevelNoFromLevelNameKey(key));
-		}
 	}
 
 	void FindSeries()
@@ -142,24 +136,38 @@ public class TFLevelManager : UtilsMonoSceneSingleton<TFLevelManager>
 		}
 	}
 
+	/// <summary>
+	/// Until a level is set, the one last set as current is picked again once its scene is loaded.
+	/// </summary>
 	public TFLevelDefinition CurrentLevel
 	{
-		get { return currentLevel; }
+		get
+		{
+			if (currentLevel == null)
+			{
+				string key = TDPlayerPrefs.GetString("CurrentLevel", string.Empty);
+				if (key.Length > 3)
+				{
+					currentLevel = GetLevel(TFLevelDefinition.GetSeriesFromLevelNameKey(key), (AreaType)TFLevelDefinition.GetAreaFromLevelNameKey(key), TFLevelDefinition.GetLevelNoFromLevelNameKey(key));
+				}
+			}
+			return currentLevel;
+		}
 	}
 
 	public AreaType CurrentArea
 	{
-		get { return currentLevel != null ? currentLevel.LevelArea : AreaType.none; }
+		get { return CurrentLevel != null ? currentLevel.LevelArea : AreaType.none; }
 	}
 
 	public int CurrentSeriesNum
 	{
-		get { return currentLevel != null ? currentLevel.LevelSeries : 0; }
+		get { return CurrentLevel != null ? currentLevel.LevelSeries : 0; }
 	}
 
 	public int CurrentLevelNum
 	{
-		get { return currentLevel != null ? currentLevel.LevelNumber : 0; }
+		get { return CurrentLevel != null ? currentLevel.LevelNumber : 0; }
 	}
 
 	public void SetCurrentLevel(int seriesNum, AreaType area, int level)
@@ -219,7 +227,7 @@ public class TFLevelManager : UtilsMonoSceneSingleton<TFLevelManager>
 
 	public void SetRetryLevel()
 	{
-		if (currentLevel != null)
+		if (CurrentLevel != null)
 		{
 			SetCurrentLevel(CurrentSeriesNum, CurrentArea, CurrentLevelNum);
 			SetLevelInProgress(CurrentSeriesNum, CurrentArea, CurrentLevelNum);
@@ -361,7 +369,7 @@ public class TFLevelManager : UtilsMonoSceneSingleton<TFLevelManager>
 	/// </summary>
 	public void SaveScore(bool jumpLanded, bool levelTaskCompleted, int score, float startRevs, float rampHeight)
 	{
-		TFLevelDefinition ld = currentLevel;
+		TFLevelDefinition ld = CurrentLevel;
 		if (ld == null || !jumpLanded || !levelTaskCompleted)
 		{
 			return;
@@ -406,7 +414,7 @@ public class TFLevelManager : UtilsMonoSceneSingleton<TFLevelManager>
 	{
 		TFBikeDefinition bike = UtilsMonoSceneSingleton<TFBikeManager>.Instance.CurrentBike;
 		ulong meta = bike != null ? (ulong)bike.id : 0;
-		if (currentLevel != null && currentLevel.GetComponent<TFLevelConfigurable>() != null)
+		if (CurrentLevel != null && currentLevel.GetComponent<TFLevelConfigurable>() != null)
 		{
 			meta |= FELevelStadium.PackedSettings << bikeIDBits;
 		}
@@ -618,13 +626,13 @@ public class TFLevelManager : UtilsMonoSceneSingleton<TFLevelManager>
 	/// </summary>
 	public AsyncOperation LoadLevel()
 	{
-		loadedScene = currentLevel.levelScene;
+		loadedScene = CurrentLevel.levelScene;
 		return currentLevel.LoadLevel();
 	}
 
 	public void LevelLoaded()
 	{
-		currentLevel.UpdateLevelGoals();
+		CurrentLevel.UpdateLevelGoals();
 		DisableAllLevelChallengesExceptCurrent();
 	}
 

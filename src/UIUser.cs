@@ -133,14 +133,10 @@ public class UIUser : MonoBehaviour
 	/// </summary>
 	GameObject Cast(Vector2 screenPos)
 	{
-		List<Camera> cams = new List<Camera>(Cameras);
+		List<Camera> cams = Cameras.FindAll(cam => cam != null && cam.enabled && cam.gameObject.activeInHierarchy);
 		cams.Sort((a, b) => b.depth.CompareTo(a.depth));
 		foreach (Camera cam in cams)
 		{
-			if (cam == null || !cam.enabled || !cam.gameObject.activeInHierarchy)
-			{
-				continue;
-			}
 			Vector3 vp = cam.ScreenToViewportPoint(screenPos);
 			if (vp.x < 0 || vp.x > 1 || vp.y < 0 || vp.y > 1)
 			{

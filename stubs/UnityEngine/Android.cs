@@ -22,7 +22,6 @@ namespace UnityEngine
 		public T Get<T>(string fieldName) { return Answer<T>(); }
 		public void Set<T>(string fieldName, T val) { }
 		public T GetStatic<T>(string fieldName) { return Answer<T>(); }
-		public void SetStatic<T>(string fieldName, T val) { }
 		public void Dispose() { }
 	}
 

@@ -12,7 +12,6 @@ namespace UnityEngine
 	public class AnimationClip : Object
 	{
 		public float length { get; set; }
-		public WrapMode wrapMode { get; set; }
 	}
 
 	public class AnimationState : Object
@@ -26,7 +25,6 @@ namespace UnityEngine
 		public WrapMode wrapMode { get; set; }
 		public float length { get { return clip != null ? clip.length : 0f; } }
 		public float time { get { return m_playing ? (Time.time - m_start) * speed : 0f; } set { m_start = Time.time - (speed != 0 ? value / speed : 0); } }
-		public float normalizedTime { get { return length > 0 ? time / length : 0f; } set { time = value * length; } }
 		internal bool Playing
 		{
 			get
@@ -42,20 +40,16 @@ namespace UnityEngine
 	{
 		Dictionary<string, AnimationState> m_states = new Dictionary<string, AnimationState>();
 		public AnimationClip clip { get; set; }
-		public bool playAutomatically { get; set; } = true;
-		public WrapMode wrapMode { get; set; }
 		internal override void AfterClone() { m_states = new Dictionary<string, AnimationState>(m_states); }
 		public AnimationState this[string name]
 		{
 			get
 			{
 				AnimationState s;
-				if (!m_states.TryGetValue(name, out s)) m_states[name] = s = new AnimationState { name = name, wrapMode = wrapMode };
+				if (!m_states.TryGetValue(name, out s)) m_states[name] = s = new AnimationState { name = name };
 				return s;
 			}
 		}
-		public void AddClip(AnimationClip c, string newName) { this[newName].clip = c; }
-		public int GetClipCount() { return m_states.Count; }
 		public bool isPlaying { get { foreach (AnimationState s in m_states.Values) if (s.Playing) return true; return false; } }
 		public bool IsPlaying(string name) { AnimationState s; return m_states.TryGetValue(name, out s) && s.Playing; }
 		public bool Play() { return clip != null && Play(clip.name); }
@@ -66,13 +60,8 @@ namespace UnityEngine
 			st.m_playing = st.enabled = true; st.m_start = Time.time;
 			return true;
 		}
-		public void CrossFade(string animation) { Play(animation); }
-		public void CrossFade(string animation, float fadeLength) { Play(animation); }
-		public void Blend(string animation) { this[animation].m_playing = true; }
 		public void Stop() { foreach (AnimationState s in m_states.Values) s.m_playing = s.enabled = false; }
 		public void Stop(string name) { AnimationState s; if (m_states.TryGetValue(name, out s)) s.m_playing = s.enabled = false; }
-		public void Rewind() { foreach (AnimationState s in m_states.Values) s.m_start = Time.time; }
-		public void Sample() { }
 		public IEnumerator GetEnumerator() { return new List<AnimationState>(m_states.Values).GetEnumerator(); }
 	}
 }

@@ -22,13 +22,10 @@ namespace UnityEngine
 
 		public static RuntimePlatform platform { get; set; } = RuntimePlatform.Android;
 		public static bool isEditor { get { return false; } }
-		public static bool isPlaying { get { return true; } }
 		public static bool genuine { get; set; } = true;
-		public static bool genuineCheckAvailable { get { return true; } }
 		public static NetworkReachability internetReachability { get; set; } = NetworkReachability.ReachableViaLocalAreaNetwork;
 		public static SystemLanguage systemLanguage { get; set; } = SystemLanguage.English;
 		public static int targetFrameRate { get; set; } = -1;
-		public static bool runInBackground { get; set; }
 		public static string dataPath { get { return AppContext.BaseDirectory.TrimEnd('/', '\\'); } }
 		/// <summary>The folder named by GAME_DATA_PATH (read each time), else one under the user's home; created if missing.</summary>
 		public static string persistentDataPath
@@ -56,14 +53,12 @@ namespace UnityEngine
 		}
 		public static void CaptureScreenshot(string filename) { }
 		public static void RegisterLogCallback(LogCallback handler) { s_logCallback = handler; }
-		public static void RegisterLogCallbackThreaded(LogCallback handler) { s_logCallback = handler; }
 		internal static LogCallback logCallback { get { return s_logCallback; } }
 
 		// levels: scenes are not written, so a level is a name; its index is its place in the order first loaded
 		public static string loadedLevelName { get; private set; } = "";
 		public static int loadedLevel { get; private set; }
 		public static bool isLoadingLevel { get { return EngineLoop.IsLoading; } }
-		public static int levelCount { get { return s_levelNames.Count; } }
 		/// <summary>The names of the levels loaded so far, in order (additive ones too).</summary>
 		public static readonly List<string> LoadedScenes = new List<string>();
 		static string LevelName(int index) { return index >= 0 && index < s_levelNames.Count ? s_levelNames[index] : "Level" + index; }
@@ -80,7 +75,7 @@ namespace UnityEngine
 			int i = s_levelNames.IndexOf(name);
 			if (i < 0) { s_levelNames.Add(name); i = s_levelNames.Count - 1; }
 			LoadedScenes.Add(name);
-			if (!additive) { loadedLevelName = name; loadedLevel = i; Time.s_levelLoadTime = Time.s_time; }
+			if (!additive) { loadedLevelName = name; loadedLevel = i; }
 			return i;
 		}
 
@@ -97,7 +92,6 @@ namespace UnityEngine
 	{
 		static readonly object s_lock = new object();
 		[ThreadStatic] static bool s_inCallback;
-		public static bool isDebugBuild { get { return true; } }
 
 		public static void Log(object message) { Write(LogType.Log, message); }
 		public static void Log(object message, Object context) { Write(LogType.Log, message); }
@@ -113,15 +107,12 @@ namespace UnityEngine
 		public static void DrawLine(Vector3 start, Vector3 end) { }
 		public static void DrawLine(Vector3 start, Vector3 end, Color color) { }
 		public static void DrawLine(Vector3 start, Vector3 end, Color color, float duration) { }
-		public static void DrawRay(Vector3 start, Vector3 dir) { }
-		public static void DrawRay(Vector3 start, Vector3 dir, Color color) { }
-		public static void Break() { }
 
 		static void Write(LogType type, object message) { Write(type, message == null ? "Null" : message.ToString(), null); }
 		static void Write(LogType type, string text, string stack)
 		{
 			string prefix = type == LogType.Log ? "" : type == LogType.Warning ? "Warning: " : type == LogType.Exception ? "Exception: " : "Error: ";
-			lock (s_lock) Console.Out.WriteLine(prefix + text);
+			lock (s_lock) Console.Out.WriteLine(type == LogType.Exception && !string.IsNullOrEmpty(stack) ? prefix + text + "\n" + stack : prefix + text);
 			Application.LogCallback cb = Application.logCallback;
 			if (cb == null || s_inCallback) return;
 			s_inCallback = true;
@@ -136,8 +127,7 @@ namespace UnityEngine
 		public static int width { get; set; } = 1280;
 		public static int height { get; set; } = 720;
 		public static float dpi { get; set; } = 320f;
-		public static int sleepTimeout { get; set; } = -2;
-		internal static void ResetState() { width = 1280; height = 720; dpi = 320f; sleepTimeout = -2; }
+		internal static void ResetState() { width = 1280; height = 720; dpi = 320f; }
 	}
 
 	public sealed class SystemInfo

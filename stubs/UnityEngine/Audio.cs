@@ -7,9 +7,6 @@ namespace UnityEngine
 	public class AudioClip : Object
 	{
 		public float length { get; set; }
-		public int samples { get; set; }
-		public int channels { get; set; } = 1;
-		public int frequency { get; set; } = 44100;
 	}
 
 	public class AudioSource : Behaviour
@@ -19,15 +16,8 @@ namespace UnityEngine
 		public float volume { get; set; } = 1f;
 		public float pitch { get; set; } = 1f;
 		public bool loop { get; set; }
-		public bool mute { get; set; }
-		public bool playOnAwake { get; set; } = true;
 		public float spread { get; set; }
 		public float dopplerLevel { get; set; } = 1f;
-		public float minDistance { get; set; } = 1f;
-		public float maxDistance { get; set; } = 500f;
-		public int priority { get; set; } = 128;
-		public float panLevel { get; set; } = 1f;
-		public float pan { get; set; }
 		public float time { get { return m_playing ? (Time.time - m_start) * Mathf.Abs(pitch) : 0f; } set { m_start = Time.time - value / Mathf.Max(0.0001f, Mathf.Abs(pitch)); } }
 		public bool isPlaying
 		{
@@ -39,13 +29,7 @@ namespace UnityEngine
 			}
 		}
 		public void Play() { if (clip == null) return; m_playing = true; m_start = Time.time; }
-		public void Play(ulong delay) { Play(); }
 		public void Stop() { m_playing = false; }
-		public void Pause() { m_playing = false; }
-		public void PlayOneShot(AudioClip c) { }
-		public void PlayOneShot(AudioClip c, float volumeScale) { }
-		public static void PlayClipAtPoint(AudioClip c, Vector3 position) { }
-		public static void PlayClipAtPoint(AudioClip c, Vector3 position, float volume) { }
 	}
 
 	public class AudioListener : Behaviour

@@ -11,26 +11,23 @@ namespace UnityEngine
 {
 	public static class Time
 	{
-		internal static float s_time, s_delta, s_fixedTime, s_real, s_levelLoadTime;
+		internal static float s_time, s_delta, s_fixedTime, s_real;
 		internal static int s_frame;
 		internal static bool s_inFixed;
 		static float s_timeScale = 1f;
 		public static float time { get { return s_inFixed ? s_fixedTime : s_time; } }
 		public static float deltaTime { get { return s_inFixed ? fixedDeltaTime : s_delta; } }
 		public static float unscaledDeltaTime { get { return s_frame > 0 ? EngineLoop.FrameTime : 0f; } }
-		public static float smoothDeltaTime { get { return deltaTime; } }
 		public static float fixedTime { get { return s_fixedTime; } }
 		public static float fixedDeltaTime { get; set; } = 0.02f;
-		public static float maximumDeltaTime { get; set; } = 0.3333333f;
 		public static float realtimeSinceStartup { get { return s_real; } }
-		public static float timeSinceLevelLoad { get { return s_time - s_levelLoadTime; } }
 		public static int frameCount { get { return s_frame; } }
 		public static float timeScale
 		{
 			get { return s_timeScale; }
 			set { if (value < 0f) Debug.LogError("Time.timeScale is out of range. Needs to be between 0 and 100."); else s_timeScale = value; }
 		}
-		internal static void ResetState() { s_time = s_delta = s_fixedTime = s_real = s_levelLoadTime = 0; s_frame = 0; s_inFixed = false; s_timeScale = 1f; fixedDeltaTime = 0.02f; }
+		internal static void ResetState() { s_time = s_delta = s_fixedTime = s_real = 0; s_frame = 0; s_inFixed = false; s_timeScale = 1f; fixedDeltaTime = 0.02f; }
 	}
 
 	public static class EngineLoop
@@ -69,6 +66,7 @@ namespace UnityEngine
 			s_inFrame = false;
 			Time.ResetState(); Input.ResetState(); Screen.ResetState(); Application.ResetState(); SystemInfo.ResetState();
 			PlayerPrefs.ResetState(); Resources.ResetState(); Physics.ResetState(); WWW.ResetState(); RenderSettings.ResetState();
+			AudioListener.volume = 1f; AudioListener.pause = false;
 		}
 
 		static void Frame()
@@ -105,7 +103,6 @@ namespace UnityEngine
 		// ---- scene registry ----
 		internal static void Register(GameObject go) { s_objects.Add(go); }
 		internal static GameObject[] SceneObjects() { return s_objects.Where(g => g.m_inScene && !g.m_destroyed).ToArray(); }
-		internal static IEnumerable<MonoBehaviour> Behaviours() { return s_behaviours.ToArray(); }
 
 		internal static Object[] FindObjects(Type type, bool all)
 		{
@@ -542,7 +539,7 @@ namespace UnityEngine
 
 		static bool Serialized(FieldInfo f)
 		{
-			if (f.IsStatic || f.IsInitOnly || f.IsLiteral || f.IsNotSerialized) return false;
+			if (f.IsStatic || f.IsInitOnly || f.IsLiteral || f.IsDefined(typeof(NonSerializedAttribute), false)) return false;
 			return (f.IsPublic || f.IsDefined(typeof(SerializeField), false)) && Copyable(f.FieldType);
 		}
 
@@ -552,7 +549,7 @@ namespace UnityEngine
 			if (t.IsArray) return t.GetArrayRank() == 1 && Copyable(t.GetElementType());
 			if (t.IsGenericType && t.GetGenericTypeDefinition() == typeof(List<>)) return Copyable(t.GetGenericArguments()[0]);
 			if (typeof(Delegate).IsAssignableFrom(t) || t.Assembly == typeof(object).Assembly) return false;
-			return t.IsValueType || (t.IsSerializable && !t.IsAbstract && !t.IsInterface);
+			return t.IsValueType || (t.IsDefined(typeof(SerializableAttribute), false) && !t.IsAbstract && !t.IsInterface);
 		}
 
 		static object CopyValue(object v, Dictionary<Object, Object> map, int depth)

@@ -11,9 +11,6 @@ namespace UnityEngine
 	{
 		public int fingerId { get; set; }
 		public Vector2 position { get; set; }
-		public Vector2 deltaPosition { get; set; }
-		public float deltaTime { get; set; }
-		public int tapCount { get; set; }
 		public TouchPhase phase { get; set; }
 	}
 
@@ -61,10 +58,8 @@ namespace UnityEngine
 		public static bool GetMouseButtonUp(int button) { return !s_mouseNow[button] && s_mousePrev[button]; }
 		public static bool GetKey(KeyCode key) { return s_keysNow.Contains(key); }
 		public static bool GetKeyDown(KeyCode key) { return s_keysNow.Contains(key) && !s_keysPrev.Contains(key); }
-		public static bool GetKeyUp(KeyCode key) { return !s_keysNow.Contains(key) && s_keysPrev.Contains(key); }
 		public static bool GetKey(string name) { return GetKey(KeyFromName(name)); }
 		public static bool GetKeyDown(string name) { return GetKeyDown(KeyFromName(name)); }
-		public static bool GetKeyUp(string name) { return GetKeyUp(KeyFromName(name)); }
 		static KeyCode KeyFromName(string name)
 		{
 			switch (name)
@@ -87,17 +82,7 @@ namespace UnityEngine
 			throw new ArgumentException("Input Key named: " + name + " is unknown");
 		}
 		public static bool anyKey { get { return s_keysNow.Count > 0 || s_mouseNow[0] || s_mouseNow[1] || s_mouseNow[2]; } }
-		public static bool anyKeyDown
-		{
-			get
-			{
-				foreach (KeyCode k in s_keysNow) if (!s_keysPrev.Contains(k)) return true;
-				for (int i = 0; i < 3; i++) if (GetMouseButtonDown(i)) return true;
-				return false;
-			}
-		}
 		public static float GetAxis(string axisName) { float v; return s_axes.TryGetValue(axisName, out v) ? v : 0f; }
-		public static float GetAxisRaw(string axisName) { return GetAxis(axisName); }
 
 		internal static void BeginFrame()
 		{

@@ -29,8 +29,6 @@ namespace UnityEngine
 	{
 		public Vector3 point { get; set; }
 		public Vector3 normal { get; set; }
-		public Collider thisCollider { get; set; }
-		public Collider otherCollider { get; set; }
 	}
 
 	public class Collision
@@ -46,8 +44,6 @@ namespace UnityEngine
 	public class PhysicMaterial : Object
 	{
 		public float bounciness { get; set; }
-		public float dynamicFriction { get; set; } = 0.6f;
-		public float staticFriction { get; set; } = 0.6f;
 	}
 
 	public class Collider : Component
@@ -75,7 +71,6 @@ namespace UnityEngine
 			hitInfo = Physics.MakeHit(this, ray, d);
 			return true;
 		}
-		public Vector3 ClosestPointOnBounds(Vector3 position) { Bounds b = bounds; return Vector3.Min(Vector3.Max(position, b.min), b.max); }
 	}
 
 	public class BoxCollider : Collider
@@ -121,13 +116,10 @@ namespace UnityEngine
 	public class MeshCollider : Collider
 	{
 		public Mesh sharedMesh { get; set; }
-		public bool convex { get; set; }
 		public override Bounds bounds { get { return sharedMesh != null ? WorldBox(sharedMesh.bounds.center, sharedMesh.bounds.size) : base.bounds; } }
 	}
 
-	public struct JointSpring { public float spring, damper, targetPosition; }
-	public struct JointMotor { public float targetVelocity, force; public bool freeSpin; }
-	public struct JointLimits { public float min, max, minBounce, maxBounce; }
+	public struct JointSpring { public float spring, damper; }
 	public struct WheelFrictionCurve { public float extremumSlip, extremumValue, asymptoteSlip, asymptoteValue, stiffness; }
 	public struct WheelHit
 	{
@@ -143,12 +135,9 @@ namespace UnityEngine
 		public float suspensionDistance { get; set; } = 0.3f;
 		public JointSpring suspensionSpring { get; set; }
 		public WheelFrictionCurve forwardFriction { get; set; }
-		public WheelFrictionCurve sidewaysFriction { get; set; }
 		public float mass { get; set; } = 1f;
 		public float motorTorque { get; set; }
 		public float brakeTorque { get; set; }
-		public float steerAngle { get; set; }
-		public float rpm { get { return 0f; } }
 		/// <summary>No simulation: the wheel touches the contact that whoever plays physics (the host, a
 		/// test) sets here; null, the default, touches nothing.</summary>
 		public WheelHit? groundHit { get; set; }
@@ -169,15 +158,8 @@ namespace UnityEngine
 		public float angularDrag { get; set; } = 0.05f;
 		public bool useGravity { get; set; } = true;
 		public bool isKinematic { get; set; }
-		public bool freezeRotation { get; set; }
 		public RigidbodyConstraints constraints { get; set; }
 		public Vector3 centerOfMass { get; set; }
-		public Vector3 worldCenterOfMass { get { return transform.TransformPoint(centerOfMass); } }
-		public float maxAngularVelocity { get; set; } = 7f;
-		public Vector3 position { get { return transform.position; } set { transform.position = value; } }
-		public Quaternion rotation { get { return transform.rotation; } set { transform.rotation = value; } }
-		public void MovePosition(Vector3 p) { transform.position = p; }
-		public void MoveRotation(Quaternion r) { transform.rotation = r; }
 		public void AddForce(Vector3 force) { }
 		public void AddForce(Vector3 force, ForceMode mode) { }
 		public void AddForce(float x, float y, float z) { }
@@ -186,15 +168,11 @@ namespace UnityEngine
 		public void AddTorque(Vector3 torque) { }
 		public void AddTorque(Vector3 torque, ForceMode mode) { }
 		public void AddTorque(float x, float y, float z) { }
-		public void AddRelativeTorque(Vector3 torque) { }
-		public void AddForceAtPosition(Vector3 force, Vector3 position) { }
 		public void AddExplosionForce(float force, Vector3 position, float radius) { }
 		public void AddExplosionForce(float force, Vector3 position, float radius, float upwards) { }
 		public void AddExplosionForce(float force, Vector3 position, float radius, float upwards, ForceMode mode) { }
-		public Vector3 GetPointVelocity(Vector3 worldPoint) { return velocity + Vector3.Cross(angularVelocity, worldPoint - worldCenterOfMass); }
 		public void Sleep() { }
-		public void WakeUp() { }
-		public bool IsSleeping() { return false; }
+		public Vector3 GetPointVelocity(Vector3 worldPoint) { return velocity + Vector3.Cross(angularVelocity, worldPoint - transform.TransformPoint(centerOfMass)); }
 	}
 
 	public class Rigidbody2D : Component
@@ -216,8 +194,6 @@ namespace UnityEngine
 		public Rigidbody connectedBody { get; set; }
 		public Vector3 anchor { get; set; }
 		public Vector3 axis { get; set; } = Vector3.right;
-		public float breakForce { get; set; } = Mathf.Infinity;
-		public float breakTorque { get; set; } = Mathf.Infinity;
 	}
 
 	public class HingeJoint : Joint
@@ -225,26 +201,15 @@ namespace UnityEngine
 		public bool useLimits { get; set; }
 		public bool useMotor { get; set; }
 		public bool useSpring { get; set; }
-		public JointSpring spring { get; set; }
-		public JointMotor motor { get; set; }
-		public JointLimits limits { get; set; }
-		public float angle { get { return 0f; } }
-		public float velocity { get { return 0f; } }
 	}
 
 	public class SpringJoint : Joint
 	{
-		public float spring { get; set; } = 2f;
-		public float damper { get; set; } = 0.2f;
-		public float minDistance { get; set; }
-		public float maxDistance { get; set; }
 	}
 
 	public static class Physics
 	{
-		public const int IgnoreRaycastLayer = 4;
 		public const int DefaultRaycastLayers = -5;
-		public const int AllLayers = -1;
 		public static Vector3 gravity { get; set; } = new Vector3(0, -9.81f, 0);
 		internal static void ResetState() { gravity = new Vector3(0, -9.81f, 0); }
 

@@ -19,9 +19,8 @@ namespace UnityEngine
 		Dictionary<string, Texture> m_textures = new Dictionary<string, Texture>();
 		Dictionary<string, Vector2> m_offsets = new Dictionary<string, Vector2>(), m_scales = new Dictionary<string, Vector2>();
 		public Shader shader { get; set; }
-		public int renderQueue { get; set; } = 2000;
 		public Material(Shader shader) { this.shader = shader; }
-		public Material(Material source) { name = source.name; shader = source.shader; renderQueue = source.renderQueue; Copy(source); }
+		public Material(Material source) { name = source.name; shader = source.shader; Copy(source); }
 		void Copy(Material s)
 		{
 			m_colors = new Dictionary<string, Color>(s.m_colors); m_floats = new Dictionary<string, float>(s.m_floats);
@@ -43,19 +42,13 @@ namespace UnityEngine
 		public Vector2 GetTextureOffset(string propertyName) { Vector2 v; return m_offsets.TryGetValue(propertyName, out v) ? v : Vector2.zero; }
 		public void SetTextureScale(string propertyName, Vector2 s) { m_scales[propertyName] = s; }
 		public Vector2 GetTextureScale(string propertyName) { Vector2 v; return m_scales.TryGetValue(propertyName, out v) ? v : Vector2.one; }
-		public bool HasProperty(string propertyName) { return m_colors.ContainsKey(propertyName) || m_floats.ContainsKey(propertyName) || m_textures.ContainsKey(propertyName); }
 	}
 
-	public enum FilterMode { Point = 0, Bilinear = 1, Trilinear = 2 }
-	public enum TextureWrapMode { Repeat = 0, Clamp = 1 }
 
 	public class Texture : Object
 	{
 		public virtual int width { get; set; }
 		public virtual int height { get; set; }
-		public FilterMode filterMode { get; set; } = FilterMode.Bilinear;
-		public TextureWrapMode wrapMode { get; set; }
-		public int anisoLevel { get; set; } = 1;
 	}
 
 	public enum TextureFormat { Alpha8 = 1, ARGB4444 = 2, RGB24 = 3, RGBA32 = 4, ARGB32 = 5, RGB565 = 7 }
@@ -108,9 +101,6 @@ namespace UnityEngine
 		public Texture2D() : this(0, 0) { }
 		internal override void AfterClone() { m_pixels = (Color[])m_pixels.Clone(); }
 		public void SetPixel(int x, int y, Color c) { if (x >= 0 && y >= 0 && x < width && y < height) m_pixels[y * width + x] = c; }
-		public Color GetPixel(int x, int y) { x = Mathf.Clamp(x, 0, width - 1); y = Mathf.Clamp(y, 0, height - 1); return width > 0 && height > 0 ? m_pixels[y * width + x] : Color.clear; }
-		public Color[] GetPixels() { return (Color[])m_pixels.Clone(); }
-		public void SetPixels(Color[] colors) { if (colors.Length == m_pixels.Length) m_pixels = (Color[])colors.Clone(); }
 		public void Apply() { }
 	}
 
@@ -127,7 +117,6 @@ namespace UnityEngine
 		public Vector3[] vertices { get { return (Vector3[])m_vertices.Clone(); } set { m_vertices = (Vector3[])(value ?? new Vector3[0]).Clone(); RecalculateBounds(); } }
 		public int vertexCount { get { return m_vertices.Length; } }
 		public Vector2[] uv { get; set; } = new Vector2[0];
-		public Vector2[] uv2 { get; set; } = new Vector2[0];
 		public Color[] colors { get; set; } = new Color[0];
 		public Vector3[] normals { get; set; } = new Vector3[0];
 		public Bounds bounds { get; set; }
@@ -137,7 +126,6 @@ namespace UnityEngine
 			set { while (m_submeshes.Count < value) m_submeshes.Add(new int[0]); if (value >= 1 && m_submeshes.Count > value) m_submeshes.RemoveRange(value, m_submeshes.Count - value); }
 		}
 		public int[] triangles { get { return m_submeshes.SelectMany(t => t).ToArray(); } set { m_submeshes = new List<int[]> { (int[])(value ?? new int[0]).Clone() }; } }
-		public int[] GetTriangles(int submesh) { return (int[])m_submeshes[submesh].Clone(); }
 		public void SetTriangles(int[] tris, int submesh) { if (submesh >= m_submeshes.Count) subMeshCount = submesh + 1; m_submeshes[submesh] = (int[])tris.Clone(); }
 		public void SetTriangleStrip(int[] strip, int submesh)
 		{
@@ -146,7 +134,7 @@ namespace UnityEngine
 				if (i % 2 == 0) t.AddRange(new[] { strip[i], strip[i + 1], strip[i + 2] }); else t.AddRange(new[] { strip[i + 1], strip[i], strip[i + 2] });
 			SetTriangles(t.ToArray(), submesh);
 		}
-		public void Clear() { m_vertices = new Vector3[0]; m_submeshes = new List<int[]> { new int[0] }; uv = new Vector2[0]; uv2 = new Vector2[0]; colors = new Color[0]; normals = new Vector3[0]; bounds = new Bounds(); }
+		public void Clear() { m_vertices = new Vector3[0]; m_submeshes = new List<int[]> { new int[0] }; uv = new Vector2[0]; colors = new Color[0]; normals = new Vector3[0]; bounds = new Bounds(); }
 		public void RecalculateBounds()
 		{
 			if (m_vertices.Length == 0) { bounds = new Bounds(); return; }
@@ -166,8 +154,6 @@ namespace UnityEngine
 			for (int i = 0; i < n.Length; i++) n[i] = n[i].normalized;
 			normals = n;
 		}
-		public void MarkDynamic() { }
-		public void Optimize() { }
 	}
 
 	public class MeshFilter : Component
@@ -186,12 +172,8 @@ namespace UnityEngine
 	{
 		Material[] m_materials = new Material[0]; bool m_own;
 		public bool enabled { get; set; } = true;
-		public bool castShadows { get; set; } = true;
-		public bool receiveShadows { get; set; } = true;
-		public int sortingOrder { get; set; }
 		public bool isVisible { get { return enabled && gameObject.activeInHierarchy; } }
 		public Material sharedMaterial { get { return m_materials.Length > 0 ? m_materials[0] : null; } set { if (m_materials.Length == 0) m_materials = new Material[1]; m_materials[0] = value; m_own = false; } }
-		public Material[] sharedMaterials { get { return (Material[])m_materials.Clone(); } set { m_materials = (Material[])value.Clone(); m_own = false; } }
 		/// <summary>As in Unity, the first read makes the renderer's own copies of its materials.</summary>
 		public Material material
 		{
@@ -222,43 +204,26 @@ namespace UnityEngine
 
 	public class MeshRenderer : Renderer { }
 
-	public class SkinnedMeshRenderer : Renderer
-	{
-		public Mesh sharedMesh { get; set; }
-		public Bounds localBounds { get; set; }
-		protected override Bounds LocalBounds() { return sharedMesh != null ? sharedMesh.bounds : localBounds; }
-	}
+	public class SkinnedMeshRenderer : Renderer { }
 
 	public class LineRenderer : Renderer
 	{
 		Vector3[] m_positions = new Vector3[2];
-		public bool useWorldSpace { get; set; } = true;
 		public float startWidth { get; set; } = 1f;
 		public float endWidth { get; set; } = 1f;
-		public Color startColor { get; set; } = Color.white;
-		public Color endColor { get; set; } = Color.white;
-		public int positionCount { get { return m_positions.Length; } }
-		public void SetVertexCount(int count) { Array.Resize(ref m_positions, Math.Max(0, count)); }
 		public void SetPosition(int index, Vector3 position) { m_positions[index] = position; }
-		public Vector3 GetPosition(int index) { return m_positions[index]; }
 		public void SetWidth(float start, float end) { startWidth = start; endWidth = end; }
-		public void SetColors(Color start, Color end) { startColor = start; endColor = end; }
 	}
 
 	public class TextMesh : Component
 	{
 		public string text { get; set; } = "";
-		public Color color { get; set; } = Color.white;
-		public float characterSize { get; set; } = 1f;
-		public int fontSize { get; set; }
 	}
 
 	public static class RenderSettings
 	{
 		public static Color ambientLight { get; set; } = new Color(0.2f, 0.2f, 0.2f, 1f);
-		public static bool fog { get; set; }
-		public static Color fogColor { get; set; } = Color.grey;
-		internal static void ResetState() { ambientLight = new Color(0.2f, 0.2f, 0.2f, 1f); fog = false; fogColor = Color.grey; }
+		internal static void ResetState() { ambientLight = new Color(0.2f, 0.2f, 0.2f, 1f); }
 	}
 
 	public static class Gizmos
@@ -289,15 +254,10 @@ namespace UnityEngine
 		public float startSpeed { get; set; } = 5f;
 		public float startSize { get; set; } = 1f;
 		public float startLifetime { get; set; } = 5f;
-		public Color startColor { get; set; } = Color.white;
 		public float duration { get; set; } = 5f;
 		public bool loop { get; set; } = true;
-		public float playbackSpeed { get; set; } = 1f;
-		public bool playOnAwake { get; set; } = true;
 		public int maxParticles { get; set; } = 1000;
 		public bool isPlaying { get { return m_playing; } }
-		public bool isStopped { get { return !m_playing && m_particles.Count == 0; } }
-		public int particleCount { get { return m_particles.Count; } }
 		internal override void AfterClone() { m_particles = new List<Particle>(m_particles); }
 		ParticleSystem[] Family(bool withChildren) { return withChildren ? GetComponentsInChildren<ParticleSystem>() : new[] { this }; }
 		public void Play() { Play(true); }
@@ -312,7 +272,7 @@ namespace UnityEngine
 		public void Emit(int count)
 		{
 			for (int i = 0; i < count && m_particles.Count < maxParticles; i++)
-				m_particles.Add(new Particle { position = transform.position, velocity = transform.forward * startSpeed, lifetime = startLifetime, startLifetime = startLifetime, size = startSize, color = startColor });
+				m_particles.Add(new Particle { position = transform.position, velocity = transform.forward * startSpeed, lifetime = startLifetime, startLifetime = startLifetime, size = startSize, color = Color.white });
 		}
 		public int GetParticles(Particle[] particles)
 		{

@@ -75,6 +75,5 @@ namespace UnityEngine
 		{
 			foreach (string k in s_cache.Where(kv => ReferenceEquals(kv.Value, assetToUnload)).Select(kv => kv.Key).ToList()) s_cache.Remove(k);
 		}
-		public static AsyncOperation UnloadUnusedAssets() { return new AsyncOperation { m_done = true }; }
 	}
 }

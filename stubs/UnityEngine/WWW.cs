@@ -20,16 +20,13 @@ namespace UnityEngine
 		volatile bool m_done;
 		string m_error;
 		byte[] m_bytes = new byte[0];
-		Dictionary<string, string> m_headers = new Dictionary<string, string>();
 
 		public string url { get; private set; }
 		public bool isDone { get { return m_done; } }
 		public float progress { get { return m_done ? 1f : 0f; } }
-		public float uploadProgress { get { return m_done ? 1f : 0f; } }
 		public string error { get { return m_done ? m_error : null; } }
 		public byte[] bytes { get { return m_done ? m_bytes : new byte[0]; } }
 		public string text { get { return m_done ? Encoding.UTF8.GetString(m_bytes) : ""; } }
-		public Dictionary<string, string> responseHeaders { get { return m_done ? m_headers : new Dictionary<string, string>(); } }
 
 		public WWW(string url) : this(url, (byte[])null) { }
 		public WWW(string url, byte[] postData)
@@ -52,7 +49,6 @@ namespace UnityEngine
 				using (HttpResponseMessage resp = await s_client.SendAsync(req).ConfigureAwait(false))
 				{
 					m_bytes = await resp.Content.ReadAsByteArrayAsync().ConfigureAwait(false);
-					foreach (var h in resp.Headers.Concat(resp.Content.Headers)) m_headers[h.Key.ToUpperInvariant()] = string.Join(", ", h.Value);
 					if (!resp.IsSuccessStatusCode) m_error = (int)resp.StatusCode + " " + resp.ReasonPhrase;
 				}
 			}
@@ -89,8 +85,6 @@ namespace UnityEngine
 		}
 		internal static void ResetState() { lock (s_pending) s_pending.Clear(); }
 
-		public static string EscapeURL(string s) { return Uri.EscapeDataString(s); }
-		public static string UnEscapeURL(string s) { return Uri.UnescapeDataString(s); }
 		public void Dispose() { }
 	}
 }

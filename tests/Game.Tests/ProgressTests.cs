@@ -98,6 +98,27 @@ public class ProgressTests
 		q.coinQuad = Child<TDQStretch>(question, "Coin");
 		q.charactersParent = new GameObject("Characters");
 		q.hideButtons = new[] { new GameObject("One"), new GameObject("Two"), new GameObject("Three") };
+
+		GameObject bar = new GameObject("InfoBar");
+		bar.SetActive(false);
+		FEInfoBar infoBar = bar.AddComponent<FEInfoBar>();
+		infoBar.coinsCount = Child<CCText>(bar, "Coins");
+		infoBar.cashCount = Child<CCText>(bar, "Cash");
+		infoBar.petrolCount = Child<CCText>(bar, "Petrol");
+		infoBar.activeInactiveObject = new GameObject("Active");
+		infoBar.petrolSegments = new System.Collections.Generic.List<RageSpline>();
+		infoBar.petrolSegmentContainer = new GameObject("Tank");
+		infoBar.petrolSegmentContainer2 = new GameObject("Tank2");
+		infoBar.secondTank = new GameObject("SecondTank");
+		infoBar.fromGainCoins = Child<ParticleSystem>(bar, "FromGainCoins");
+		infoBar.gainCoins = Child<ParticleSystem>(bar, "GainCoins");
+		infoBar.spendCoins = Child<ParticleSystem>(bar, "SpendCoins");
+		infoBar.fromGainCash = Child<ParticleSystem>(bar, "FromGainCash");
+		infoBar.gainCash = Child<ParticleSystem>(bar, "GainCash");
+		infoBar.spendCash = Child<ParticleSystem>(bar, "SpendCash");
+		infoBar.gainPetrol = Child<ParticleSystem>(bar, "GainPetrol");
+		infoBar.spendPetrol = Child<ParticleSystem>(bar, "SpendPetrol");
+		bar.SetActive(true);
 	}
 
 	// The level map screen with a group for each area given, as the front end scene holds them.
@@ -242,7 +263,7 @@ public class ProgressTests
 		Assert.Equal(300, need.parts[0].part.Cost(2));
 
 		bike.GetPartByID(TFBikeDefinition.BikePart.Parts.Engine).Unlock(bike, 2);
-		Assert.True(UtilsMonoSceneSingleton<TFBikeManager>.Instance.GetNormalizedStats().power > 0.5f);
+		Assert.Equal(0.5f, UtilsMonoSceneSingleton<TFBikeManager>.Instance.GetNormalizedStats().power); // 1.5 of the 3 with every part at the top
 		screen.CheckCanStartLevelAgain(null);
 		Assert.Equal("S1group2L1", TDPlayerPrefs.GetString("LevelInProgress"));
 	}
@@ -289,37 +310,93 @@ public class ProgressTests
 		return UtilsMonoSceneSingleton<FEResultsScreen>.Instance;
 	}
 
-	// A lower score keeps the best; a better one replaces it and tells the beat-your-best goals
-	// with the parts of both runs.
+	// J15: a level goal is bought with coins from its pop-up; with the coins short the purchase is
+	// refused. A bought goal counts as done for the level and in the player's stats.
 	[Fact]
-	public void LowerScore_KeepsTheBest_HigherOneRaisesNewHighScore()
+	public void LevelGoal_BoughtWithCoins_OnlyWhenTheyAreEnough()
 	{
 		TFLevelArea area = Area(1, TFLevelManager.AreaType.group1, 50);
+		TFChallengeBeatPB goal = L(area, 1).gameObject.AddComponent<TFChallengeBeatPB>();
+		goal.numberPBsToBeat = 1;
+		L(area, 1).UpdateLevelGoals();
+		Ride(Bike(0, 1, true));
+		Levels().SetCurrentLevel(1, TFLevelManager.AreaType.group1, 1);
+		Dialogs();
+		FEHUDPopUps popUps = GoalPopUp();
+		FEHUDRequirement requirement = new GameObject("Requirement").AddComponent<FEHUDRequirement>();
+		requirement.tick = new GameObject("Tick");
+		requirement.cross = new GameObject("Cross");
+		requirement.frameGlow = Child<TDQMaterial>(requirement.gameObject, "Glow");
+		requirement.timeBar = Child<FESliderBar>(requirement.gameObject, "Time");
+		requirement.payoffEmitter = Child<ParticleSystem>(requirement.gameObject, "Payoff");
+		new GameObject("SpecialOffer").AddComponent<FESpecialOffer>().visibility = new GameObject("Offer");
+		requirement.SetGoal(goal);
+		popUps.PopulatePopUp(new FEHUDPopUps.PopUpDef { id = "Challenge_PB", text = goal.GetString(), requirement = requirement });
+		int cost = ServerStats.GetInt("BuyGoalCostStart", 250) + Mathf.RoundToInt(1 * ServerStats.GetFloat("BuyGoalCostMultiplier", 15f));
+
+		TDPlayerPrefs.SetInt("Coins", cost - 1);
+		BuyGoal(popUps);
+		Assert.False(L(area, 1).LevelGoalCompleted());
+		Assert.Equal(cost - 1, FEInfoBar.GetCoins());
+
+		TDPlayerPrefs.SetInt("Coins", cost + 10);
+		BuyGoal(popUps);
+		Assert.True(L(area, 1).LevelGoalCompleted());
+		Assert.Equal(10, FEInfoBar.GetCoins());
+		Assert.Equal(1f, TFPlayerStats.GetStat(TFPlayerStats.StatType.levelGoals));
+	}
+
+	static void BuyGoal(FEHUDPopUps popUps)
+	{
+		popUps.SendMessage("OnBuyGoal", UIUser.users[0]);
+		EngineLoop.Step(30);
+		UtilsMonoSceneSingleton<UIQuestion>.Instance.SendMessage("OnAnswer2");
+		EngineLoop.Step(30);
+	}
+
+	// The in-game goal pop-up as the HUD scene holds it.
+	static FEHUDPopUps GoalPopUp()
+	{
+		GameObject go = new GameObject("HUDPopUps");
+		go.SetActive(false);
+		FEHUDPopUps p = go.AddComponent<FEHUDPopUps>();
+		foreach (string name in new[] { "challenge", "coach", "coachFlip", "closeButton", "overlayGraphics", "needToBuyStuntText", "buyStunt", "challengeOkButton" })
+			typeof(FEHUDPopUps).GetField(name).SetValue(p, new GameObject(name));
+		p.challengeText = Child<CCText>(go, "ChallengeText");
+		p.completeGoal = Child<UtilsMultiTransform>(go, "CompleteGoal").gameObject;
+		p.stuntSchool = Child<UtilsMultiTransform>(go, "StuntSchool").gameObject;
+		p.completeGoal.GetComponent<UtilsMultiTransform>().transforms = new[] { go.transform };
+		p.stuntSchool.GetComponent<UtilsMultiTransform>().transforms = new[] { go.transform };
+		go.SetActive(true);
+		return UtilsMonoSceneSingleton<FEHUDPopUps>.Instance;
+	}
+
+	// A lower score keeps the best. A better one replaces it and tells the level's beat-your-best
+	// goal, which here wants the best beaten on upgraded parts.
+	[Fact]
+	public void LowerScore_KeepsTheBest_BetterOneOnUpgradedPartsMeetsThePBGoal()
+	{
+		TFLevelArea area = Area(1, TFLevelManager.AreaType.group1, 50);
+		TFChallengeBeatPB goal = L(area, 1).gameObject.AddComponent<TFChallengeBeatPB>();
+		goal.numberPBsToBeat = 1;
+		goal.pbChallengeType = TFChallengeBeatPB.BeatPBType.SameBikeUpgradedParts;
 		TFBikeDefinition bike = Bike(0, 1, true);
 		Ride(bike);
 		Levels().SetCurrentLevel(1, TFLevelManager.AreaType.group1, 1);
-		int[] before = null, after = null;
-		TFLevelManager.NewHighScoreDelegate seen = (pb, pp, nb, np) => { before = pp; after = np; };
-		TFLevelManager.NewHighScoreEvent += seen;
-		try
-		{
-			Levels().SaveScore(true, true, 100, 1f, 1f);
-			Assert.Null(after);
-			Levels().SaveScore(true, true, 80, 1f, 1f);
-			Levels().SaveScore(false, true, 300, 1f, 1f);
-			Assert.Equal(100, L(area, 1).GetScore());
-			Assert.Null(after);
+		EngineLoop.Step(1);
 
-			bike.parts[0].Unlock(bike, 2);
-			Levels().SaveScore(true, true, 120, 1f, 1f);
-			Assert.Equal(120, L(area, 1).GetScore());
-			Assert.Equal(1, before[0]);
-			Assert.Equal(2, after[0]);
-		}
-		finally
-		{
-			TFLevelManager.NewHighScoreEvent -= seen;
-		}
+		Levels().SaveScore(true, true, 100, 1f, 1f);
+		Levels().SaveScore(true, true, 80, 1f, 1f);
+		Levels().SaveScore(false, true, 300, 1f, 1f);
+		Assert.Equal(100, L(area, 1).GetScore());
+		Levels().SaveScore(true, true, 110, 1f, 1f);
+		Assert.Equal(110, L(area, 1).GetScore());
+		Assert.False(goal.HasBeenCompleted());
+
+		bike.parts[0].Unlock(bike, 2);
+		Levels().SaveScore(true, true, 120, 1f, 1f);
+		Assert.Equal(2, L(area, 1).GetPBBikeParts()[0]);
+		Assert.True(goal.HasBeenCompleted());
 	}
 
 	// J29: an achievement that follows a stat rises with the stat, never falls, and completes at

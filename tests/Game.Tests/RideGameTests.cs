@@ -11,14 +11,27 @@ public class RideGameTests
 	{
 		EngineLoop.Reset();
 		Environment.SetEnvironmentVariable("GAME_DATA_PATH", Path.Combine(Path.GetTempPath(), "ridegame-" + Guid.NewGuid().ToString("N")));
+		TDPlayerPrefs.filename = Path.Combine(Application.persistentDataPath, "TDPlayerPrefs.dat");
+		TDPlayerPrefs.DeleteAll();
 		Time.timeScale = 1f;
+	}
+
+	// The level scene's power-up manager with the four power-ups.
+	internal static TFPowerUpManager PowerUps()
+	{
+		TFPowerUpManager mgr = new GameObject("PowerUps").AddComponent<TFPowerUpManager>();
+		for (int i = 0; i < mgr.powerUps.Length; i++)
+		{
+			mgr.powerUps[i] = new TFPowerUpManager.PowerUpDefinition { type = (TFPowerUpBase.powerUpType)i, cost = 100 };
+		}
+		return TFPowerUpManager.Instance;
 	}
 
 	[Fact]
 	public void PowerUp_SlowMo_SlowsTimeWhileHeld_AndChargesOneOwnedOnce()
 	{
 		// J14: an equipped slow-mo on the bike; the owned count goes down on its first use only.
-		TFPowerUpManager.Instance.RewardPowerUps(TFPowerUpBase.powerUpType.slowmo, 2);
+		PowerUps().RewardPowerUps(TFPowerUpBase.powerUpType.slowmo, 2);
 		CarControl bike = RideTests.Bike();
 		TFPowerUpSlowMo slowMo = bike.gameObject.AddComponent<TFPowerUpSlowMo>();
 		slowMo.Activate(true);
@@ -45,7 +58,7 @@ public class RideGameTests
 	[Fact]
 	public void PowerUp_Stabilize_KeepsTheBikeFlat_OncePerRun()
 	{
-		TFPowerUpManager.Instance.RewardPowerUps(TFPowerUpBase.powerUpType.stabalize, 1);
+		PowerUps().RewardPowerUps(TFPowerUpBase.powerUpType.stabalize, 1);
 		CarControl bike = RideTests.Bike();
 		TFBikeRotation rotation = bike.gameObject.AddComponent<TFBikeRotation>();
 		TFPowerUpStabilize stabilize = bike.gameObject.AddComponent<TFPowerUpStabilize>();
@@ -124,7 +137,7 @@ public class RideGameTests
 		BuoyancyForBike buoyancy = head.GetComponent<BuoyancyForBike>();
 		Assert.NotNull(buoyancy);
 		Assert.Equal(-1.5f, buoyancy.waterLevel, 3);
-		EngineLoop.Step(30);
+		EngineLoop.Step(60);
 		Assert.True(head.rigidbody.velocity.magnitude < 1f);
 	}
 

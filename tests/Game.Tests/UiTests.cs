@@ -14,6 +14,8 @@ public class UiTests
 	{
 		EngineLoop.Reset();
 		Environment.SetEnvironmentVariable("GAME_DATA_PATH", Path.Combine(Path.GetTempPath(), "ui-" + Guid.NewGuid().ToString("N")));
+		TDPlayerPrefs.filename = Path.Combine(Application.persistentDataPath, "TDPlayerPrefs.dat");
+		TDPlayerPrefs.DeleteAll();
 		Application.RegisterLogCallback((c, s, t) => { if (t == LogType.Error || t == LogType.Exception) errors.Add(c); });
 	}
 

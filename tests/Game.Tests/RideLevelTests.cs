@@ -1,0 +1,192 @@
+using System;
+using System.IO;
+using UnityEngine;
+using HutongGames.PlayMaker;
+
+// A run through the game manager's state machine in a level scene built by the test as the level
+// and HUD scenes hold it; the test plays physics' part (wheel contacts, the bike's position and
+// speed).
+[Collection("Engine")]
+public class RideLevelTests
+{
+	public RideLevelTests()
+	{
+		EngineLoop.Reset();
+		Environment.SetEnvironmentVariable("GAME_DATA_PATH", Path.Combine(Path.GetTempPath(), "ridelvl-" + Guid.NewGuid().ToString("N")));
+		TDPlayerPrefs.filename = Path.Combine(Application.persistentDataPath, "TDPlayerPrefs.dat");
+		TDPlayerPrefs.DeleteAll();
+		Time.timeScale = 1f;
+	}
+
+	static T C<T>(GameObject parent, string name) where T : Component
+	{
+		GameObject go = new GameObject(name);
+		if (parent != null)
+			go.transform.parent = parent.transform;
+		return go.AddComponent<T>();
+	}
+
+	static PlayMakerFSM Fsm(GameObject go, params string[] bools)
+	{
+		PlayMakerFSM fsm = go.AddComponent<PlayMakerFSM>();
+		foreach (string b in bools)
+			fsm.FsmVariables.Add(new FsmBool(b));
+		return fsm;
+	}
+
+	internal class Scene
+	{
+		public TFGameMgr mgr;
+		public CarControl bike;
+		public TFRider rider;
+		public Collider road;
+		public TFLevelDefinition level;
+	}
+
+	// The level, HUD and common scenes' objects the game manager works with.
+	internal static Scene Level()
+	{
+		Scene s = new Scene();
+		TFLevelArea area = ProgressTests.Area(1, TFLevelManager.AreaType.group1, 50);
+		UtilsMonoSceneSingleton<TFLevelManager>.Instance.SetCurrentLevel(1, TFLevelManager.AreaType.group1, 1);
+		s.level = UtilsMonoSceneSingleton<TFLevelManager>.Instance.CurrentLevel;
+		UtilsMonoSceneSingleton<TFBikeManager>.Instance.CurrentBike = ProgressTests.Bike(0, 1, true);
+		RideGameTests.PowerUps();
+
+		// Common: the GUI camera and the info bar
+		GameObject cam = new GameObject("GUI_Camera");
+		cam.AddComponent<Camera>().orthographic = true;
+		cam.AddComponent<UtilsPrefabSingleton>();
+		GameObject bar = new GameObject("InfoBar");
+		bar.SetActive(false);
+		FEInfoBar infoBar = bar.AddComponent<FEInfoBar>();
+		infoBar.coinsCount = infoBar.cashCount = infoBar.petrolCount = C<CCText>(bar, "Count");
+		infoBar.activeInactiveObject = infoBar.petrolSegmentContainer = infoBar.petrolSegmentContainer2 = infoBar.secondTank = new GameObject("Tank");
+		infoBar.petrolSegments = new System.Collections.Generic.List<RageSpline>();
+		infoBar.fromGainCoins = infoBar.gainCoins = infoBar.spendCoins = infoBar.fromGainCash = infoBar.gainCash = infoBar.spendCash = infoBar.gainPetrol = infoBar.spendPetrol = C<ParticleSystem>(bar, "Particles");
+		bar.SetActive(true);
+
+		// HUD
+		C<TFGameHUD>(null, "GameHUD").gameObject.AddComponent<UtilsShowHide>();
+		Fsm(new GameObject(TFGameMgr.GetScoreItemName()));
+		C<FEHUDPauseBtn>(null, "Pause");
+		C<FEPauseHUD>(null, "PauseHUD");
+		FEHUDButtons buttons = C<FEHUDButtons>(null, "HUDButtons");
+		buttons.rotationButtons = C<FEHUDRotationBtns>(null, "RotationButtons");
+		buttons.rotationButtons.fwdRotation = C<FERotationBtn>(null, "Fwd");
+		buttons.rotationButtons.bwdRotation = C<FERotationBtn>(null, "Bwd");
+		Fsm(C<FEHUDCountdown>(null, "Countdown").gameObject, "isCounting");
+		FEHUDBoostBar bars = C<FEHUDBoostBar>(null, "BoostBar");
+		bars.petrolSliderBar = C<FESliderBar>(null, "PetrolBar");
+		bars.nitroSliderBar = C<FESliderBar>(null, "NitroBar");
+		bars.showHide = bars.boostBarTweenTo = new GameObject("BarsShowHide");
+		bars.crowdIcon = C<TDQStretch>(null, "CrowdIcon");
+		bars.crowdBitmaps = new TDBitmap[] { null, null, null };
+		bars.crowdStar = new GameObject("CrowdStar");
+		bars.iconPulsingScale = C<PulsingScale>(null, "IconPulse");
+		bars.edgeGlowBad = C<TDQStretch>(null, "EdgeGlow");
+		bars.crowdOverlayFull = bars.crowdOverlayFull2 = bars.crowdOverlayDanger = bars.boostEmitter1 = bars.boostEmitter2 = C<ParticleSystem>(null, "CrowdOverlay");
+		C<TFRevCounter>(null, "RevCounter");
+		C<TFThrottle>(null, "Throttle");
+		C<TFStuntInput>(null, "StuntInput");
+		C<TFStuntTutorial>(null, "StuntTutorial");
+		C<TFStartingBlock>(null, "StartingBlock").gameObject.AddComponent<BoxCollider>();
+
+		// The bike and its rider
+		s.bike = RideTests.Bike();
+		GameObject b = s.bike.gameObject;
+		b.AddComponent<TFBikeRotation>();
+		b.AddComponent<TFAirScore>();
+		b.AddComponent<CarTelemetry>();
+		b.AddComponent<CarVisuals>();
+		TFBikeBoost boost = b.AddComponent<TFBikeBoost>();
+		boost.landingMessage = new GameObject("LandingMessage").transform;
+		boost.landingMessageText = C<CCText>(null, "LandingText");
+		boost.fallParticles = C<ParticleSystem>(null, "Fall");
+		boost.boostParticles = C<ParticleSystem>(null, "Boost");
+		boost.slamParticles = C<ParticleSystem>(null, "Slam");
+		boost.bikeSpecificBoostEmitters = new ParticleSystem[0];
+		boost.bikeSpecificSmokeEmitters = new ParticleSystem[0];
+		b.AddComponent<TFBikePetrol>();
+		b.AddComponent<TFBikeEngineSoundsAndSkids>();
+		TFBikeSetup setup = b.AddComponent<TFBikeSetup>();
+		setup.scooterSteveBoneAnim = b.AddComponent<SmoothMoves.BoneAnimation>();
+		setup.ragdollBike = setup.ragdollWheelFront = setup.ragdollWheelBack = setup.ragdollBody = C<SmoothMoves.Sprite>(null, "RagdollSprite");
+		setup.frontWheelCollider = s.bike.WheelFL.wheelCollider;
+		setup.backWheelCollider = s.bike.WheelRL.wheelCollider;
+		setup.frontSphereCollider = C<SphereCollider>(b, "FrontSphere");
+		setup.backSphereCollider = C<SphereCollider>(b, "BackSphere");
+		SmoothMoves.TextureAtlas atlas = ScriptableObject.CreateInstance<SmoothMoves.TextureAtlas>();
+		atlas.material = new Material((Shader)null);
+		setup.steveAtlases = setup.headAtlases = new SmoothMoves.TextureAtlas[] { atlas, atlas, atlas, atlas, atlas, atlas };
+		TFBikeJump jump = b.AddComponent<TFBikeJump>();
+		jump.bikeSpeed = C<CCText>(null, "BikeSpeed");
+		b.AddComponent<TFJumpStats>();
+
+		GameObject steve = new GameObject("Steve");
+		steve.transform.parent = b.transform;
+		steve.AddComponent<SmoothMoves.BoneAnimation>();
+		steve.AddComponent<Animation>();
+		Fsm(steve).FsmVariables.Add(new FsmFloat("CarAcceleration"));
+		steve.AddComponent<TFRiderAnims>();
+		steve.AddComponent<TFRiderFace>();
+		steve.AddComponent<TFStunts>();
+		s.rider = steve.AddComponent<TFRider>();
+		s.rider.allowRagDoll = false;
+		s.rider.riderCenter = new GameObject("RiderCenter");
+		s.rider.cameraFsm = Fsm(new GameObject("Camera"));
+		s.rider.cameraFsm.FsmVariables.Add(new FsmGameObject("Bike"));
+		C<TFRagdollHead>(null, "RagdollHead").gameObject.AddComponent<Rigidbody>();
+
+		GameObject gm = new GameObject("GameMgr");
+		gm.SetActive(false);
+		s.mgr = gm.AddComponent<TFGameMgr>();
+		s.mgr.renderCameraPos = C<RenderCamera>(null, "RenderCamera");
+		s.mgr.duringJumpCamera = C<Camera>(null, "JumpCamera");
+		gm.SetActive(true);
+
+		s.road = RideTests.Block("Road", new Vector3(0, -1, 0), new Vector3(1000, 1, 1));
+		RideTests.Ground(s.bike, s.road);
+		EngineLoop.Step(2);
+		return s;
+	}
+
+	[Fact]
+	public void RideAJump_RevReleaseFlyCrash_ScoresTheDistanceAndSavesTheBest()
+	{
+		// J7: loaded, the bike lands on the run-up and the manager waits at the start.
+		Scene s = Level();
+		s.mgr.FinishLoad();
+		EngineLoop.Step(5);
+		Assert.Equal(TFGameMgr.GameState.prestart, s.mgr.GetState());
+
+		// The start: revving while the lights count down, then release.
+		s.mgr.SetState(TFGameMgr.GameState.startup);
+		EngineLoop.Step(5);
+		Assert.Equal(TFGameMgr.GameState.performingStunt, s.mgr.GetState());
+		Assert.True(s.bike.motorInput > 0f);
+		Assert.True(Everyplay.SharedInstance.IsRecording);
+
+		// Physics: the bike rides 60 m, leaves the ramp and flies.
+		s.bike.rigidbody.velocity = new Vector3(30, 5, 0);
+		s.bike.transform.position = new Vector3(60, 0, 0);
+		EngineLoop.Step(2);
+		Assert.Equal(BikeState.JUMPING, s.bike.GetBikeState());
+		RideTests.Ground(s.bike, null);
+		s.bike.transform.position = new Vector3(120, 20, 0);
+		EngineLoop.Step(2);
+		Assert.True(s.mgr.BikeJump.HasJumpStarted());
+
+		// The rider hits a wall: he falls, the ragdoll settles and the jump is scored.
+		s.bike.transform.position = new Vector3(150, 0, 0);
+		s.rider.CollisionTriggered("colliderCrash", null);
+		EngineLoop.Step(3);
+		Assert.Equal(TFGameMgr.GameState.falling, s.mgr.GetState());
+		EngineLoop.Step(200);
+		Assert.NotEqual(TFGameMgr.GameState.falling, s.mgr.GetState());
+		int distance = (int)s.mgr.BikeJump.GetJumpDistance();
+		Assert.True(distance > 0);
+		Assert.Equal(distance, s.level.GetScore());
+		Assert.Contains("Crash_Standard", AudioController.Instance.PlayedAudioIDs);
+	}
+}

@@ -1,0 +1,305 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using UnityEngine;
+
+// The front end's scene part that the social, ads and purchase jobs rest on (question dialog,
+// pop-up stack, info bar), a fresh device and the game's score server on loopback.
+static class SocialRig
+{
+	public static ScoreServer.ScoreServerStandIn Server;
+	public static readonly List<string> Errors = new List<string>();
+
+	/// <summary>A fresh device; seed runs before the front end starts (the server's and the
+	/// device's state as the player left them).</summary>
+	public static void Fresh(string tag, Action seed = null)
+	{
+		// The process goes on from earlier tests: their players and friends are unloaded first, as
+		// a logout does, so the static leaderboards and challenges drop them.
+		DFaceBook.UnloadUserAndFriends();
+		EngineLoop.Reset();
+		SdkStandIns.ResetForTest();
+		Environment.SetEnvironmentVariable("GAME_DATA_PATH", Path.Combine(Path.GetTempPath(), tag + "-" + Guid.NewGuid().ToString("N")));
+		TDPlayerPrefs.filename = Path.Combine(Application.persistentDataPath, "TDPlayerPrefs.dat");
+		TDPlayerPrefs.DeleteAll();
+		Errors.Clear();
+		Application.RegisterLogCallback((c, s, t) => { if (t == LogType.Exception) Errors.Add(c + "\n" + s); });
+		Server = new ScoreServer.ScoreServerStandIn();
+		Server.Start();
+		Server.ServeHost("scores.example");
+		if (seed != null)
+			seed();
+		Scene();
+		// The previous player of this process (an earlier test) signs out, as from the options.
+		SocialSystemManager.Instance.LogoutOfFacebook();
+		EngineLoop.Step(2);
+	}
+
+	static T Child<T>(GameObject parent, string name) where T : Component
+	{
+		GameObject go = new GameObject(name);
+		go.transform.parent = parent.transform;
+		return go.AddComponent<T>();
+	}
+
+	static void Scene()
+	{
+		GameObject cam = new GameObject("GUI_Camera");
+		cam.AddComponent<Camera>().orthographic = true;
+		cam.AddComponent<UtilsPrefabSingleton>();
+		GameObject u = new GameObject("UIUser");
+		u.AddComponent<UIUser>();
+		u.AddComponent<UtilsPrefabSingleton>();
+
+		GameObject popUps = new GameObject("PopUp");
+		popUps.AddComponent<UtilsScene>();
+		UIPopUp popUp = popUps.AddComponent<UIPopUp>();
+		popUp.topBoarder = Child<TDQuad>(popUps, "Top");
+		popUp.bottomBoarder = Child<TDQuad>(popUps, "Bottom");
+		popUp.topAlpha = Child<TDQuad>(popUps, "TopAlpha");
+		popUp.bottomAlpha = Child<TDQuad>(popUps, "BottomAlpha");
+		popUp.popUpBackgroundCamera = Child<Camera>(popUps, "PopUpCamera");
+
+		GameObject question = new GameObject("Question");
+		question.AddComponent<UtilsShowHide>();
+		UIQuestion q = question.AddComponent<UIQuestion>();
+		q.questionText = Child<CCText>(question, "Text");
+		q.button1Text = Child<CCText>(question, "B1");
+		q.button2AText = Child<CCText>(question, "B2A");
+		q.button2BText = Child<CCText>(question, "B2B");
+		q.button3AText = Child<CCText>(question, "B3A");
+		q.button3BText = Child<CCText>(question, "B3B");
+		q.button3CText = Child<CCText>(question, "B3C");
+		q.customIcon = Child<TDQStretch>(question, "Icon");
+		q.coinQuad = Child<TDQStretch>(question, "Coin");
+		q.charactersParent = new GameObject("Characters");
+		q.charactersParent.transform.parent = question.transform;
+		q.hideButtons = new[] { new GameObject("One"), new GameObject("Two"), new GameObject("Three") };
+
+		GameObject bar = new GameObject("InfoBar");
+		bar.SetActive(false);
+		FEInfoBar infoBar = bar.AddComponent<FEInfoBar>();
+		infoBar.coinsCount = Child<CCText>(bar, "Coins");
+		infoBar.cashCount = Child<CCText>(bar, "Cash");
+		infoBar.petrolCount = Child<CCText>(bar, "Petrol");
+		infoBar.activeInactiveObject = new GameObject("Active");
+		infoBar.container = Child<Transform>(bar, "Container");
+		infoBar.barGraphic = Child<Transform>(bar, "BarGraphic");
+		infoBar.coinsContainer = new GameObject("CoinsBox");
+		infoBar.coins2Container = new GameObject("CashBox");
+		infoBar.contactContainer = new GameObject("ContactBox");
+		infoBar.coinBadge = Child<FEBadge>(bar, "CoinBadge");
+		infoBar.petrolBadge = Child<FEBadge>(bar, "PetrolBadge");
+		infoBar.petrolSegments = new List<RageSpline>();
+		infoBar.petrolSegmentContainer = new GameObject("Tank");
+		infoBar.petrolSegmentContainer2 = new GameObject("Tank2");
+		infoBar.secondTank = new GameObject("SecondTank");
+		infoBar.fromGainCoins = Child<ParticleSystem>(bar, "FromGainCoins");
+		infoBar.gainCoins = Child<ParticleSystem>(bar, "GainCoins");
+		infoBar.spendCoins = Child<ParticleSystem>(bar, "SpendCoins");
+		infoBar.fromGainCash = Child<ParticleSystem>(bar, "FromGainCash");
+		infoBar.gainCash = Child<ParticleSystem>(bar, "GainCash");
+		infoBar.spendCash = Child<ParticleSystem>(bar, "SpendCash");
+		infoBar.gainPetrol = Child<ParticleSystem>(bar, "GainPetrol");
+		infoBar.spendPetrol = Child<ParticleSystem>(bar, "SpendPetrol");
+		bar.SetActive(true);
+	}
+
+	public static void NoErrors()
+	{
+		Assert.True(Errors.Count == 0, string.Join("\n", Errors));
+	}
+
+	/// <summary>The endless track as the level map holds it (its scores go to leaderboard1).</summary>
+	public static TFLevelDefinition Endless()
+	{
+		GameObject series = new GameObject("Series1");
+		series.AddComponent<TFLevelSeries>().seriesNum = 1;
+		GameObject a = new GameObject("endless");
+		a.transform.parent = series.transform;
+		a.AddComponent<TFLevelArea>().areaType = TFLevelManager.AreaType.endless;
+		GameObject l = new GameObject("Level1");
+		l.SetActive(false);
+		l.transform.parent = a.transform;
+		TFLevelDefinition level = l.AddComponent<TFLevelDefinition>();
+		level.LevelNumber = 1;
+		l.SetActive(true);
+		return level;
+	}
+
+	public static FEInfoBar Bar { get { return UtilsMonoSceneSingleton<FEInfoBar>.Instance; } }
+
+	/// <summary>Runs frames until the condition holds (answers from the server arrive on another
+	/// thread), at most a few seconds.</summary>
+	public static bool Until(Func<bool> done)
+	{
+		for (int i = 0; i < 400; i++)
+		{
+			if (done())
+				return true;
+			EngineLoop.Step(1);
+			System.Threading.Thread.Sleep(5);
+		}
+		return done();
+	}
+
+	public static void Answer(int answer)
+	{
+		EngineLoop.Step(30);
+		UtilsMonoSceneSingleton<UIQuestion>.Instance.SendMessage("OnAnswer" + answer);
+		EngineLoop.Step(30);
+	}
+
+	/// <summary>The player taps the Facebook login button with this account on the device, and
+	/// declines or allows posting; returns when the player and friends are loaded.</summary>
+	public static void LogIn(string id, string name, Dictionary<string, string> friends, bool allowPosting = false)
+	{
+		FacebookAndroid.SetAccountForTest(id, name, friends);
+		GameObject button = new GameObject("FBLogin");
+		button.AddComponent<FELoginToFacebookButton>();
+		button.SendMessage("OnRelease", (UIUser)null);
+		Assert.True(Until(() => UtilsMonoSingleton<SocialSystemManager>.Instance.IsFBLoggedIn() && UtilsMonoSceneSingleton<UIQuestion>.Instance.IsOpen()));
+		Answer(allowPosting ? 2 : 1); // "No" or "Yes" to posting
+		Assert.True(Until(() => DFaceBook.friendsDownloaded && DFaceBook.mainUser != null));
+	}
+}
+
+// J20, J23-J28 through the game's own classes, and the rules they rest on.
+[Collection("Engine")]
+public class SocialTests : IDisposable
+{
+	public SocialTests()
+	{
+	}
+
+	public void Dispose()
+	{
+		SocialRig.Server.Dispose();
+	}
+
+	static ScoreServer.ScoreServerStandIn Server { get { return SocialRig.Server; } }
+
+	[Fact]
+	public void J20_ServerRewardsAndCoinGiftsArePaidOnReturn()
+	{
+		int coins = 0;
+		// The player left six days ago with a reward waiting on the server for this device.
+		SocialRig.Fresh("soc", () =>
+		{
+			SocialRig.Server.AddRewardForTest(SystemInfo.deviceUniqueIdentifier, 300, 2);
+			TDPlayerPrefs.SetString("CoinAwardNoteTime", DateTime.UtcNow.AddDays(-6).ToString());
+			coins = FEInfoBar.GetCoins();
+		});
+		Assert.True(SocialRig.Until(() => FEInfoBar.GetCoins() == coins + 300));
+		Assert.Contains("getRewards", Server.Received.First());
+		Assert.Equal(1500, TDPlayerPrefs.GetInt("SponsorshipCoins", 0));
+		SocialRig.Bar.SendMessage("OnApplicationPause", true);   // the player leaves: the other gifts are scheduled
+		Assert.Equal(4, UtilsLocalNotification.scheduled.Count);
+		SocialRig.NoErrors();
+	}
+
+	[Fact]
+	public void J23_FacebookLoginLoadsPlayerAndFriendsAndLogoutUnloadsThem()
+	{
+		SocialRig.Fresh("soc");
+		SocialRig.LogIn("100", "Ann", new Dictionary<string, string> { { "200", "Bob" }, { "300", "Cy" } });
+		Assert.Equal("FB100", DFaceBook.mainUser.ID);
+		Assert.True(DFaceBook.mainUser.IsMainUser());
+		Assert.Equal(new[] { "FB200", "FB300" }, FBUserBasic.allFBUsers.Keys.Where(k => k != "FB100").OrderBy(k => k));
+		Assert.Equal(1, TDPlayerPrefs.GetInt("SocialSM_FBLoggedIn", 0));
+
+		GameObject logout = new GameObject("FBLogout");
+		logout.AddComponent<FELogoutOfFacebookButton>();
+		logout.SendMessage("OnRelease", (UIUser)null);
+		EngineLoop.Step(2);
+		Assert.False(SocialSystemManager.Instance.IsFBLoggedIn());
+		Assert.Null(DFaceBook.mainUser);
+		Assert.Empty(FBUserBasic.allFBUsers);
+		Assert.Equal(0, TDPlayerPrefs.GetInt("SocialSM_FBLoggedIn", 1));
+		SocialRig.NoErrors();
+	}
+
+	[Fact]
+	public void J24_ABeatenChallengePaysAndTheChallengerIsChallengedBack()
+	{
+		SocialRig.Fresh("soc", () => Server.AddChallengeForTest("FB200", "FB100", 400, "LBleaderboard1,7_FB100,400"));
+		TFLevelDefinition level = SocialRig.Endless();
+		SocialRig.LogIn("100", "Ann", new Dictionary<string, string> { { "200", "Bob" } });
+		DLeaderboard board = DLeaderboard.GetLeaderboard("leaderboard1");
+		Assert.True(SocialRig.Until(() => board.challenges.Count == 1));
+		DChallengeBase fromBob = board.challenges[0];
+		Assert.Equal("Bob", fromBob.GetChallenger().name);
+
+		// After a run of 500 the results show the re-challenge dialog; the player challenges back.
+		int coins = FEInfoBar.GetCoins();
+		bool done = false;
+		GameObject go = new GameObject("Rechallenge");
+		FERechallengeDialog dialog = go.AddComponent<FERechallengeDialog>();
+		dialog.avatars = new[] { new GameObject("A1").AddComponent<TDQStretch>(), new GameObject("A2").AddComponent<TDQStretch>() };
+		dialog.message = go.AddComponent<CCText>();
+		dialog.fbButtons = new GameObject("FB");
+		dialog.gcButtons = new GameObject("GC");
+		Assert.True(dialog.Show(() => done = true, new[] { fromBob }, 500, 0, level));
+		Assert.True(SocialRig.Until(() => Server.Challenges.Single(c => c.ChallengerUserID == "FB200").ChallengedScore == 500));
+		EngineLoop.Step(30);
+		dialog.SendMessage("OnAnswer2");
+		Assert.True(SocialRig.Until(() => Server.Challenges.Any(c => c.ChallengerUserID == "FB100")));
+		SocialRig.Answer(1); // the "Bob challenged" message
+		Assert.True(SocialRig.Until(() => done));
+
+		ScoreServer.ScoreServerStandIn.Challenge back = Server.Challenges.Single(c => c.ChallengerUserID == "FB100");
+		Assert.Equal(("FB200", 500, "LBleaderboard1,1_FB200,500"), (back.ChallengedUserID, back.ChallengerScore, back.ChallengeData));
+		Assert.Equal(coins + 100, FEInfoBar.GetCoins());
+		Assert.Equal(500, TDPlayerPrefs.GetInt("SCalLBleaderboard1,FB200", 0));
+		Assert.True(board.HaveWeChallenged(fromBob.GetChallenger(), 500));
+		SocialRig.NoErrors();
+	}
+
+	[Fact]
+	public void J26_BoastPostsAPhotoAndPaysTheBonusOnce()
+	{
+		SocialRig.Fresh("soc");
+		SocialRig.LogIn("100", "Ann", null, allowPosting: true);
+		Assert.True(UFacebook.CanPost());
+		GameObject mgr = new GameObject("GameMgr");
+		mgr.AddComponent<TFGameMgr>().takeScreenShot = mgr.AddComponent<TakeScreenShot>();
+		GameObject boast = new GameObject("Boast");
+		boast.AddComponent<FEBoastFB>();
+		int coins = FEInfoBar.GetCoins();
+		for (int i = 1; i <= 2; i++)
+		{
+			boast.SendMessage("OnRelease", (UIUser)null);
+			Assert.True(SocialRig.Until(() => Prime31.Facebook.Posts.Count == i));
+			SocialRig.Answer(1); // the "posted" message
+		}
+		Assert.Equal("me/photos", Prime31.Facebook.Posts[0].Key);
+		Assert.IsType<byte[]>(Prime31.Facebook.Posts[0].Value["image"]);
+		Assert.Equal(coins + 250, FEInfoBar.GetCoins());
+		Assert.Equal(250, PlayerPrefs.GetInt("GivenBonusCoins", 0));
+		SocialRig.NoErrors();
+	}
+
+	[Fact]
+	public void J25_FriendsLeaderboardShowsSubmittedScoresInOrder()
+	{
+		SocialRig.Fresh("soc");
+		Server.SetScoreForTest("leaderboard1", "FB200", 900);
+		Server.SetScoreForTest("leaderboard1", "FB300", 100);
+		SocialRig.LogIn("100", "Ann", new Dictionary<string, string> { { "200", "Bob" }, { "300", "Cy" } });
+		DLeaderboard board = DLeaderboard.GetLeaderboard("leaderboard1");
+		Assert.True(SocialRig.Until(() => board.entries.Count == 3));
+
+		board.SubmitScore(500, 0x1F);
+		Assert.True(SocialRig.Until(() => Server.GetScore("leaderboard1", "FB100") != null));
+		Assert.Equal(500, Server.GetScore("leaderboard1", "FB100").Value);
+		Assert.Equal("1F", Server.GetScore("leaderboard1", "FB100").UserData);
+
+		User.SendUserListChangedEvent(); // the list is read again from the server
+		Assert.True(SocialRig.Until(() => Server.Received.Count(m => m.Contains("getFriendScore")) >= 2));
+		EngineLoop.Step(5);
+		Assert.Equal(new[] { "Bob", "Ann", "Cy" }, new[] { 1, 2, 3 }.Select(n => board.GetNthPlayer(n).user.name));
+		Assert.Equal(1, board.GetOurPosition()); // ascending keys: Cy, Ann, Bob
+		Assert.Equal(500, board.GetOurScore());
+	}
+}
