@@ -11,6 +11,7 @@ static class Program
 	// The front end, which the splash loads; the game loads it elsewhere as UtilsHistory.GetSceneName("MainMenu").
 	const string FrontEnd = "MainMenu";
 	const int FrameLimit = 600;
+	static SplashScreen splashScreen;
 
 	static int Main()
 	{
@@ -32,7 +33,9 @@ static class Program
 				root.SetActive(true);
 			}
 
-			int frame = 0;
+			EngineLoop.Step(1);
+			Debug.Log(splashScreen != null && splashScreen.gameObject.activeInHierarchy ? "Splash shown" : "No splash");
+			int frame = 1;
 			while (frame < FrameLimit && !Application.LoadedScenes.Contains(FrontEnd))
 			{
 				EngineLoop.Step(1);
@@ -65,26 +68,24 @@ static class Program
 		renrivanTF.AddComponent<RenrivanTF>();
 		GameObject renrivanGame = NewRoot("RenrivanGame");
 		renrivanGame.AddComponent<RenrivanGame>();
-		// Left off the start until their files compile (they wait for the other areas of the build):
-		// TFStartup, InitAdvertising, FirstScene, SplashScreen. Put back by removing the comment marks.
-		//GameObject startup = NewRoot("TFStartup");
-		//startup.AddComponent<TFStartup>();
-		//GameObject advertising = NewRoot("InitAdvertising");
-		//advertising.AddComponent<InitAdvertising>();
+		GameObject startup = NewRoot("TFStartup");
+		startup.AddComponent<TFStartup>();
+		GameObject advertising = NewRoot("InitAdvertising");
+		advertising.AddComponent<InitAdvertising>();
 
-		//GameObject first = NewRoot("FirstScene");
-		//first.AddComponent<FirstScene>();
+		GameObject first = NewRoot("FirstScene");
+		first.AddComponent<FirstScene>();
 
-		//GameObject splash = NewRoot("SplashScreen");
-		//SplashScreen splashScreen = splash.AddComponent<SplashScreen>();
-		//splashScreen.loadScene = FrontEnd;
-		//splashScreen.smallFont = NewChild("SmallFont", splash).AddComponent<CCText>();
-		//splashScreen.message = NewChild("Message", splash).AddComponent<CCText>();
-		//splashScreen.notSupported = NewChild("NotSupported", splash);
-		//splashScreen.notSupportedReason = NewChild("Reason", splashScreen.notSupported).AddComponent<CCText>();
-		//splashScreen.normalLogo = NewChild("NormalLogo", splash);
-		//splashScreen.endlessLogo = NewChild("EndlessLogo", splash);
+		GameObject splash = NewRoot("SplashScreen");
+		splashScreen = splash.AddComponent<SplashScreen>();
+		splashScreen.loadScene = FrontEnd;
+		splashScreen.smallFont = NewChild("SmallFont", splash).AddComponent<CCText>();
+		splashScreen.message = NewChild("Message", splash).AddComponent<CCText>();
+		splashScreen.notSupported = NewChild("NotSupported", splash);
+		splashScreen.notSupportedReason = NewChild("Reason", splashScreen.notSupported).AddComponent<CCText>();
+		splashScreen.normalLogo = NewChild("NormalLogo", splash);
+		splashScreen.endlessLogo = NewChild("EndlessLogo", splash);
 
-		return new GameObject[] { renrivanTF, renrivanGame /*, startup, advertising, first, splash */ };
+		return new GameObject[] { renrivanTF, renrivanGame, startup, advertising, first, splash };
 	}
 }

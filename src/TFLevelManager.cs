@@ -58,6 +58,7 @@ public class TFLevelManager : UtilsMonoSceneSingleton<TFLevelManager>
 
 	Dictionary<int, TFLevelSeries> series = new Dictionary<int, TFLevelSeries>();
 	List<TFLevelUnlockBase> pendingUnlocks = new List<TFLevelUnlockBase>();
+	List<TFChallengeBase> disabledGoals = new List<TFChallengeBase>();
 	bool unlockingFinished;
 
 	TFLevelDefinition currentLevel;
@@ -553,10 +554,6 @@ public class TFLevelManager : UtilsMonoSceneSingleton<TFLevelManager>
 		consecutiveSeries = seriesNum;
 		consecutiveArea = area;
 		consecutiveProgress = 1;
-		for (int i = 1; i <= GetNumLevels(seriesNum, area); ++i)
-		{
-			TDPlayerPrefs.SetInt(GetConsecutiveScoreKey(i), 0);
-		}
 		SetCurrentLevel(seriesNum, area, 1);
 	}
 
@@ -580,9 +577,12 @@ public class TFLevelManager : UtilsMonoSceneSingleton<TFLevelManager>
 		TDPlayerPrefs.SetInt("S" + seriesNum + area + "ConUnl", 1);
 	}
 
+	/// <summary>
+	/// The score of the run's level number n; one run is played at a time.
+	/// </summary>
 	public string GetConsecutiveScoreKey(int level)
 	{
-		return "S" + consecutiveSeries + consecutiveArea + "L" + level + "Con";
+		return "ConsecutiveScore" + level;
 	}
 
 	public string GetConsecutiveScoreTotalKey(int seriesNum, AreaType area)
@@ -591,8 +591,8 @@ public class TFLevelManager : UtilsMonoSceneSingleton<TFLevelManager>
 	}
 
 	/// <summary>
-	/// Records the level's score and moves on; after the last level the total is kept when it beats
-	/// the best total and the mode ends.
+	/// Records the level's score and moves on to the next level, which the next load plays; after
+	/// the last level the total is kept when it beats the best total and the mode ends.
 	/// </summary>
 	void SaveConsecutiveScore(int score)
 	{
@@ -601,7 +601,6 @@ public class TFLevelManager : UtilsMonoSceneSingleton<TFLevelManager>
 		if (consecutiveProgress < num)
 		{
 			consecutiveProgress++;
-			SetCurrentLevel(consecutiveSeries, consecutiveArea, consecutiveProgress);
 			return;
 		}
 		int total = 0;
@@ -622,18 +621,23 @@ public class TFLevelManager : UtilsMonoSceneSingleton<TFLevelManager>
 	#region Loading
 
 	/// <summary>
-	/// Adds the current level's scene to the loaded ones.
+	/// Adds the current level's scene to the loaded ones; in consecutive mode the level is the one
+	/// the progress has reached.
 	/// </summary>
 	public AsyncOperation LoadLevel()
 	{
+		if (consecutiveProgress > 0)
+		{
+			SetCurrentLevel(consecutiveSeries, consecutiveArea, consecutiveProgress);
+		}
 		loadedScene = CurrentLevel.levelScene;
 		return currentLevel.LoadLevel();
 	}
 
 	public void LevelLoaded()
 	{
-		CurrentLevel.UpdateLevelGoals();
 		DisableAllLevelChallengesExceptCurrent();
+		CurrentLevel.UpdateLevelGoals();
 	}
 
 	/// <summary>
@@ -653,17 +657,23 @@ public class TFLevelManager : UtilsMonoSceneSingleton<TFLevelManager>
 	}
 
 	/// <summary>
-	/// Goals of the other levels stop listening to game events.
+	/// Goals of the other levels stop listening to game events; those of the current level that
+	/// were stopped so before listen again.
 	/// </summary>
 	public void DisableAllLevelChallengesExceptCurrent()
 	{
 		foreach (TFLevelDefinition ld in AllLevels())
 		{
-			if (ld != currentLevel)
+			foreach (TFChallengeBase goal in ld.GetComponents<TFChallengeBase>())
 			{
-				foreach (TFChallengeBase goal in ld.GetComponents<TFChallengeBase>())
+				if (ld == CurrentLevel && disabledGoals.Remove(goal))
+				{
+					goal.enabled = true;
+				}
+				else if (ld != currentLevel && goal.enabled)
 				{
 					goal.enabled = false;
+					disabledGoals.Add(goal);
 				}
 			}
 		}

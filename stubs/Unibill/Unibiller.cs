@@ -2,7 +2,8 @@
 // billing always answers unpaid: Initialise reports the products a test added with
 // AddProductForTest (none by default), a purchase raises onPurchaseFailed and a restore restores
 // nothing, unless a test marked the product bought with MarkBoughtForTest; then its purchase
-// completes through onPurchaseComplete, and a restore gives it back. Answers come on the next frame.
+// completes through onPurchaseComplete, and a restore gives it back (a consumable is used up by its
+// purchase and never restored, as stores do). Answers come on the next frame.
 using System;
 using System.Collections.Generic;
 
@@ -32,6 +33,7 @@ public static class Unibiller
 {
 	static readonly List<PurchasableItem> products = new List<PurchasableItem>();
 	static readonly HashSet<string> bought = new HashSet<string>();
+	static readonly HashSet<string> consumables = new HashSet<string>();
 	static bool initialised;
 
 	/// <summary>Ids of the products whose purchase was started, in order, for tests to read.</summary>
@@ -44,9 +46,11 @@ public static class Unibiller
 	public static event Action<bool> onTransactionsRestored;
 
 	/// <summary>Test only: a product of the store's inventory.</summary>
-	public static void AddProductForTest(string id, string title, string description, string price)
+	public static void AddProductForTest(string id, string title, string description, string price, bool consumable = false)
 	{
 		products.Add(new PurchasableItem(id, title, description, price));
+		if (consumable)
+			consumables.Add(id);
 	}
 
 	/// <summary>Test only: the account has paid for this product (a store id as given to
@@ -60,6 +64,7 @@ public static class Unibiller
 	{
 		products.Clear();
 		bought.Clear();
+		consumables.Clear();
 		initialised = false;
 		PurchasesStarted.Clear();
 	}
@@ -79,6 +84,8 @@ public static class Unibiller
 	{
 		PurchasesStarted.Add(item.Id);
 		bool paid = initialised && bought.Contains(item.Id);
+		if (paid && consumables.Contains(item.Id))
+			bought.Remove(item.Id);
 		SdkCallbacks.Later(() =>
 		{
 			Action<PurchasableItem> e = paid ? onPurchaseComplete : onPurchaseFailed;
@@ -88,7 +95,7 @@ public static class Unibiller
 
 	public static void restoreTransactions()
 	{
-		List<PurchasableItem> restored = initialised ? products.FindAll(p => bought.Contains(p.Id)) : new List<PurchasableItem>();
+		List<PurchasableItem> restored = initialised ? products.FindAll(p => bought.Contains(p.Id) && !consumables.Contains(p.Id)) : new List<PurchasableItem>();
 		bool ok = initialised;
 		SdkCallbacks.Later(() =>
 		{

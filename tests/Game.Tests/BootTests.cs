@@ -57,7 +57,10 @@ public class BootTests
 
 		Assert.Contains("MainMenu", Application.LoadedScenes);
 		Assert.False(splash.notSupported.activeSelf);
+		// A loading tip takes the place of the small text once changeMessageEvery has passed.
+		EngineLoop.Step(150);
 		Assert.True(splash.message.gameObject.activeSelf);
+		Assert.False(string.IsNullOrEmpty(splash.message.Text));
 
 		// The front end, once loaded, asks for the splash to close (FEMainMenuScreen.OnLoaded).
 		FirstScene.CloseSplashScreen();

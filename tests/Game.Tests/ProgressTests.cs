@@ -193,6 +193,47 @@ public class ProgressTests
 		Assert.Equal(0, Levels().GetNumLevels(2, TFLevelManager.AreaType.group1));
 	}
 
+	// The level's scene is added to the loaded ones; once loaded only that level's goals listen,
+	// and the goals of a level stopped before listen again when it is played.
+	[Fact]
+	public void LoadedLevel_ListensOnlyToItsOwnGoals()
+	{
+		TFLevelArea area = Area(1, TFLevelManager.AreaType.group1, 50, 60);
+		TFChallengeBeatPB first = L(area, 1).gameObject.AddComponent<TFChallengeBeatPB>();
+		TFChallengeBeatPB second = L(area, 2).gameObject.AddComponent<TFChallengeBeatPB>();
+		L(area, 1).levelScene = "Foreground";
+		Levels().SetCurrentLevel(1, TFLevelManager.AreaType.group1, 1);
+		AsyncOperation load = Levels().LoadLevel();
+		EngineLoop.Step(2);
+		Assert.True(load.isDone);
+
+		Levels().LevelLoaded();
+		Assert.False(second.enabled);
+		Assert.Same(first, L(area, 1).GetGoals()[0]);
+		Levels().SetCurrentLevel(1, TFLevelManager.AreaType.group1, 2);
+		Levels().LevelLoaded();
+		Assert.False(first.enabled);
+		Assert.Same(second, L(area, 2).GetGoals()[0]);
+	}
+
+	// A whole area played level after level: each score moves the run on, the next load plays the
+	// next level, and the last one keeps the run's total.
+	[Fact]
+	public void ConsecutiveRun_PlaysEachLevelInTurn_AndKeepsTheTotal()
+	{
+		TFLevelArea area = Area(1, TFLevelManager.AreaType.group1, 50, 60);
+		Ride(Bike(0, 1, true));
+		Levels().StartConsecutiveMode(1, TFLevelManager.AreaType.group1);
+		Levels().SaveScore(true, true, 60, 1f, 1f);
+		Assert.Equal(2, TFLevelManager.GetConsecutiveModeProgress());
+		Levels().LoadLevel();
+		Assert.Same(L(area, 2), Levels().CurrentLevel);
+
+		Levels().SaveScore(true, true, 70, 1f, 1f);
+		Assert.Equal(0, TFLevelManager.GetConsecutiveModeProgress());
+		Assert.Equal(130, TDPlayerPrefs.GetInt(Levels().GetConsecutiveScoreTotalKey(1, TFLevelManager.AreaType.group1)));
+	}
+
 	// J4: a star on level 1 opens level 2 (the default previous-level rule); the map plays the
 	// unlock on the level's icon, and the unlock keys are written.
 	[Fact]
@@ -399,24 +440,33 @@ public class ProgressTests
 		Assert.True(goal.HasBeenCompleted());
 	}
 
-	// J29: an achievement that follows a stat rises with the stat, never falls, and completes at
-	// the amount required.
+	// J29: an achievement that follows a stat rises with the stat, never falls, and reaches Google
+	// Play (signed in) step by step until complete.
 	[Fact]
-	public void StatAchievement_FollowsTheStat_UntilComplete()
+	public void StatAchievement_FollowsTheStat_OnToGooglePlay()
 	{
+		PlayGameServices.SetAccountForTest("p1", "Ann", new GPGAchievementMetadata { achievementId = "gpg7", numberOfSteps = 4 });
+		PlayGameServices.authenticate();
+		new GameObject("GooglePlay").AddComponent<TFGooglePlayServices>();
+		new GameObject("Achievements").AddComponent<TFAchievementManager>().googlePlayIDs = new[] { "", "", "", "", "", "", "", "gpg7" };
 		GameObject go = new GameObject("Achievement7");
 		go.AddComponent<TFAchievement>().id = 7;
 		TFPlayerStatAchievement follow = go.AddComponent<TFPlayerStatAchievement>();
 		follow.stat = TFPlayerStats.StatType.goodJumps;
 		follow.amountRequired = 4;
-		EngineLoop.Step(1);
+		EngineLoop.Step(2);
 
 		TFPlayerStats.IncreaseStat(TFPlayerStats.StatType.goodJumps, 1);
+		EngineLoop.Step(2);
 		Assert.Equal(25f, TDPlayerPrefs.GetFloat("AchievementPercent7"));
+		Assert.Equal(1f, PlayGameServices.getAllAchievementMetadata()[0].completedSteps);
 		TFAchievementManager.SetProgress(7, 10f);
 		Assert.Equal(25f, TDPlayerPrefs.GetFloat("AchievementPercent7"));
+
 		TFPlayerStats.IncreaseStat(TFPlayerStats.StatType.goodJumps, 3);
+		EngineLoop.Step(2);
 		Assert.Equal(100f, TDPlayerPrefs.GetFloat("AchievementPercent7"));
+		Assert.Equal(0, PlayGameServices.getAllAchievementMetadata()[0].state);
 	}
 
 	// Best and top stats keep the highest value; a stat counted per type counts in the total too.

@@ -34,6 +34,32 @@ public class RideLevelTests
 		return fsm;
 	}
 
+	// The pause screen (its own scene) on the pop-up.
+	static void PauseHUD()
+	{
+		GameObject u = new GameObject("UIUser");
+		u.AddComponent<UIUser>();
+		u.AddComponent<UtilsPrefabSingleton>();
+		GameObject popUps = new GameObject("PopUp");
+		popUps.AddComponent<UtilsScene>();
+		UIPopUp popUp = popUps.AddComponent<UIPopUp>();
+		popUp.topBoarder = popUp.bottomBoarder = popUp.topAlpha = popUp.bottomAlpha = C<TDQuad>(popUps, "Boarder");
+		popUp.popUpBackgroundCamera = C<Camera>(popUps, "PopUpCamera");
+
+		GameObject pause = new GameObject("PauseHUD");
+		pause.SetActive(false);
+		FEPauseHUD p = pause.AddComponent<FEPauseHUD>();
+		p.scene = pause.AddComponent<UtilsScene>();
+		p.noMessageButtons = p.withMessageButtons = p.buyBackInButtons = p.missions = p.message = p.distanceSummary = C<Transform>(pause, "Parts").gameObject;
+		p.messageChallengeTitle = p.messageChallengeNumber = p.messageJumpDistanceTitle = p.messageJumpDistanceNumber = p.messagePBTitle = p.messagePBNumber
+			= p.screenTitle = p.buyInText = p.buyInAmount = p.currentDistance = p.bestDistance = C<CCText>(pause, "Text");
+		p.messageChallengePic = p.buyInCurrency = C<TDQStretch>(pause, "Pic");
+		p.missionText = new CCText[] { p.screenTitle, p.screenTitle, p.screenTitle };
+		p.activeMissionStars = p.completedMissionStars = new Transform[3];
+		p.missionsProgress = new FESliderBar[3];
+		pause.SetActive(true);
+	}
+
 	internal class Scene
 	{
 		public TFGameMgr mgr;
@@ -41,6 +67,7 @@ public class RideLevelTests
 		public TFRider rider;
 		public Collider road;
 		public TFLevelDefinition level;
+		public TFRagdollHead head;
 	}
 
 	// The level, HUD and common scenes' objects the game manager works with.
@@ -64,13 +91,28 @@ public class RideLevelTests
 		infoBar.activeInactiveObject = infoBar.petrolSegmentContainer = infoBar.petrolSegmentContainer2 = infoBar.secondTank = new GameObject("Tank");
 		infoBar.petrolSegments = new System.Collections.Generic.List<RageSpline>();
 		infoBar.fromGainCoins = infoBar.gainCoins = infoBar.spendCoins = infoBar.fromGainCash = infoBar.gainCash = infoBar.spendCash = infoBar.gainPetrol = infoBar.spendPetrol = C<ParticleSystem>(bar, "Particles");
+		infoBar.coinBadge = infoBar.petrolBadge = C<FEBadge>(bar, "Badge");
 		bar.SetActive(true);
+
+		// The results screen the score goes to
+		GameObject results = new GameObject("ScoreHUD2");
+		results.AddComponent<FEScreenTransition>();
+		FEResultsScreen r = results.AddComponent<FEResultsScreen>();
+		r.screenFSM = results.AddComponent<PlayMakerFSM>();
+		foreach (string f in new[] { "scoreLandingTar", "scoreCurrentTar", "scoreTarget", "scoreCoinsTar", "bonusCoinsTar" })
+			r.screenFSM.FsmVariables.Add(new FsmFloat(f));
+		foreach (string f in new[] { "newPersonalBest", "showStars", "showMultiplier", "scoreValid" })
+			r.screenFSM.FsmVariables.Add(new FsmBool(f));
+		r.starsFsm = new GameObject("Stars").AddComponent<PlayMakerFSM>();
+		foreach (string f in new[] { "score1Star", "score2Star", "score3Star" })
+			r.starsFsm.FsmVariables.Add(new FsmFloat(f));
+		r.challengeButton = new GameObject("Challenge");
 
 		// HUD
 		C<TFGameHUD>(null, "GameHUD").gameObject.AddComponent<UtilsShowHide>();
 		Fsm(new GameObject(TFGameMgr.GetScoreItemName()));
 		C<FEHUDPauseBtn>(null, "Pause");
-		C<FEPauseHUD>(null, "PauseHUD");
+		PauseHUD();
 		FEHUDButtons buttons = C<FEHUDButtons>(null, "HUDButtons");
 		buttons.rotationButtons = C<FEHUDRotationBtns>(null, "RotationButtons");
 		buttons.rotationButtons.fwdRotation = C<FERotationBtn>(null, "Fwd");
@@ -130,13 +172,18 @@ public class RideLevelTests
 		Fsm(steve).FsmVariables.Add(new FsmFloat("CarAcceleration"));
 		steve.AddComponent<TFRiderAnims>();
 		steve.AddComponent<TFRiderFace>();
-		steve.AddComponent<TFStunts>();
+		TFStunts stunts = steve.AddComponent<TFStunts>();
+		stunts.frontWheel = setup.frontSphereCollider;
+		stunts.backWheel = setup.backSphereCollider;
 		s.rider = steve.AddComponent<TFRider>();
-		s.rider.allowRagDoll = false;
 		s.rider.riderCenter = new GameObject("RiderCenter");
 		s.rider.cameraFsm = Fsm(new GameObject("Camera"));
 		s.rider.cameraFsm.FsmVariables.Add(new FsmGameObject("Bike"));
-		C<TFRagdollHead>(null, "RagdollHead").gameObject.AddComponent<Rigidbody>();
+		s.rider.disconnectCameraFromRider = new GameObject("CameraAnchor");
+		GameObject ragdoll = new GameObject("Ragdoll");
+		s.rider.ragDoll = ragdoll.transform;
+		s.head = C<TFRagdollHead>(ragdoll, "Head");
+		s.head.gameObject.AddComponent<Rigidbody>();
 
 		GameObject gm = new GameObject("GameMgr");
 		gm.SetActive(false);
@@ -149,6 +196,58 @@ public class RideLevelTests
 		RideTests.Ground(s.bike, s.road);
 		EngineLoop.Step(2);
 		return s;
+	}
+
+	// Loaded, started and released; the bike rides 60 m along the run-up.
+	static Scene Released()
+	{
+		Scene s = Level();
+		s.mgr.FinishLoad();
+		EngineLoop.Step(5);
+		s.mgr.SetState(TFGameMgr.GameState.startup);
+		EngineLoop.Step(5);
+		s.bike.rigidbody.velocity = new Vector3(30, 0, 0);
+		s.bike.transform.position = new Vector3(60, 0, 0);
+		EngineLoop.Step(2);
+		return s;
+	}
+
+	static void CrashAndSettle(Scene s)
+	{
+		s.rider.CollisionTriggered("colliderCrash", null);
+		EngineLoop.Step(3);
+		s.head.rigidbody.velocity = Vector3.zero;
+		EngineLoop.Step(30);
+	}
+
+	[Fact]
+	public void Crash_DeclineTheBuyBackIn_EndsTheRun_ThenRestart()
+	{
+		// J16: after a crash the game pauses on the offer to buy back in for 500 coins.
+		Scene s = Released();
+		FEHUDBuyBackInCancel cancel = C<FEHUDBuyBackInCancel>(null, "BuyBackInCancel");
+		cancel.pauseHUD = FEPauseHUD.Instance;
+		int coins = FEInfoBar.GetCoins();
+		CrashAndSettle(s);
+		EngineLoop.Step(70);
+		Assert.Equal(TFGameMgr.GameState.buyBackIn, s.mgr.GetState());
+		Assert.True(FEPauseHUD.Instance.IsPaused());
+		Assert.Equal(500, TFBuyBackIn.GetCost());
+
+		// Declined: nothing is spent, the run is scored and ends.
+		cancel.SendMessage("OnRelease", (object)null);
+		Assert.Equal(coins, FEInfoBar.GetCoins());
+		Assert.True(s.level.GetScore() > 0);
+		EngineLoop.Step(30);
+		Assert.Equal(TFGameMgr.GameState.waitingToContinue, s.mgr.GetState());
+
+		// Restart: the recording stops and the bike is back at the start.
+		Assert.True(Everyplay.SharedInstance.IsRecording);
+		s.mgr.RestartLevel(false);
+		EngineLoop.Step(60);
+		Assert.False(Everyplay.SharedInstance.IsRecording);
+		Assert.Equal(TFGameMgr.GameState.prestart, s.mgr.GetState());
+		Assert.Equal(BikeState.RUNUP, s.bike.GetBikeState());
 	}
 
 	[Fact]
@@ -182,8 +281,10 @@ public class RideLevelTests
 		s.rider.CollisionTriggered("colliderCrash", null);
 		EngineLoop.Step(3);
 		Assert.Equal(TFGameMgr.GameState.falling, s.mgr.GetState());
-		EngineLoop.Step(200);
-		Assert.NotEqual(TFGameMgr.GameState.falling, s.mgr.GetState());
+		Assert.True(s.head.gameObject.activeInHierarchy);
+		s.head.rigidbody.velocity = Vector3.zero;
+		EngineLoop.Step(30);
+		Assert.Equal(TFGameMgr.GameState.delayBeforeBuyBackIn, s.mgr.GetState());
 		int distance = (int)s.mgr.BikeJump.GetJumpDistance();
 		Assert.True(distance > 0);
 		Assert.Equal(distance, s.level.GetScore());

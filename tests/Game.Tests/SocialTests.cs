@@ -281,6 +281,66 @@ public class SocialTests : IDisposable
 	}
 
 	[Fact]
+	public void J27_GooglePlaySignInAchievementsAndEndlessScore()
+	{
+		SocialRig.Fresh("soc");
+		GPGAchievementMetadata oneShot = new GPGAchievementMetadata { achievementId = "gp1" };
+		GPGAchievementMetadata stepped = new GPGAchievementMetadata { achievementId = "gp2", numberOfSteps = 10 };
+		PlayGameServices.SetAccountForTest("g1", "Gail", oneShot, stepped);
+		new GameObject("GooglePlay").AddComponent<TFGooglePlayServices>();
+		new GameObject("Achievements").AddComponent<TFAchievementManager>().googlePlayIDs = new[] { "gp1", "gp2" };
+		GameObject button = new GameObject("GoogleLogin");
+		button.SetActive(false);
+		FEGoogleLogin login = button.AddComponent<FEGoogleLogin>();
+		GameObject signedIn = new GameObject("SignedIn"), signedOut = new GameObject("SignedOut");
+		login.visibleWhenSignedIn = new[] { signedIn };
+		login.visibleWhenSignedOut = new[] { signedOut };
+		button.SetActive(true);
+		EngineLoop.Step(2);
+		Assert.False(signedIn.activeSelf);
+
+		button.SendMessage("OnRelease", (UIUser)null);
+		Assert.True(SocialRig.Until(() => signedIn.activeSelf));
+		Assert.Equal("Gail", TFGooglePlayServices.UserName);
+		TFAchievementManager.SetProgress(0, 100f);
+		TFAchievementManager.SetProgress(1, 37f);
+		TFGooglePlayServices.Instance.SubmitScore("leaderboard1", 1234);
+		EngineLoop.Step(3);
+		Assert.Equal((0, 4f), (oneShot.state, stepped.completedSteps));
+		Assert.Equal(new[] { new KeyValuePair<string, long>("YOUR_LEADERBOARD_ID", 1234) }, PlayGameServices.SubmittedScores);
+
+		button.SendMessage("OnRelease", (UIUser)null);
+		Assert.True(SocialRig.Until(() => signedOut.activeSelf));
+		Assert.False(TFGooglePlayServices.IsSignedIn());
+		SocialRig.NoErrors();
+	}
+
+	[Fact]
+	public void J28_GameCircleStaysOffInThisBuild()
+	{
+		// ShouldLogin answers false whatever the option holds, so the toggle never signs in.
+		SocialRig.Fresh("soc");
+		AGSClient.SetAccountForTest("Gus");
+		new GameObject("Startup").AddComponent<TFStartup>();
+		GameObject button = new GameObject("GameCircleLogin");
+		button.SetActive(false);
+		FEGameCircleLogin login = button.AddComponent<FEGameCircleLogin>();
+		GameObject signedIn = new GameObject("SignedIn");
+		login.visibleWhenSignedIn = new[] { signedIn };
+		login.visibleWhenSignedOut = new GameObject[0];
+		button.SetActive(true);
+		button.SendMessage("OnRelease", (UIUser)null);
+		EngineLoop.Step(30);
+		TFGameCircleManager.SubmitScore("leaderboard1", 900);
+		TFGameCircleManager.AwardAchievement("gc1", 100f);
+		EngineLoop.Step(3);
+		Assert.Equal(1, TDPlayerPrefs.GetInt("LoginToGameCircle", 0));
+		Assert.False(TFGameCircleManager.CanUseGameCircle() || TFGameCircleManager.IsLoggingIn() || signedIn.activeSelf);
+		Assert.Empty(AGSLeaderboardsClient.SubmittedScores);
+		SocialRig.NoErrors();
+	}
+
+	[Fact]
 	public void J25_FriendsLeaderboardShowsSubmittedScoresInOrder()
 	{
 		SocialRig.Fresh("soc");
@@ -301,5 +361,52 @@ public class SocialTests : IDisposable
 		Assert.Equal(new[] { "Bob", "Ann", "Cy" }, new[] { 1, 2, 3 }.Select(n => board.GetNthPlayer(n).user.name));
 		Assert.Equal(1, board.GetOurPosition()); // ascending keys: Cy, Ann, Bob
 		Assert.Equal(500, board.GetOurScore());
+	}
+
+	[Fact]
+	public void ServerRequestsGoOneAtATimeInOrderAndANewerOneOfAKindReplacesTheQueuedOne()
+	{
+		SocialRig.Fresh("soc");
+		Assert.True(SocialRig.Until(() => Server.Received.Count == 1)); // the start's getRewards
+		List<int> replies = new List<int>();
+		foreach (int score in new[] { 100, 300, 200 })
+			ULeaderboard.SubmitScore("leaderboard1", score, "FB9", 0, (ok, data, user) => replies.Add((int)(long)data["score"]));
+		for (int i = 0; i < 3; i++)
+			URewards.GetRewards();
+		Assert.True(SocialRig.Until(() => Server.Received.Count == 5));
+		EngineLoop.Step(3);
+		List<Dictionary<string, object>> sent = Server.Received.Select(m => (Dictionary<string, object>)EveryplayMiniJSON.Json.Deserialize(m)).ToList();
+		Assert.Equal(new object[] { 100L, 300L, 200L }, sent.Where(m => (string)m["messageType"] == "setScore").Select(m => m["score"]));
+		Assert.Equal(2, sent.Count(m => (string)m["messageType"] == "getRewards"));
+		Assert.Equal(new[] { 100, 300, 300 }, replies); // the server keeps the best
+	}
+
+	[Fact]
+	public void AFailedRequestCallsBackWithSuccessFalse()
+	{
+		SocialRig.Fresh("soc");
+		Server.Stop();
+		List<bool> results = new List<bool>();
+		ULeaderboard.SubmitScore("leaderboard1", 100, "FB9", 0, (ok, data, user) => results.Add(ok && data != null));
+		Assert.True(SocialRig.Until(() => results.Count == 1));
+		Assert.False(results[0]);
+		// A reply without the expected field (here an error page) fails the same way.
+		DChallengeFB.ChallengesReceived(false, null, null);
+		Assert.Empty(DChallengeFB.GetAllChallengeData());
+	}
+
+	[Fact]
+	public void AChallengeIsAnsweredOnlyByAHigherScoreOfTheChallengedPlayer()
+	{
+		SocialRig.Fresh("soc", () => Server.AddChallengeForTest("FB200", "FB100", 400, "LBleaderboard1,7_FB100,400"));
+		SocialRig.Endless();
+		SocialRig.LogIn("100", "Ann", new Dictionary<string, string> { { "200", "Bob" } });
+		Assert.True(SocialRig.Until(() => DChallengeFB.GetAllChallengeData().Count == 1));
+		DChallengeFB challenge = DChallengeFB.GetAllChallengeData()[0];
+		Assert.False(challenge.ConsiderNewScore(400, 0)); // a tie does not beat it
+		Assert.Equal(DChallengeBase.States.Pending, challenge.GetState());
+		Assert.True(challenge.ConsiderNewScore(401, 0));
+		Assert.True(SocialRig.Until(() => Server.Challenges[0].ChallengedScore == 401));
+		Assert.Equal(1, Server.Received.Count(m => m.Contains("setChallengeScore")));
 	}
 }

@@ -1,0 +1,137 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Reflection;
+using UnityEngine;
+
+// J30 interstitials, J31 earning coins and fuel, J32 in-app purchase and restore, through the
+// game's own classes with no ad ever ready and billing answering unpaid.
+[Collection("Engine")]
+public class AdsAndPurchaseTests : IDisposable
+{
+	const string CoinsId = "SDC01A100007F7F64000003E8";   // 1000 coins
+	const string NoAdsId = "SDC0EA100007F7F6400000001";   // no adverts
+	const string Store = "com.example.";
+
+	public void Dispose()
+	{
+		SocialRig.Server.Dispose();
+	}
+
+	static void Start(Action seed = null)
+	{
+		// The store of an earlier test is gone with its scene: its Unibill handlers are dropped.
+		foreach (FieldInfo f in typeof(Unibiller).GetFields(BindingFlags.Static | BindingFlags.NonPublic))
+			if (typeof(Delegate).IsAssignableFrom(f.FieldType))
+				f.SetValue(null, null);
+		SocialRig.Fresh("ads", () =>
+		{
+			TFPlayerStats.IncreaseStat(TFPlayerStats.StatType.numJumps, 3f);
+			if (seed != null)
+				seed();
+		});
+		new GameObject("InitAdvertising").AddComponent<InitAdvertising>();
+		EngineLoop.Step(3);
+	}
+
+	[Fact]
+	public void J30_NoInterstitialWhileNoneIsReadyAndNoneAfterNoAds()
+	{
+		Start();
+		for (int i = 0; i < 4; i++)
+			FEInfoBar.ConsiderFailJumpAdvert();
+		Assert.Equal(4, TDPlayerPrefs.GetInt("FailedScreensInARow", 0));
+		FEInfoBar.ConsiderFailJumpAdvert();   // the fifth fail asks for an advert: none is ready
+		EngineLoop.Step(3);
+		Assert.Equal(0, TDPlayerPrefs.GetInt("FailedScreensInARow", -1));
+		Assert.Equal(Advertising.States.None, Advertising.Instance.IsShowing());
+		Assert.Equal(0, TDPlayerPrefs.GetInt("NumBootAdvertsShown", 0));
+
+		FEInfoBar.DisableAdverts();           // what any store purchase does (J32)
+		for (int i = 0; i < 5; i++)
+			FEInfoBar.ConsiderFailJumpAdvert();
+		Advertising.Instance.ShowBootAdd();
+		EngineLoop.Step(3);
+		Assert.Equal(0, TDPlayerPrefs.GetInt("FailedScreensInARow", -1));
+		Assert.False(Advertising.Instance.ShowBootOnceCached());
+		SocialRig.NoErrors();
+	}
+
+	[Fact]
+	public void J31_NoVideoOfferedWithoutAnAdButSponsorshipCoinsPay()
+	{
+		// A five-day coin gift waits in the sponsorship pot.
+		Start(() => TDPlayerPrefs.SetString("CoinAwardNoteTime", DateTime.UtcNow.AddDays(-6).ToString()));
+		Assert.Equal(1500, TDPlayerPrefs.GetInt("SponsorshipCoins", 0));
+		int coins = FEInfoBar.GetCoins();
+
+		GameObject earn = new GameObject("EarnCoins");
+		earn.SetActive(false);
+		EarnButton button = earn.AddComponent<EarnButton>();
+		button.location = "earncoinsmainmenu";
+		button.rewardType = EarnButton.RewardTypes.Coins;
+		GameObject label = new GameObject("Label");
+		label.transform.parent = earn.transform;
+		earn.SetActive(true);
+		Assert.False(label.activeSelf);        // hidden: no rewarded video is ready
+		earn.SendMessage("OnRelease", (UIUser)null);
+		EngineLoop.Step(3);
+		Assert.Equal(coins, FEInfoBar.GetCoins());
+
+		IAPItems shop = IAPItems.Instance;
+		shop.CheckIfNeedToAddLocalItems();
+		IAPItem sponsor = shop.validated.Single();    // no video, no offer wall: only the sponsorship
+		Assert.Equal(IAPItem.Items.SponsorCoins, sponsor.Item);
+		bool? done = null;
+		sponsor.Purchase((ok, message, item) => done = ok);
+		EngineLoop.Step(3);
+		Assert.True(done);
+		Assert.Equal(coins + 1500, FEInfoBar.GetCoins());
+		Assert.Equal(0, TDPlayerPrefs.GetInt("SponsorshipCoins", -1));
+		SocialRig.NoErrors();
+	}
+
+	[Fact]
+	public void J32_PurchaseGrantsOnlyWhenPaidAndRestoreGivesBackNoAds()
+	{
+		Start(() =>
+		{
+			Unibiller.AddProductForTest(Store + CoinsId, "1000 Coins (Game)", "A bag of coins", "$0.99", consumable: true);
+			Unibiller.AddProductForTest(Store + NoAdsId, "No Adverts", "", "$1.99");
+			FuseAPI.ConnectForTest(new Dictionary<string, string>());
+		});
+		GameObject go = new GameObject("IAPItems");
+		go.AddComponent<IAPItems>().defaultItems = new List<IAPItem> { new IAPItem(CoinsId, ""), new IAPItem(NoAdsId, "") };
+		IAPItems shop = IAPItems.Instance;
+		Assert.True(SocialRig.Until(() => shop.validated.Count(i => !i.local) == 2));
+		IAPItem coinsItem = shop.FindItem(CoinsId, false);
+		Assert.Equal(("1000 Coins ", "$0.99", 1000), (coinsItem.name, coinsItem.price, coinsItem.NumItems));
+		int coins = FEInfoBar.GetCoins();
+		List<bool> results = new List<bool>();
+
+		coinsItem.Purchase((ok, message, item) => results.Add(ok));   // the store answers unpaid
+		EngineLoop.Step(3);
+		Assert.Equal(coins, FEInfoBar.GetCoins());
+		Assert.False(FEInfoBar.AdvertsDisabled());
+
+		Unibiller.MarkBoughtForTest(Store + CoinsId);                 // the player pays
+		coinsItem.Purchase((ok, message, item) => results.Add(ok));
+		EngineLoop.Step(3);
+		Assert.Equal(new[] { false, true }, results);
+		Assert.Equal(coins + 1000, FEInfoBar.GetCoins());
+		Assert.True(FEInfoBar.AdvertsDisabled());
+		Assert.Single(FuseAPI.Purchases);
+
+		// Restore on a reinstall: the no-adverts product comes back, the spent coins do not.
+		Unibiller.MarkBoughtForTest(Store + NoAdsId);
+		GameObject restore = new GameObject("Restore");
+		restore.AddComponent<IAPRestorePurchases>();
+		EngineLoop.Step(1);
+		restore.SendMessage("OnRelease", (UIUser)null);
+		EngineLoop.Step(30);
+		Assert.True(IAPItems.IsOwned(IAPItem.Items.NoAdverts));
+		Assert.Equal(coins + 1000, FEInfoBar.GetCoins());
+		Assert.Equal(new[] { Store + CoinsId, Store + CoinsId }, Unibiller.PurchasesStarted);
+		SocialRig.NoErrors();
+	}
+}
