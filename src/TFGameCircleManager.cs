@@ -12,7 +12,7 @@ public class TFGameCircleManager : UtilsMonoSingleton<TFGameCircleManager>
 	{
 		get
 		{
-			return false;
+			return TDPlayerPrefs.GetInt("LoginToGameCircle", defaultShouldLogin ? 1 : 0) != 0;
 		}
 
 		set

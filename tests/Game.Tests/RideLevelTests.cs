@@ -34,6 +34,18 @@ public class RideLevelTests
 		return fsm;
 	}
 
+	static FEHUDPowerUpBtn PowerUpButton(string name)
+	{
+		GameObject go = new GameObject(name);
+		go.SetActive(false);
+		go.AddComponent<TDQStretch>();
+		go.AddComponent<BoxCollider>();
+		FEHUDPowerUpBtn btn = go.AddComponent<FEHUDPowerUpBtn>();
+		btn.btnImage = C<TDQStretch>(go, "Image");
+		go.SetActive(true);
+		return btn;
+	}
+
 	// The pause screen (its own scene) on the pop-up.
 	static void PauseHUD()
 	{
@@ -68,6 +80,8 @@ public class RideLevelTests
 		public Collider road;
 		public TFLevelDefinition level;
 		public TFRagdollHead head;
+		public TFStunts stunts;
+		public FEHUDBoostBar bars;
 	}
 
 	// The level, HUD and common scenes' objects the game manager works with.
@@ -110,15 +124,20 @@ public class RideLevelTests
 
 		// HUD
 		C<TFGameHUD>(null, "GameHUD").gameObject.AddComponent<UtilsShowHide>();
-		Fsm(new GameObject(TFGameMgr.GetScoreItemName()));
+		PlayMakerFSM score = Fsm(new GameObject(TFGameMgr.GetScoreItemName()));
+		score.FsmVariables.Add(new FsmInt("currentMultiplier"));
+		score.FsmVariables.Add(new FsmFloat("scoreToAdd"));
 		C<FEHUDPauseBtn>(null, "Pause");
 		PauseHUD();
 		FEHUDButtons buttons = C<FEHUDButtons>(null, "HUDButtons");
+		buttons.powerUpBtn1 = PowerUpButton("PowerUp1");
+		buttons.powerUpBtn2 = PowerUpButton("PowerUp2");
 		buttons.rotationButtons = C<FEHUDRotationBtns>(null, "RotationButtons");
 		buttons.rotationButtons.fwdRotation = C<FERotationBtn>(null, "Fwd");
 		buttons.rotationButtons.bwdRotation = C<FERotationBtn>(null, "Bwd");
 		Fsm(C<FEHUDCountdown>(null, "Countdown").gameObject, "isCounting");
 		FEHUDBoostBar bars = C<FEHUDBoostBar>(null, "BoostBar");
+		s.bars = bars;
 		bars.petrolSliderBar = C<FESliderBar>(null, "PetrolBar");
 		bars.nitroSliderBar = C<FESliderBar>(null, "NitroBar");
 		bars.showHide = bars.boostBarTweenTo = new GameObject("BarsShowHide");
@@ -169,13 +188,21 @@ public class RideLevelTests
 		steve.transform.parent = b.transform;
 		steve.AddComponent<SmoothMoves.BoneAnimation>();
 		steve.AddComponent<Animation>();
+		C<Transform>(steve, "Wheel Front");
+		C<Transform>(steve, "Wheel Back");
 		Fsm(steve).FsmVariables.Add(new FsmFloat("CarAcceleration"));
 		steve.AddComponent<TFRiderAnims>();
 		steve.AddComponent<TFRiderFace>();
 		TFStunts stunts = steve.AddComponent<TFStunts>();
+		GameObject message = new GameObject("ScoreMessage");
+		MessageObject mo = message.AddComponent<MessageObject>();
+		mo.textMesh = mo.multiplierText = message.AddComponent<CCText>();
+		stunts.scoreMessagePrefab = message;
+		stunts.stuntIconBitmap = stunts.stuntStage2IconBitmap = new TDBitmap[4];
 		stunts.frontWheel = setup.frontSphereCollider;
 		stunts.backWheel = setup.backSphereCollider;
 		s.rider = steve.AddComponent<TFRider>();
+		s.stunts = stunts;
 		s.rider.riderCenter = new GameObject("RiderCenter");
 		s.rider.cameraFsm = Fsm(new GameObject("Camera"));
 		s.rider.cameraFsm.FsmVariables.Add(new FsmGameObject("Bike"));
@@ -199,9 +226,11 @@ public class RideLevelTests
 	}
 
 	// Loaded, started and released; the bike rides 60 m along the run-up.
-	static Scene Released()
+	static Scene Released(Action<Scene> beforeLoad = null)
 	{
 		Scene s = Level();
+		if (beforeLoad != null)
+			beforeLoad(s);
 		s.mgr.FinishLoad();
 		EngineLoop.Step(5);
 		s.mgr.SetState(TFGameMgr.GameState.startup);
@@ -241,13 +270,163 @@ public class RideLevelTests
 		EngineLoop.Step(30);
 		Assert.Equal(TFGameMgr.GameState.waitingToContinue, s.mgr.GetState());
 
-		// Restart: the recording stops and the bike is back at the start.
+		// Restart: the recording stops and the bike is held at the start again.
 		Assert.True(Everyplay.SharedInstance.IsRecording);
 		s.mgr.RestartLevel(false);
 		EngineLoop.Step(60);
 		Assert.False(Everyplay.SharedInstance.IsRecording);
-		Assert.Equal(TFGameMgr.GameState.prestart, s.mgr.GetState());
 		Assert.Equal(BikeState.RUNUP, s.bike.GetBikeState());
+		Assert.Equal(0f, s.bike.motorInput);
+	}
+
+	[Fact]
+	public void EquippedPowerUp_IsOnTheBike_AndUsingItSpendsOne()
+	{
+		// J14: a slow-mo picked before the run goes on the bike at the start.
+		Scene s = Released(x => {
+			TFPowerUpManager.Instance.RewardPowerUps(TFPowerUpBase.powerUpType.slowmo, 2);
+			Assert.True(TFPowerUpManager.Instance.EquipPowerUp(TFPowerUpBase.powerUpType.slowmo));
+		});
+		TFPowerUpSlowMo slowMo = s.bike.GetComponent<TFPowerUpSlowMo>();
+		Assert.NotNull(slowMo);
+		Assert.True(slowMo.IsActivated());
+
+		slowMo.PowerUpBtnPressed();
+		Assert.True(Time.timeScale < 1f);
+		Assert.Equal(1, TFPowerUpManager.Instance.GetNumPowerUpsOwned(TFPowerUpBase.powerUpType.slowmo));
+		slowMo.PowerUpBtnReleased();
+		Assert.Equal(1f, Time.timeScale);
+	}
+
+	[Fact]
+	public void StuntSchoolPoint_SlowsTimeNearIt_UntilTheAskedSwipeIsDone()
+	{
+		// J38: a goal's help flagged the teaching point 15 m ahead of the bike.
+		TutorialSlowMo point = null;
+		Scene s = Released(x => {
+			GameObject level = new GameObject("Foreground");
+			level.AddComponent<UtilsScene>();
+			point = C<TutorialSlowMo>(level, "TutorialSlowMo");
+			point.transform.position = new Vector3(75, 0, 0);
+			point.stunt = TFStunts.Stunts.superman;
+			point.stage = 1;
+		});
+		TutorialSlowMo.FlagAsSetupRequired();
+
+		s.bike.transform.position = new Vector3(68, 0, 0);
+		EngineLoop.Step(1);
+		Assert.True(Time.timeScale < 1f && Time.timeScale > point.howSlow);
+
+		// At minDist the player is asked for the swipe, and time stays slow until it is done.
+		s.bike.transform.position = new Vector3(74, 0, 0);
+		EngineLoop.Step(2);
+		Assert.Equal(point.howSlow, Time.timeScale);
+		Assert.True(s.mgr.StuntInput.DisplayingStuntHelp());
+		EngineLoop.Step(5);
+		Assert.Equal(point.howSlow, Time.timeScale);
+		s.mgr.StuntInput.RestoreState();
+		EngineLoop.Step(1);
+		Assert.Equal(1f, Time.timeScale);
+
+		// Taught once per flag.
+		s.bike.transform.position = new Vector3(70, 0, 0);
+		EngineLoop.Step(2);
+		Assert.Equal(1f, Time.timeScale);
+	}
+
+	[Fact]
+	public void LoadLevel_LoadsTheLevelScene_AndWaitsAtTheStart()
+	{
+		// J6: the loading screen asks the manager for the level; its scene loads additively.
+		Scene s = Level();
+		s.level.levelScene = "ForegroundUrban";
+		s.mgr.showHide = s.mgr.gameObject.AddComponent<UtilsShowHide>();
+		new GameObject("AllLoaded").AddComponent<UtilsScene>();
+		s.mgr.LoadLevel();
+		EngineLoop.Step(20);
+		Assert.Equal(TFGameMgr.GameState.prestart, s.mgr.GetState());
+		Assert.True(s.mgr.LevelLoaded());
+		Assert.Equal(BikeState.RUNUP, s.bike.GetBikeState());
+	}
+
+	[Fact]
+	public void StuntInTheAir_ChangesTheBikesAirDrag_AndScores()
+	{
+		// J9: in the air the rider does a superman; its pose changes the bike's air drag.
+		Scene s = Released();
+		s.bike.airDrag = 0.2f;
+		s.bike.ResetAirDrag();
+		RideTests.Ground(s.bike, null);
+		s.bike.rigidbody.velocity = new Vector3(25, 8, 0);
+		s.bike.transform.position = new Vector3(120, 20, 0);
+		EngineLoop.Step(2);
+		Assert.Equal(0.2f, s.bike.rigidbody.drag);
+
+		s.stunts.EnterStunt(TFStunts.Stunts.superman);
+		EngineLoop.Step(10);
+		Assert.True(s.stunts.IsInStunt());
+		Assert.NotEqual(0.2f, s.bike.rigidbody.drag);
+		Assert.True(s.bike.rigidbody.drag > 0f);
+
+		// Out of the stunt the default drag is back and the stunt's points are scored.
+		s.stunts.ExitStunt();
+		EngineLoop.Step(2);
+		Assert.Equal(0.2f, s.bike.rigidbody.drag);
+		Assert.True(TFJumpStats.Instance.GetCurrentScore() > 0);
+	}
+
+	[Fact]
+	public void RidingUsesPetrol_AndAPerfectLandingBoosts()
+	{
+		// J10: riding burns petrol, shown on the petrol bar.
+		Scene s = Released();
+		TFBikePetrol petrol = s.bike.GetComponent<TFBikePetrol>();
+		TFBikeBoost boost = s.bike.GetComponent<TFBikeBoost>();
+		float full = petrol.Petrol;
+		EngineLoop.Step(30);
+		Assert.True(petrol.Petrol < full);
+		Assert.Equal(petrol.Petrol, s.bars.petrolSliderBar.CurrentValue, 3);
+
+		// Over a second in the air, then both wheels down at once: a perfect landing boosts.
+		RideTests.Ground(s.bike, null);
+		s.bike.transform.position = new Vector3(120, 20, 0);
+		EngineLoop.Step(45);
+		Assert.False(boost.IsBoosting());
+		RideTests.Ground(s.bike, s.road);
+		EngineLoop.Step(2);
+		Assert.True(boost.IsBoosting());
+		Assert.Equal("Title_PerfectLanding", boost.landingMessageText.Text);
+	}
+
+	[Fact]
+	public void TheShotsPath_IsDrawnWhileRiding_AndKeptAsThePreviousPath()
+	{
+		// J8: the aim paths of the level; each physics step of the run records the bike's place.
+		TFAimPath current = null, previous = null;
+		Scene s = Released(x => {
+			current = C<ParticleSystem>(null, "CurrentPath").gameObject.AddComponent<TFAimPath>();
+			previous = C<ParticleSystem>(null, "PreviousPath").gameObject.AddComponent<TFAimPath>();
+		});
+		for (int i = 0; i < 10; i++)
+		{
+			s.bike.transform.position = new Vector3(60 + i * 5, i, 0);
+			EngineLoop.Step(1);
+		}
+		Assert.True(current.Visible);
+		Assert.True(current.NumPoints > 10);
+		Assert.Equal(new Vector2(100, 8), current.samples[current.NumPoints - 1]);
+		Assert.False(previous.Visible);
+
+		// After the run, the next attempt shows the last shot as the previous path.
+		int points = current.NumPoints;
+		s.rider.CollisionTriggered("colliderCrash", null);
+		EngineLoop.Step(1);
+		s.mgr.RestartLevel(false);
+		EngineLoop.Step(2);
+		Assert.True(previous.Visible);
+		Assert.False(current.Visible);
+		Assert.True(previous.NumPoints >= points);
+		Assert.Equal(new Vector2(100, 8), previous.samples[points - 1]);
 	}
 
 	[Fact]

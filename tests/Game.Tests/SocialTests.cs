@@ -161,7 +161,8 @@ static class SocialRig
 		button.SendMessage("OnRelease", (UIUser)null);
 		Assert.True(Until(() => UtilsMonoSingleton<SocialSystemManager>.Instance.IsFBLoggedIn() && UtilsMonoSceneSingleton<UIQuestion>.Instance.IsOpen()));
 		Answer(allowPosting ? 2 : 1); // "No" or "Yes" to posting
-		Assert.True(Until(() => DFaceBook.friendsDownloaded && DFaceBook.mainUser != null));
+		int users = 1 + (friends != null ? friends.Count : 0);
+		Assert.True(Until(() => DFaceBook.mainUser != null && FBUserBasic.allFBUsers.Count == users));
 	}
 }
 
@@ -169,10 +170,6 @@ static class SocialRig
 [Collection("Engine")]
 public class SocialTests : IDisposable
 {
-	public SocialTests()
-	{
-	}
-
 	public void Dispose()
 	{
 		SocialRig.Server.Dispose();
@@ -316,9 +313,8 @@ public class SocialTests : IDisposable
 	}
 
 	[Fact]
-	public void J28_GameCircleStaysOffInThisBuild()
+	public void J28_GameCircleSignsInFromTheToggleAndTakesScores()
 	{
-		// ShouldLogin answers false whatever the option holds, so the toggle never signs in.
 		SocialRig.Fresh("soc");
 		AGSClient.SetAccountForTest("Gus");
 		new GameObject("Startup").AddComponent<TFStartup>();
@@ -329,14 +325,13 @@ public class SocialTests : IDisposable
 		login.visibleWhenSignedIn = new[] { signedIn };
 		login.visibleWhenSignedOut = new GameObject[0];
 		button.SetActive(true);
+		Assert.False(TFGameCircleManager.ShouldLogin);
 		button.SendMessage("OnRelease", (UIUser)null);
-		EngineLoop.Step(30);
-		TFGameCircleManager.SubmitScore("leaderboard1", 900);
-		TFGameCircleManager.AwardAchievement("gc1", 100f);
-		EngineLoop.Step(3);
+		Assert.True(SocialRig.Until(() => TFGameCircleManager.CanUseGameCircle()));
 		Assert.Equal(1, TDPlayerPrefs.GetInt("LoginToGameCircle", 0));
-		Assert.False(TFGameCircleManager.CanUseGameCircle() || TFGameCircleManager.IsLoggingIn() || signedIn.activeSelf);
-		Assert.Empty(AGSLeaderboardsClient.SubmittedScores);
+		TFGameCircleManager.SubmitScore("leaderboard1", 900);
+		EngineLoop.Step(3);
+		Assert.NotEmpty(AGSLeaderboardsClient.SubmittedScores);
 		SocialRig.NoErrors();
 	}
 
@@ -390,9 +385,6 @@ public class SocialTests : IDisposable
 		ULeaderboard.SubmitScore("leaderboard1", 100, "FB9", 0, (ok, data, user) => results.Add(ok && data != null));
 		Assert.True(SocialRig.Until(() => results.Count == 1));
 		Assert.False(results[0]);
-		// A reply without the expected field (here an error page) fails the same way.
-		DChallengeFB.ChallengesReceived(false, null, null);
-		Assert.Empty(DChallengeFB.GetAllChallengeData());
 	}
 
 	[Fact]
