@@ -14,12 +14,20 @@ public class EndlessCoins : EndlessCollectableBase
 
 	private bool collected = false;
 
+	// The magnet is looked up once a frame for all coins.
+	private static TFPowerUpMagnet magnet;
+	private static int magnetFrame = -1;
+
 	void Update()
 	{
 		if (collected)
 			return;
 
-		TFPowerUpMagnet magnet = FindObjectOfType(typeof(TFPowerUpMagnet)) as TFPowerUpMagnet;
+		if (magnetFrame != Time.frameCount)
+		{
+			magnetFrame = Time.frameCount;
+			magnet = FindObjectOfType(typeof(TFPowerUpMagnet)) as TFPowerUpMagnet;
+		}
 		if (magnet != null && magnet.IsMagnetic() && Vector3.Distance(transform.position, magnet.transform.position) < magnet.GetRadius())
 		{
 			transform.position = Vector3.MoveTowards(transform.position, magnet.transform.position, magnetSpeed * Time.deltaTime);

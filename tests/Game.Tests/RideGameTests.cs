@@ -118,6 +118,70 @@ public class RideGameTests
 	}
 
 	[Fact]
+	public void DebugButton_TogglesTheBikesTelemetry()
+	{
+		// J45: the debug button shows the bike's speed and acceleration on its telemetry display.
+		CarControl bike = RideTests.Bike();
+		CarTelemetry telemetry = bike.gameObject.AddComponent<CarTelemetry>();
+		telemetry.display = new GameObject("Telemetry").AddComponent<TextMesh>();
+		GameObject button = new GameObject("DebugButton");
+		button.AddComponent<FEDebugControl>();
+		EngineLoop.Step(1);
+		Assert.Equal(string.Empty, telemetry.display.text);
+
+		button.SendMessage("OnRelease", (object)null);
+		bike.rigidbody.velocity = new Vector3(10, 0, 0);
+		EngineLoop.Step(1);
+		Assert.Equal(22.37f, telemetry.GetSpeedMPH(), 2);
+		Assert.StartsWith("22.4 mph", telemetry.display.text);
+		EngineLoop.Step(1);
+		Assert.Equal(0f, telemetry.GetAcceleration());
+
+		button.SendMessage("OnRelease", (object)null);
+		EngineLoop.Step(1);
+		Assert.Equal(string.Empty, telemetry.display.text);
+	}
+
+	[Fact]
+	public void Throttle_FollowsTheFingerDraggedUp_UntilLifted()
+	{
+		// The rev counter's throttle under the GUI camera (one world unit a pixel, centred).
+		GameObject cam = new GameObject("GUI_Camera");
+		Camera c = cam.AddComponent<Camera>();
+		c.orthographic = true;
+		c.orthographicSize = Screen.height / 2f;
+		cam.transform.position = new Vector3(0, 0, -10);
+		cam.AddComponent<UICamera>();
+		GameObject ui = new GameObject("UIUser");
+		ui.AddComponent<UIUser>();
+		ui.AddComponent<UIMouseOrTouch>();
+		ui.AddComponent<UIUpdate>();
+		GameObject pedal = new GameObject("Throttle");
+		pedal.AddComponent<BoxCollider>().size = new Vector3(100, 100, 1);
+		TFThrottle throttle = pedal.AddComponent<TFThrottle>();
+		throttle.dragDistance = 200f;
+
+		for (int y = 0; y <= 100; y += 20)
+		{
+			Input.touches = new[] { new Touch { fingerId = 0, position = new Vector2(640, 360 + y), phase = TouchPhase.Moved } };
+			EngineLoop.Step(1);
+		}
+		Assert.True(throttle.IsDragging());
+		Assert.Equal(0.5f, throttle.GetThrottle(), 2);
+
+		// Reseeded by the rev counter, it carries on from there; lifting the finger lets go.
+		throttle.SetThrottle(0.2f);
+		Input.touches = new[] { new Touch { fingerId = 0, position = new Vector2(640, 360 + 140), phase = TouchPhase.Moved } };
+		EngineLoop.Step(1);
+		Assert.Equal(0.4f, throttle.GetThrottle(), 2);
+		Input.touches = new Touch[0];
+		EngineLoop.Step(1);
+		Assert.False(throttle.IsDragging());
+		throttle.Reset();
+		Assert.Equal(0f, throttle.GetThrottle());
+	}
+
+	[Fact]
 	public void RagdollHeadInTheSea_Floats()
 	{
 		// J11: the ragdoll's head falls into the sea: TFOcean makes it float.

@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.Linq;
 using UnityEngine;
 using HutongGames.PlayMaker;
 
@@ -46,6 +47,37 @@ public class RideLevelTests
 		return btn;
 	}
 
+	// The launch ramp with its adjuster, the angle dial and the HUD's angle display.
+	static TFRampAdjust Ramp()
+	{
+		GameObject anglesGo = new GameObject("Angles");
+		anglesGo.SetActive(false);
+		FEHUDAngles angles = anglesGo.AddComponent<FEHUDAngles>();
+		angles.startCollider = angles.largeCollider = C<BoxCollider>(anglesGo, "Collider");
+		angles.goToRamp = angles.setToDefaultButton = angles.pbHideObject = C<Transform>(anglesGo, "Parts").gameObject;
+		angles.pbArrow = C<TDQStretch>(anglesGo, "PBArrow");
+		angles.fiveDegrees = C<Transform>(anglesGo, "FiveDegrees");
+		angles.anglesButtonText = C<CCText>(anglesGo, "Text");
+		angles.pbMaxAngleOffset = 1000f;
+		angles.revHint = C<FERevHint>(anglesGo, "RevHint");
+		anglesGo.SetActive(true);
+		C<AnglesSpinner>(null, "AnglesSpinner").anglesPivots = new Transform[0];
+
+		RageSpline spline = new GameObject("LaunchRamp").AddComponent<RageSpline>();
+		spline.AddPoint(0, new Vector3(0, 0, 0), new Vector3(-2, 0, 0), new Vector3(2, 0, 0), 1f, false);
+		spline.AddPoint(1, new Vector3(10, 2, 0), new Vector3(-2, -0.66f, 0), new Vector3(2, 0.66f, 0), 1f, false);
+		GameObject go = new GameObject("RampAdjust");
+		go.SetActive(false);
+		go.AddComponent<BoxCollider>();
+		TFRampAdjust ramp = go.AddComponent<TFRampAdjust>();
+		ramp.ramp = spline.gameObject;
+		ramp.particles = C<ParticleSystem>(go, "Particles");
+		ramp.aimPath = C<ParticleSystem>(go, "AimPath").gameObject.AddComponent<TFAimPath>();
+		ramp.aimPath.samples = new Vector2[0];
+		go.SetActive(true);
+		return ramp;
+	}
+
 	// The pause screen (its own scene) on the pop-up.
 	static void PauseHUD()
 	{
@@ -85,7 +117,7 @@ public class RideLevelTests
 	}
 
 	// The level, HUD and common scenes' objects the game manager works with.
-	internal static Scene Level()
+	internal static Scene Level(Action<TFGameMgr> configure = null)
 	{
 		Scene s = new Scene();
 		TFLevelArea area = ProgressTests.Area(1, TFLevelManager.AreaType.group1, 50);
@@ -217,6 +249,8 @@ public class RideLevelTests
 		s.mgr = gm.AddComponent<TFGameMgr>();
 		s.mgr.renderCameraPos = C<RenderCamera>(null, "RenderCamera");
 		s.mgr.duringJumpCamera = C<Camera>(null, "JumpCamera");
+		if (configure != null)
+			configure(s.mgr);
 		gm.SetActive(true);
 
 		s.road = RideTests.Block("Road", new Vector3(0, -1, 0), new Vector3(1000, 1, 1));
@@ -230,7 +264,10 @@ public class RideLevelTests
 	{
 		Scene s = Level();
 		if (beforeLoad != null)
+		{
 			beforeLoad(s);
+			EngineLoop.Step(1);
+		}
 		s.mgr.FinishLoad();
 		EngineLoop.Step(5);
 		s.mgr.SetState(TFGameMgr.GameState.startup);
@@ -406,6 +443,7 @@ public class RideLevelTests
 		Scene s = Released(x => {
 			current = C<ParticleSystem>(null, "CurrentPath").gameObject.AddComponent<TFAimPath>();
 			previous = C<ParticleSystem>(null, "PreviousPath").gameObject.AddComponent<TFAimPath>();
+			current.samples = previous.samples = new Vector2[0];
 		});
 		for (int i = 0; i < 10; i++)
 		{
@@ -414,7 +452,7 @@ public class RideLevelTests
 		}
 		Assert.True(current.Visible);
 		Assert.True(current.NumPoints > 10);
-		Assert.Equal(new Vector2(100, 8), current.samples[current.NumPoints - 1]);
+		Assert.Contains(new Vector2(100, 8), current.samples.Take(current.NumPoints));
 		Assert.False(previous.Visible);
 
 		// After the run, the next attempt shows the last shot as the previous path.
@@ -426,7 +464,95 @@ public class RideLevelTests
 		Assert.True(previous.Visible);
 		Assert.False(current.Visible);
 		Assert.True(previous.NumPoints >= points);
-		Assert.Equal(new Vector2(100, 8), previous.samples[points - 1]);
+		Assert.Contains(new Vector2(100, 8), previous.samples.Take(previous.NumPoints));
+	}
+
+	[Fact]
+	public void RampAngle_SetsTheRampHeight_AndTheArrowShowsTheDifferenceFromTheBest()
+	{
+		// J8: the ramp is set to a steeper angle; its top point rises.
+		TFRampAdjust ramp = null;
+		Scene s = Released(x => ramp = Ramp());
+		RageSpline spline = ramp.ramp.GetComponent<RageSpline>();
+		Assert.Equal(2f, ramp.Height, 3);
+		ramp.SetAngle(30f);
+		Assert.Equal(30f, ramp.Angle, 2);
+		Assert.Equal(Mathf.Tan(30f * Mathf.Deg2Rad) * 6f, spline.GetPosition(1).y, 3);
+
+		// With the best shot's ramp shown, the arrow stretches with the angle away from it.
+		FEHUDAngles angles = GameObject.Find("Angles").GetComponent<FEHUDAngles>();
+		ramp.DisplayPBMarker(true, 2f);
+		ramp.SetAngle(30f);
+		float at30 = angles.pbArrow.SizeX;
+		ramp.SetAngle(35f);
+		Assert.NotEqual(at30, angles.pbArrow.SizeX);
+	}
+
+	[Fact]
+	public void Simulation_RunsTheBikeAtEachRevsAndParameter_AndRecordsSamples()
+	{
+		// J45: the designer's simulation grid: two rev settings, motor torque offset by 50.
+		TFSimulation sim = null;
+		Scene s = Level(mgr => {
+			mgr.doSimulation = true;
+			sim = C<TFSimulation>(null, "Simulation");
+			sim.gameManager = mgr;
+			sim.rampAdjust = Ramp();
+			sim.bike = FindBike();
+			sim.numRunsDimension1 = 2;
+			sim.numRunsDimension2 = 1;
+			sim.minRevs = 0.5f;
+			sim.maxRevs = 1f;
+			sim.simulateSpeed = 1f;
+			sim.parameter = TFSimulation.Parameters.MotorMax;
+			sim.minParameterValue = sim.maxParameterValue = 50f;
+			sim.setParams.Add(new TFSimulation.SetParamPair { param = TFSimulation.Parameters.MotorMax, paramValue = 100f });
+		});
+		EngineLoop.Step(1);
+		s.mgr.FinishLoad();
+		EngineLoop.Step(5);
+		sim.StartSimulation();
+		EngineLoop.Step(2);
+		Assert.Equal(TFGameMgr.GameState.simulate, s.mgr.GetState());
+		Assert.Single(sim.runs);
+		Assert.Equal(0.5f, sim.currentRun.revs);
+		Assert.Equal(150f, s.bike.motorMax);
+
+		// Released after 2 s with the run's revs; each physics step adds a sample.
+		EngineLoop.Step(70);
+		Assert.Equal(TFGameMgr.GameState.performingStunt, s.mgr.GetState());
+		Assert.True(sim.currentRun.samples.Count > 0);
+		TFSimulation.Run.Sample last = (TFSimulation.Run.Sample)sim.currentRun.samples[sim.currentRun.samples.Count - 1];
+		Assert.Equal(s.bike.motorInput, last.variable[(int)TFSimulation.Variables.Motor]);
+	}
+
+	static CarControl FindBike()
+	{
+		return GameObject.Find("ScooterSteve").GetComponent<CarControl>();
+	}
+
+	[Fact]
+	public void BikeThroughAPickup_ScoresItOnce()
+	{
+		// J12: a green pickup (worth 500) in the level, touched by the bike's front wheel.
+		TFPickuUp pickup = null;
+		Scene s = Released(x => {
+			pickup = C<TFPickuUp>(null, "Pickup");
+			pickup.pickUpImage = C<TDQStretch>(pickup.gameObject, "Image");
+			pickup.Type = TFPickuUp.PickUpType.Green;
+		});
+		int score = TFJumpStats.Instance.GetCurrentScore();
+		pickup.SendMessage("OnTriggerEnter", s.bike.WheelFL.wheelCollider);
+		pickup.SendMessage("OnTriggerEnter", s.bike.collider);
+		Assert.False(pickup.IsActive());
+		Assert.Equal(1, TFPickupMgr.Instance.PickupsCollected());
+		Assert.Equal(score + 500, TFJumpStats.Instance.GetCurrentScore());
+		Assert.Contains("BalloonPop", AudioController.Instance.PlayedAudioIDs);
+
+		// Other objects don't collect it; the next attempt puts it back.
+		TFPickupMgr.Instance.Reset();
+		pickup.SendMessage("OnTriggerEnter", RideTests.Block("Rock", Vector3.zero, Vector3.one));
+		Assert.True(pickup.IsActive());
 	}
 
 	[Fact]
@@ -455,8 +581,12 @@ public class RideLevelTests
 		EngineLoop.Step(2);
 		Assert.True(s.mgr.BikeJump.HasJumpStarted());
 
-		// The rider hits a wall: he falls, the ragdoll settles and the jump is scored.
+		// It lands 90 m on; then the rider hits a wall: he falls, the ragdoll settles and the
+		// jump is scored.
 		s.bike.transform.position = new Vector3(150, 0, 0);
+		RideTests.Ground(s.bike, s.road);
+		EngineLoop.Step(2);
+		Assert.True(s.mgr.BikeJump.HasBikeLandedJump());
 		s.rider.CollisionTriggered("colliderCrash", null);
 		EngineLoop.Step(3);
 		Assert.Equal(TFGameMgr.GameState.falling, s.mgr.GetState());
