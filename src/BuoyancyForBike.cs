@@ -7,8 +7,8 @@ using UnityEngine;
 public class BuoyancyForBike : MonoBehaviour
 {
 	public float waterLevel = 0.0f;
-	public float buoyancy = 20.0f;		// upward acceleration per metre under water
-	public float waterDrag = 2.0f;		// velocity damping per second under water
+	private const float buoyancy = 20.0f;		// upward acceleration per metre under water
+	private const float waterDrag = 2.0f;		// velocity damping per second under water
 
 	void FixedUpdate()
 	{

@@ -1,20 +1,19 @@
 using UnityEngine;
 
 /// <summary>
-/// The crowd's camera flashes: while the bike is in the air the flash particles fire at random
-/// intervals. Reset clears them for the next attempt.
+/// The crowd's camera flashes: while the bike is in the air the flash particles (on this object)
+/// fire at random intervals. Reset clears them for the next attempt.
 /// </summary>
 public class CameraFlashes : MonoBehaviour
 {
-	public ParticleSystem flashes;
-	public float minInterval = 0.05f;
-	public float maxInterval = 0.3f;
+	private const float minInterval = 0.05f;
+	private const float maxInterval = 0.3f;
 
 	private float timeToFlash = 0.0f;
 
 	void Update()
 	{
-		if (flashes == null || !UtilsMonoSceneSingleton<TFGameMgr>.Exists())
+		if (particleSystem == null || !UtilsMonoSceneSingleton<TFGameMgr>.Exists())
 			return;
 
 		TFBikeJump bikeJump = UtilsMonoSceneSingleton<TFGameMgr>.Instance.BikeJump;
@@ -24,7 +23,7 @@ public class CameraFlashes : MonoBehaviour
 		timeToFlash -= Time.deltaTime;
 		if (timeToFlash <= 0.0f)
 		{
-			flashes.Emit(1);
+			particleSystem.Emit(1);
 			timeToFlash = Random.Range(minInterval, maxInterval);
 		}
 	}
@@ -32,9 +31,9 @@ public class CameraFlashes : MonoBehaviour
 	public void Reset()
 	{
 		timeToFlash = 0.0f;
-		if (flashes != null)
+		if (particleSystem != null)
 		{
-			flashes.Clear();
+			particleSystem.Clear();
 		}
 	}
 }

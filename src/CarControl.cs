@@ -65,11 +65,11 @@ public class CarControl : MonoBehaviour
 	public float frictionDrag = 0.0f;		// drag while on the ground
 	public float holdBrakeTorque = 100.0f;	// brake torque while the bike is held at the start
 
-	public float stuckSpeed = 0.5f;			// below this speed (m/s) a released bike counts as not moving
-	public float stuckTime = 1.0f;			// seconds below stuckSpeed before the bike is stuck
-	public float stoppedSpeed = 0.2f;		// at or below this speed a grounded bike has stopped
-	public float crashAngle = 80.0f;		// tilt from upright beyond which a body hit is a crash
-	public float crashSettleTime = 0.5f;	// seconds a crashed bike is back on a wheel before it has settled
+	private const float stuckSpeed = 0.5f;			// below this speed (m/s) a released bike counts as not moving
+	private const float stuckTime = 1.0f;			// seconds below stuckSpeed before the bike is stuck
+	private const float stoppedSpeed = 0.2f;		// at or below this speed a grounded bike has stopped
+	private const float crashAngle = 80.0f;		// tilt from upright beyond which a body hit is a crash
+	private const float crashSettleTime = 0.5f;	// seconds a crashed bike is back on a wheel before it has settled
 
 	private BikeState bikeState = BikeState.RUNUP;
 	private bool held = true;

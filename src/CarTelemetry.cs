@@ -7,7 +7,7 @@ using UnityEngine;
 public class CarTelemetry : MonoBehaviour
 {
 	public TextMesh display;
-	public bool showTelemetry = false;
+	private bool showTelemetry = false;
 
 	private const float mpstomph = 2.23693629f;	// metres per second to miles per hour
 	private float lastSpeed = 0.0f;

@@ -2,14 +2,16 @@ using UnityEngine;
 
 /// <summary>
 /// The bike's visual effects: wheel spin and skid values from the wheel colliders, the spinning
-/// wheel graphics, and the exhaust smoke and rocket flame particles.
+/// wheel bones of the rider's sprite, and the exhaust smoke (the bike's own, which TFBikeBoost
+/// swaps in) and rocket flame particles.
 /// </summary>
 public class CarVisuals : MonoBehaviour
 {
-	public Transform wheelFrontGraphic;
-	public Transform wheelRearGraphic;
-	public ParticleSystem smoke;
 	public ParticleSystem rocket;
+
+	private ParticleSystem smoke;
+	private Transform wheelFrontGraphic;
+	private Transform wheelRearGraphic;
 
 	// Spin in radians per second and forward slip per wheel. A bike has one wheel per axle, so
 	// the right-hand values repeat the left-hand ones.
@@ -28,6 +30,12 @@ public class CarVisuals : MonoBehaviour
 	void Start()
 	{
 		carControl = GetComponent<CarControl>();
+		SmoothMoves.BoneAnimation bones = GetComponentInChildren<SmoothMoves.BoneAnimation>();
+		if (bones != null)
+		{
+			wheelFrontGraphic = bones.GetBoneTransform("Wheel Front");
+			wheelRearGraphic = bones.GetBoneTransform("Wheel Back");
+		}
 	}
 
 	void Update()

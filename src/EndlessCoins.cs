@@ -10,7 +10,7 @@ public class EndlessCoins : EndlessCollectableBase
 	public delegate void CoinCollected();
 	public static CoinCollected CoinCollectedEvent = null;
 
-	public float magnetSpeed = 20.0f;
+	private const float magnetSpeed = 20.0f;
 
 	private bool collected = false;
 

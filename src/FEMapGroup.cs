@@ -71,12 +71,7 @@ public class FEMapGroup : MonoBehaviour
 		}
 	}
 
-	// Presses and drags that start on a group still move the map.
-	void OnPress(UIUser user)
-	{
-		UtilsMonoSceneSingleton<FEScrollMap>.Instance.OnPress(user);
-	}
-
+	// Drags that start on a group still move the map.
 	void OnDrag(UIUser user)
 	{
 		UtilsMonoSceneSingleton<FEScrollMap>.Instance.OnDrag(user);

@@ -6,14 +6,15 @@ using UnityEngine;
 public class FEPowerUpScreen : MonoBehaviour
 {
 	/// <summary>
-	/// The screen is only worth showing when at least one power-up is unlocked.
+	/// The screen is shown whenever the power-up catalogue holds a power-up to pick; locked ones
+	/// are shown too (TFGameMgr's restart after a finished run can only go on through it).
 	/// </summary>
 	public static bool UsePowerUps()
 	{
 		TFPowerUpManager manager = UtilsMonoSceneSingleton<TFPowerUpManager>.Instance;
 		foreach (TFPowerUpManager.PowerUpDefinition powerUp in manager.powerUps)
 		{
-			if (powerUp != null && !manager.GetIsPowerUpLocked(powerUp.type))
+			if (powerUp != null && powerUp.type != TFPowerUpBase.powerUpType.max)
 			{
 				return true;
 			}

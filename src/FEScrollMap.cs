@@ -79,11 +79,6 @@ public class FEScrollMap : UtilsMonoSceneSingleton<FEScrollMap>
 		mapCamera.orthographicSize = Mathf.MoveTowards(mapCamera.orthographicSize, target, step);
 	}
 
-	public void OnPress(UIUser user)
-	{
-		user.StartDrag();
-	}
-
 	public void OnDrag(UIUser user)
 	{
 		user.Dragging = true;

@@ -1,9 +1,9 @@
-using System.Collections.Generic;
 using UnityEngine;
 
 /// <summary>
-/// Settings that the game's server can override by name; every reader gives its own default, used
-/// while no value is held for the name. serverStatsReceivedEvent is raised when new values arrive.
+/// Settings that the game's server may override by name. Nothing in the game fetches them, so every
+/// reader gets the default it gives, and serverStatsReceivedEvent, which readers subscribe to, is
+/// never raised.
 /// </summary>
 public class ServerStats : UtilsMonoSingleton<ServerStats>
 {
@@ -11,29 +11,18 @@ public class ServerStats : UtilsMonoSingleton<ServerStats>
 
 	public event ServerStatsReceived serverStatsReceivedEvent;
 
-	Dictionary<string, string> stats = new Dictionary<string, string>();
-
-	static string Get(string key)
-	{
-		string value;
-		return Instance.stats.TryGetValue(key, out value) ? value : null;
-	}
-
 	public static int GetInt(string key, int defaultValue)
 	{
-		int value;
-		return int.TryParse(Get(key), out value) ? value : defaultValue;
+		return defaultValue;
 	}
 
 	public static float GetFloat(string key, float defaultValue)
 	{
-		float value;
-		return float.TryParse(Get(key), System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture, out value) ? value : defaultValue;
+		return defaultValue;
 	}
 
 	public static string GetString(string key, string defaultValue)
 	{
-		string value = Get(key);
-		return value != null ? value : defaultValue;
+		return defaultValue;
 	}
 }

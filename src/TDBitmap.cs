@@ -41,7 +41,6 @@ namespace TDLib.Bitmaps
 				}
 				return atlas;
 			}
-			set { atlas = value; }
 		}
 
 		public Vector2 SizeInTexels { get { return sizeInTexels; } }

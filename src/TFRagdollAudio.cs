@@ -6,9 +6,9 @@ using UnityEngine;
 /// </summary>
 public class TFRagdollAudio : MonoBehaviour
 {
-	public string impactSound = "Crash_Standard";
-	public float minImpactSpeed = 2.0f;
-	public float minInterval = 0.2f;
+	private const string impactSound = "Crash_Standard";
+	private const float minImpactSpeed = 2.0f;
+	private const float minInterval = 0.2f;
 
 	private float lastImpactTime = float.MinValue;
 

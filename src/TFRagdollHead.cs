@@ -10,8 +10,8 @@ public class TFRagdollHead : MonoBehaviour
 	public delegate void RagdollLanded(float dropDistance);
 	public static RagdollLanded RagdollLandedEvent = null;
 
-	public float stoppedSpeed = 0.5f;	// below this speed the ragdoll is still
-	public float settleTime = 0.5f;		// seconds still before it has stopped falling
+	private const float stoppedSpeed = 0.5f;	// below this speed the ragdoll is still
+	private const float settleTime = 0.5f;		// seconds still before it has stopped falling
 
 	private TFRagdollFireParticles fireParticles;
 	private float startFallHeight = 0.0f;

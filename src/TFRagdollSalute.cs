@@ -6,7 +6,7 @@ using UnityEngine;
 /// </summary>
 public class TFRagdollSalute : MonoBehaviour
 {
-	public string saluteAnimation = "Salute";
+	private const string saluteAnimation = "Salute";
 
 	private TFRagdollHead ragdollHead;
 	private bool armed = false;

@@ -1,12 +1,10 @@
 using System;
 using System.Collections;
-using System.IO;
 using UnityEngine;
 
 /// <summary>
-/// Takes a picture of the screen at the end of the frame, with a caption (such as the distance
-/// jumped) to go with it, writes it as Screenshot.png under persistentDataPath and hands the PNG
-/// bytes to the caller.
+/// Takes a picture of the screen at the end of the frame and hands its PNG bytes to the caller.
+/// The caption (such as the distance jumped) is not drawn on it here.
 /// </summary>
 public class TakeScreenShot : MonoBehaviour
 {
@@ -28,9 +26,6 @@ public class TakeScreenShot : MonoBehaviour
 		tex.Apply();
 		byte[] png = tex.EncodeToPNG();
 		Destroy(tex);
-		string filename = Application.persistentDataPath + "/Screenshot.png";
-		File.WriteAllBytes(filename, png);
-		Debug.Log("Screenshot " + caption + " written to " + filename);
 		if (onDone != null)
 		{
 			onDone(png);

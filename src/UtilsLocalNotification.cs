@@ -4,7 +4,7 @@ using UnityEngine;
 
 /// <summary>
 /// A notification for the device to show at fireDate while the game is not running. A new one waits
-/// until Submit hands every waiting one to the device (the list scheduled, which the device fires).
+/// until Submit moves every waiting one to scheduled, the device's list (no device shows them here).
 /// </summary>
 public class UtilsLocalNotification
 {

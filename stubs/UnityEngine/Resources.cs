@@ -1,6 +1,10 @@
 // Stands in for the Unity engine: Resources and TextAsset. A text asset is read from the Resources/
 // folder beside the running assembly; any other asset (prefab, texture, material, ...) is art that
 // is not here, so it loads as a blank placeholder of the asked type named after the asset.
+// Resources.Provide(path, asset) is the one entry for the host and tests: it supplies the asset that
+// a Resources path loads (as a project's Resources folder would hold it, e.g. a prefab with the
+// game's components); a provided GameObject is taken out of the scene, as a prefab is not in it.
+// EngineLoop.Reset forgets what was provided.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -23,7 +27,16 @@ namespace UnityEngine
 		static readonly Dictionary<string, Object> s_cache = new Dictionary<string, Object>();
 
 		internal static IEnumerable<Object> Loaded() { return s_cache.Values.Where(o => o); }
-		internal static void ResetState() { s_cache.Clear(); }
+		static readonly Dictionary<string, Object> s_provided = new Dictionary<string, Object>();
+		internal static void ResetState() { s_cache.Clear(); s_provided.Clear(); }
+
+		public static void Provide(string path, Object asset)
+		{
+			GameObject go = asset as GameObject;
+			if (go != null)
+				foreach (Transform t in go.transform.SelfAndDescendants()) t.gameObject.m_inScene = false;
+			s_provided[path] = asset;
+		}
 
 		public static Object Load(string path) { return Load(path, typeof(Object)); }
 		public static T Load<T>(string path) where T : Object { return Load(path, typeof(T)) as T; }
@@ -31,6 +44,7 @@ namespace UnityEngine
 		{
 			string key = path + "|" + systemTypeInstance.FullName;
 			Object o;
+			if (s_provided.TryGetValue(path, out o) && o && systemTypeInstance.IsInstanceOfType(o)) return o;
 			if (s_cache.TryGetValue(key, out o) && o) return o;
 			o = Make(path, systemTypeInstance);
 			if (o is not null) s_cache[key] = o;

@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Reflection;
 using UnityEngine;
+using static TestScene;
 
 // J30 interstitials, J31 earning coins and fuel, J32 in-app purchase and restore, through the
 // game's own classes with no ad ever ready and billing answering unpaid.
@@ -54,7 +55,7 @@ public class AdsAndPurchaseTests : IDisposable
 		EngineLoop.Step(3);
 		Assert.Equal(0, TDPlayerPrefs.GetInt("FailedScreensInARow", -1));
 		Assert.False(Advertising.Instance.ShowBootOnceCached());
-		SocialRig.NoErrors();
+		NoErrors();
 	}
 
 	[Fact]
@@ -88,7 +89,7 @@ public class AdsAndPurchaseTests : IDisposable
 		Assert.True(done);
 		Assert.Equal(coins + 1500, FEInfoBar.GetCoins());
 		Assert.Equal(0, TDPlayerPrefs.GetInt("SponsorshipCoins", -1));
-		SocialRig.NoErrors();
+		NoErrors();
 	}
 
 	[Fact]
@@ -132,6 +133,6 @@ public class AdsAndPurchaseTests : IDisposable
 		Assert.True(IAPItems.IsOwned(IAPItem.Items.NoAdverts));
 		Assert.Equal(coins + 1000, FEInfoBar.GetCoins());
 		Assert.Equal(new[] { Store + CoinsId, Store + CoinsId }, Unibiller.PurchasesStarted);
-		SocialRig.NoErrors();
+		NoErrors();
 	}
 }

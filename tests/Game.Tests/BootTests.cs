@@ -1,9 +1,9 @@
 using System;
-using System.IO;
 using System.Linq;
 using System.Security.Cryptography;
 using System.Text;
 using UnityEngine;
+using static TestScene;
 
 // The jobs of the boot and the framework through the game's classes: J1 boot, splash and device
 // gate; J2 screen navigation; J34 support email; J40 analytics.
@@ -12,16 +12,8 @@ public class BootTests
 {
 	public BootTests()
 	{
-		EngineLoop.Reset();
+		Fresh("boot");
 		SdkStandIns.ResetForTest();
-		Environment.SetEnvironmentVariable("GAME_DATA_PATH", Path.Combine(Path.GetTempPath(), "boot-" + Guid.NewGuid().ToString("N")));
-	}
-
-	static GameObject Child(string name, GameObject parent)
-	{
-		GameObject go = new GameObject(name);
-		go.transform.parent = parent.transform;
-		return go;
 	}
 
 	// The splash as the first scene holds it (made inactive, woken once every field is set).
@@ -31,10 +23,8 @@ public class BootTests
 		go.SetActive(false);
 		SplashScreen splash = go.AddComponent<SplashScreen>();
 		splash.loadScene = "MainMenu";
-		splash.smallFont = Child("SmallFont", go).AddComponent<CCText>();
-		splash.message = Child("Message", go).AddComponent<CCText>();
-		splash.notSupported = Child("NotSupported", go);
-		splash.notSupportedReason = Child("Reason", splash.notSupported).AddComponent<CCText>();
+		Fill(splash, "smallFont", "message", "notSupported");
+		splash.notSupportedReason = Child<CCText>(splash.notSupported, "Reason");
 		return splash;
 	}
 
@@ -84,20 +74,11 @@ public class BootTests
 		Assert.False(splash.message.gameObject.activeSelf);
 	}
 
-	static GameObject Screen(string name)
-	{
-		GameObject root = new GameObject(name);
-		Child(name + "Content", root);
-		root.AddComponent<FEScreenTransition>();
-		root.AddComponent<UtilsScene>();
-		return root;
-	}
-
 	[Fact]
 	public void Navigation_ButtonsSlideToTheScreenAndBack()
 	{
-		GameObject menu = Screen("MainMenu");
-		GameObject shop = Screen("Shop");
+		GameObject menu = SceneRoot<FEScreenTransition>("MainMenu");
+		GameObject shop = SceneRoot<FEScreenTransition>("Shop");
 		GameObject buttons = new GameObject("Buttons");
 		buttons.AddComponent<UtilsHistoryGoToButton>().gotoScene = "Shop";
 		buttons.AddComponent<UtilsHistoryBackButton>();

@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using System.IO;
 using UnityEngine;
 
 // The scene and screen framework (UtilsScene, UtilsLoadScene, UtilsHistory) and the rules the boot
@@ -10,8 +9,7 @@ public class FrameworkTests
 {
 	public FrameworkTests()
 	{
-		EngineLoop.Reset();
-		Environment.SetEnvironmentVariable("GAME_DATA_PATH", Path.Combine(Path.GetTempPath(), "fw-" + Guid.NewGuid().ToString("N")));
+		TestScene.Fresh("fw");
 	}
 
 	/// <summary>Records the screen messages a scene root gets.</summary>
@@ -24,14 +22,9 @@ public class FrameworkTests
 		void OnLoaded() { got.Add("OnLoaded"); }
 	}
 
-	// A loaded scene as it holds itself: a root named after the scene with UtilsScene, and content.
 	static GameObject Scene(string name)
 	{
-		GameObject root = new GameObject(name);
-		new GameObject(name + "Content").transform.parent = root.transform;
-		root.AddComponent<ScreenMessages>();
-		root.AddComponent<UtilsScene>();
-		return root;
+		return TestScene.SceneRoot<ScreenMessages>(name);
 	}
 
 	static GameObject Content(GameObject scene)

@@ -239,21 +239,4 @@ public class RideGameTests
 			TFRagdollHead.RagdollLandedEvent -= listener;
 		}
 	}
-
-	[Fact]
-	public void Endless_TerrainPieceShowsItsCollectablesAgain()
-	{
-		// J37: a terrain piece's "Collectables" with a used fuel can, placed again.
-		GameObject collectables = new GameObject("Collectables");
-		GameObject can = new GameObject("Fuel");
-		can.transform.parent = collectables.transform;
-		can.AddComponent<EndlessFuel>();
-		collectables.AddComponent<EndlessCollectables>();
-		EngineLoop.Step(1);
-		can.transform.localScale = Vector3.zero;
-		can.SetActive(false);
-		collectables.GetComponent<EndlessCollectables>().ResetCollectables();
-		Assert.True(can.activeSelf);
-		Assert.Equal(Vector3.one, can.transform.localScale);
-	}
 }

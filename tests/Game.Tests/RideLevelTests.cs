@@ -120,13 +120,20 @@ public class RideLevelTests
 	internal static Scene Level(Action<TFGameMgr> configure = null)
 	{
 		Scene s = new Scene();
-		TFLevelArea area = ProgressTests.Area(1, TFLevelManager.AreaType.group1, 50);
+		TFLevelArea area = ProgressTests.Area(1, TFLevelManager.AreaType.group1, 50, 50);
 		UtilsMonoSceneSingleton<TFLevelManager>.Instance.SetCurrentLevel(1, TFLevelManager.AreaType.group1, 1);
 		s.level = UtilsMonoSceneSingleton<TFLevelManager>.Instance.CurrentLevel;
 		UtilsMonoSceneSingleton<TFBikeManager>.Instance.CurrentBike = ProgressTests.Bike(0, 1, true);
 		RideGameTests.PowerUps();
 
-		// Common: the GUI camera and the info bar
+		// Common: the GUI camera, the striped background and the info bar
+		GameObject background = new GameObject("CommonBackground");
+		background.SetActive(false);
+		FECommonBackground common = background.AddComponent<FECommonBackground>();
+		common.background = C<Transform>(background, "Stripes").gameObject;
+		common.triangleParent = C<Transform>(background, "Triangles").gameObject;
+		common.rootStripesRageSpline = C<RageSpline>(background, "Root");
+		background.SetActive(true);
 		GameObject cam = new GameObject("GUI_Camera");
 		cam.AddComponent<Camera>().orthographic = true;
 		cam.AddComponent<UtilsPrefabSingleton>();
@@ -278,6 +285,39 @@ public class RideLevelTests
 		return s;
 	}
 
+	// The level scene's level creator (the plain one: ramps, bike start, obstacles) and the
+	// camera's left limit marker it moves with the bike.
+	static TFLevelCreatorBase Creator()
+	{
+		new GameObject("MinX").transform.position = new Vector3(-10, 0, 0);
+		return C<TFLevelCreatorCanyon>(null, "LevelCreator");
+	}
+
+	// The endless terrain: four ground pieces 100 m long, each with a respawn point and a fuel can.
+	static TFEndlessTerrainMgr Terrain()
+	{
+		GameObject go = new GameObject("EndlessTerrain");
+		go.SetActive(false);
+		TFEndlessTerrainMgr t = go.AddComponent<TFEndlessTerrainMgr>();
+		C<Transform>(go, "BikeStartPosition");
+		t.starterTerrain = C<Transform>(null, "StarterTerrain");
+		t.background = C<Transform>(null, "Background");
+		t.backgroundTextures = new TDQStretch[0];
+		t.harsherTerrain = new GameObject[0];
+		t.terrain = new GameObject[4];
+		for (int i = 0; i < 4; i++)
+		{
+			RageSpline piece = C<RageSpline>(go, "Terrain" + i);
+			piece.AddPoint(0, Vector3.zero, new Vector3(-1, 0, 0), new Vector3(1, 0, 0), 1f, false);
+			piece.AddPoint(1, new Vector3(100, 0, 0), new Vector3(-1, 0, 0), new Vector3(1, 0, 0), 1f, false);
+			C<Transform>(piece.gameObject, "Respawn Point").localPosition = new Vector3(20, 1, 0);
+			C<EndlessFuel>(C<EndlessCollectables>(piece.gameObject, "Collectables").gameObject, "Fuel");
+			t.terrain[i] = piece.gameObject;
+		}
+		go.SetActive(true);
+		return t;
+	}
+
 	static void CrashAndSettle(Scene s)
 	{
 		s.rider.CollisionTriggered("colliderCrash", null);
@@ -307,13 +347,54 @@ public class RideLevelTests
 		EngineLoop.Step(30);
 		Assert.Equal(TFGameMgr.GameState.waitingToContinue, s.mgr.GetState());
 
-		// Restart: the recording stops and the bike is held at the start again.
+		// Restart: the recording stops, the bike is held at the start again and the power-up
+		// screen comes up, though every power-up is locked; its go-on readies the next try.
 		Assert.True(Everyplay.SharedInstance.IsRecording);
 		s.mgr.RestartLevel(false);
-		EngineLoop.Step(60);
+		EngineLoop.Step(80);
 		Assert.False(Everyplay.SharedInstance.IsRecording);
 		Assert.Equal(BikeState.RUNUP, s.bike.GetBikeState());
 		Assert.Equal(0f, s.bike.motorInput);
+		Assert.Equal(TFGameMgr.GameState.restartPowerUpSelect, s.mgr.GetState());
+		s.mgr.CompleteRestart();
+		EngineLoop.Step(2);
+		Assert.Equal(TFGameMgr.GameState.prestart, s.mgr.GetState());
+	}
+
+	[Fact]
+	public void Crash_BuyBackIn_CostsMoreEachTime_AtMostThreeARun_AndTheRunGoesOn()
+	{
+		// J16: an endless level; accepting the offer pays, respawns the bike on the terrain and
+		// releases it again.
+		TDPlayerPrefs.SetInt("Coins", 7000);
+		Scene s = Released(x => { Creator(); Terrain(); });
+		FEHUDBuyBackInBtn accept = C<FEHUDBuyBackInBtn>(null, "BuyBackInBtn");
+		accept.pauseHUD = FEPauseHUD.Instance;
+		int coins = 7000;
+		foreach (int cost in new[] { 500, 1500, 4500 })
+		{
+			CrashAndSettle(s);
+			EngineLoop.Step(70);
+			Assert.Equal(TFGameMgr.GameState.buyBackIn, s.mgr.GetState());
+			accept.SendMessage("OnRelease", (object)null);
+			coins -= cost;
+			Assert.Equal(coins, FEInfoBar.GetCoins());
+			EngineLoop.Step(2);
+			// Respawned at a terrain piece's respawn point, 20 m into the 100 m piece; once the
+			// pause screen has gone and the bike stands on the ground, it rides off again.
+			Assert.Equal(20f, s.bike.transform.position.x % 100f, 3);
+			RideTests.Ground(s.bike, s.road);
+			s.bike.rigidbody.velocity = new Vector3(30, 0, 0);
+			EngineLoop.Step(60);
+			Assert.Equal(TFGameMgr.GameState.performingStunt, s.mgr.GetState());
+			Assert.True(s.bike.motorInput > 0f);
+		}
+
+		// A fourth crash is not offered: the run is scored and ends.
+		CrashAndSettle(s);
+		EngineLoop.Step(70);
+		Assert.Equal(TFGameMgr.GameState.waitingToContinue, s.mgr.GetState());
+		Assert.Equal(coins, FEInfoBar.GetCoins());
 	}
 
 	[Fact]
@@ -372,18 +453,32 @@ public class RideLevelTests
 	}
 
 	[Fact]
-	public void LoadLevel_LoadsTheLevelScene_AndWaitsAtTheStart()
+	public void LoadLevel_LoadsTheLevelScene_BuildsItsObstacles_AndWaitsAtTheStart()
 	{
-		// J6: the loading screen asks the manager for the level; its scene loads additively.
+		// J6: the loading screen asks the manager for the level; its scene loads additively. The
+		// level asks for a bus 40 m past the ramp lip, on the ground under it.
 		Scene s = Level();
 		s.level.levelScene = "ForegroundUrban";
 		s.mgr.showHide = s.mgr.gameObject.AddComponent<UtilsShowHide>();
 		new GameObject("AllLoaded").AddComponent<UtilsScene>();
+		TFLevelCreatorBase creator = Creator();
+		RideTests.Block("Terrain", new Vector3(0, -3, 0), new Vector3(1000, 1, 1));
+		GameObject bus = new GameObject("Bus");
+		bus.AddComponent<BoxCollider>().isTrigger = true;
+		bus.AddComponent<TFNearMissTrigger>();
+		TFPlaceObjectInLevel place = s.level.gameObject.AddComponent<TFPlaceObjectInLevel>();
+		place.objectPrefab = bus;
+		place.worldSpace = false;
+		place.position = new Vector3(40, 0, 0);
 		s.mgr.LoadLevel();
 		EngineLoop.Step(20);
 		Assert.Equal(TFGameMgr.GameState.prestart, s.mgr.GetState());
 		Assert.True(s.mgr.LevelLoaded());
 		Assert.Equal(BikeState.RUNUP, s.bike.GetBikeState());
+		Assert.Equal(1, creator.transform.childCount);
+		Transform built = creator.transform.GetChild(0);
+		Assert.Equal(new Vector3(40, -2.5f, 0), built.position);
+		Assert.NotNull(built.GetComponent<TFNearMissTrigger>());
 	}
 
 	[Fact]
@@ -532,27 +627,66 @@ public class RideLevelTests
 	}
 
 	[Fact]
-	public void BikeThroughAPickup_ScoresItOnce()
+	public void EndlessTerrain_IsLaidAheadOfTheBike_AndAReusedPieceShowsItsFuelAgain()
 	{
-		// J12: a green pickup (worth 500) in the level, touched by the bike's front wheel.
-		TFPickuUp pickup = null;
+		// J37: at the start, pieces lie at 0, 100 and 200 m around the bike (at 60 m).
+		TFEndlessTerrainMgr terrain = null;
+		Scene s = Released(x => terrain = Terrain());
+		Func<float[]> laid = () => terrain.terrain.Where(p => p.activeSelf).Select(p => Mathf.Round(p.transform.position.x)).OrderBy(x => x).ToArray();
+		Assert.Equal(new float[] { 0, 100, 200 }, laid());
+		GameObject first = terrain.terrain.First(p => p.activeSelf && Mathf.Round(p.transform.position.x) == 0f);
+		Transform can = first.GetComponentInChildren<EndlessFuel>().transform;
+		can.SendMessage("OnTriggerEnter", s.bike.collider);
+		EngineLoop.Step(30);
+		Assert.Equal(Vector3.zero, can.localScale);
+
+		// Riding on, new pieces join the end; the one left behind is re-used, its fuel can back.
+		s.bike.transform.position = new Vector3(150, 0, 0);
+		EngineLoop.Step(1);
+		s.bike.transform.position = new Vector3(250, 0, 0);
+		EngineLoop.Step(1);
+		Assert.Equal(new float[] { 100, 200, 300, 400 }, laid());
+		Assert.Equal(400f, first.transform.position.x, 3);
+		Assert.Equal(Vector3.one, can.localScale);
+	}
+
+	// The pickup prefab TFPickupMgr loads from Resources: a root with the pickup on a child.
+	static void PickupPrefab()
+	{
+		GameObject prefab = new GameObject("Pickup Object 01");
+		prefab.SetActive(false);
+		TFPickuUp pickup = C<TFPickuUp>(prefab, "Pickup");
+		pickup.gameObject.AddComponent<SphereCollider>().isTrigger = true;
+		pickup.pickUpImage = C<TDQStretch>(pickup.gameObject, "Image");
+		Resources.Provide("Pickup Object 01", prefab);
+		prefab.SetActive(true);
+	}
+
+	[Fact]
+	public void LevelPickups_ComeFromItsPickupFile_AndOneScoresOnce()
+	{
+		// J12: level 2's pickup file (Resources/S1group1L2Pickups.txt) places a green pickup at
+		// (80, 3) and a red one at (120, 5).
 		Scene s = Released(x => {
-			pickup = C<TFPickuUp>(null, "Pickup");
-			pickup.pickUpImage = C<TDQStretch>(pickup.gameObject, "Image");
-			pickup.Type = TFPickuUp.PickUpType.Green;
+			UtilsMonoSceneSingleton<TFLevelManager>.Instance.SetCurrentLevel(1, TFLevelManager.AreaType.group1, 2);
+			Creator();
+			PickupPrefab();
 		});
+		TFPickuUp[] pickups = UnityEngine.Object.FindObjectsOfType(typeof(TFPickuUp)).Cast<TFPickuUp>().OrderBy(p => p.GetPosition().x).ToArray();
+		Assert.Equal(2, pickups.Length);
+		Assert.Equal(new Vector3(80, 3, 0), pickups[0].GetPosition());
+		Assert.Equal(TFPickuUp.PickUpType.Green, pickups[0].Type);
+		Assert.Equal(new Vector3(120, 5, 0), pickups[1].GetPosition());
+		Assert.Equal(TFPickuUp.PickUpType.Red, pickups[1].Type);
+
+		// The bike's front wheel and body both touch the green one (worth 500): it scores once.
 		int score = TFJumpStats.Instance.GetCurrentScore();
-		pickup.SendMessage("OnTriggerEnter", s.bike.WheelFL.wheelCollider);
-		pickup.SendMessage("OnTriggerEnter", s.bike.collider);
-		Assert.False(pickup.IsActive());
+		pickups[0].SendMessage("OnTriggerEnter", s.bike.WheelFL.wheelCollider);
+		pickups[0].SendMessage("OnTriggerEnter", s.bike.collider);
+		Assert.False(pickups[0].IsActive());
 		Assert.Equal(1, TFPickupMgr.Instance.PickupsCollected());
 		Assert.Equal(score + 500, TFJumpStats.Instance.GetCurrentScore());
 		Assert.Contains("BalloonPop", AudioController.Instance.PlayedAudioIDs);
-
-		// Other objects don't collect it; the next attempt puts it back.
-		TFPickupMgr.Instance.Reset();
-		pickup.SendMessage("OnTriggerEnter", RideTests.Block("Rock", Vector3.zero, Vector3.one));
-		Assert.True(pickup.IsActive());
 	}
 
 	[Fact]

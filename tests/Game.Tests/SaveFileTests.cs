@@ -14,10 +14,8 @@ public class SaveFileTests
 
 	public SaveFileTests()
 	{
-		EngineLoop.Reset();
-		Environment.SetEnvironmentVariable("GAME_DATA_PATH", Path.Combine(Path.GetTempPath(), "save-" + Guid.NewGuid().ToString("N")));
-		file = Path.Combine(Application.persistentDataPath, "TDPlayerPrefs.dat");
-		TDPlayerPrefs.filename = file;
+		TestScene.Fresh("save");
+		file = TDPlayerPrefs.filename;
 		Restart();
 	}
 

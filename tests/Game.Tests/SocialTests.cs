@@ -1,15 +1,14 @@
 using System;
 using System.Collections.Generic;
-using System.IO;
 using System.Linq;
 using UnityEngine;
+using static TestScene;
 
-// The front end's scene part that the social, ads and purchase jobs rest on (question dialog,
-// pop-up stack, info bar), a fresh device and the game's score server on loopback.
+// A fresh device with the front end's dialogs, and the game's score server on loopback, on which the
+// social, ads and purchase jobs rest.
 static class SocialRig
 {
 	public static ScoreServer.ScoreServerStandIn Server;
-	public static readonly List<string> Errors = new List<string>();
 
 	/// <summary>A fresh device; seed runs before the front end starts (the server's and the
 	/// device's state as the player left them).</summary>
@@ -18,117 +17,18 @@ static class SocialRig
 		// The process goes on from earlier tests: their players and friends are unloaded first, as
 		// a logout does, so the static leaderboards and challenges drop them.
 		DFaceBook.UnloadUserAndFriends();
-		EngineLoop.Reset();
+		TestScene.Fresh(tag);
 		SdkStandIns.ResetForTest();
-		Environment.SetEnvironmentVariable("GAME_DATA_PATH", Path.Combine(Path.GetTempPath(), tag + "-" + Guid.NewGuid().ToString("N")));
-		TDPlayerPrefs.filename = Path.Combine(Application.persistentDataPath, "TDPlayerPrefs.dat");
-		TDPlayerPrefs.DeleteAll();
-		Errors.Clear();
-		Application.RegisterLogCallback((c, s, t) => { if (t == LogType.Exception) Errors.Add(c + "\n" + s); });
 		Server = new ScoreServer.ScoreServerStandIn();
 		Server.Start();
 		Server.ServeHost("scores.example");
 		if (seed != null)
 			seed();
-		Scene();
+		Dialogs();
 		// The previous player of this process (an earlier test) signs out, as from the options.
 		SocialSystemManager.Instance.LogoutOfFacebook();
 		EngineLoop.Step(2);
 	}
-
-	static T Child<T>(GameObject parent, string name) where T : Component
-	{
-		GameObject go = new GameObject(name);
-		go.transform.parent = parent.transform;
-		return go.AddComponent<T>();
-	}
-
-	static void Scene()
-	{
-		GameObject cam = new GameObject("GUI_Camera");
-		cam.AddComponent<Camera>().orthographic = true;
-		cam.AddComponent<UtilsPrefabSingleton>();
-		GameObject u = new GameObject("UIUser");
-		u.AddComponent<UIUser>();
-		u.AddComponent<UtilsPrefabSingleton>();
-
-		GameObject popUps = new GameObject("PopUp");
-		popUps.AddComponent<UtilsScene>();
-		UIPopUp popUp = popUps.AddComponent<UIPopUp>();
-		popUp.topBoarder = Child<TDQuad>(popUps, "Top");
-		popUp.bottomBoarder = Child<TDQuad>(popUps, "Bottom");
-		popUp.topAlpha = Child<TDQuad>(popUps, "TopAlpha");
-		popUp.bottomAlpha = Child<TDQuad>(popUps, "BottomAlpha");
-		popUp.popUpBackgroundCamera = Child<Camera>(popUps, "PopUpCamera");
-
-		GameObject question = new GameObject("Question");
-		question.AddComponent<UtilsShowHide>();
-		UIQuestion q = question.AddComponent<UIQuestion>();
-		q.questionText = Child<CCText>(question, "Text");
-		q.button1Text = Child<CCText>(question, "B1");
-		q.button2AText = Child<CCText>(question, "B2A");
-		q.button2BText = Child<CCText>(question, "B2B");
-		q.button3AText = Child<CCText>(question, "B3A");
-		q.button3BText = Child<CCText>(question, "B3B");
-		q.button3CText = Child<CCText>(question, "B3C");
-		q.customIcon = Child<TDQStretch>(question, "Icon");
-		q.coinQuad = Child<TDQStretch>(question, "Coin");
-		q.charactersParent = new GameObject("Characters");
-		q.charactersParent.transform.parent = question.transform;
-		q.hideButtons = new[] { new GameObject("One"), new GameObject("Two"), new GameObject("Three") };
-
-		GameObject bar = new GameObject("InfoBar");
-		bar.SetActive(false);
-		FEInfoBar infoBar = bar.AddComponent<FEInfoBar>();
-		infoBar.coinsCount = Child<CCText>(bar, "Coins");
-		infoBar.cashCount = Child<CCText>(bar, "Cash");
-		infoBar.petrolCount = Child<CCText>(bar, "Petrol");
-		infoBar.activeInactiveObject = new GameObject("Active");
-		infoBar.container = Child<Transform>(bar, "Container");
-		infoBar.barGraphic = Child<Transform>(bar, "BarGraphic");
-		infoBar.coinsContainer = new GameObject("CoinsBox");
-		infoBar.coins2Container = new GameObject("CashBox");
-		infoBar.contactContainer = new GameObject("ContactBox");
-		infoBar.coinBadge = Child<FEBadge>(bar, "CoinBadge");
-		infoBar.petrolBadge = Child<FEBadge>(bar, "PetrolBadge");
-		infoBar.petrolSegments = new List<RageSpline>();
-		infoBar.petrolSegmentContainer = new GameObject("Tank");
-		infoBar.petrolSegmentContainer2 = new GameObject("Tank2");
-		infoBar.secondTank = new GameObject("SecondTank");
-		infoBar.fromGainCoins = Child<ParticleSystem>(bar, "FromGainCoins");
-		infoBar.gainCoins = Child<ParticleSystem>(bar, "GainCoins");
-		infoBar.spendCoins = Child<ParticleSystem>(bar, "SpendCoins");
-		infoBar.fromGainCash = Child<ParticleSystem>(bar, "FromGainCash");
-		infoBar.gainCash = Child<ParticleSystem>(bar, "GainCash");
-		infoBar.spendCash = Child<ParticleSystem>(bar, "SpendCash");
-		infoBar.gainPetrol = Child<ParticleSystem>(bar, "GainPetrol");
-		infoBar.spendPetrol = Child<ParticleSystem>(bar, "SpendPetrol");
-		bar.SetActive(true);
-	}
-
-	public static void NoErrors()
-	{
-		Assert.True(Errors.Count == 0, string.Join("\n", Errors));
-	}
-
-	/// <summary>The endless track as the level map holds it (its scores go to leaderboard1).</summary>
-	public static TFLevelDefinition Endless()
-	{
-		GameObject series = new GameObject("Series1");
-		series.AddComponent<TFLevelSeries>().seriesNum = 1;
-		GameObject a = new GameObject("endless");
-		a.transform.parent = series.transform;
-		a.AddComponent<TFLevelArea>().areaType = TFLevelManager.AreaType.endless;
-		GameObject l = new GameObject("Level1");
-		l.SetActive(false);
-		l.transform.parent = a.transform;
-		TFLevelDefinition level = l.AddComponent<TFLevelDefinition>();
-		level.LevelNumber = 1;
-		l.SetActive(true);
-		return level;
-	}
-
-	public static FEInfoBar Bar { get { return UtilsMonoSceneSingleton<FEInfoBar>.Instance; } }
 
 	/// <summary>Runs frames until the condition holds (answers from the server arrive on another
 	/// thread), at most a few seconds.</summary>
@@ -142,13 +42,6 @@ static class SocialRig
 			System.Threading.Thread.Sleep(5);
 		}
 		return done();
-	}
-
-	public static void Answer(int answer)
-	{
-		EngineLoop.Step(30);
-		UtilsMonoSceneSingleton<UIQuestion>.Instance.SendMessage("OnAnswer" + answer);
-		EngineLoop.Step(30);
 	}
 
 	/// <summary>The player taps the Facebook login button with this account on the device, and
@@ -191,9 +84,9 @@ public class SocialTests : IDisposable
 		Assert.True(SocialRig.Until(() => FEInfoBar.GetCoins() == coins + 300));
 		Assert.Contains("getRewards", Server.Received.First());
 		Assert.Equal(1500, TDPlayerPrefs.GetInt("SponsorshipCoins", 0));
-		SocialRig.Bar.SendMessage("OnApplicationPause", true);   // the player leaves: the other gifts are scheduled
+		Bar.SendMessage("OnApplicationPause", true);   // the player leaves: the other gifts are scheduled
 		Assert.Equal(4, UtilsLocalNotification.scheduled.Count);
-		SocialRig.NoErrors();
+		NoErrors();
 	}
 
 	[Fact]
@@ -214,14 +107,14 @@ public class SocialTests : IDisposable
 		Assert.Null(DFaceBook.mainUser);
 		Assert.Empty(FBUserBasic.allFBUsers);
 		Assert.Equal(0, TDPlayerPrefs.GetInt("SocialSM_FBLoggedIn", 1));
-		SocialRig.NoErrors();
+		NoErrors();
 	}
 
 	[Fact]
 	public void J24_ABeatenChallengePaysAndTheChallengerIsChallengedBack()
 	{
 		SocialRig.Fresh("soc", () => Server.AddChallengeForTest("FB200", "FB100", 400, "LBleaderboard1,7_FB100,400"));
-		TFLevelDefinition level = SocialRig.Endless();
+		TFLevelDefinition level = L(Area(1, TFLevelManager.AreaType.endless, 10000), 1); // its scores go to leaderboard1
 		SocialRig.LogIn("100", "Ann", new Dictionary<string, string> { { "200", "Bob" } });
 		DLeaderboard board = DLeaderboard.GetLeaderboard("leaderboard1");
 		Assert.True(SocialRig.Until(() => board.challenges.Count == 1));
@@ -242,7 +135,7 @@ public class SocialTests : IDisposable
 		EngineLoop.Step(30);
 		dialog.SendMessage("OnAnswer2");
 		Assert.True(SocialRig.Until(() => Server.Challenges.Any(c => c.ChallengerUserID == "FB100")));
-		SocialRig.Answer(1); // the "Bob challenged" message
+		Answer(1); // the "Bob challenged" message
 		Assert.True(SocialRig.Until(() => done));
 
 		ScoreServer.ScoreServerStandIn.Challenge back = Server.Challenges.Single(c => c.ChallengerUserID == "FB100");
@@ -250,7 +143,7 @@ public class SocialTests : IDisposable
 		Assert.Equal(coins + 100, FEInfoBar.GetCoins());
 		Assert.Equal(500, TDPlayerPrefs.GetInt("SCalLBleaderboard1,FB200", 0));
 		Assert.True(board.HaveWeChallenged(fromBob.GetChallenger(), 500));
-		SocialRig.NoErrors();
+		NoErrors();
 	}
 
 	[Fact]
@@ -268,13 +161,13 @@ public class SocialTests : IDisposable
 		{
 			boast.SendMessage("OnRelease", (UIUser)null);
 			Assert.True(SocialRig.Until(() => Prime31.Facebook.Posts.Count == i));
-			SocialRig.Answer(1); // the "posted" message
+			Answer(1); // the "posted" message
 		}
 		Assert.Equal("me/photos", Prime31.Facebook.Posts[0].Key);
 		Assert.IsType<byte[]>(Prime31.Facebook.Posts[0].Value["image"]);
 		Assert.Equal(coins + 250, FEInfoBar.GetCoins());
 		Assert.Equal(250, PlayerPrefs.GetInt("GivenBonusCoins", 0));
-		SocialRig.NoErrors();
+		NoErrors();
 	}
 
 	[Fact]
@@ -309,7 +202,7 @@ public class SocialTests : IDisposable
 		button.SendMessage("OnRelease", (UIUser)null);
 		Assert.True(SocialRig.Until(() => signedOut.activeSelf));
 		Assert.False(TFGooglePlayServices.IsSignedIn());
-		SocialRig.NoErrors();
+		NoErrors();
 	}
 
 	[Fact]
@@ -332,7 +225,7 @@ public class SocialTests : IDisposable
 		TFGameCircleManager.SubmitScore("leaderboard1", 900);
 		EngineLoop.Step(3);
 		Assert.NotEmpty(AGSLeaderboardsClient.SubmittedScores);
-		SocialRig.NoErrors();
+		NoErrors();
 	}
 
 	[Fact]
@@ -391,7 +284,7 @@ public class SocialTests : IDisposable
 	public void AChallengeIsAnsweredOnlyByAHigherScoreOfTheChallengedPlayer()
 	{
 		SocialRig.Fresh("soc", () => Server.AddChallengeForTest("FB200", "FB100", 400, "LBleaderboard1,7_FB100,400"));
-		SocialRig.Endless();
+		Area(1, TFLevelManager.AreaType.endless, 10000);
 		SocialRig.LogIn("100", "Ann", new Dictionary<string, string> { { "200", "Bob" } });
 		Assert.True(SocialRig.Until(() => DChallengeFB.GetAllChallengeData().Count == 1));
 		DChallengeFB challenge = DChallengeFB.GetAllChallengeData()[0];

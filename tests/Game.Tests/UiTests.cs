@@ -1,22 +1,16 @@
 using System;
 using System.Collections.Generic;
-using System.IO;
 using UnityEngine;
+using static TestScene;
 
 // The UI layer: the input user and buttons (J43), options toggles (J35), text binding (J42),
 // scenery animation (J44), and the rules they rest on (bitmap geometry, paged lists, masks).
 [Collection("Engine")]
 public class UiTests
 {
-	readonly List<string> errors = new List<string>();
-
 	public UiTests()
 	{
-		EngineLoop.Reset();
-		Environment.SetEnvironmentVariable("GAME_DATA_PATH", Path.Combine(Path.GetTempPath(), "ui-" + Guid.NewGuid().ToString("N")));
-		TDPlayerPrefs.filename = Path.Combine(Application.persistentDataPath, "TDPlayerPrefs.dat");
-		TDPlayerPrefs.DeleteAll();
-		Application.RegisterLogCallback((c, s, t) => { if (t == LogType.Error || t == LogType.Exception) errors.Add(c); });
+		Fresh("ui", keepErrors: true);
 	}
 
 	/// <summary>Records the messages a scene object gets.</summary>
@@ -27,22 +21,6 @@ public class UiTests
 		void OnSetUpPage(TFPages.SetupPage setup) { got.Add("page " + setup.page); }
 	}
 
-	// The GUI camera (one world unit a pixel, centred) and the UI input prefab, as the scenes hold them.
-	static UIUser InputRig()
-	{
-		GameObject cam = new GameObject("GUI_Camera");
-		Camera c = cam.AddComponent<Camera>();
-		c.orthographic = true;
-		c.orthographicSize = Screen.height / 2f;
-		cam.transform.position = new Vector3(0, 0, -10);
-		cam.AddComponent<UICamera>();
-		GameObject ui = new GameObject("UIUser");
-		UIUser user = ui.AddComponent<UIUser>();
-		ui.AddComponent<UIMouseOrTouch>();
-		ui.AddComponent<UIUpdate>();
-		return user;
-	}
-
 	static GameObject Button(string name, float size)
 	{
 		GameObject b = new GameObject(name);
@@ -50,23 +28,10 @@ public class UiTests
 		return b;
 	}
 
-	// Screen (640, 360) is the world origin.
-	static void Touch(float x, float y)
-	{
-		Input.touches = new[] { new Touch { fingerId = 0, position = new Vector2(640 + x, 360 + y), phase = TouchPhase.Moved } };
-		EngineLoop.Step(1);
-	}
-
-	static void Lift()
-	{
-		Input.touches = new Touch[0];
-		EngineLoop.Step(1);
-	}
-
 	[Fact]
 	public void J43_TouchPressAndReleaseOverAButtonReachesItsHandler()
 	{
-		UIUser user = InputRig();
+		UIUser user = TouchInput();
 		GameObject b = Button("Check", 100);
 		UIButton button = b.AddComponent<UIButton>();
 		UIButtonCheck check = b.AddComponent<UIButtonCheck>();
@@ -78,13 +43,13 @@ public class UiTests
 		Lift();
 		Assert.True(check.IsChecked);
 		Assert.Equal(UIButton.UIButtonState.Normal, button.State);
-		Assert.Empty(errors);
+		NoErrors();
 	}
 
 	[Fact]
 	public void PressReleasedOffTheButtonCancelsIt()
 	{
-		InputRig();
+		TouchInput();
 		GameObject b = Button("Check", 100);
 		UIButton button = b.AddComponent<UIButton>();
 		UIButtonCheck check = b.AddComponent<UIButtonCheck>();
@@ -100,7 +65,7 @@ public class UiTests
 	[Fact]
 	public void LayersOutsideTheUserMaskTakeNoInput()
 	{
-		UIUser user = InputRig();
+		UIUser user = TouchInput();
 		GameObject b = Button("Check", 100);
 		b.layer = 8;
 		UIButtonCheck check = b.AddComponent<UIButtonCheck>();
@@ -116,7 +81,7 @@ public class UiTests
 	[Fact]
 	public void J35_OptionToggleStoresTheOptionAndSendsItsChangedMessage()
 	{
-		InputRig();
+		TouchInput();
 		GameObject b = Button("HidePopUps", 100);
 		FEToggleOption toggle = b.AddComponent<FEToggleOption>();
 		toggle.yes = new GameObject("Yes");
@@ -167,7 +132,7 @@ public class UiTests
 	[Fact]
 	public void EditedBoundTextWritesTheTypedValueBack()
 	{
-		InputRig();
+		TouchInput();
 		FEInfoBarComponent bar = new GameObject("Bar").AddComponent<FEInfoBarComponent>();
 		BindTextMesh bind = BoundText(bar);
 		bind.allowEdit = true;
@@ -186,7 +151,7 @@ public class UiTests
 	[Fact]
 	public void DraggingAPagedListFollowsThePointerAndSettlesOnAPage()
 	{
-		InputRig();
+		TouchInput();
 		GameObject list = Button("List", 400);
 		TFPages pages = list.AddComponent<TFPages>();
 		Probe[] entries = new Probe[3];
@@ -250,7 +215,7 @@ public class UiTests
 		sky.AddComponent<TFSkyScale>().camera = cam.GetComponent<Camera>();
 		EngineLoop.Step(10);
 
-		Assert.Empty(errors);
+		NoErrors();
 		Assert.NotEqual(Vector3.zero, bob.transform.localPosition);
 		Assert.NotEqual(Vector2.zero, sea.GetComponent<MeshRenderer>().materials[0].GetTextureOffset("_MainTex"));
 		Assert.NotEqual(0f, star.transform.eulerAngles.z);
