@@ -146,16 +146,7 @@ public class RideGameTests
 	public void Throttle_FollowsTheFingerDraggedUp_UntilLifted()
 	{
 		// The rev counter's throttle under the GUI camera (one world unit a pixel, centred).
-		GameObject cam = new GameObject("GUI_Camera");
-		Camera c = cam.AddComponent<Camera>();
-		c.orthographic = true;
-		c.orthographicSize = Screen.height / 2f;
-		cam.transform.position = new Vector3(0, 0, -10);
-		cam.AddComponent<UICamera>();
-		GameObject ui = new GameObject("UIUser");
-		ui.AddComponent<UIUser>();
-		ui.AddComponent<UIMouseOrTouch>();
-		ui.AddComponent<UIUpdate>();
+		TestScene.TouchInput();
 		GameObject pedal = new GameObject("Throttle");
 		pedal.AddComponent<BoxCollider>().size = new Vector3(100, 100, 1);
 		TFThrottle throttle = pedal.AddComponent<TFThrottle>();
