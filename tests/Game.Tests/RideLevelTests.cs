@@ -148,18 +148,7 @@ public class RideLevelTests
 		bar.SetActive(true);
 
 		// The results screen the score goes to
-		GameObject results = new GameObject("ScoreHUD2");
-		results.AddComponent<FEScreenTransition>();
-		FEResultsScreen r = results.AddComponent<FEResultsScreen>();
-		r.screenFSM = results.AddComponent<PlayMakerFSM>();
-		foreach (string f in new[] { "scoreLandingTar", "scoreCurrentTar", "scoreTarget", "scoreCoinsTar", "bonusCoinsTar" })
-			r.screenFSM.FsmVariables.Add(new FsmFloat(f));
-		foreach (string f in new[] { "newPersonalBest", "showStars", "showMultiplier", "scoreValid" })
-			r.screenFSM.FsmVariables.Add(new FsmBool(f));
-		r.starsFsm = new GameObject("Stars").AddComponent<PlayMakerFSM>();
-		foreach (string f in new[] { "score1Star", "score2Star", "score3Star" })
-			r.starsFsm.FsmVariables.Add(new FsmFloat(f));
-		r.challengeButton = new GameObject("Challenge");
+		TestScene.ResultsScreen();
 
 		// HUD
 		C<TFGameHUD>(null, "GameHUD").gameObject.AddComponent<UtilsShowHide>();
