@@ -351,6 +351,29 @@ public class RideLevelTests
 	}
 
 	[Fact]
+	public void ReplayVideo_TagsTheRunsRecordingAndPlaysIt()
+	{
+		// J39: the run is recorded from the release; on the results after the crash, the replay
+		// button stops the recording, tags it with the level, score and attempts, and plays it.
+		Scene s = Released();
+		FEHUDBuyBackInCancel cancel = C<FEHUDBuyBackInCancel>(null, "BuyBackInCancel");
+		cancel.pauseHUD = FEPauseHUD.Instance;
+		Assert.True(Everyplay.SharedInstance.IsRecording);
+		CrashAndSettle(s);
+		EngineLoop.Step(70);
+		cancel.SendMessage("OnRelease", (object)null);
+		EngineLoop.Step(30);
+		int plays = Everyplay.SharedInstance.PlaybackRequests;
+
+		FEResultsScreen.Instance.SendMessage("OnReplayVideo", (UIUser)null);
+		Assert.False(Everyplay.SharedInstance.IsRecording);
+		Assert.Equal(TFLevelManager.GetLevelName(s.level), Everyplay.SharedInstance.Metadata["level_name"]);
+		Assert.Equal(s.level.GetScore(), Convert.ToInt32(Everyplay.SharedInstance.Metadata["score"]));
+		Assert.Equal(s.level.GetNumAttempts(), Everyplay.SharedInstance.Metadata["attempts"]);
+		Assert.Equal(plays + 1, Everyplay.SharedInstance.PlaybackRequests);
+	}
+
+	[Fact]
 	public void Crash_BuyBackIn_CostsMoreEachTime_AtMostThreeARun_AndTheRunGoesOn()
 	{
 		// J16: an endless level; accepting the offer pays, respawns the bike on the terrain and
@@ -398,10 +421,16 @@ public class RideLevelTests
 		Assert.NotNull(slowMo);
 		Assert.True(slowMo.IsActivated());
 
-		slowMo.PowerUpBtnPressed();
+		// In the air its HUD button comes on; held, time slows and one is spent; let go, time is back.
+		RideTests.Ground(s.bike, null);
+		s.bike.rigidbody.velocity = new Vector3(30, 5, 0);
+		s.bike.transform.position = new Vector3(120, 20, 0);
+		EngineLoop.Step(3);
+		GameObject button = GameObject.Find("PowerUp1");
+		button.SendMessage("OnPress", (UIUser)null);
 		Assert.True(Time.timeScale < 1f);
 		Assert.Equal(1, TFPowerUpManager.Instance.GetNumPowerUpsOwned(TFPowerUpBase.powerUpType.slowmo));
-		slowMo.PowerUpBtnReleased();
+		button.SendMessage("OnRelease", (UIUser)null);
 		Assert.Equal(1f, Time.timeScale);
 	}
 
@@ -676,6 +705,65 @@ public class RideLevelTests
 		Assert.Equal(1, TFPickupMgr.Instance.PickupsCollected());
 		Assert.Equal(score + 500, TFJumpStats.Instance.GetCurrentScore());
 		Assert.Contains("BalloonPop", AudioController.Instance.PlayedAudioIDs);
+	}
+
+	[Fact]
+	public void NearMiss_Scores_ThenAKillTriggerThrowsTheRiderIntoTheRagdoll()
+	{
+		// J11: a shark's near-miss trigger, entered by a trigger on one of the rider's bones; the
+		// bike lives on past it, so a near miss is scored.
+		Scene s = Released();
+		SphereCollider bone = C<SphereCollider>(s.rider.gameObject, "Spine");
+		bone.isTrigger = true;
+		bone.gameObject.AddComponent<TFTrigger>();
+		GameObject shark = new GameObject("Shark");
+		shark.AddComponent<BoxCollider>().isTrigger = true;
+		shark.AddComponent<TFNearMissTrigger>().type = TFObstacleTriggerBase.ObstacleType.shark;
+		EngineLoop.Step(1);
+		int score = TFJumpStats.Instance.GetCurrentScore();
+		shark.SendMessage("OnTriggerEnter", (Collider)bone);
+		EngineLoop.Step(10);
+		Assert.True(TFJumpStats.Instance.GetCurrentScore() > score);
+		Assert.Equal(1f, TFPlayerStats.GetStat(TFPlayerStats.StatType.nearMisses, (int)TFObstacleTriggerBase.ObstacleType.shark));
+
+		// A kill trigger the bike runs into: the rider crashes and falls as a ragdoll.
+		GameObject wall = new GameObject("Wall");
+		wall.AddComponent<BoxCollider>().isTrigger = true;
+		wall.AddComponent<SteveKillTrigger>().onTrigger = true;
+		EngineLoop.Step(1);
+		wall.SendMessage("OnTriggerEnter", s.bike.collider);
+		EngineLoop.Step(3);
+		Assert.True(s.rider.HasRiderCrashed());
+		Assert.Equal(TFGameMgr.GameState.falling, s.mgr.GetState());
+		Assert.True(s.head.gameObject.activeInHierarchy);
+	}
+
+	[Fact]
+	public void Sound_RideMusicAndEffectsVolume_AndTheRidesSoundsPauseWithTheGame()
+	{
+		// J36: the scene's audio as the toolkit's categories hold it; the released ride plays its music.
+		AudioController.AddAudioItem("Music", "StartRide");
+		AudioController.AddAudioItem("SoundEffects", "Crash_Standard");
+		Scene s = Released();
+		Assert.True(AudioController.IsPlaying("StartRide"));
+
+		// The effects volume option (0..100) plays at three quarters, the announcer at full.
+		TFSoundMgr.Instance.SetVolume("SoundEffects", 40);
+		Assert.Equal(40, TDPlayerPrefs.GetInt("Option_SoundEffects"));
+		Assert.Equal(0.3f, AudioController.GetCategoryVolume("SoundEffects"), 3);
+		Assert.Equal(0.4f, AudioController.GetCategoryVolume("Announcer"), 3);
+
+		// The pause screen pauses the ride's sounds but not the music; resumed, they play on.
+		AudioObject crash = TFSoundMgr.Instance.PlaySound("Crash_Standard", s.bike.transform);
+		FEPauseHUD.Instance.Toggle();
+		EngineLoop.Step(2);
+		Assert.True(FEPauseHUD.Instance.IsPaused());
+		Assert.True(crash.IsPaused());
+		Assert.True(AudioController.IsPlaying("StartRide"));
+		FEPauseHUD.Instance.Toggle();
+		EngineLoop.Step(30);
+		Assert.False(FEPauseHUD.Instance.IsPaused());
+		Assert.True(crash.IsPlaying());
 	}
 
 	[Fact]

@@ -10,6 +10,14 @@ static class TestScene
 {
 	public static readonly List<string> Errors = new List<string>();
 
+	// The game's server host goes to a closed loopback port until a test serves it (SocialRig),
+	// so no request or name lookup leaves the machine.
+	[System.Runtime.CompilerServices.ModuleInitializer]
+	internal static void LoopbackServerHost()
+	{
+		Environment.SetEnvironmentVariable("GAME_HOSTS", "scores.example=127.0.0.1:9");
+	}
+
 	// A fresh engine with its own data folder and an empty save file in it; the exceptions (and
 	// with keepErrors the errors) logged from here on are kept in Errors.
 	public static void Fresh(string tag, bool keepErrors = false)
