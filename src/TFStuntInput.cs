@@ -164,7 +164,6 @@ public class TFStuntInput : MonoBehaviour {
 	
 	public void OnEnable()
 	{
-		this.enabled = false;
 	}
 
 	void	Start()

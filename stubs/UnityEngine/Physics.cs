@@ -232,7 +232,8 @@ namespace UnityEngine
 			List<RaycastHit> hits = new List<RaycastHit>();
 			foreach (Collider c in EngineLoop.FindObjects(typeof(Collider), false).Cast<Collider>())
 			{
-				if (!c.enabled || (layerMask & (1 << c.gameObject.layer)) == 0) continue;
+				// as in Unity, a ray does not detect a collider it starts inside
+				if (!c.enabled || (layerMask & (1 << c.gameObject.layer)) == 0 || c.bounds.Contains(ray.origin)) continue;
 				float d;
 				if (c.bounds.IntersectRay(ray, out d) && d <= distance) hits.Add(MakeHit(c, ray, d));
 			}

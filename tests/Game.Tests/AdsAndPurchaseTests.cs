@@ -6,13 +6,16 @@ using UnityEngine;
 using static TestScene;
 
 // J30 interstitials, J31 earning coins and fuel, J32 in-app purchase and restore, through the
-// game's own classes with no ad ever ready and billing answering unpaid.
+// game's own classes with no outside ad ever ready (only the game's own special offer) and billing
+// answering unpaid.
 [Collection("Engine")]
 public class AdsAndPurchaseTests : IDisposable
 {
 	const string CoinsId = "SDC01A100007F7F64000003E8";   // 1000 coins
 	const string NoAdsId = "SDC0EA100007F7F6400000001";   // no adverts
 	const string Store = "com.example.";
+	const string OfferId = "SDC01A120007F7F6430001194CO7F00";   // the special offer's first pack
+	const string PayerOfferId = "SDC01A120007F7F6430002710CO7F00";   // its pack for players who paid
 
 	public void Dispose()
 	{
@@ -35,10 +38,46 @@ public class AdsAndPurchaseTests : IDisposable
 		EngineLoop.Step(3);
 	}
 
-	[Fact]
-	public void J30_NoInterstitialWhileNoneIsReadyAndNoneAfterNoAds()
+	// The special offer pop-up as the front end holds it, and the loading screen (loaded by the
+	// front end) with its in-house adverts.
+	static FESpecialOffer SpecialOffer()
 	{
-		Start();
+		new GameObject("MainMenu").AddComponent<UtilsLoadScene>().scenes = new[] { "Loading" };
+		EngineLoop.Step(3);
+		GameObject ls = new GameObject("Loading");
+		ls.SetActive(false);
+		FELoadingScreen loading = ls.AddComponent<FELoadingScreen>();
+		loading.adverts = Child<FELoadingAdverts>(ls, "Adverts");
+		loading.adverts.adverts = new FELoadingAdvert[0];
+		ls.SetActive(true);
+		GameObject go = new GameObject("SpecialOffer");
+		go.SetActive(false);
+		FESpecialOffer offer = go.AddComponent<FESpecialOffer>();
+		Fill(offer, "title", "message", "offer", "overlayText", "note", "visibility", "coinsVisibility", "coins2Visibility", "conditions");
+		go.SetActive(true);
+		return UtilsMonoSceneSingleton<FESpecialOffer>.Instance;
+	}
+
+	static void Jumps(int n)
+	{
+		for (int i = 0; i < n; i++)
+		{
+			TFPlayerStats.IncreaseStat(TFPlayerStats.StatType.numJumps, 1f);
+			FESpecialOffer.JumpMade();
+		}
+	}
+
+	[Fact]
+	public void J30_OnlyTheLocalOfferShowsOnALoadAndNoInterstitialAfterNoAds()
+	{
+		Start(() =>
+		{
+			Unibiller.AddProductForTest(Store + OfferId, "4500 Coins (Game)", "", "$1.99", consumable: true);
+			Unibiller.AddProductForTest(Store + PayerOfferId, "10000 Coins (Game)", "", "$3.99", consumable: true);
+			FuseAPI.ConnectForTest(new Dictionary<string, string>());
+			TDPlayerPrefs.SetInt("FBLoginAsked", 1);   // answered on the first run
+		});
+		FESpecialOffer offer = SpecialOffer();
 		for (int i = 0; i < 4; i++)
 			FEInfoBar.ConsiderFailJumpAdvert();
 		Assert.Equal(4, TDPlayerPrefs.GetInt("FailedScreensInARow", 0));
@@ -48,13 +87,53 @@ public class AdsAndPurchaseTests : IDisposable
 		Assert.Equal(Advertising.States.None, Advertising.Instance.IsShowing());
 		Assert.Equal(0, TDPlayerPrefs.GetInt("NumBootAdvertsShown", 0));
 
-		FEInfoBar.DisableAdverts();           // what any store purchase does (J32)
+		// The boot scene closes the splash once the front end asks (it takes the log for itself).
+		new GameObject("FirstScene").AddComponent<FirstScene>();
+		Application.RegisterLogCallback((c, s, t) => { if (t == LogType.Exception) Errors.Add(c + "\n" + s); });
+		FirstScene.CloseSplashScreen();
+		GameObject shop = new GameObject("IAPItems");
+		shop.AddComponent<IAPItems>().defaultItems = new List<IAPItem> { new IAPItem(OfferId, ""), new IAPItem(PayerOfferId, "") };
+		Assert.True(SocialRig.Until(() => IAPItems.Instance.validated.Count(i => !i.local) == 2));
+		Bar.SpendCoins(100);                  // under the 1000 coins of the first offer section
+		Jumps(6);                             // past its 5 jumps
+		Bar.Visible = true;                   // as the map screen left it
+		for (int load = 0; load < 3; load++)  // the third load asks for the loading-screen advert
+			Bar.ConsiderLoadingAdvert(false);
+		EngineLoop.Step(15);
+		Assert.Equal(Advertising.States.Showing, Advertising.Instance.IsShowing());
+		LocalProvider local = Assert.IsType<LocalProvider>(Advertising.Instance.showingProvider);
+		Assert.True(Advertising.Instance.PauseTransition);   // the load waits for the offer
+		Assert.True(offer.visibility.activeSelf);
+		Assert.True(Bar.Visible);             // over the pop-up, showing the coins
+		Assert.Equal(0, TDPlayerPrefs.GetInt("SpecialOfferNumJumps", -1));
+		Assert.Equal(15, TDPlayerPrefs.GetInt("SpecialOffer0EveryN", 0));   // the next offer needs more jumps
+
+		Unibiller.MarkBoughtForTest(Store + OfferId);   // the player buys the offered pack
+		offer.SendMessage("OnBuy");
+		EngineLoop.Step(90);
+		Assert.Equal(900 + 4500, FEInfoBar.GetCoins());
+		Assert.True(FEInfoBar.AdvertsDisabled());
+		Assert.False(offer.visibility.activeSelf);
+		Assert.Equal(Advertising.States.None, Advertising.Instance.IsShowing());
+		Assert.False(Advertising.Instance.PauseTransition);
+		Assert.False(Bar.Visible);            // hidden by the local advert for the rest of the load
+		local.OnExit();
+		Assert.True(Bar.Visible);
+
+		// Spent again and past the next section's jumps: only the bought NoAds keeps the offer away.
+		Bar.SpendCoins(5000);
+		Jumps(16);
+		for (int load = 0; load < 2; load++)  // not even counted towards the next advert
+			Bar.ConsiderLoadingAdvert(false);
+		Assert.Equal(0, TDPlayerPrefs.GetInt("AdvertJumpTally", -1));
+		Assert.False(Advertising.Instance.IsAvailiable(Advertising.AdvertTypes.FullScreen, "LoadingFE"));
 		for (int i = 0; i < 5; i++)
 			FEInfoBar.ConsiderFailJumpAdvert();
 		Advertising.Instance.ShowBootAdd();
 		EngineLoop.Step(3);
 		Assert.Equal(0, TDPlayerPrefs.GetInt("FailedScreensInARow", -1));
 		Assert.False(Advertising.Instance.ShowBootOnceCached());
+		Assert.Equal(Advertising.States.None, Advertising.Instance.IsShowing());
 		NoErrors();
 	}
 

@@ -136,6 +136,7 @@ public class RideLevelTests
 		background.SetActive(true);
 		GameObject cam = new GameObject("GUI_Camera");
 		cam.AddComponent<Camera>().orthographic = true;
+		cam.AddComponent<UtilsCamera>();
 		cam.AddComponent<UtilsPrefabSingleton>();
 		GameObject bar = new GameObject("InfoBar");
 		bar.SetActive(false);
@@ -177,7 +178,6 @@ public class RideLevelTests
 		bars.crowdOverlayFull = bars.crowdOverlayFull2 = bars.crowdOverlayDanger = bars.boostEmitter1 = bars.boostEmitter2 = C<ParticleSystem>(null, "CrowdOverlay");
 		C<TFRevCounter>(null, "RevCounter");
 		C<TFThrottle>(null, "Throttle");
-		C<TFStuntInput>(null, "StuntInput");
 		C<TFStuntTutorial>(null, "StuntTutorial");
 		C<TFStartingBlock>(null, "StartingBlock").gameObject.AddComponent<BoxCollider>();
 
@@ -222,6 +222,7 @@ public class RideLevelTests
 		steve.AddComponent<TFRiderAnims>();
 		steve.AddComponent<TFRiderFace>();
 		TFStunts stunts = steve.AddComponent<TFStunts>();
+		steve.AddComponent<TFStuntInput>();
 		GameObject message = new GameObject("ScoreMessage");
 		MessageObject mo = message.AddComponent<MessageObject>();
 		mo.textMesh = mo.multiplierText = message.AddComponent<CCText>();
@@ -502,8 +503,19 @@ public class RideLevelTests
 	[Fact]
 	public void StuntInTheAir_ChangesTheBikesAirDrag_AndScores()
 	{
-		// J9: in the air the rider does a superman; its pose changes the bike's air drag.
-		Scene s = Released();
+		// J9: the swipe input sits on the rider in the bike's scene (woken with the other scenes; the
+		// rider's body bone is the camera's target); the HUD pop-up turns it on. Superman is bought.
+		TFStunts.UnlockStunt(TFStunts.Stunts.superman, 1);
+		Scene s = Released(x => {
+			TestScene.TouchInput();
+			x.bike.gameObject.AddComponent<UtilsScene>();
+			C<Transform>(C<Transform>(C<Transform>(x.rider.gameObject, "Root").gameObject, "Bike").gameObject, "Body");
+		});
+		GameObject popUps = new GameObject("HUDPopUps");
+		popUps.SetActive(false);
+		TestScene.Fill(popUps.AddComponent<FEHUDPopUps>(), "challenge", "coach");
+		popUps.SetActive(true);
+		popUps.SendMessage("OnEnableStuntInput", (UIUser)null);
 		s.bike.airDrag = 0.2f;
 		s.bike.ResetAirDrag();
 		RideTests.Ground(s.bike, null);
@@ -512,17 +524,36 @@ public class RideLevelTests
 		EngineLoop.Step(2);
 		Assert.Equal(0.2f, s.bike.rigidbody.drag);
 
-		s.stunts.EnterStunt(TFStunts.Stunts.superman);
+		// In the air, a finger swipes right across the middle row: a superman.
+		foreach (float x in new[] { -300f, -200f, -100f, 0f })
+			TestScene.Touch(x, 0);
+		TestScene.Lift();
 		EngineLoop.Step(10);
 		Assert.True(s.stunts.IsInStunt());
 		Assert.NotEqual(0.2f, s.bike.rigidbody.drag);
 		Assert.True(s.bike.rigidbody.drag > 0f);
 
-		// Out of the stunt the default drag is back and the stunt's points are scored.
-		s.stunts.ExitStunt();
+		// A tap ends the stunt: the default drag is back and the stunt's points are scored.
+		TestScene.Touch(0, 0);
+		TestScene.Lift();
 		EngineLoop.Step(2);
+		Assert.False(s.stunts.IsInStunt());
 		Assert.Equal(0.2f, s.bike.rigidbody.drag);
 		Assert.True(TFJumpStats.Instance.GetCurrentScore() > 0);
+
+		// A finger held on the HUD's forward rotation button (shown in the air) pushes the bike to
+		// rotate forward.
+		FERotationBtn fwd = GameObject.Find("HUDButtons").GetComponent<FEHUDButtons>().rotationButtons.fwdRotation;
+		fwd.gameObject.AddComponent<BoxCollider>().size = new Vector3(100, 100, 1);
+		Camera gui = ((Component)UtilsPrefabSingleton.instances["GUI_Camera"]).camera;
+		fwd.transform.position = gui.ScreenToWorldPoint(new Vector3(640 + 450, 360 - 250, 10));
+		TFBikeRotation rotation = s.bike.GetComponent<TFBikeRotation>();
+		for (int i = 0; i < 10; i++)
+			TestScene.Touch(450, -250);
+		Assert.True(fwd.IsPressed());
+		Assert.True(rotation.GetForwardRotationSwipes() > 0);
+		Assert.Equal(0, rotation.GetBackwardRotationSwipes());
+		Assert.False(s.stunts.IsInStunt());
 	}
 
 	[Fact]

@@ -186,23 +186,91 @@ public class ShopTests
 		Assert.Equal(map.zoomedOutSize, map.GetComponent<Camera>().orthographicSize);
 	}
 
+	// The stadium overlay as its scene holds it: the custom-jump screen with its texts, the three
+	// obstacle params (busses, fire rings, panes of glass) with their +/- buttons, and the stadium
+	// leaderboard with its reward, medals and avatars.
+	static FELevelStadium Stadium()
+	{
+		GameObject overlay = new GameObject("LevelMapStadiumOverlay");
+		overlay.SetActive(false);
+		FELevelStadium stadium = overlay.AddComponent<FELevelStadium>();
+		Fill(stadium, "challengesBadge", "description", "title", "leaderboard");
+		FESeriesLeaderboard board = stadium.leaderboard;
+		Fill(board, "avatarPrefab", "us", "reward", "currentScoreTrophyTransform", "leaderboardTrack");
+		board.leaderboardTrack.gameObject.AddComponent<RageSpline>();
+		Child(board.reward, "From");
+		Child<CCText>(board.reward, "Amount");
+		board.defaultMedalPositions = new GameObject[3];
+		for (int i = 0; i < 3; i++)
+		{
+			board.defaultMedalPositions[i] = Child(board.gameObject, "Medal" + i);
+			Child(board.defaultMedalPositions[i], "Graphic");
+			FEStadiumParam param = stadium.stadiumObjects[i] = Child<FEStadiumParam>(overlay, ((FEStadiumParam.Stats)i).ToString());
+			param.stat = (FEStadiumParam.Stats)i;
+			param.levelStadium = stadium;
+			param.busParam = stadium.stadiumObjects[0];
+			Fill(param, "text", "decButton", "incButton");
+		}
+		overlay.SetActive(true);
+		return stadium;
+	}
+
 	// J22: the stadium group on the map starts the arena level, whose custom jump is set up on the
-	// stadium overlay.
+	// stadium overlay: two more busses and a pane of glass (one only: seven busses a pane), then
+	// play builds the jump.
 	[Fact]
 	public void J22_StadiumOnTheMap_OpensTheCustomJumpScreen()
 	{
 		TFLevelArea arena = Area(5, TFLevelManager.AreaType.arena, 50);
+		arena.seriesTargets = new[] { 1000, 2000, 3000 };
+		arena.seriesRewards = new[] { 100, 200, 300 };
 		L(arena, 1).SetUnlocked(true);
 		L(arena, 1).gameObject.AddComponent<TFLevelConfigurable>();
+		TFFillGapWithObjects fill = L(arena, 1).gameObject.AddComponent<TFFillGapWithObjects>();
+		fill.objectPrefab = new System.Collections.Generic.List<GameObject> { new GameObject("Bus") };
+		fill.overrideObstacleWidths = new[] { 12f };
+		TFPlaceObjectInLevel glass = L(arena, 1).gameObject.AddComponent<TFPlaceObjectInLevel>();
+		glass.objectPrefab = new GameObject("Glass");
+		glass.position = new Vector3(0, 5, 0);
 		Ride(Bike(0, 1, true));
 		Map(5, TFLevelManager.AreaType.arena).GetComponentInChildren<FEMapGroup>().singleLevel = true;
-		GameObject overlay = new GameObject("LevelMapStadiumOverlay");
+		Shop();
+		UtilsMonoSceneSingleton<TFSoundMgr>.Instance.audioListener = Child<AudioListener>(null, "AudioListener");
+		FELevelStadium stadium = Stadium();
+		GameObject overlay = stadium.gameObject;
+		GameObject powerUps = new GameObject("PowerUpSelect");
 
 		FELevelSelectMapScreen.GoToStadium();
 		EngineLoop.Step(30);
 		Assert.Same(L(arena, 1), Levels.CurrentLevel);
 		Assert.Same(overlay, UtilsMonoSingleton<UtilsHistory>.Instance.CurrentHistory());
 		Assert.Equal(FEArenaParam.Area.Arena_0, Levels.CurrentArea);
+
+		// Entered, the screen offers a custom jump of the fewest busses.
+		FEStadiumParam[] param = stadium.stadiumObjects;
+		Assert.Equal("EncoreTitle", stadium.title.Text);
+		Assert.Equal(8, param[0].NumItems);
+		Assert.False(param[0].decButton.ButtonEnabled);
+		param[0].SendMessage("OnInc", user);
+		param[0].SendMessage("OnInc", user);
+		param[2].SendMessage("OnInc", user);
+		param[2].SendMessage("OnInc", user);
+		Assert.Equal("X10", param[0].text.Text);
+		Assert.Equal(1, param[2].NumItems);
+		Assert.False(param[2].incButton.ButtonEnabled);
+
+		// Play builds the level with them and moves on to power-up select.
+		overlay.SendMessage("OnPlay", user);
+		EngineLoop.Step(30);
+		TFStadiumLevelDefinition jump = L(arena, 1).GetComponent<TFStadiumLevelDefinition>();
+		Assert.Equal(10, jump.GetNumObjects(FEStadiumParam.Stats.Busses));
+		Assert.Equal(1, jump.GetNumObjects(FEStadiumParam.Stats.PanesOfGlass));
+		float[] gaps;
+		Assert.Equal(fill.SizeNeededForNumObjects(10, out gaps), L(arena, 1).jumpDistance);
+		Assert.Single(L(arena, 1).GetComponents<TFPlaceObjectInLevel>(), p => p.enabled);
+		Assert.Equal((ulong)(10 | 1 << 9), FELevelStadium.PackedSettings);
+		Assert.Same(powerUps, UtilsMonoSingleton<UtilsHistory>.Instance.CurrentHistory());
+		NoErrors();
 	}
 
 	// J33: a level that needs a better bike upsells one; taking the offer opens the shop on it, and
