@@ -2,7 +2,8 @@ using UnityEngine;
 
 /// <summary>
 /// A singleton that lives in a scene: Instance finds the component in the loaded scenes (or creates it
-/// on a new GameObject) and runs Init once; it goes with the scene when a level is loaded.
+/// on a new GameObject); Init runs once, when its object wakes or on the first read of Instance,
+/// whichever comes first; it goes with the scene when a level is loaded.
 /// </summary>
 public class UtilsMonoSceneSingleton<T> : MonoBehaviour where T : UtilsMonoSceneSingleton<T>
 {
@@ -32,6 +33,20 @@ public class UtilsMonoSceneSingleton<T> : MonoBehaviour where T : UtilsMonoScene
 				instance.Init();
 			}
 			return instance;
+		}
+	}
+
+	void Awake()
+	{
+		if (instance == null)
+		{
+			instance = (T)this;
+			initialised = false;
+		}
+		if (instance == this && !initialised)
+		{
+			initialised = true;
+			Init();
 		}
 	}
 

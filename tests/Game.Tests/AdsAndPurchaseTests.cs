@@ -92,7 +92,9 @@ public class AdsAndPurchaseTests : IDisposable
 		Application.RegisterLogCallback((c, s, t) => { if (t == LogType.Exception) Errors.Add(c + "\n" + s); });
 		FirstScene.CloseSplashScreen();
 		GameObject shop = new GameObject("IAPItems");
+		shop.SetActive(false);
 		shop.AddComponent<IAPItems>().defaultItems = new List<IAPItem> { new IAPItem(OfferId, ""), new IAPItem(PayerOfferId, "") };
+		shop.SetActive(true);
 		Assert.True(SocialRig.Until(() => IAPItems.Instance.validated.Count(i => !i.local) == 2));
 		Bar.SpendCoins(100);                  // under the 1000 coins of the first offer section
 		Jumps(6);                             // past its 5 jumps
@@ -181,7 +183,9 @@ public class AdsAndPurchaseTests : IDisposable
 			FuseAPI.ConnectForTest(new Dictionary<string, string>());
 		});
 		GameObject go = new GameObject("IAPItems");
+		go.SetActive(false);
 		go.AddComponent<IAPItems>().defaultItems = new List<IAPItem> { new IAPItem(CoinsId, ""), new IAPItem(NoAdsId, "") };
+		go.SetActive(true);
 		IAPItems shop = IAPItems.Instance;
 		Assert.True(SocialRig.Until(() => shop.validated.Count(i => !i.local) == 2));
 		IAPItem coinsItem = shop.FindItem(CoinsId, false);

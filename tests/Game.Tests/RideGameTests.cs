@@ -19,11 +19,14 @@ public class RideGameTests
 	// The level scene's power-up manager with the four power-ups.
 	internal static TFPowerUpManager PowerUps()
 	{
-		TFPowerUpManager mgr = new GameObject("PowerUps").AddComponent<TFPowerUpManager>();
+		GameObject go = new GameObject("PowerUps");
+		go.SetActive(false);
+		TFPowerUpManager mgr = go.AddComponent<TFPowerUpManager>();
 		for (int i = 0; i < mgr.powerUps.Length; i++)
 		{
 			mgr.powerUps[i] = new TFPowerUpManager.PowerUpDefinition { type = (TFPowerUpBase.powerUpType)i, cost = 100 };
 		}
+		go.SetActive(true);
 		return TFPowerUpManager.Instance;
 	}
 

@@ -124,7 +124,10 @@ public class ShopTests
 		L(area, 1).ClearNewlyUnlocked();
 		Ride(Bike(0, 1, true));
 		FELevelSelectMapScreen screen = Map(1, TFLevelManager.AreaType.group1);
+		UtilsHistory.Instance.GoTo("LevelSelectMap");
+		EngineLoop.Step(30);
 		FEMapGroup group = screen.GetComponentInChildren<FEMapGroup>();
+		Assert.Equal(1, TDPlayerPrefs.GetInt("MapSeries", 0));   // entering recalls the group shown last (S1 group1 at first)
 
 		group.SendMessage("OnRelease", user);
 		EngineLoop.Step(30);

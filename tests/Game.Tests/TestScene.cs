@@ -203,12 +203,13 @@ static class TestScene
 		UtilsMonoSceneSingleton<TFBikeManager>.Instance.CurrentBike = bike;
 	}
 
-	// The level map screen with a group for each area of the series given.
+	// The level map screen (a scene of its own) with a group for each area of the series given.
 	public static FELevelSelectMapScreen Map(int series, params TFLevelManager.AreaType[] areas)
 	{
 		GameObject map = new GameObject("LevelSelectMap");
 		Child(map, "Backdrop").SetActive(false);
 		map.SetActive(false);
+		map.AddComponent<UtilsScene>();
 		FELevelSelectMapScreen screen = map.AddComponent<FELevelSelectMapScreen>();
 		screen.scrollMap = new GameObject("ScrollMap").AddComponent<FEScrollMap>();
 		screen.mainRoute = new GameObject("Route").AddComponent<RageSpline>();
@@ -222,7 +223,7 @@ static class TestScene
 			group.area = area;
 		}
 		map.SetActive(true);
-		return UtilsMonoSceneSingleton<FELevelSelectMapScreen>.Instance;
+		return screen;
 	}
 
 	// The results screen (ScoreHUD2) with the variables its state machines read.
