@@ -1223,7 +1223,7 @@ public class TFGameMgr : UtilsMonoSceneSingleton<TFGameMgr>
 
 				if( IsBikeStuck() )
 				{
-					if (TFBuyBackIn.CanBuyBackIn())
+					if (endlessTerrain && TFBuyBackIn.CanBuyBackIn())
 					{
 						SetState(GameState.buyBackIn);
 					}
@@ -1423,13 +1423,7 @@ public class TFGameMgr : UtilsMonoSceneSingleton<TFGameMgr>
 			if(waitForGroundedRagdoll)
 			{
 				if (!doSimulation)
-				{
 					hudBtns.HideHudButtons();
-					float height = 0;
-					if (rampAdjust)
-						height = rampAdjust.Height;
-					UtilsMonoSceneSingleton<TFJumpStats>.Instance.SetScores(false, GetRevs(), height);
-				}
 				SetState(GameState.delayBeforeBuyBackIn);
 
 				if (RagdollLandedEvent != null)
@@ -1439,12 +1433,12 @@ public class TFGameMgr : UtilsMonoSceneSingleton<TFGameMgr>
 
 		case GameState.delayBeforeBuyBackIn:
 			{
-				// After 2 s the game offers buy-back first, then a trial bike if one is set, and
-				// otherwise ends as crashed. This same priority is used when the bike gets stuck
-				// while slowing.
+				// After 2 s the game offers buy-back first (where the endless terrain lets the run
+				// go on), then a trial bike if one is set, and otherwise ends as crashed. This same
+				// priority is used when the bike gets stuck while slowing.
 				if (Time.time - stateStartTime > 2.0f)
 				{
-					if(TFBuyBackIn.CanBuyBackIn())
+					if(endlessTerrain && TFBuyBackIn.CanBuyBackIn())
 					{
 						SetState(GameState.buyBackIn);
 					}
@@ -1466,9 +1460,14 @@ public class TFGameMgr : UtilsMonoSceneSingleton<TFGameMgr>
 
 			DoAnotherSimulationIfSimulating();
 
-			// were not simulating..
+			// were not simulating: the run, however it ended and however often it was bought
+			// back in, is scored here once
 			if (!doSimulation)
 			{
+				float height = 0;
+				if (rampAdjust)
+					height = rampAdjust.Height;
+				UtilsMonoSceneSingleton<TFJumpStats>.Instance.SetScores(false, GetRevs(), height);
 				SetState(GameState.showGoals);
 			}
 			break;
@@ -2853,9 +2852,7 @@ public class TFGameMgr : UtilsMonoSceneSingleton<TFGameMgr>
 			}
 			else
 			{
-				// Declining buy-back with no trial bike records the scores with ramp height 0 and
-				// ends the run as crashed.
-				UtilsMonoSceneSingleton<TFJumpStats>.Instance.SetScores(true, GetRevs(), 0);
+				// Declining buy-back with no trial bike ends the run as crashed, where it is scored.
 				SetState(TFGameMgr.GameState.crashed);
 			}
 		}
@@ -2919,8 +2916,7 @@ public class TFGameMgr : UtilsMonoSceneSingleton<TFGameMgr>
 		   TFBikeManager.Instance.ForceCurrentBikeToNewBike(trialBikeDef.definition);
            SetTrialBike(null);
        }
-       // Scores are recorded and the run ends as crashed whether or not the trial bike was bought.
-       UtilsMonoSceneSingleton<TFJumpStats>.Instance.SetScores(true, GetRevs(), 0);
+       // The run ends as crashed, where it is scored, whether or not the trial bike was bought.
        SetState(TFGameMgr.GameState.crashed);
    }
 }

@@ -319,8 +319,9 @@ public class RideLevelTests
 	[Fact]
 	public void Crash_DeclineTheBuyBackIn_EndsTheRun_ThenRestart()
 	{
-		// J16: after a crash the game pauses on the offer to buy back in for 500 coins.
-		Scene s = Released();
+		// J16: after a crash on an endless level the game pauses on the offer to buy back in for
+		// 500 coins.
+		Scene s = Released(x => { Creator(); Terrain(); });
 		FEHUDBuyBackInCancel cancel = C<FEHUDBuyBackInCancel>(null, "BuyBackInCancel");
 		cancel.pauseHUD = FEPauseHUD.Instance;
 		int coins = FEInfoBar.GetCoins();
@@ -330,12 +331,13 @@ public class RideLevelTests
 		Assert.True(FEPauseHUD.Instance.IsPaused());
 		Assert.Equal(500, TFBuyBackIn.GetCost());
 
-		// Declined: nothing is spent, the run is scored and ends.
+		// Declined: nothing is spent, the run is scored once and ends.
 		cancel.SendMessage("OnRelease", (object)null);
 		Assert.Equal(coins, FEInfoBar.GetCoins());
-		Assert.True(s.level.GetScore() > 0);
 		EngineLoop.Step(30);
 		Assert.Equal(TFGameMgr.GameState.waitingToContinue, s.mgr.GetState());
+		Assert.True(s.level.GetScore() > 0);
+		Assert.Equal(s.level.GetScore(), (int)TFPlayerStats.GetStat(TFPlayerStats.StatType.distance));
 
 		// Restart: the recording stops, the bike is held at the start again and the power-up
 		// screen comes up, though every power-up is locked; its go-on readies the next try.
@@ -357,13 +359,9 @@ public class RideLevelTests
 		// J39: the run is recorded from the release; on the results after the crash, the replay
 		// button stops the recording, tags it with the level, score and attempts, and plays it.
 		Scene s = Released();
-		FEHUDBuyBackInCancel cancel = C<FEHUDBuyBackInCancel>(null, "BuyBackInCancel");
-		cancel.pauseHUD = FEPauseHUD.Instance;
 		Assert.True(Everyplay.SharedInstance.IsRecording);
 		CrashAndSettle(s);
-		EngineLoop.Step(70);
-		cancel.SendMessage("OnRelease", (object)null);
-		EngineLoop.Step(30);
+		EngineLoop.Step(100);
 		int plays = Everyplay.SharedInstance.PlaybackRequests;
 
 		FEResultsScreen.Instance.SendMessage("OnReplayVideo", (UIUser)null);
@@ -403,11 +401,12 @@ public class RideLevelTests
 			Assert.True(s.bike.motorInput > 0f);
 		}
 
-		// A fourth crash is not offered: the run is scored and ends.
+		// A fourth crash is not offered: the run, all four stretches, is scored once and ends.
 		CrashAndSettle(s);
 		EngineLoop.Step(70);
 		Assert.Equal(TFGameMgr.GameState.waitingToContinue, s.mgr.GetState());
 		Assert.Equal(coins, FEInfoBar.GetCoins());
+		Assert.Equal(s.level.GetScore(), (int)TFPlayerStats.GetStat(TFPlayerStats.StatType.distance));
 	}
 
 	[Fact]
@@ -823,8 +822,8 @@ public class RideLevelTests
 		EngineLoop.Step(2);
 		Assert.True(s.mgr.BikeJump.HasJumpStarted());
 
-		// It lands 90 m on; then the rider hits a wall: he falls, the ragdoll settles and the
-		// jump is scored.
+		// It lands 90 m on; then the rider hits a wall: he falls and the ragdoll settles. A story
+		// level has no endless terrain to go on from, so no buy-back is offered: the jump is scored.
 		s.bike.transform.position = new Vector3(150, 0, 0);
 		RideTests.Ground(s.bike, s.road);
 		EngineLoop.Step(2);
@@ -836,6 +835,9 @@ public class RideLevelTests
 		s.head.rigidbody.velocity = Vector3.zero;
 		EngineLoop.Step(30);
 		Assert.Equal(TFGameMgr.GameState.delayBeforeBuyBackIn, s.mgr.GetState());
+		EngineLoop.Step(70);
+		Assert.Equal(TFGameMgr.GameState.waitingToContinue, s.mgr.GetState());
+		Assert.False(FEPauseHUD.Instance.IsPaused());
 		int distance = (int)s.mgr.BikeJump.GetJumpDistance();
 		Assert.True(distance > 0);
 		Assert.Equal(distance, s.level.GetScore());
