@@ -1223,7 +1223,7 @@ public class TFGameMgr : UtilsMonoSceneSingleton<TFGameMgr>
 
 				if( IsBikeStuck() )
 				{
-					if (endlessTerrain && TFBuyBackIn.CanBuyBackIn())
+					if (!doSimulation && endlessTerrain && TFBuyBackIn.CanBuyBackIn())
 					{
 						SetState(GameState.buyBackIn);
 					}
@@ -1434,11 +1434,11 @@ public class TFGameMgr : UtilsMonoSceneSingleton<TFGameMgr>
 		case GameState.delayBeforeBuyBackIn:
 			{
 				// After 2 s the game offers buy-back first (where the endless terrain lets the run
-				// go on), then a trial bike if one is set, and otherwise ends as crashed. This same
-				// priority is used when the bike gets stuck while slowing.
+				// go on, and not to a simulation), then a trial bike if one is set, and otherwise
+				// ends as crashed. This same priority is used when the bike gets stuck while slowing.
 				if (Time.time - stateStartTime > 2.0f)
 				{
-					if(endlessTerrain && TFBuyBackIn.CanBuyBackIn())
+					if(!doSimulation && endlessTerrain && TFBuyBackIn.CanBuyBackIn())
 					{
 						SetState(GameState.buyBackIn);
 					}
@@ -1460,9 +1460,9 @@ public class TFGameMgr : UtilsMonoSceneSingleton<TFGameMgr>
 
 			DoAnotherSimulationIfSimulating();
 
-			// were not simulating: the run, however it ended and however often it was bought
-			// back in, is scored here once
-			if (!doSimulation)
+			// were not simulating (a simulation has moved on to its next run or ended): the run,
+			// however it ended and however often it was bought back in, is scored here once
+			if (gameState == GameState.crashed)
 			{
 				float height = 0;
 				if (rampAdjust)

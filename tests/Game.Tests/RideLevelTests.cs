@@ -634,9 +634,12 @@ public class RideLevelTests
 	[Fact]
 	public void Simulation_RunsTheBikeAtEachRevsAndParameter_AndRecordsSamples()
 	{
-		// J45: the designer's simulation grid: two rev settings, motor torque offset by 50.
+		// J45: the designer's simulation grid, on an endless level: two rev settings, motor torque
+		// offset by 50.
 		TFSimulation sim = null;
 		Scene s = Level(mgr => {
+			Creator();
+			Terrain();
 			mgr.doSimulation = true;
 			sim = C<TFSimulation>(null, "Simulation");
 			sim.gameManager = mgr;
@@ -667,6 +670,15 @@ public class RideLevelTests
 		Assert.True(sim.currentRun.samples.Count > 0);
 		TFSimulation.Run.Sample last = (TFSimulation.Run.Sample)sim.currentRun.samples[sim.currentRun.samples.Count - 1];
 		Assert.Equal(s.bike.motorInput, last.variable[(int)TFSimulation.Variables.Motor]);
+
+		// The run ends in a crash, the next one (at full revs) standing stuck: each ends as
+		// crashed and the grid goes on until all its runs are done, then holds the bike.
+		s.rider.CollisionTriggered("colliderCrash", null);
+		EngineLoop.Step(300);
+		Assert.Equal(TFGameMgr.GameState.endOfSimulation, s.mgr.GetState());
+		TFSimulation.Run[] runs = sim.runs.Cast<System.Collections.ArrayList>().Select(r => (TFSimulation.Run)r[0]).ToArray();
+		Assert.Equal(new[] { 0.5f, 1f }, runs.Select(r => r.revs));
+		Assert.All(runs, r => Assert.NotEmpty(r.samples));
 	}
 
 	static CarControl FindBike()
