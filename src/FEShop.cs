@@ -52,6 +52,8 @@ public class FEShop : MonoBehaviour
 	public ShopItemBikesArea bikesArea;
 	public ShopItem stuntsArea;
 	public ShopItem iapArea;
+	// The list that shows the current area's items, one a page; the page in view is the current item.
+	public TFPages pages;
 
 	public List<ShopItem> items = new List<ShopItem>();
 	public ShopItem currentItem;
@@ -87,6 +89,7 @@ public class FEShop : MonoBehaviour
 	void Awake()
 	{
 		instance = this;
+		pages.setScrollPosEvent += OnSetScrollPos;
 	}
 
 	public static void GoToShop(OpenShopData data)
@@ -290,12 +293,12 @@ public class FEShop : MonoBehaviour
 		area.EnterArea();
 		if (items.Count > 0)
 		{
-			currentItem = items[area.FindFirstHighlight(this, 0)];
+			pages.SetScrollPos(area.FindFirstHighlight(this, 0));
 		}
 	}
 
 	/// <summary>
-	/// Selects the needed bike or stunt, or opens the current bike's upgrades on the first needed
+	/// Scrolls to the needed bike or stunt, or opens the current bike's upgrades on the first needed
 	/// part level.
 	/// </summary>
 	void ShowNeeded()
@@ -314,7 +317,7 @@ public class FEShop : MonoBehaviour
 				{
 					part.showLevel = openData.parts[0].level;
 					part.UpdateState();
-					currentItem = part;
+					pages.SetScrollPos(items.IndexOf(part));
 				}
 			}
 		}
@@ -324,7 +327,7 @@ public class FEShop : MonoBehaviour
 			ShopItem wanted = openData.bike != null ? GetBike(openData.bike.id) : (openData.needed != null && openData.needed.Count > 0 ? openData.needed[0] : null);
 			if (wanted != null && items.Contains(wanted))
 			{
-				currentItem = wanted;
+				pages.SetScrollPos(items.IndexOf(wanted));
 			}
 		}
 	}
@@ -383,7 +386,8 @@ public class FEShop : MonoBehaviour
 	}
 
 	/// <summary>
-	/// Rebuilds the list of the current area's visible items in sort order, keeping the selection.
+	/// Rebuilds the list of the current area's visible items in sort order, its pages showing them,
+	/// keeping the selection in view.
 	/// </summary>
 	public void ItemsUpdated()
 	{
@@ -397,18 +401,24 @@ public class FEShop : MonoBehaviour
 			}
 		}
 		items.Sort();
-		if (currentItem != null && !items.Contains(currentItem))
+		pages.numPages = items.Count;
+		pages.ResendOnSetUpPage();
+		if (items.Contains(currentItem))
+		{
+			pages.SetScrollPos(items.IndexOf(currentItem));
+		}
+		else
 		{
 			currentItem = null;
 		}
 	}
 
 	/// <summary>
-	/// A row of the list was pressed.
+	/// The item on the page the list is scrolled or dragged to becomes the current one.
 	/// </summary>
-	public void SelectItem(int index)
+	void OnSetScrollPos(TFPages pages, float pos)
 	{
-		currentItem = items[index];
+		currentItem = items.Count > 0 ? items[Mathf.RoundToInt(pos)] : null;
 	}
 
 	/// <summary>

@@ -25,11 +25,15 @@ public class ShopTests
 		return item;
 	}
 
-	// The shop screen: home > bikes, stunts (a rotation), outfits, and the store area.
+	// The shop screen: home > bikes, stunts (a rotation), outfits, and the store area; the list of
+	// an area's items at the world origin.
 	static FEShop Shop()
 	{
 		GameObject screen = new GameObject("Shop");
+		screen.SetActive(false);
 		FEShop shop = screen.AddComponent<FEShop>();
+		Fill(shop, "pages");
+		shop.pages.gameObject.AddComponent<BoxCollider>().size = new Vector3(400, 400, 1);
 		shop.homeArea = Child<ShopItem>(screen, "Home");
 		shop.bikesArea = Child<ShopItemBikesArea>(shop.homeArea.gameObject, "Bikes");
 		shop.stuntsArea = Child<ShopItem>(shop.homeArea.gameObject, "Stunts");
@@ -43,12 +47,22 @@ public class ShopTests
 		{
 			item.gameObject.SetActive(true);
 		}
+		screen.SetActive(true);
 		return shop;
+	}
+
+	// The list is dragged (a page is 100 pixels up) to the item's page.
+	static void DragTo(FEShop shop, ShopItem item)
+	{
+		Touch(0, 0);
+		Touch(0, 100 * (shop.items.IndexOf(item) - shop.pages.curPage));
+		Lift();
+		EngineLoop.Step(30);
 	}
 
 	void Buy(FEShop shop, ShopItem item)
 	{
-		shop.SelectItem(shop.items.IndexOf(item));
+		DragTo(shop, item);
 		shop.SendMessage("OnBuy", user);
 		Answer(2);
 	}
@@ -62,11 +76,12 @@ public class ShopTests
 	}
 
 	// J17: with coins, a bike, a level of its engine, a rotation stunt and an outfit are bought in
-	// the shop; each is paid for and unlocked, the bike becomes the current one and the part is
-	// fitted.
+	// the shop, each dragged to in its area's list; each is paid for and unlocked, the bike becomes
+	// the current one and the part is fitted.
 	[Fact]
 	public void J17_ShopBuysABikeAPartAStuntAndAnOutfitWithCoins()
 	{
+		TouchInput();
 		TFBikeDefinition bike = Bike(1, 1, false);
 		FEShop shop = Shop();
 		FEInfoBar.AwardCoins(2000);
@@ -92,7 +107,7 @@ public class ShopTests
 		Assert.True(TFStunts.IsRotationUnlocked(TFBikeRotation.RotationType.backward));
 
 		Open(FEShop.ShopAreas.Home);
-		shop.SelectItem(shop.items.FindIndex(i => i.name == "Outfits"));
+		DragTo(shop, shop.items.Find(i => i.name == "Outfits"));
 		shop.SendMessage("OnBuy", user);
 		ShopItemOutfit outfit = shop.currentItem as ShopItemOutfit;
 		Buy(shop, outfit);
@@ -312,7 +327,8 @@ public class ShopTests
 		FEShop.onIAPClosed = () => storeClosed = true;
 		Open(FEShop.ShopAreas.Bikes);
 
-		Buy(shop, FEShop.GetBike(1));
+		shop.SendMessage("OnBuy", user);
+		Answer(2);
 		Assert.False(bike.IsOwned);
 		Assert.Equal(coins, Bar.Coins);
 		Assert.DoesNotContain(FEShop.GetBike(1), shop.items);
