@@ -85,10 +85,12 @@ public class RideLevelTests
 		u.AddComponent<UIUser>();
 		u.AddComponent<UtilsPrefabSingleton>();
 		GameObject popUps = new GameObject("PopUp");
+		popUps.SetActive(false);
 		popUps.AddComponent<UtilsScene>();
 		UIPopUp popUp = popUps.AddComponent<UIPopUp>();
 		popUp.topBoarder = popUp.bottomBoarder = popUp.topAlpha = popUp.bottomAlpha = C<TDQuad>(popUps, "Boarder");
 		popUp.popUpBackgroundCamera = C<Camera>(popUps, "PopUpCamera");
+		popUps.SetActive(true);
 
 		GameObject pause = new GameObject("PauseHUD");
 		pause.SetActive(false);
@@ -348,7 +350,7 @@ public class RideLevelTests
 		Assert.Equal(BikeState.RUNUP, s.bike.GetBikeState());
 		Assert.Equal(0f, s.bike.motorInput);
 		Assert.Equal(TFGameMgr.GameState.restartPowerUpSelect, s.mgr.GetState());
-		s.mgr.CompleteRestart();
+		TestScene.PowerUpSelectButton("OnPlay").SendMessage("OnRelease", (UIUser)null);
 		EngineLoop.Step(2);
 		Assert.Equal(TFGameMgr.GameState.prestart, s.mgr.GetState());
 	}
@@ -412,10 +414,14 @@ public class RideLevelTests
 	[Fact]
 	public void EquippedPowerUp_IsOnTheBike_AndUsingItSpendsOne()
 	{
-		// J14: a slow-mo picked before the run goes on the bike at the start.
+		// J14: a slow-mo picked on the power-up screen goes on the bike at the start; play loads the level.
 		Scene s = Released(x => {
 			TFPowerUpManager.Instance.RewardPowerUps(TFPowerUpBase.powerUpType.slowmo, 2);
-			Assert.True(TFPowerUpManager.Instance.EquipPowerUp(TFPowerUpBase.powerUpType.slowmo));
+			new GameObject("Loading");
+			TestScene.PowerUpSelectButton("OnPickSlowMo").SendMessage("OnRelease", (UIUser)null);
+			TestScene.PowerUpSelectButton("OnPlay").SendMessage("OnRelease", (UIUser)null);
+			EngineLoop.Step(2);
+			Assert.Equal("Loading", UtilsHistory.Instance.CurrentHistory().name);
 		});
 		TFPowerUpSlowMo slowMo = s.bike.GetComponent<TFPowerUpSlowMo>();
 		Assert.NotNull(slowMo);

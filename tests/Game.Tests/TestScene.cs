@@ -226,6 +226,22 @@ static class TestScene
 		return screen;
 	}
 
+	// A button of the power-up select screen (a scene of its own) that sends the screen message.
+	public static GameObject PowerUpSelectButton(string message)
+	{
+		GameObject screen = GameObject.Find("PowerUpSelect");
+		if (screen == null)
+		{
+			screen = new GameObject("PowerUpSelect");
+			screen.AddComponent<UtilsScene>();
+			screen.AddComponent<FEPowerUpScreen>();
+		}
+		FESendMessageOnRelease button = Child<FESendMessageOnRelease>(screen, message);
+		button.message = message;
+		button.receiver = screen;
+		return button.gameObject;
+	}
+
 	// The results screen (ScoreHUD2) with the variables its state machines read.
 	public static FEResultsScreen ResultsScreen()
 	{
