@@ -378,6 +378,11 @@ public class FEResultsScreen : UtilsMonoSceneSingleton<FEResultsScreen>
 				ShowTotalScore();
 			}
 
+			if(UtilsMonoSceneSingleton<FESeriesScreen>.InstantiateIfSceneExists())
+			{
+				UtilsMonoSceneSingleton<FESeriesScreen>.Instance.RunEnded(totalScore);
+			}
+
 			// totalScore%500 times 500 gives 0 for 1000 or 1500, and 125000 for 1250.
 			RenrivanTF.PassCheckpoint("Distance"+((totalScore%500)*500));
 		}

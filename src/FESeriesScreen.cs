@@ -3,8 +3,23 @@ using UnityEngine;
 /// <summary>
 /// The series (tour) screen: a run of consecutive levels.
 /// </summary>
-public class FESeriesScreen : MonoBehaviour
+public class FESeriesScreen : UtilsMonoSceneSingleton<FESeriesScreen>
 {
+	public FETourCompleted tourCompleted;
+
+	/// <summary>
+	/// A run on a level with a leaderboard has ended: its score is shown, submitted and set
+	/// against the friends' challenges.
+	/// </summary>
+	public void RunEnded(int score)
+	{
+		TFLevelDefinition def = UtilsMonoSceneSingleton<TFLevelManager>.Instance.CurrentLevel;
+		if (UtilsMonoSceneSingleton<TFLevelManager>.Instance.GetLeaderboardID(def.LevelSeries, def.LevelArea, -1).Length > 0)
+		{
+			tourCompleted.Show(score, this);
+		}
+	}
+
 	/// <summary>
 	/// A retry in a series costs fuel; without it the fuel shop opens and the retry is refused.
 	/// </summary>
