@@ -47,6 +47,16 @@ public class RideLevelTests
 		return btn;
 	}
 
+	static FESliderBar Slider(string name)
+	{
+		GameObject go = new GameObject(name);
+		go.SetActive(false);
+		FESliderBar bar = go.AddComponent<FESliderBar>();
+		bar.InnerBar = C<TDQStretch>(go, "Inner");
+		go.SetActive(true);
+		return bar;
+	}
+
 	// The launch ramp with its adjuster, the angle dial and the HUD's angle display.
 	static TFRampAdjust Ramp()
 	{
@@ -142,11 +152,12 @@ public class RideLevelTests
 		bar.SetActive(false);
 		FEInfoBar infoBar = bar.AddComponent<FEInfoBar>();
 		infoBar.coinsCount = infoBar.cashCount = infoBar.petrolCount = C<CCText>(bar, "Count");
-		infoBar.activeInactiveObject = infoBar.petrolSegmentContainer = infoBar.petrolSegmentContainer2 = infoBar.secondTank = new GameObject("Tank");
+		infoBar.activeInactiveObject = infoBar.petrolSegmentContainer = infoBar.petrolSegmentContainer2 = infoBar.secondTank = infoBar.coins2Container = new GameObject("Tank");
 		infoBar.petrolSegments = new System.Collections.Generic.List<RageSpline>();
 		infoBar.fromGainCoins = infoBar.gainCoins = infoBar.spendCoins = infoBar.fromGainCash = infoBar.gainCash = infoBar.spendCash = infoBar.gainPetrol = infoBar.spendPetrol = C<ParticleSystem>(bar, "Particles");
 		infoBar.coinBadge = infoBar.petrolBadge = C<FEBadge>(bar, "Badge");
 		bar.SetActive(true);
+		UtilsMonoSceneSingleton<TFSoundMgr>.Instance.audioListener = C<AudioListener>(null, "AudioListener");
 
 		// The results screen the score goes to
 		TestScene.ResultsScreen();
@@ -167,8 +178,8 @@ public class RideLevelTests
 		Fsm(C<FEHUDCountdown>(null, "Countdown").gameObject, "isCounting");
 		FEHUDBoostBar bars = C<FEHUDBoostBar>(null, "BoostBar");
 		s.bars = bars;
-		bars.petrolSliderBar = C<FESliderBar>(null, "PetrolBar");
-		bars.nitroSliderBar = C<FESliderBar>(null, "NitroBar");
+		bars.petrolSliderBar = Slider("PetrolBar");
+		bars.nitroSliderBar = Slider("NitroBar");
 		bars.showHide = bars.boostBarTweenTo = new GameObject("BarsShowHide");
 		bars.crowdIcon = C<TDQStretch>(null, "CrowdIcon");
 		bars.crowdBitmaps = new TDBitmap[] { null, null, null };
@@ -314,6 +325,21 @@ public class RideLevelTests
 		EngineLoop.Step(3);
 		s.head.rigidbody.velocity = Vector3.zero;
 		EngineLoop.Step(30);
+	}
+
+	// A run on the given level crashes x m along (a score of x / 2); the buy-back is declined, the
+	// run ends and its results come up.
+	internal static Scene FinishedRun(TFLevelDefinition level, float x)
+	{
+		Scene s = Released(r => UtilsMonoSceneSingleton<TFLevelManager>.Instance.SetCurrentLevel(level.LevelSeries, level.LevelArea, level.LevelNumber));
+		FEHUDBuyBackInCancel cancel = C<FEHUDBuyBackInCancel>(null, "BuyBackInCancel");
+		cancel.pauseHUD = FEPauseHUD.Instance;
+		s.bike.transform.position = new Vector3(x, 0, 0);
+		CrashAndSettle(s);
+		EngineLoop.Step(70);
+		cancel.SendMessage("OnRelease", (object)null);
+		EngineLoop.Step(30);
+		return s;
 	}
 
 	[Fact]

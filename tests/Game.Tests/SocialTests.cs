@@ -44,6 +44,13 @@ static class SocialRig
 		return done();
 	}
 
+	/// <summary>The endless level, whose runs' scores go to leaderboard1; in series 2, as the
+	/// ride's scene (RideLevelTests.Level) adds an area to series 1.</summary>
+	public static TFLevelDefinition Endless()
+	{
+		return L(Area(2, TFLevelManager.AreaType.endless, 10000), 1);
+	}
+
 	/// <summary>The player taps the Facebook login button with this account on the device, and
 	/// declines or allows posting; returns when the player and friends are loaded.</summary>
 	public static void LogIn(string id, string name, Dictionary<string, string> friends, bool allowPosting = false)
@@ -113,36 +120,30 @@ public class SocialTests : IDisposable
 	[Fact]
 	public void J24_ABeatenChallengePaysAndTheChallengerIsChallengedBack()
 	{
-		SocialRig.Fresh("soc", () => Server.AddChallengeForTest("FB200", "FB100", 400, "LBleaderboard1,7_FB100,400"));
-		TFLevelDefinition level = L(Area(1, TFLevelManager.AreaType.endless, 10000), 1); // its scores go to leaderboard1
+		SocialRig.Fresh("soc", () => Server.AddChallengeForTest("FB200", "FB100", 200, "LBleaderboard1,7_FB100,200"));
+		TFLevelDefinition level = SocialRig.Endless();
 		SocialRig.LogIn("100", "Ann", new Dictionary<string, string> { { "200", "Bob" } });
 		DLeaderboard board = DLeaderboard.GetLeaderboard("leaderboard1");
 		Assert.True(SocialRig.Until(() => board.challenges.Count == 1));
 		DChallengeBase fromBob = board.challenges[0];
 		Assert.Equal("Bob", fromBob.GetChallenger().name);
 
-		// After a run of 500 the results show the re-challenge dialog; the player challenges back.
+		// A run of 250 beats it: the results show the re-challenge dialog; the player challenges
+		// back, then the completed pop-up comes up.
 		int coins = FEInfoBar.GetCoins();
-		bool done = false;
-		GameObject go = new GameObject("Rechallenge");
-		FERechallengeDialog dialog = go.AddComponent<FERechallengeDialog>();
-		dialog.avatars = new[] { new GameObject("A1").AddComponent<TDQStretch>(), new GameObject("A2").AddComponent<TDQStretch>() };
-		dialog.message = go.AddComponent<CCText>();
-		dialog.fbButtons = new GameObject("FB");
-		dialog.gcButtons = new GameObject("GC");
-		Assert.True(dialog.Show(() => done = true, new[] { fromBob }, 500, 0, level));
-		Assert.True(SocialRig.Until(() => Server.Challenges.Single(c => c.ChallengerUserID == "FB200").ChallengedScore == 500));
+		RideLevelTests.FinishedRun(level, 500);
+		Assert.True(SocialRig.Until(() => Server.Challenges.Single(c => c.ChallengerUserID == "FB200").ChallengedScore == 250));
 		EngineLoop.Step(30);
-		dialog.SendMessage("OnAnswer2");
+		FEResultsScreen.Instance.rechallengeDialog.SendMessage("OnAnswer2");
 		Assert.True(SocialRig.Until(() => Server.Challenges.Any(c => c.ChallengerUserID == "FB100")));
 		Answer(1); // the "Bob challenged" message
-		Assert.True(SocialRig.Until(() => done));
+		Assert.True(SocialRig.Until(() => FESeriesScreen.Instance.tourCompleted.gameObject.activeSelf));
 
 		ScoreServer.ScoreServerStandIn.Challenge back = Server.Challenges.Single(c => c.ChallengerUserID == "FB100");
-		Assert.Equal(("FB200", 500, "LBleaderboard1,1_FB200,500"), (back.ChallengedUserID, back.ChallengerScore, back.ChallengeData));
+		Assert.Equal(("FB200", 250, "LBleaderboard1,1_FB200,250"), (back.ChallengedUserID, back.ChallengerScore, back.ChallengeData));
 		Assert.Equal(coins + 100, FEInfoBar.GetCoins());
-		Assert.Equal(500, TDPlayerPrefs.GetInt("SCalLBleaderboard1,FB200", 0));
-		Assert.True(board.HaveWeChallenged(fromBob.GetChallenger(), 500));
+		Assert.Equal(250, TDPlayerPrefs.GetInt("SCalLBleaderboard1,FB200", 0));
+		Assert.True(board.HaveWeChallenged(fromBob.GetChallenger(), 250));
 		NoErrors();
 	}
 
@@ -194,10 +195,9 @@ public class SocialTests : IDisposable
 		Assert.Equal("Gail", TFGooglePlayServices.UserName);
 		TFAchievementManager.SetProgress(0, 100f);
 		TFAchievementManager.SetProgress(1, 37f);
-		TFGooglePlayServices.Instance.SubmitScore("leaderboard1", 1234);
-		EngineLoop.Step(3);
+		RideLevelTests.FinishedRun(SocialRig.Endless(), 500); // an endless run of 250
 		Assert.Equal((0, 4f), (oneShot.state, stepped.completedSteps));
-		Assert.Equal(new[] { new KeyValuePair<string, long>("YOUR_LEADERBOARD_ID", 1234) }, PlayGameServices.SubmittedScores);
+		Assert.Equal(new[] { new KeyValuePair<string, long>("YOUR_LEADERBOARD_ID", 250) }, PlayGameServices.SubmittedScores);
 
 		button.SendMessage("OnRelease", (UIUser)null);
 		Assert.True(SocialRig.Until(() => signedOut.activeSelf));
@@ -222,33 +222,33 @@ public class SocialTests : IDisposable
 		button.SendMessage("OnRelease", (UIUser)null);
 		Assert.True(SocialRig.Until(() => TFGameCircleManager.CanUseGameCircle()));
 		Assert.Equal(1, TDPlayerPrefs.GetInt("LoginToGameCircle", 0));
-		TFGameCircleManager.SubmitScore("leaderboard1", 900);
-		EngineLoop.Step(3);
-		Assert.NotEmpty(AGSLeaderboardsClient.SubmittedScores);
+		RideLevelTests.FinishedRun(SocialRig.Endless(), 500); // an endless run of 250
+		Assert.Equal(new[] { new KeyValuePair<string, long>("SDleaderboard1", 250) }, AGSLeaderboardsClient.SubmittedScores);
 		NoErrors();
 	}
 
 	[Fact]
-	public void J25_FriendsLeaderboardShowsSubmittedScoresInOrder()
+	public void J25_AFinishedRunsScoreGoesToTheFriendsLeaderboardInOrder()
 	{
 		SocialRig.Fresh("soc");
 		Server.SetScoreForTest("leaderboard1", "FB200", 900);
 		Server.SetScoreForTest("leaderboard1", "FB300", 100);
+		TFLevelDefinition level = SocialRig.Endless();
 		SocialRig.LogIn("100", "Ann", new Dictionary<string, string> { { "200", "Bob" }, { "300", "Cy" } });
 		DLeaderboard board = DLeaderboard.GetLeaderboard("leaderboard1");
 		Assert.True(SocialRig.Until(() => board.entries.Count == 3));
 
-		board.SubmitScore(500, 0x1F);
+		RideLevelTests.FinishedRun(level, 500); // an endless run of 250
 		Assert.True(SocialRig.Until(() => Server.GetScore("leaderboard1", "FB100") != null));
-		Assert.Equal(500, Server.GetScore("leaderboard1", "FB100").Value);
-		Assert.Equal("1F", Server.GetScore("leaderboard1", "FB100").UserData);
+		Assert.Equal(250, Server.GetScore("leaderboard1", "FB100").Value);
 
 		User.SendUserListChangedEvent(); // the list is read again from the server
 		Assert.True(SocialRig.Until(() => Server.Received.Count(m => m.Contains("getFriendScore")) >= 2));
 		EngineLoop.Step(5);
 		Assert.Equal(new[] { "Bob", "Ann", "Cy" }, new[] { 1, 2, 3 }.Select(n => board.GetNthPlayer(n).user.name));
 		Assert.Equal(1, board.GetOurPosition()); // ascending keys: Cy, Ann, Bob
-		Assert.Equal(500, board.GetOurScore());
+		Assert.Equal(250, board.GetOurScore());
+		NoErrors();
 	}
 
 	[Fact]

@@ -225,7 +225,8 @@ static class TestScene
 		return UtilsMonoSceneSingleton<FELevelSelectMapScreen>.Instance;
 	}
 
-	// The results screen (ScoreHUD2) with the variables its state machines read.
+	// The results screen (ScoreHUD2) with the variables its state machines read and its
+	// re-challenge dialog, and the series screen with its completed pop-up.
 	public static FEResultsScreen ResultsScreen()
 	{
 		GameObject go = new GameObject("ScoreHUD2");
@@ -234,12 +235,18 @@ static class TestScene
 		r.screenFSM = go.AddComponent<PlayMakerFSM>();
 		foreach (string f in new[] { "scoreLandingTar", "scoreCurrentTar", "scoreTarget", "scoreCoinsTar", "bonusCoinsTar" })
 			r.screenFSM.FsmVariables.Add(new FsmFloat(f));
-		foreach (string b in new[] { "newPersonalBest", "showStars", "showMultiplier", "scoreValid" })
+		foreach (string b in new[] { "newPersonalBest", "showStars", "showMultiplier", "scoreValid", "backToScreen", "showScoreHUD", "scoreFinishedAddingElements" })
 			r.screenFSM.FsmVariables.Add(new FsmBool(b));
 		r.starsFsm = new GameObject("Stars").AddComponent<PlayMakerFSM>();
 		foreach (string f in new[] { "score1Star", "score2Star", "score3Star" })
 			r.starsFsm.FsmVariables.Add(new FsmFloat(f));
 		r.challengeButton = new GameObject("Challenge");
+		Fill(r, "challenges", "tv");
+		r.rechallengeDialog = Child<FERechallengeDialog>(go, "Rechallenge");
+		Fill(r.rechallengeDialog, "message", "fbButtons", "gcButtons");
+		r.rechallengeDialog.avatars = new[] { Child<TDQStretch>(go, "Avatar1"), Child<TDQStretch>(go, "Avatar2") };
+		GameObject series = new GameObject("SeriesScreen");
+		series.AddComponent<FESeriesScreen>().tourCompleted = Child<FETourCompleted>(series, "TourCompleted");
 		return UtilsMonoSceneSingleton<FEResultsScreen>.Instance;
 	}
 }
