@@ -126,7 +126,7 @@ public class TFBikeManager : UtilsMonoSceneSingleton<TFBikeManager>
 			max.suspension = Mathf.Max(max.suspension, top.suspension);
 			max.weight = Mathf.Max(max.weight, top.weight);
 		}
-		TFBikeDefinition.BikeStats s = currentBike != null ? currentBike.fittedStats : new TFBikeDefinition.BikeStats();
+		TFBikeDefinition.BikeStats s = CurrentBike != null ? CurrentBike.fittedStats : new TFBikeDefinition.BikeStats();
 		s.grip = max.grip > 0 ? s.grip / max.grip : 0;
 		s.power = max.power > 0 ? s.power / max.power : 0;
 		s.suspension = max.suspension > 0 ? s.suspension / max.suspension : 0;
@@ -139,7 +139,7 @@ public class TFBikeManager : UtilsMonoSceneSingleton<TFBikeManager>
 	/// </summary>
 	public bool CanStatBeIncreased(TFBikeDefinition.BikeStats.Stats stat)
 	{
-		return currentBike != null && currentBike.StatsAt(false, true).Get(stat) > currentBike.fittedStats.Get(stat);
+		return CurrentBike != null && CurrentBike.StatsAt(false, true).Get(stat) > CurrentBike.fittedStats.Get(stat);
 	}
 
 	/// <summary>
@@ -147,7 +147,7 @@ public class TFBikeManager : UtilsMonoSceneSingleton<TFBikeManager>
 	/// </summary>
 	public bool IsCurrentStatHighestAvailable(TFBikeDefinition.BikeStats.Stats stat)
 	{
-		return currentBike != null && currentBike.fittedStats.Get(stat) >= currentBike.StatsAt(true, false).Get(stat);
+		return CurrentBike != null && CurrentBike.fittedStats.Get(stat) >= CurrentBike.StatsAt(true, false).Get(stat);
 	}
 
 	static bool IsBetter(TFBikeDefinition a, TFBikeDefinition b)
@@ -173,7 +173,7 @@ public class TFBikeManager : UtilsMonoSceneSingleton<TFBikeManager>
 
 	bool IsCurrentBikeBest(bool owned)
 	{
-		if (currentBike == null)
+		if (CurrentBike == null)
 		{
 			return false;
 		}

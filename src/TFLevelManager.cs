@@ -464,7 +464,7 @@ public class TFLevelManager : UtilsMonoSceneSingleton<TFLevelManager>
 	{
 		foreach (TFLevelDefinition ld in AllLevels())
 		{
-			if (GetLeaderboardID(ld.LevelSeries, ld.LevelArea, ld.LevelNumber) == id)
+			if (!string.IsNullOrEmpty(id) && GetLeaderboardID(ld.LevelSeries, ld.LevelArea, ld.LevelNumber) == id)
 			{
 				return ld;
 			}

@@ -38,7 +38,7 @@ public class UtilsLoadScene : MonoBehaviour
 				{
 					continue;
 				}
-				loadedScenes.Add(scene);
+				loadedScenes.Add(UtilsHistory.GetSceneName(scene));
 				yield return Application.LoadLevelAdditiveAsync(UtilsHistory.GetSceneName(scene));
 			}
 		}

@@ -59,7 +59,7 @@ public class UtilsScene : MonoBehaviour
 	{
 		foreach (UtilsScene scene in scenes)
 		{
-			if (scene != null && scene.name == sceneName)
+			if (scene != null && string.Equals(scene.name, sceneName, StringComparison.OrdinalIgnoreCase))
 			{
 				return scene;
 			}

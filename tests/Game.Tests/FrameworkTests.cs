@@ -124,7 +124,7 @@ public class FrameworkTests
 		try
 		{
 			UtilsLoadScene loader = menu.AddComponent<UtilsLoadScene>();
-			loader.scenes = new string[] { "CommonBackground", "Shop" };
+			loader.scenes = new string[] { "CommonBackground", "MainMenu/Shop" };   // an entry may be a history path
 			Assert.False(UtilsLoadScene.AllLoaded());
 			UtilsScene.CallWhenLoaded("AllLoaded", calls.Add);
 			EngineLoop.Step(30);
