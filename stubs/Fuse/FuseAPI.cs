@@ -1,8 +1,9 @@
-// Stands in for the Fuse Powered SDK (FuseAPI, FuseAPI_Android). There is no Fuse server here:
-// StartSession gets no answer unless a test has called ConnectForTest, which makes the session
-// start and the game configuration arrive (SessionStartReceived, GameConfigurationReceived on the
-// next frame). There is never an ad (AdAvailabilityResponse(0, 0); ShowAd closes at once). What the
-// game registers (events, levels, currency, purchases, Tapjoy rewards) is kept for tests to read.
+// Stands in for the Fuse Powered SDK (FuseAPI, FuseAPI_Android). Its Fuse server has no
+// configuration for the game: StartSession starts the session and the (empty) game configuration
+// arrives (SessionStartReceived, GameConfigurationReceived on the next frame); a test's
+// ConnectForTest gives the configuration values. There is never an ad (AdAvailabilityResponse(0, 0);
+// ShowAd closes at once). What the game registers (events, levels, currency, purchases, Tapjoy
+// rewards) is kept for tests to read.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -52,8 +53,7 @@ public class FuseAPI : MonoBehaviour
 	public static event Action AdWillClose;
 	public static event Action OverlayWillClose;
 
-	/// <summary>Test only: lets the next StartSession reach the server, whose game configuration
-	/// is these values.</summary>
+	/// <summary>Test only: the server's game configuration for the game is these values.</summary>
 	public static void ConnectForTest(Dictionary<string, string> gameConfiguration)
 	{
 		config = gameConfiguration ?? new Dictionary<string, string>();
@@ -73,8 +73,7 @@ public class FuseAPI : MonoBehaviour
 
 	public static void StartSession(string gameId)
 	{
-		if (config == null)
-			return;
+		config = config ?? new Dictionary<string, string>();
 		sessionStarted = true;
 		SdkCallbacks.Later(() =>
 		{

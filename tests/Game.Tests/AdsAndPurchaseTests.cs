@@ -74,7 +74,6 @@ public class AdsAndPurchaseTests : IDisposable
 		{
 			Unibiller.AddProductForTest(Store + OfferId, "4500 Coins (Game)", "", "$1.99", consumable: true);
 			Unibiller.AddProductForTest(Store + PayerOfferId, "10000 Coins (Game)", "", "$3.99", consumable: true);
-			FuseAPI.ConnectForTest(new Dictionary<string, string>());
 			TDPlayerPrefs.SetInt("FBLoginAsked", 1);   // answered on the first run
 		});
 		FESpecialOffer offer = SpecialOffer();
@@ -178,7 +177,6 @@ public class AdsAndPurchaseTests : IDisposable
 		{
 			Unibiller.AddProductForTest(Store + CoinsId, "1000 Coins (Game)", "A bag of coins", "$0.99", consumable: true);
 			Unibiller.AddProductForTest(Store + NoAdsId, "No Adverts", "", "$1.99");
-			FuseAPI.ConnectForTest(new Dictionary<string, string>());
 		});
 		GameObject go = new GameObject("IAPItems");
 		go.AddComponent<IAPItems>().defaultItems = new List<IAPItem> { new IAPItem(CoinsId, ""), new IAPItem(NoAdsId, "") };
