@@ -1,5 +1,6 @@
-// Stands in for the Unity engine: Resources and TextAsset. A text asset is read from the Resources/
-// folder beside the running assembly; any other asset (prefab, texture, material, ...) is art that
+// Stands in for the Unity engine: Resources and TextAsset. A text asset is read from a folder named
+// Resources under Application.dataPath (the running assembly's folder), as the engine reads every
+// Resources folder of the project; any other asset (prefab, texture, material, ...) is art that
 // is not here, so it loads as a blank placeholder of the asked type named after the asset.
 // Resources.Provide(path, asset) is the one entry for the host and tests: it supplies the asset that
 // a Resources path loads (as a project's Resources folder would hold it, e.g. a prefab with the
@@ -56,9 +57,9 @@ namespace UnityEngine
 			string assetName = Path.GetFileName(path);
 			if (type.IsAssignableFrom(typeof(TextAsset)))
 			{
-				string baseName = Path.Combine(AppContext.BaseDirectory, "Resources", path);
-				foreach (string ext in s_textExtensions)
-					if (File.Exists(baseName + ext)) return new TextAsset { name = assetName, m_bytes = File.ReadAllBytes(baseName + ext) };
+				foreach (string folder in Directory.GetDirectories(Application.dataPath, "Resources", SearchOption.AllDirectories))
+					foreach (string ext in s_textExtensions)
+						if (File.Exists(Path.Combine(folder, path) + ext)) return new TextAsset { name = assetName, m_bytes = File.ReadAllBytes(Path.Combine(folder, path) + ext) };
 				if (type == typeof(TextAsset)) return null;
 			}
 			if (type == typeof(Object) || type == typeof(GameObject))

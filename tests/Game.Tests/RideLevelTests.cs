@@ -714,8 +714,8 @@ public class RideLevelTests
 	[Fact]
 	public void LevelPickups_ComeFromItsPickupFile_AndOneScoresOnce()
 	{
-		// J12: level 2's pickup file (Resources/S1group1L2Pickups.txt) places a green pickup at
-		// (80, 3) and a red one at (120, 5).
+		// J12: level 2's pickup file, saved where the designer's TFPickFile.SavePickUpFile writes it
+		// (Bike/Resources/S1group1L2Pickups.txt), places a green pickup at (80, 3) and a red one at (120, 5).
 		Scene s = Released(x => {
 			UtilsMonoSceneSingleton<TFLevelManager>.Instance.SetCurrentLevel(1, TFLevelManager.AreaType.group1, 2);
 			Creator();
