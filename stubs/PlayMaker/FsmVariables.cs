@@ -1,5 +1,7 @@
 // Stands in for PlayMaker's variable types (HutongGames.PlayMaker): named variables an FSM holds,
 // the per-FSM and global variable lists, and the attributes and enums the actions in src/ carry.
+// The globals are declared by the project's PlayMakerGlobals asset, loaded through Resources as
+// PlayMaker loads it: a text asset with a "<type> <name>" line each (type as in Fsm<type>, e.g. Bool).
 using System;
 using System.Collections.Generic;
 using UnityEngine;
@@ -84,7 +86,20 @@ namespace HutongGames.PlayMaker
 	/// gives null.</summary>
 	public class FsmVariables
 	{
-		public static FsmVariables GlobalVariables = new FsmVariables();
+		static FsmVariables s_globals;
+		public static FsmVariables GlobalVariables { get { return s_globals ?? (s_globals = LoadGlobals()); } }
+
+		static FsmVariables LoadGlobals()
+		{
+			FsmVariables globals = new FsmVariables();
+			TextAsset asset = Resources.Load<TextAsset>("PlayMakerGlobals");
+			foreach (string line in asset != null ? asset.text.Split('\n', StringSplitOptions.RemoveEmptyEntries | StringSplitOptions.TrimEntries) : new string[0])
+			{
+				string[] declaration = line.Split(' ');
+				globals.Add((NamedVariable)Activator.CreateInstance(Type.GetType(typeof(NamedVariable).Namespace + ".Fsm" + declaration[0]), declaration[1]));
+			}
+			return globals;
+		}
 
 		public List<NamedVariable> Variables = new List<NamedVariable>();
 

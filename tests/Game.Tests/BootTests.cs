@@ -52,12 +52,15 @@ public class BootTests
 		Assert.True(splash.message.gameObject.activeSelf);
 		Assert.False(string.IsNullOrEmpty(splash.message.Text));
 
-		// The front end, once loaded, asks for the splash to close (FEMainMenuScreen.OnLoaded).
-		FirstScene.CloseSplashScreen();
+		// The front end, once loaded, asks for the splash to close (FEMainMenuScreen.OnLoaded) and
+		// finishes its load, setting PlayMaker's global EndlessMode last.
+		new GameObject("GUI_Camera").AddComponent<Camera>();
+		SceneRoot<FEMainMenuScreen>("MainMenu").AddComponent<UtilsLoadScene>();
 		EngineLoop.Step(90);
 		Assert.True(FirstScene.IsSplashClosed());
 		Assert.True(splash == null);
 		Assert.Contains(FlurryAndroid.LoggedEvents, e => e.Name == "HideSplash");
+		Assert.True(HutongGames.PlayMaker.FsmVariables.GlobalVariables.GetFsmBool("EndlessMode").Value);
 	}
 
 	[Fact]
