@@ -191,6 +191,7 @@ public class TFJumpStats : UtilsMonoSceneSingleton<TFJumpStats>
 		TFPlayerStats.IncreaseStat( TFPlayerStats.StatType.distance, distanceJumped );
 		TFPlayerStats.IncreaseStat( TFPlayerStats.StatType.topHeight, topHeight );
 		TFPlayerStats.IncreaseStat( TFPlayerStats.StatType.goodJumps, 1 );
+		FESpecialOffer.JumpMade();
 
 		// check for new stats
 		bool newDistStat;

@@ -13,7 +13,7 @@ public class TFPlayerStats
 		bestDistance,
 		topHeight,
 		goodJumps,
-		numJumps,
+		numJumps = goodJumps,	// every jump is scored as landed (TFJumpStats.SetScores): one count
 		rotation,
 		stuntsStage1,
 		stuntsStage2,

@@ -28,12 +28,7 @@ public class AdsAndPurchaseTests : IDisposable
 		foreach (FieldInfo f in typeof(Unibiller).GetFields(BindingFlags.Static | BindingFlags.NonPublic))
 			if (typeof(Delegate).IsAssignableFrom(f.FieldType))
 				f.SetValue(null, null);
-		SocialRig.Fresh("ads", () =>
-		{
-			TFPlayerStats.IncreaseStat(TFPlayerStats.StatType.numJumps, 3f);
-			if (seed != null)
-				seed();
-		});
+		SocialRig.Fresh("ads", seed);
 		new GameObject("InitAdvertising").AddComponent<InitAdvertising>();
 		EngineLoop.Step(3);
 	}
@@ -50,21 +45,15 @@ public class AdsAndPurchaseTests : IDisposable
 		loading.adverts = Child<FELoadingAdverts>(ls, "Adverts");
 		loading.adverts.adverts = new FELoadingAdvert[0];
 		ls.SetActive(true);
-		GameObject go = new GameObject("SpecialOffer");
-		go.SetActive(false);
-		FESpecialOffer offer = go.AddComponent<FESpecialOffer>();
-		Fill(offer, "title", "message", "offer", "overlayText", "note", "visibility", "coinsVisibility", "coins2Visibility", "conditions");
-		go.SetActive(true);
+		OfferPopUp();
 		return UtilsMonoSceneSingleton<FESpecialOffer>.Instance;
 	}
 
-	static void Jumps(int n)
+	// The store with the special offer's two packs, once their prices have come.
+	static void OfferPacks()
 	{
-		for (int i = 0; i < n; i++)
-		{
-			TFPlayerStats.IncreaseStat(TFPlayerStats.StatType.numJumps, 1f);
-			FESpecialOffer.JumpMade();
-		}
+		new GameObject("IAPItems").AddComponent<IAPItems>().defaultItems = new List<IAPItem> { new IAPItem(OfferId, ""), new IAPItem(PayerOfferId, "") };
+		Assert.True(SocialRig.Until(() => IAPItems.Instance.validated.Count(i => !i.local) == 2));
 	}
 
 	[Fact]
@@ -75,6 +64,7 @@ public class AdsAndPurchaseTests : IDisposable
 			Unibiller.AddProductForTest(Store + OfferId, "4500 Coins (Game)", "", "$1.99", consumable: true);
 			Unibiller.AddProductForTest(Store + PayerOfferId, "10000 Coins (Game)", "", "$3.99", consumable: true);
 			TDPlayerPrefs.SetInt("FBLoginAsked", 1);   // answered on the first run
+			RideLevelTests.Jumps(9);                  // played before: past the first offer section's 5 jumps
 		});
 		FESpecialOffer offer = SpecialOffer();
 		for (int i = 0; i < 4; i++)
@@ -90,11 +80,8 @@ public class AdsAndPurchaseTests : IDisposable
 		new GameObject("FirstScene").AddComponent<FirstScene>();
 		Application.RegisterLogCallback((c, s, t) => { if (t == LogType.Exception) Errors.Add(c + "\n" + s); });
 		FirstScene.CloseSplashScreen();
-		GameObject shop = new GameObject("IAPItems");
-		shop.AddComponent<IAPItems>().defaultItems = new List<IAPItem> { new IAPItem(OfferId, ""), new IAPItem(PayerOfferId, "") };
-		Assert.True(SocialRig.Until(() => IAPItems.Instance.validated.Count(i => !i.local) == 2));
+		OfferPacks();
 		Bar.SpendCoins(100);                  // under the 1000 coins of the first offer section
-		Jumps(6);                             // past its 5 jumps
 		Bar.Visible = true;                   // as the map screen left it
 		for (int load = 0; load < 3; load++)  // the third load asks for the loading-screen advert
 			Bar.ConsiderLoadingAdvert(false);
@@ -121,7 +108,10 @@ public class AdsAndPurchaseTests : IDisposable
 
 		// Spent again and past the next section's jumps: only the bought NoAds keeps the offer away.
 		Bar.SpendCoins(5000);
-		Jumps(16);
+		RideLevelTests.Jumps(16);
+		Dialogs();                            // back in the front end, with the pop-up and the packs
+		OfferPopUp();
+		OfferPacks();
 		for (int load = 0; load < 2; load++)  // not even counted towards the next advert
 			Bar.ConsiderLoadingAdvert(false);
 		Assert.Equal(0, TDPlayerPrefs.GetInt("AdvertJumpTally", -1));

@@ -47,6 +47,18 @@ public class RideLevelTests
 		return btn;
 	}
 
+	// A HUD slider bar: a stretched container with its inner bar.
+	static FESliderBar Slider(string name)
+	{
+		GameObject go = new GameObject(name);
+		go.SetActive(false);
+		go.AddComponent<TDQStretch>();
+		FESliderBar bar = go.AddComponent<FESliderBar>();
+		bar.InnerBar = C<TDQStretch>(go, "Inner");
+		go.SetActive(true);
+		return bar;
+	}
+
 	// The launch ramp with its adjuster, the angle dial and the HUD's angle display.
 	static TFRampAdjust Ramp()
 	{
@@ -146,7 +158,10 @@ public class RideLevelTests
 		infoBar.petrolSegments = new System.Collections.Generic.List<RageSpline>();
 		infoBar.fromGainCoins = infoBar.gainCoins = infoBar.spendCoins = infoBar.fromGainCash = infoBar.gainCash = infoBar.spendCash = infoBar.gainPetrol = infoBar.spendPetrol = C<ParticleSystem>(bar, "Particles");
 		infoBar.coinBadge = infoBar.petrolBadge = C<FEBadge>(bar, "Badge");
+		infoBar.coins2Container = C<Transform>(bar, "Coins2").gameObject;
 		bar.SetActive(true);
+		C<TFSoundMgr>(null, "SoundMgr").audioListener = C<AudioListener>(null, "AudioListener");
+		TestScene.OfferPopUp();
 
 		// The results screen the score goes to
 		TestScene.ResultsScreen();
@@ -167,8 +182,8 @@ public class RideLevelTests
 		Fsm(C<FEHUDCountdown>(null, "Countdown").gameObject, "isCounting");
 		FEHUDBoostBar bars = C<FEHUDBoostBar>(null, "BoostBar");
 		s.bars = bars;
-		bars.petrolSliderBar = C<FESliderBar>(null, "PetrolBar");
-		bars.nitroSliderBar = C<FESliderBar>(null, "NitroBar");
+		bars.petrolSliderBar = Slider("PetrolBar");
+		bars.nitroSliderBar = Slider("NitroBar");
 		bars.showHide = bars.boostBarTweenTo = new GameObject("BarsShowHide");
 		bars.crowdIcon = C<TDQStretch>(null, "CrowdIcon");
 		bars.crowdBitmaps = new TDBitmap[] { null, null, null };
@@ -314,6 +329,37 @@ public class RideLevelTests
 		EngineLoop.Step(3);
 		s.head.rigidbody.velocity = Vector3.zero;
 		EngineLoop.Step(30);
+	}
+
+	// The player goes to a level and rides n jumps: each leaves the ramp, lands and ends with the
+	// rider falling, which scores it; the next is a restart. Then the front end is loaded.
+	internal static void Jumps(int n)
+	{
+		Application.LoadLevel("Game");
+		EngineLoop.Step(1);
+		Scene s = Level();
+		s.mgr.FinishLoad();
+		for (int i = 0; i < n; i++)
+		{
+			EngineLoop.Step(5);
+			s.mgr.SetState(TFGameMgr.GameState.startup);
+			EngineLoop.Step(5);
+			s.bike.rigidbody.velocity = new Vector3(30, 5, 0);
+			s.bike.transform.position = new Vector3(60, 0, 0);
+			EngineLoop.Step(2);
+			RideTests.Ground(s.bike, null);
+			s.bike.transform.position = new Vector3(120, 20, 0);
+			EngineLoop.Step(2);
+			s.bike.transform.position = new Vector3(150, 0, 0);
+			RideTests.Ground(s.bike, s.road);
+			EngineLoop.Step(2);
+			CrashAndSettle(s);
+			s.mgr.RestartLevel(false);
+			EngineLoop.Step(80);
+			s.mgr.CompleteRestart();
+		}
+		Application.LoadLevel("MainMenu");
+		EngineLoop.Step(1);
 	}
 
 	[Fact]

@@ -142,6 +142,15 @@ static class TestScene
 		return user;
 	}
 
+	// The special offer pop-up, which the local adverts show in the front end and the levels.
+	public static void OfferPopUp()
+	{
+		GameObject go = new GameObject("SpecialOffer");
+		go.SetActive(false);
+		Fill(go.AddComponent<FESpecialOffer>(), "title", "message", "offer", "overlayText", "note", "visibility", "coinsVisibility", "coins2Visibility", "conditions");
+		go.SetActive(true);
+	}
+
 	// The question dialog once shown is answered with this button.
 	public static void Answer(int answer)
 	{
