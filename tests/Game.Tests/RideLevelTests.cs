@@ -47,10 +47,12 @@ public class RideLevelTests
 		return btn;
 	}
 
+	// A HUD slider bar: a stretched container with its inner bar.
 	static FESliderBar Slider(string name)
 	{
 		GameObject go = new GameObject(name);
 		go.SetActive(false);
+		go.AddComponent<TDQStretch>();
 		FESliderBar bar = go.AddComponent<FESliderBar>();
 		bar.InnerBar = C<TDQStretch>(go, "Inner");
 		go.SetActive(true);
@@ -158,8 +160,10 @@ public class RideLevelTests
 		infoBar.petrolSegments = new System.Collections.Generic.List<RageSpline>();
 		infoBar.fromGainCoins = infoBar.gainCoins = infoBar.spendCoins = infoBar.fromGainCash = infoBar.gainCash = infoBar.spendCash = infoBar.gainPetrol = infoBar.spendPetrol = C<ParticleSystem>(bar, "Particles");
 		infoBar.coinBadge = infoBar.petrolBadge = C<FEBadge>(bar, "Badge");
+		infoBar.coins2Container = C<Transform>(bar, "Coins2").gameObject;
 		bar.SetActive(true);
 		UtilsMonoSceneSingleton<TFSoundMgr>.Instance.audioListener = C<AudioListener>(null, "AudioListener");
+		TestScene.OfferPopUp();
 
 		// The results screen the score goes to
 		TestScene.ResultsScreen();
@@ -342,6 +346,40 @@ public class RideLevelTests
 		cancel.SendMessage("OnRelease", (object)null);
 		EngineLoop.Step(30);
 		return s;
+	}
+
+	// The player goes to a level and rides n jumps: each leaves the ramp, lands and ends with the
+	// rider falling, and is scored once the run has ended; the next is a restart. Then the front end is loaded.
+	internal static void Jumps(int n)
+	{
+		Application.LoadLevel("Game");
+		EngineLoop.Step(1);
+		Scene s = Level();
+		s.mgr.FinishLoad();
+		GameObject play = TestScene.PowerUpSelectButton("OnPlay");
+		for (int i = 0; i < n; i++)
+		{
+			EngineLoop.Step(5);
+			s.mgr.SetState(TFGameMgr.GameState.startup);
+			EngineLoop.Step(5);
+			s.bike.rigidbody.velocity = new Vector3(30, 5, 0);
+			s.bike.transform.position = new Vector3(60, 0, 0);
+			EngineLoop.Step(2);
+			RideTests.Ground(s.bike, null);
+			s.bike.transform.position = new Vector3(120, 20, 0);
+			EngineLoop.Step(2);
+			s.bike.transform.position = new Vector3(150, 0, 0);
+			RideTests.Ground(s.bike, s.road);
+			EngineLoop.Step(2);
+			CrashAndSettle(s);
+			EngineLoop.Step(70);
+			s.mgr.RestartLevel(false);
+			EngineLoop.Step(80);
+			play.SendMessage("OnRelease", (UIUser)null);
+		}
+		EngineLoop.Step(60);
+		Application.LoadLevel("MainMenu");
+		EngineLoop.Step(1);
 	}
 
 	[Fact]
@@ -757,8 +795,8 @@ public class RideLevelTests
 	[Fact]
 	public void LevelPickups_ComeFromItsPickupFile_AndOneScoresOnce()
 	{
-		// J12: level 2's pickup file (Resources/S1group1L2Pickups.txt) places a green pickup at
-		// (80, 3) and a red one at (120, 5).
+		// J12: level 2's pickup file, saved where the designer's TFPickFile.SavePickUpFile writes it
+		// (Bike/Resources/S1group1L2Pickups.txt), places a green pickup at (80, 3) and a red one at (120, 5).
 		Scene s = Released(x => {
 			UtilsMonoSceneSingleton<TFLevelManager>.Instance.SetCurrentLevel(1, TFLevelManager.AreaType.group1, 2);
 			Creator();
