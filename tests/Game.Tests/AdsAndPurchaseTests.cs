@@ -11,11 +11,11 @@ using static TestScene;
 [Collection("Engine")]
 public class AdsAndPurchaseTests : IDisposable
 {
-	const string CoinsId = "SDC01A100007F7F64000003E8";   // 1000 coins
-	const string NoAdsId = "SDC0EA100007F7F6400000001";   // no adverts
+	const string CoinsId = "SDC01A100007F7F64000003E8";
+	const string NoAdsId = "SDC0EA100007F7F6400000001";
 	const string Store = "com.example.";
-	const string OfferId = "SDC01A120007F7F6430001194CO7F00";   // the special offer's first pack
-	const string PayerOfferId = "SDC01A120007F7F6430002710CO7F00";   // its pack for players who paid
+	const string OfferId = "SDC01A120007F7F6430001194CO7F00";
+	const string PayerOfferId = "SDC01A120007F7F6430002710CO7F00";
 
 	public void Dispose()
 	{
@@ -64,8 +64,8 @@ public class AdsAndPurchaseTests : IDisposable
 	{
 		Start(() =>
 		{
-			Unibiller.AddProductForTest(Store + OfferId, "4500 Coins (Game)", "", "$1.99", consumable: true);
-			Unibiller.AddProductForTest(Store + PayerOfferId, "10000 Coins (Game)", "", "$3.99", consumable: true);
+			Unibiller.AddProductForTest(Store + OfferId, "Product A (Game)", "", "$1.99", consumable: true);
+			Unibiller.AddProductForTest(Store + PayerOfferId, "Product B (Game)", "", "$3.99", consumable: true);
 			TDPlayerPrefs.SetInt("FBLoginAsked", 1);   // answered on the first run
 			RideLevelTests.Jumps(9);                  // played before: past the first offer section's 5 jumps
 		});
@@ -168,8 +168,8 @@ public class AdsAndPurchaseTests : IDisposable
 	{
 		Start(() =>
 		{
-			Unibiller.AddProductForTest(Store + CoinsId, "1000 Coins (Game)", "A bag of coins", "$0.99", consumable: true);
-			Unibiller.AddProductForTest(Store + NoAdsId, "No Adverts", "", "$1.99");
+			Unibiller.AddProductForTest(Store + CoinsId, "Product C (Game)", "", "$0.99", consumable: true);
+			Unibiller.AddProductForTest(Store + NoAdsId, "Product D", "", "$1.99");
 		});
 		GameObject go = new GameObject("IAPItems");
 		go.SetActive(false);
@@ -178,7 +178,7 @@ public class AdsAndPurchaseTests : IDisposable
 		IAPItems shop = IAPItems.Instance;
 		Assert.True(SocialRig.Until(() => shop.validated.Count(i => !i.local) == 2));
 		IAPItem coinsItem = shop.FindItem(CoinsId, false);
-		Assert.Equal(("1000 Coins ", "$0.99", 1000), (coinsItem.name, coinsItem.price, coinsItem.NumItems));
+		Assert.Equal(("Product C ", "$0.99", 1000), (coinsItem.name, coinsItem.price, coinsItem.NumItems));
 		int coins = FEInfoBar.GetCoins();
 		List<bool> results = new List<bool>();
 
