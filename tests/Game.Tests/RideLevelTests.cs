@@ -349,7 +349,8 @@ public class RideLevelTests
 	}
 
 	// The player goes to a level and rides n jumps: each leaves the ramp, lands and ends with the
-	// rider falling, and is scored once the run has ended; the next is a restart. Then the front end is loaded.
+	// rider falling, scored once the run has ended; the next is a restart through the power-up
+	// screen. Then the front end is loaded.
 	internal static void Jumps(int n)
 	{
 		Application.LoadLevel("Game");
