@@ -283,13 +283,19 @@ public class RideLevelTests
 			EngineLoop.Step(1);
 		}
 		s.mgr.FinishLoad();
+		RideOff(s, 0f);
+		return s;
+	}
+
+	// Started and released; the bike rides (climbing at the given speed) 60 m along the run-up.
+	static void RideOff(Scene s, float climb)
+	{
 		EngineLoop.Step(5);
 		s.mgr.SetState(TFGameMgr.GameState.startup);
 		EngineLoop.Step(5);
-		s.bike.rigidbody.velocity = new Vector3(30, 0, 0);
+		s.bike.rigidbody.velocity = new Vector3(30, climb, 0);
 		s.bike.transform.position = new Vector3(60, 0, 0);
 		EngineLoop.Step(2);
-		return s;
 	}
 
 	// The level scene's level creator (the plain one: ramps, bike start, obstacles) and the
@@ -360,12 +366,7 @@ public class RideLevelTests
 		GameObject play = TestScene.PowerUpSelectButton("OnPlay");
 		for (int i = 0; i < n; i++)
 		{
-			EngineLoop.Step(5);
-			s.mgr.SetState(TFGameMgr.GameState.startup);
-			EngineLoop.Step(5);
-			s.bike.rigidbody.velocity = new Vector3(30, 5, 0);
-			s.bike.transform.position = new Vector3(60, 0, 0);
-			EngineLoop.Step(2);
+			RideOff(s, 5f);
 			RideTests.Ground(s.bike, null);
 			s.bike.transform.position = new Vector3(120, 20, 0);
 			EngineLoop.Step(2);
