@@ -152,7 +152,7 @@ public class Arc : MonoBehaviour
 
 
 			// Remove any excess points
-			for (; i < currentPointCount; ++i)
+			for (; i < currentPointCount; --currentPointCount)
 			{
 				spline.RemovePoint(i);
 			}
