@@ -190,7 +190,12 @@ public class BindTextMesh : MonoBehaviour {
 	}
 
 	void OnReturnPressed( string newText ) {
-		NewValue( newText );
+		try {
+			NewValue( newText );
+		}
+		catch(Exception ex) {
+			Debug.LogError( "When trying to set BindText '" + path + "' " + ex.Message );
+		}
 		editing.GrabTextInput( null, null );
 
 		gameObject.SendMessage("OnEndEditingText");
