@@ -472,8 +472,8 @@ public class DChallengeFB : DChallengeBase
                 SetChallengeScore(challengeID, score, metaData);
 
                 // Update state
-                challengerScore = score;
-                challengerUserData = metaData;
+                challengedScore = score;
+                challengedUserData = (Int64)metaData;
                 UpdateChallengeState();
                 return true;
             }
