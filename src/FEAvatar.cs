@@ -63,8 +63,8 @@ public class FEAvatar : MonoBehaviour
 
 		set
 		{
-		    // An alpha of 0 hides the name and score. Other values show them and fade their
-		    // colours and shadow materials.
+		    // An alpha of 0 hides the name and score. Other values show the name, and the score
+		    // when ScoreVisible, and fade their colours and shadow materials.
 		    if(nameAlpha != value)
 		    {
 				if(friendName)
@@ -74,7 +74,7 @@ public class FEAvatar : MonoBehaviour
 
 				if(scoreText)
 				{
-					scoreText.gameObject.active = (value != 0);
+					scoreText.gameObject.active = scoreVisible && (value != 0);
 				}			
 
 		        nameAlpha = value;
@@ -93,7 +93,7 @@ public class FEAvatar : MonoBehaviour
 					
 					if(scoreText)
 					{
-						scoreText.Color = UtilsColor.ReplaceAlpha(friendName.Color, nameAlpha);
+						scoreText.Color = UtilsColor.ReplaceAlpha(scoreText.Color, nameAlpha);
 						
 						if(scoreShadowMaterial)
 						{		
@@ -153,7 +153,6 @@ public class FEAvatar : MonoBehaviour
 			scoreShadowMaterial = renderer.material;
 			
 			scoreText.Text = score.ToString();
-			score = 0;
 		}
 
 		// Offset the stored value so the setter's equality check passes and the alpha reaches the
