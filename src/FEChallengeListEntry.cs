@@ -47,6 +47,8 @@ public class FEChallengeListEntry : MonoBehaviour
 
         private int index;
 
+        private bool isFacebookButton;
+
         private float normalTickPos;
 
         private string playText;
@@ -222,9 +224,9 @@ public class FEChallengeListEntry : MonoBehaviour
                 {
                         tickQuad.transform.parent.gameObject.SetActive(showTick);
 
-                        // The setup button is always switched off here, so the allowSetup branch
-                        // below changes only the score position.
-                        setupButton.SetActive(false);
+                        // The setup button shows only without the tick button; the allowSetup branch
+                        // below can still switch it off.
+                        setupButton.SetActive(!hasSendChallengeButton);
 
                         Vector3 pos = score.transform.localPosition;
 
@@ -322,6 +324,8 @@ public class FEChallengeListEntry : MonoBehaviour
                         }
                 }
 
+                isFacebookButton = facebookButton;
+
                 if (logintoFacebook != null)
                 {
                         logintoFacebook.SetActive(facebookButton);
@@ -367,7 +371,7 @@ public class FEChallengeListEntry : MonoBehaviour
 
                 if (leaderboard != null)
                 {
-                        if (index == leaderboard.facebookButtonIndex)
+                        if (isFacebookButton)
                         {
                                 UtilsMonoSingleton<SocialSystemManager>.Instance.ConnectToFaceBook(true, "Leaderboard", null, null, null);
                         }
