@@ -153,6 +153,7 @@ public class FEDisplayScores : MonoBehaviour
 		
 		scoreList.Clear();
 		textList.Clear();
+		scoreItems = 0;
 		totalScore = 0.1f;
 		PlayMakerFSM.BroadcastEvent("ResetScoreScreen");
 	}
