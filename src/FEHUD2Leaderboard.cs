@@ -268,6 +268,10 @@ public class FEHUD2Leaderboard : MonoBehaviour
         public void OnLeave()
         {
                 UtilsMonoSingleton<SocialSystemManager>.Instance.RemoveFBLoginStateChangeDelegate(FBStateChanged);
+                if (leaderboard != null)
+                {
+                        leaderboard.scoresUpdatedEvent -= ScoresUpdated;
+                }
                 // OnLeave needs filteredList to be set, which SwitchTab in OnEnter guarantees.
                 filteredList.Clear();
                 filteredList = null;
