@@ -51,7 +51,7 @@ public class FEHUDPowerUpBtn : MonoBehaviour
 		}
 		else
 		{
-			if (powerUp != null && !bikeJump.HasBikeCrashed() && !btnEnabled && !powerUp.PowerUpExpired() && inJump)
+			if (powerUp != null && !bikeJump.HasBikeCrashed() && !btnEnabled && !powerUp.PowerUpExpired() && inJump && (!powerUp.IsOneShotOnly() || !pressed))
 			{
 				SetEnabled(true);
 			}
