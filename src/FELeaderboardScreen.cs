@@ -50,6 +50,14 @@ public class FELeaderboardScreen : MonoBehaviour
 		}
 	}
 	
+	void OnDestroy()
+	{
+		if (leaderboard != null)
+		{
+			leaderboard.scoresUpdatedEvent -= LeaderboardUpdated;
+		}
+	}
+	
 	void LeaderboardUpdated(DLeaderboard leaderboard)
 	{
 		// Page count rounds up, e.g. 11 entries at 5 per page gives 3 pages; no entries gives 0.
