@@ -300,7 +300,7 @@ public class FELevelStadium : MonoBehaviour {
 			
 			UtilsMonoSceneSingleton<TFSoundMgr>.Instance.ChangeScreen();
 			int num = 0;
-			if (isChallenge) 
+			if (isChallenge && (PlayUserChallenge == null)) 
 			{
 				// An editable daily challenge still uses the generated target score.
 				UtilsMonoSingleton<TFPlayerChallengeMgr>.Instance.GetGeneratedChallange(out num);
