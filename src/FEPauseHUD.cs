@@ -384,6 +384,7 @@ public class FEPauseHUD : UtilsMonoSceneSingleton<FEPauseHUD>
 		// The clock is reset before display so the first countdown step does not include time from
 		// before the offer.
 		lastRealTime = Time.realtimeSinceStartup;
+		buyBackInTimer = timeToBuyBackIn;
 		Display(this.gameObject, popUpHeight, true);
 		if(countdownText)
 		{
