@@ -143,6 +143,14 @@ public class FEStadiumParam : MonoBehaviour
   }
 
 	/// 
+	/// Load the saved count before any param's Start reads it.
+	///
+  void Awake()
+  {
+    statValue = TDPlayerPrefs.GetInt(GetKey(), 0);
+  }
+
+	/// 
 	/// Start this instance.
 	///
 	void Start () 
