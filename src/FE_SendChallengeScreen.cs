@@ -523,8 +523,8 @@ public class ListEntry : System.IComparable
 						else
 						{
 							ListEntry l = new ListEntry(e);
-							filteredList.Add(l, l);
 							l.prioritySort = u.HasChallengedBefore() ? 1 : 0;
+							filteredList.Add(l, l);
 						}
 						
 						found = true;
@@ -599,6 +599,7 @@ public class ListEntry : System.IComparable
 		if(ourScore <= 0 )
 		{
 			filteredList.Clear();
+			selected.Clear();
 			pages.numPages = 0;
 			pages.ResetPages();
 			pages.SetScrollPos(0);
@@ -735,6 +736,9 @@ public class ListEntry : System.IComparable
 	public void OnLeave()
 	{	
 		UtilsMonoSingleton<SocialSystemManager>.Instance.RemoveFBLoginStateChangeDelegate(FBStateChanged);
+		
+		if(leaderboard != null)
+			leaderboard.scoresUpdatedEvent -= ScoresUpdated;
 		
 		selected.Clear();
 		selected = null;
