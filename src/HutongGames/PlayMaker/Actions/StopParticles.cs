@@ -23,6 +23,7 @@ namespace HutongGames.PlayMaker.Actions
             if (ps == null)
             {
                 LogWarning("Missing Particle System!");
+                Finish();
                 return;
             }
 
@@ -30,6 +31,7 @@ namespace HutongGames.PlayMaker.Actions
             // vanishes at once instead of dying out.
             ps.Stop();
             ps.Clear();
+            Finish();
         }
     }
 }
