@@ -330,7 +330,7 @@ public class IAPItem
 	{
 		get
 		{
-			if( !valid )
+			if( !valid || id.Length < 29 )
 			{
 				return 1.0f;
 			}
