@@ -175,8 +175,8 @@ public class LayoutBase : MonoBehaviour, IComparable {
 				// Only a shrinking max on either axis can require a remeasure; a growing one does
 				// not.
 				if (this.maxSize.x > value.x || this.maxSize.y > value.y) {
-					if (this.actualSize.x + this.margin.width + this.margin.x > this.requestedSize.x ||
-						this.actualSize.y + this.margin.height + this.margin.y > this.requestedSize.y) {
+					if (this.requestedSize.x > value.x + this.margin.width + this.margin.x ||
+						this.requestedSize.y > value.y + this.margin.height + this.margin.y) {
 						this.InvalidateMeasure();
 					}
 				}
