@@ -108,7 +108,7 @@ public abstract class LayoutSize : MonoBehaviour
 						newActualVis = layoutBase.ActualVisibility;
 					}
 				}
-				actualVisibility = newActualVis;
+				ActualVisibility = newActualVis;
 			}
 		}
 	}
