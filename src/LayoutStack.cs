@@ -115,7 +115,7 @@ public class LayoutStack : LayoutBase {
 		}
 		else
 		{
-			if(child.requestedSize.y > inset.y || oldSize.y == inset.y)
+			if(oldSize.x != child.requestedSize.x || child.requestedSize.y > inset.y || oldSize.y == inset.y)
 			{
 				InvalidateMeasure();
 			}
