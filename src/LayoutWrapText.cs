@@ -75,7 +75,7 @@ public class LayoutWrapText : LayoutSize {
 			}
 			
 			textMesh.text = testLine;
-			float x = textMesh.renderer.bounds.size.x * globalScaleX;
+			float x = Mathf.Abs(textMesh.renderer.bounds.size.x / globalScaleX);
 			// Overflow starts a new line with this word; the empty first line is skipped because
 			// testLine then holds the word alone.
 			if( x > maxWidth)
