@@ -13,39 +13,38 @@ public class LockRigidbody : MonoBehaviour
 	{
 		if (rigidbody)
 		{
-			// Each flag below replaces the whole constraint mask rather than adding to it, so only
-			// the last set flag takes effect; with no flags set, Z position and X and Y rotation
-			// stay frozen.
+			// Each flag below adds to the constraint mask; with no flags set, Z position and
+			// X and Y rotation stay frozen.
 			rigidbody.constraints = RigidbodyConstraints.FreezePositionZ | RigidbodyConstraints.FreezeRotationX | RigidbodyConstraints.FreezeRotationY;
 
 			if (lockRotateX)
 			{
-				rigidbody.constraints = RigidbodyConstraints.FreezeRotationX;
+				rigidbody.constraints |= RigidbodyConstraints.FreezeRotationX;
 			}
 
 			if (lockRotateY)
 			{
-				rigidbody.constraints = RigidbodyConstraints.FreezeRotationY;
+				rigidbody.constraints |= RigidbodyConstraints.FreezeRotationY;
 			}
 
 			if (lockRotateZ)
 			{
-				rigidbody.constraints = RigidbodyConstraints.FreezeRotationZ;
+				rigidbody.constraints |= RigidbodyConstraints.FreezeRotationZ;
 			}
 
 			if (lockPositionX)
 			{
-				rigidbody.constraints = RigidbodyConstraints.FreezePositionX;
+				rigidbody.constraints |= RigidbodyConstraints.FreezePositionX;
 			}
 
 			if (lockPositionY)
 			{
-				rigidbody.constraints = RigidbodyConstraints.FreezePositionY;
+				rigidbody.constraints |= RigidbodyConstraints.FreezePositionY;
 			}
 
 			if (lockPositionZ)
 			{
-				rigidbody.constraints = RigidbodyConstraints.FreezePositionZ;
+				rigidbody.constraints |= RigidbodyConstraints.FreezePositionZ;
 			}
 		}
 	}
