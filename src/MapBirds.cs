@@ -45,9 +45,8 @@ public class MapBirds : MonoBehaviour {
 			if(t.localPosition.x > maxX.localPosition.x)
 				Destroy(t.gameObject);
 			else {
-				// Each frame a bird moves speed plus deltaTime units, so its pace depends on frame
-				// rate.
-				t.Translate(Vector3.right * (Time.deltaTime + speed));
+				// A bird moves speed units a second.
+				t.Translate(Vector3.right * (Time.deltaTime * speed));
 				t.animation.Play("Flying");
 			}
 		}
