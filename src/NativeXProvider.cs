@@ -283,6 +283,7 @@ public class NativeXProvider : AdvertProvider
 		// A featured offer leaves showing false, so IsShowing reports Canceled while it is up.
 		case Advertising.AdvertTypes.FeaturedOffer:
 			NativeXCore.showCachedFeaturedOffer();
+			RequestFeaturedOffer();
 			break;
 		}
 	}
