@@ -14,6 +14,10 @@ public class ShopItemOutfit : ShopItem {
 		allOutfits.Remove(this);
 	}
 	
+	private void OnDestroy() {
+		onDestroy();
+	}
+	
 	public void Awake() {
 		allOutfits.Add(this);
 		UpdateState();
