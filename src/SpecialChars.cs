@@ -87,6 +87,14 @@ public class SpecialChars
 						addToEnd = ((char)0x27EB).ToString();
 						lastTag = text[i+1];
 					}
+					else
+					{
+						lastTag = '\0';
+					}
+				}
+				else
+				{
+					lastTag = '\0';
 				}
 				
 				// Skips the letter and closing bar; the loop's ++i then passes the opening bar.
