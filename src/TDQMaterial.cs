@@ -237,6 +237,8 @@ public class TDQMaterial : TDQuad
 	// Use this for initialization
 	public override void Start () {
 		
+		UpdateSizeInPixels();
+		
 		if (material != null)
 		{
 			UpdateFromMaterial();
