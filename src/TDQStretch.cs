@@ -154,9 +154,9 @@ public class TDQStretch : TDQuad {
 			if (value != sizeMode) {
 				// The effective scale is captured before the mode changes and reapplied
 				// afterwards, so the sprite keeps its visible size.
-				Vector2 currentScale = GetScale();
+				Vector2 currentScale = bitmap != null ? GetScale() : size;
 				sizeMode = value;
-				SetScale(currentScale); //Scale remains the same if SizeMode changes
+				if (bitmap != null) SetScale(currentScale); //Scale remains the same if SizeMode changes
 			}
 		}
 	}
@@ -421,10 +421,14 @@ public class TDQStretch : TDQuad {
 			sourceVerts[1] = sourceVerts[0] + (right * fraction);
 			sourceVerts[3] = sourceVerts[2] + (right * fraction);
 			Vector2 uvright = (sourceUVs[1] - sourceUVs[0]) * fraction;
-			// The last partial column trims the caller's UVs in place. Because of this, the
-			// trimmed width applies only when the unflipped set is the one in use.
+			// The last partial column trims the caller's UVs in place, and the mirrored set is
+			// trimmed from its own starting end.
 			sourceUVs[1] = sourceUVs[0] + uvright;
 			sourceUVs[3] = sourceUVs[2] + uvright;
+			if (UVsFlipped) {
+				UVs[1] = UVs[0] - uvright;
+				UVs[3] = UVs[2] - uvright;
+			}
 			TileStrip(ref destVerts, ref destUVs, ref destIndex, sourceVerts, uvs, tRepeatsf, flipY);
 		}
 	}
@@ -482,7 +486,10 @@ public class TDQStretch : TDQuad {
 							// 0.6 becomes 2.
 							scale.y = Mathf.Round(scale.y * .5f) * 2;
 							if (scale.y < 2) scale.y = 2;
-						} else scale.y = Mathf.Round(scale.y);
+						} else {
+							scale.y = Mathf.Round(scale.y);
+							if (scale.y == 0) scale.y = 1;
+						}
 					}
 					scale.y = Mathf.Abs(scale.y);
 					// The buffer is sized for the ceiling, to leave room for a partial tile.
