@@ -136,7 +136,8 @@ public class TDQuad:MonoBehaviour
         get { return colors.colors[0]; }
         set
         {
-            if(colors.colors[0] != value)
+            if(colors.colors[0] != value || colors.colors[1] != value
+                || colors.colors[2] != value || colors.colors[3] != value)
             {
                 for(int i = 0; i < 4; i++)
                     colors.colors[i] = value;
@@ -331,8 +332,8 @@ public class TDQuad:MonoBehaviour
         mesh.colors = colors.colors;
         mesh.SetTriangleStrip(indices, 0);
         
-        // down.y is negative, so the y extent comes out negative here.
-        bounds.extents = new Vector3(right.x / 2, down.y / 2, depth * depthScale * 0.5f);
+        // down.y is negative, so it is negated to give a positive y extent here.
+        bounds.extents = new Vector3(right.x / 2, -down.y / 2, depth * depthScale * 0.5f);
         bounds.center = new Vector3((vertices[3].x + vertices[0].x) / 2, (vertices[3].y + vertices[0].y) / 2, depth * depthScale * 0.5f);
         
         mesh.bounds = bounds;
