@@ -119,8 +119,12 @@ public class TFAimPath : MonoBehaviour {
 			
 			pos += vel*deltaTime;
 			vel += Physics.gravity*deltaTime;
-			// Stops once the arc falls below its launch height, leaving the later entries at zero.
-			if (pos.y < startHeight) break;
+			// Stops once the arc falls below its launch height, trimming the unused entries.
+			if (pos.y < startHeight)
+			{
+				System.Array.Resize(ref samples, i + 1);
+				break;
+			}
 		}
 		
 		// Samples are now one deltaTime apart, so later interpolation steps across exactly one
