@@ -57,6 +57,7 @@ public class TFAirScore : MonoBehaviour {
 	public void StartAirScore()
 	{
 		airScorePending = true;
+		airScoreBanked = false;
 		inAir = true;
 	}
 	
