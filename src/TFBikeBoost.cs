@@ -184,7 +184,7 @@ public class TFBikeBoost : MonoBehaviour {
 	private bool DoApplyDownwardsBoost() {
 		if (!bikeJump.BikeGrounded() && UtilsMonoSceneSingleton<TFGameMgr>.Instance.GetRealHeightOffTheGround() > minSlamHeight) {
 			
-			rigidbody.AddRelativeForce(transform.up * -GetSlamForce());
+			rigidbody.AddForce(transform.up * -GetSlamForce());
 			if (!inSlam) {
 				inSlam = true;
 			}
