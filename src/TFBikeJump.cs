@@ -263,6 +263,10 @@ public class TFBikeJump : MonoBehaviour
                 // state.
                 landingVelocity = GetLandingVelocity();
                 landed = true;
+                if (landingVelocity > GetMaxLandingVelocity())
+                {
+                    landedWithHighVelocity = true;
+                }
 
                 // Get the material type that we are landing on.
                 WheelHit wheelHit;
