@@ -469,6 +469,9 @@ public class TFBikeRotation : MonoBehaviour
 			EndScoreMessage();
 			displayingScore = false;
 		}
+		totalRotation = 0;
+		lastRotationUpdate = 0;
+		previousRotationPoints = 0;
 	}
 
 	public float GetPhysicalRotation()
