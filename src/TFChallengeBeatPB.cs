@@ -73,7 +73,7 @@ public class TFChallengeBeatPB : TFChallengeBase {
 		{
 			HighScoreCriteriaMet();
 		}
-		else
+		else if(newPBBikeID == prevPBBikeID)
 		{
 			// We want to beat a score on the same bike using better parts
 			for(int i=0; i<4; i++)
