@@ -80,7 +80,7 @@ public class TFChallengeNearMiss : TFChallengeBase
 	{
 		if (textCounter)
 		{
-			int left = GetLeft();
+			int left = GetLeft() - progressThisJump;
 			if (left > 0)
 			{
 				textCounter.Text = "X" + left;
@@ -143,6 +143,7 @@ public class TFChallengeNearMiss : TFChallengeBase
 		{
 			progress += progressThisJump;
 			progressThisJump = 0;
+			UpdateText();
 			
 			// Saved only for multi-count non-level goals; single near misses are not carried
 			// between sessions.
