@@ -48,11 +48,11 @@ public class TFChallengeUseDualPowerUpInJump : TFChallengeBase
 		{
 			powerUp2Used = true;
 		}
-		else if (!powerUp1Used && powerUpUsed == TFPowerUpBase.powerUpType.max)
+		else if (!powerUp1Used && this.powerUp1 == TFPowerUpBase.powerUpType.max)
 		{
 			powerUp1Used = true;
 		}
-		else if (!powerUp2Used && powerUpUsed == TFPowerUpBase.powerUpType.max)
+		else if (!powerUp2Used && this.powerUp2 == TFPowerUpBase.powerUpType.max)
 		{
 			powerUp2Used = true;
 		}
