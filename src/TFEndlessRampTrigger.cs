@@ -310,7 +310,7 @@ public class TFEndlessRampTrigger : MonoBehaviour
 	Vector3 GetNewVelocity (Vector3 currentVelocity, float time, float gravity, float mass)
 	{
 		float currentMag = currentVelocity.magnitude;
-		float accelX, accelY; // these are the factors of the vector forces (friction on ground, gravity) that factor into acceleration (we divide by mass after the addition is complete)
+		float accelX, accelY; // these are the factors of the vector forces (friction on ground; gravity is in the closed-form arc) that factor into acceleration (we divide by mass after the addition is complete)
 		Vector3 newVelocity; // values to be added to vector class
 
 		// Drag grows with the square of speed, so doubling speed quadruples it; it acts against
@@ -318,12 +318,11 @@ public class TFEndlessRampTrigger : MonoBehaviour
 		float waterFrictionContribution = GetCoeffOfFriction() * (currentVelocity.x * currentVelocity.x + currentVelocity.y * currentVelocity.y);
 		// A zero speed makes currentMag zero and divides by it.
 		accelX = -waterFrictionContribution  * currentVelocity.x / currentMag;
-		accelY = -waterFrictionContribution * currentVelocity.y / currentMag + -gravity * bikeMass; 
+		accelY = -waterFrictionContribution * currentVelocity.y / currentMag; 
 
-		// The step size used is the elapsed time t, not a fixed timestep, so later steps change
-		// the velocity more.
-		newVelocity.x = currentVelocity.x + accelX * time / mass; // kinematics * force/mass doesn't work out, must divide by mass
-		newVelocity.y = currentVelocity.y + accelY * time / mass;
+		// Each call advances the velocity by one sample step (objectTimeStep).
+		newVelocity.x = currentVelocity.x + accelX * objectTimeStep / mass; // kinematics * force/mass doesn't work out, must divide by mass
+		newVelocity.y = currentVelocity.y + accelY * objectTimeStep / mass;
 		newVelocity.z = 0.0f;
 		
 		return newVelocity;
