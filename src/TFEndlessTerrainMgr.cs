@@ -763,7 +763,7 @@ public class TFEndlessTerrainMgr : MonoBehaviour {
 		Vector3 startPos = new Vector3(position.x, position.y + 100, 0);
 		groundPos = 0.0f;
         
-		hits = Physics.RaycastAll(startPos, direction, distanceMarkerInterval, ~(LayerMask.NameToLayer("LandscapeCameraGuide") | LayerMask.NameToLayer("landscape")));
+		hits = Physics.RaycastAll(startPos, direction, distanceMarkerInterval, ~((1 << LayerMask.NameToLayer("LandscapeCameraGuide")) | (1 << LayerMask.NameToLayer("landscape"))));
 		
 		
 		// Only the first hit from RaycastAll is used, and its order is not guaranteed to be
