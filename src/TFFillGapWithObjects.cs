@@ -93,6 +93,7 @@ public class TFFillGapWithObjects : MonoBehaviour {
 		
 		while(done == true) {
             int idx = 0;
+            bool foundSpline = false;
             
 			foreach (GameObject obj in objectPrefab) {
 				Vector3 position = new Vector3();
@@ -110,6 +111,7 @@ public class TFFillGapWithObjects : MonoBehaviour {
 				RageSpline spline = newInstance.GetComponentInChildren<RageSpline>();
 				
 				if (spline) {
+					foundSpline = true;
 					Rect bounds = spline.GetBounds();
 					
                     float objectWidth = bounds.width;
@@ -148,6 +150,10 @@ public class TFFillGapWithObjects : MonoBehaviour {
 				}
                 
                 ++idx;
+			}
+			
+			if (!foundSpline) {
+				done = false;
 			}
 		}
 		
