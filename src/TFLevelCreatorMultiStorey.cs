@@ -102,7 +102,7 @@ public class TFLevelCreatorMultiStorey : TFLevelCreatorBase
 		}
 		
 		//Back drop should be semi-transparent
-		carParkForeground = carPark.GetComponent<TDQStretch>();
+		carParkForeground = carPark ? carPark.GetComponent<TDQStretch>() : null;
 
 		// Runs before the floor lookups because it clamps the start and landing indices used as
 		// array indices below.
@@ -182,7 +182,7 @@ public class TFLevelCreatorMultiStorey : TFLevelCreatorBase
 			float y1 = Mathf.Abs(realEndingRamp.transform.position.y - startingRamp.transform.position.y);
 			float w1 = Mathf.Sqrt(x1 * x1 + y1 * y1);
 			
-			Vector2 scale = new Vector3(w1+30,camPlane.size.y,camPlane.size.z);
+			Vector3 scale = new Vector3(w1+30,camPlane.size.y,camPlane.size.z);
 			
 			camPlane.size = scale;
 			
