@@ -27,7 +27,7 @@ public abstract class TFLevelUnlockBase : MonoBehaviour, System.IComparable
 	private bool shown;
 	
 	// Use this for initialization
-	void Awake()
+	protected void Awake()
 	{
 		levelDef = GetComponent<TFLevelDefinition>();
 		// Persisted flag; once set, CheckLock reports nothing to unlock.

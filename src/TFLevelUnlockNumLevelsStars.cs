@@ -34,6 +34,7 @@ public class TFLevelUnlockNumLevelsStars : TFLevelUnlockBase
 	
 	void Awake()
 	{
+		base.Awake();
 	}
 	
 	/// <summary>
