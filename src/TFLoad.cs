@@ -23,6 +23,11 @@ public class TFLoad : MonoBehaviour {
 	
 	}
 	
+	void OnDestroy()
+	{
+		loading.Remove(this);
+	}
+	
 	public void AddObject(GameObject o)
 	{
 		objects.Add(o);
@@ -61,8 +66,8 @@ public class TFLoad : MonoBehaviour {
 			GameObject.DontDestroyOnLoad(o);	
 		}
 		
-		GameObject.DontDestroyOnLoad(this);
 		transform.parent = null;
+		GameObject.DontDestroyOnLoad(this);
 		
 		AsyncOperation async = Application.LoadLevelAsync(UtilsHistory.GetSceneName(scene));
 		yield return async;
