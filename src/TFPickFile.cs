@@ -1,5 +1,6 @@
 using UnityEngine;
 using System.IO;
+using System.Globalization;
 
 public class TFPickFile : UtilsMonoSingleton<TFPickFile>
 {
@@ -81,8 +82,8 @@ public class TFPickFile : UtilsMonoSingleton<TFPickFile>
 	}
 	
 	/// <summary>
-	/// Format is "x,y,z,type;" per pickup, e.g. "1.5,2,0,3;". Floats use the current culture, so a
-	/// comma decimal separator would break parsing.
+	/// Format is "x,y,z,type;" per pickup, e.g. "1.5,2,0,3;". Floats use the invariant culture, so
+	/// the decimal separator is always a dot.
 	/// </summary>
 	private string GetPointList()
 	{
@@ -97,9 +98,9 @@ public class TFPickFile : UtilsMonoSingleton<TFPickFile>
 			TFPickuUp.PickUpType pType = UtilsMonoSingleton<TFPickupMgr>.Instance.GetPickUpType( i );
 			int typeVal = (int)pType;
 			
-			value = vPos.x.ToString() + ","; 
-			value += vPos.y.ToString() + ","; 
-			value += vPos.z.ToString() + ","; 
+			value = vPos.x.ToString( CultureInfo.InvariantCulture ) + ","; 
+			value += vPos.y.ToString( CultureInfo.InvariantCulture ) + ","; 
+			value += vPos.z.ToString( CultureInfo.InvariantCulture ) + ","; 
 			value += typeVal.ToString() + ";";
 			points += value;
 		}		
@@ -125,7 +126,7 @@ public class TFPickFile : UtilsMonoSingleton<TFPickFile>
 				if ( i < 3 )
 				{
 					// Parse throws on an empty or malformed field, such as ",,".
-					pos = SetCoordinate( i, double.Parse( temp ), pos );
+					pos = SetCoordinate( i, double.Parse( temp, CultureInfo.InvariantCulture ), pos );
 				}
 				else if ( i == 3 )
 				{
