@@ -834,9 +834,14 @@ public class TFPlayerChallengeMgr : UtilsMonoSingleton<TFPlayerChallengeMgr>
         string lastCompletedChallange = TDPlayerPrefs.GetString(GetLastCompletedChallangeKey(), "none");
         if (!lastCompletedChallange.Equals("none"))
         {
-            // Convert.ToDateTime parses with the current culture, which matches the culture
-            // DateTime.ToString used when saving.
-            System.DateTime lastCompleted = Convert.ToDateTime(lastCompletedChallange);
+            // The text is parsed with the current culture, then with the invariant culture. Text
+            // that neither can read is treated as no earlier completion.
+            System.DateTime lastCompleted;
+            if (!System.DateTime.TryParse(lastCompletedChallange, out lastCompleted) &&
+                !System.DateTime.TryParse(lastCompletedChallange, System.Globalization.CultureInfo.InvariantCulture, System.Globalization.DateTimeStyles.None, out lastCompleted))
+            {
+                return 0;
+            }
             System.DateTime thisChallengeStartTime;
             GetCurrentChallengeStartTime(out thisChallengeStartTime);
 
