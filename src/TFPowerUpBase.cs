@@ -27,10 +27,9 @@ public abstract class TFPowerUpBase : MonoBehaviour {
 	}
 	
 	/// <summary>
-	/// Indexed by powerUpType, but these titles are not in enum order, and passing max reads slot
-	/// 4.
+	/// Indexed by powerUpType, in enum order; max reads slot 4.
 	/// </summary>
-	private static string[] powerUpNames = {"Title_Magnet", "Title_Parachute", "Title_Slowmo", "Title_Rocket", "Title_Memory", "Title_Stabalize"};
+	private static string[] powerUpNames = {"Title_Magnet", "Title_Slowmo", "Title_Rocket", "Title_Stabalize", "Title_Parachute", "Title_Memory"};
 
 	// Use this for initialization
 	void Start () {
