@@ -51,8 +51,8 @@ public class TFPowerUpMagnet : TFPowerUpBase
             }
         } else {
 			// Example: with reEquipTime 10, power goes from 0 back to 1 after ten seconds; it is
-			// never capped above 1.
-			power += Time.deltaTime / reEquipTime;
+			// capped at 1.
+			power = Mathf.Min(power + Time.deltaTime / reEquipTime, 1.0f);
 		}
 
         if(bikeJump.HasBikeCrashed() && soundPlaying) {
