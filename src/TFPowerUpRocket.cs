@@ -46,7 +46,9 @@ public class TFPowerUpRocket : TFPowerUpBase
             if(remainingBoostTime <= 0 || rocketFuelRemaining <= 0) {
                 TurnOffSoundAndVisuals();
                 remainingBoostTime = 0;
-                requireRelease = true;
+                if(buttonPressed) {
+                    requireRelease = true;
+                }
             } else {
                 ApplyRocketForce();
                 if(TFSoundMgr.Instance.IsSoundPlaying("PowerUp_Rocket") == false) {
@@ -55,8 +57,8 @@ public class TFPowerUpRocket : TFPowerUpBase
             }
         } else {
             // Refill takes refillRate seconds from empty to full. Example: 2 * 0.02 / 30 adds
-            // about 0.0013 s of fuel per physics step, with no upper cap.
-            rocketFuelRemaining += totalRocketFuel * Time.fixedDeltaTime / refillRate;
+            // about 0.0013 s of fuel per physics step, capped at a full tank.
+            rocketFuelRemaining = Mathf.Min(totalRocketFuel, rocketFuelRemaining + totalRocketFuel * Time.fixedDeltaTime / refillRate);
         }
 	
 		// Holding the button keeps renewing the 0.2 s burst every physics step.
