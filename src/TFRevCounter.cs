@@ -276,10 +276,9 @@ public class TFRevCounter : MonoBehaviour
 					if (timeOnPedal != 0f)
 					{
 						if(!playingHint) {
-							// On release while a drag had been active, the revs are forced to
-							// maxRevs, so the value recorded at lift is always 150 and the check
-							// below always passes the 15 threshold.
-							currentRevs = maxRevs;
+							// On release while a drag had been active, the revs are capped at
+							// maxRevs, so the value recorded at lift is the revs at release.
+							currentRevs = Mathf.Min(currentRevs, maxRevs);
 							
 							// calc used %age of revs
 							if(currentRevs > 15f) {				
