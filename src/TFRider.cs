@@ -107,9 +107,11 @@ public class TFRider : MonoBehaviour
 	
 	void FixedUpdate()
 	{
-		// carAcceleration is only set when a PlayMakerFSM exists, but it is written here every
-		// physics step.
-		carAcceleration.Value = GetBikeAcceleration();
+		// carAcceleration is only set when a PlayMakerFSM exists.
+		if( carAcceleration != null )
+		{
+			carAcceleration.Value = GetBikeAcceleration();
+		}
 		
 		// A stunt that touches down before its animation has reached the safe frame is treated as
 		// a crash.
@@ -512,9 +514,11 @@ public class TFRider : MonoBehaviour
 		}
 		HideRider();
 		
-		// ragDoll is used here before the null check further down, so it must be assigned whenever
-		// allowRagDoll is true.
-		ragDoll.gameObject.SetActive( true );
+		// ragDoll may be unassigned, so it is only activated when present.
+		if( ragDoll != null )
+		{
+			ragDoll.gameObject.SetActive( true );
+		}
 		if( ragdollHead != null && riderFace != null )
 		{
 			TFRiderFace.ExpressionState expression = riderFace.GetCurrentExpression();
