@@ -375,6 +375,7 @@ public class TFScrollZoomWorld : MonoBehaviour
                 startDistance = Vector3.Distance(user.GetPosition(0), user.GetPosition(1));
                 // Clamped to at least 1 so the ratio below never divides by zero or a tiny value.
                 startDistance = Mathf.Max(1.0f, startDistance);
+                scale.Start(startDistance);
             }
             startSize = this.camera.orthographicSize;
         }
