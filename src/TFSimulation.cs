@@ -331,7 +331,7 @@ public class TFSimulation : MonoBehaviour {
             case Parameters.BoostForce: gameManager.boostForce = v; break;
             case Parameters.BoostTorque: gameManager.boostTorque = v; break;
             case Parameters.BoostDuration: gameManager.boostDuration = v; break;
-            case Parameters.RampHeight: rampAdjust.Height = v; break;
+            case Parameters.RampHeight: if ( rampAdjust ) rampAdjust.Height = v; break;
             case Parameters.BrakeForceFactor: bike.brakeForceFactor = v; break;
             case Parameters.BrakeMax: bike.brakeMax = v; break;
             case  Parameters.Weight: Rigidbody r = bike.BikeRigidBody();
