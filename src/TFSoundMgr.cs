@@ -533,6 +533,9 @@ public class TFSoundMgr : UtilsMonoSceneSingleton<TFSoundMgr>
 			}
 		}
 		
+		// Leftover filters are removed before the engine's own distortion filter is set up.
+		RemoveAudioFilters(engineSound);
+		
 		if (engineSound != null)
 		{
 			distortionFilter = engineSound.gameObject.GetComponent<AudioDistortionFilter>();
@@ -545,10 +548,6 @@ public class TFSoundMgr : UtilsMonoSceneSingleton<TFSoundMgr>
 			// Distortion starts at zero; UpdateEngineSound drives it from audioRatio.
 			distortionFilter.distortionLevel = minEngineDistortion;
 		}
-		
-		// Removing filters here also destroys the distortion filter just set up, so
-		// distortionFilter may end up pointing at a destroyed component.
-		RemoveAudioFilters(engineSound);
 	}
 	
 	public void StartTyreSound(string soundID, Transform goTransform)
@@ -1053,7 +1052,7 @@ public class TFSoundMgr : UtilsMonoSceneSingleton<TFSoundMgr>
 			
 			if (distortionFilter != null)
 			{
-				Destroy(distortionFilter);
+				DestroyImmediate(distortionFilter);
 			}
 			
 			AudioLowPassFilter lowPass = audioObject.GetComponent<AudioLowPassFilter>();
