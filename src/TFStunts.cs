@@ -981,7 +981,7 @@ public class TFStunts : UnityEngine.MonoBehaviour
         }
         // Passes the growth since the last award, not the running total, so fuel is never granted
         // twice for the same points. Example: points go from 200 to 207 and 7 is passed.
-        UtilsMonoSceneSingleton<TFGameMgr>.Instance.BikePetrol.StuntScored(currentStuntPoints - previousStuntScore, currentStunt, stuntsStage, firstPoints);
+        UtilsMonoSceneSingleton<TFGameMgr>.Instance.BikePetrol.StuntScored(currentScore - previousStuntScore, currentStunt, stuntsStage, firstPoints);
         // Remembers the total just awarded as the baseline for the next delta.
         previousStuntScore = currentScore;
     }
