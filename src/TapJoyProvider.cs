@@ -185,7 +185,7 @@ public class TapJoyProvider : AdvertProvider
 
 	/// <summary>
 	/// Spends the whole balance at once. A nonzero spending means a spend is in flight, so new
-	/// requests are ignored until it succeeds.
+	/// requests are ignored until it succeeds or fails.
 	/// </summary>
 	private void Spend()
 	{
@@ -221,13 +221,12 @@ public class TapJoyProvider : AdvertProvider
 		{
 			FuseAPI.RegisterTapjoyReward(spending);
 		}
-		// A failed spend never resets this, which blocks later spends.
 		spending = 0;
 	}
 	
 	public void HandleSpendTapPointsFailed()
 	{
-
+		spending = 0;
 	}
 	
 	public void HandleAwardTapPointsSucceeded()
