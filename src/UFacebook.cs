@@ -90,6 +90,10 @@ public class UFacebook : UtilsMonoSingleton<UFacebook>
         	userInitiated = false;
         	FEQuestion.Instance.Close(LoginSuccess);
        	}
+       	else
+       	{
+       		CompletedLogin(true);
+       	}
 	}
 	
 	private static  void LoggedOut()
@@ -382,7 +386,7 @@ public class UFacebook : UtilsMonoSingleton<UFacebook>
 		if (data != null)
 		{
 			Dictionary<string, object> dict = data as Dictionary<string, object>;
-			if (dict != null)
+			if (dict != null && dict.ContainsKey("data"))
 			{
 				List<object> friends = dict["data"] as List<object>; 
 				foreach(object friend in friends)
