@@ -39,6 +39,12 @@ public class UIButtonAutoRepeat:MonoBehaviour
             startTime = 0;
         }
     }
+    void OnCancel(UIUser user)
+    {
+        // A cancelled press stops repeating just like a real release.
+        ignoreRelease = false;
+        startTime = 0;
+    }
     void Update()
     {
         // Zero means not held.
