@@ -108,8 +108,7 @@ public class UIButtonCheck : MonoBehaviour
                     if(alreadyChecked)
                     {
                         b.isChecked = false;
-                        // The message goes to this button's object, not to b's.
-                        gameObject.SendMessage("OnUncheck", SendMessageOptions.DontRequireReceiver);
+                        b.gameObject.SendMessage("OnUncheck", SendMessageOptions.DontRequireReceiver);
                     } else
                     {
                         alreadyChecked = true;
@@ -120,7 +119,7 @@ public class UIButtonCheck : MonoBehaviour
         if(!alreadyChecked && hasRadio != null)
         {
             hasRadio.isChecked = true;
-            gameObject.SendMessage("Oncheck", SendMessageOptions.DontRequireReceiver);
+            hasRadio.gameObject.SendMessage("OnCheck", SendMessageOptions.DontRequireReceiver);
             return true;
         }
         return false;
