@@ -207,6 +207,7 @@ public class UIQuestion : UtilsMonoSceneSingleton<UIQuestion> {
 		// called.
 		if (autoClose) {
 			UtilsMonoSceneSingleton<UIPopUp>.Instance.Hide(PopUpHidden,userData);
+			open--;
 		}
 		else {
 			callback( answer, userData );
