@@ -9,7 +9,7 @@ using UnityEngine;
 public class UtilsCameraDebugSettings : MonoBehaviour
 {
 	/// <summary>
-	/// Only the run mode value is applied, and only once in Awake.
+	/// The value matching the current mode is applied once in Awake.
 	/// </summary>
 	public CameraClearFlags editorModeClearFlags;
 	public CameraClearFlags runModeClearFlags;
@@ -20,8 +20,8 @@ public class UtilsCameraDebugSettings : MonoBehaviour
 	// Use this for initialization
 	void Awake () {
 		cam = this.GetComponent<Camera>();
-		// Awake also runs in edit mode because of ExecuteInEditMode, so run mode flags are used
-		// there as well.
-		cam.clearFlags = runModeClearFlags;
+		// Awake also runs in edit mode because of ExecuteInEditMode, so editor mode flags are used
+		// there.
+		cam.clearFlags = Application.isPlaying ? runModeClearFlags : editorModeClearFlags;
 	}
 }
