@@ -314,8 +314,8 @@ public class TDQMaterial : TDQuad
 	        mesh.colors = Colors.colors;
 	        mesh.SetTriangleStrip(indices, 0);
 			
-			// Extents come from size; the y extent is negative because height.y is negative.
-			bounds.extents = new Vector3(width.x / 2f, height.y / 2f, depth * TDQuad.depthScale * .5f);
+			// Extents come from size; height.y is negative, so it is negated for a positive y extent.
+			bounds.extents = new Vector3(width.x / 2f, -height.y / 2f, depth * TDQuad.depthScale * .5f);
 			bounds.center = new Vector3( (vertices[3].x + vertices[0].x) / 2f,
 			(vertices[3].y + vertices[0].y) / 2f, depth * TDQuad.depthScale * .5f);
 			mesh.bounds = bounds;

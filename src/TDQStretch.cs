@@ -450,7 +450,7 @@ public class TDQStretch : TDQuad {
 		Vector3[] newVerts;
 		Vector2[] newUVs;
 		bitmap.TransfomedVerts(scale, transformMode, anchorVector, out newVerts, out newUVs);
-		Vector3 extents = new Vector3((newVerts[3].x - newVerts[0].x) / 2, (newVerts[3].y - newVerts[0].y) / 2, depth * TDQuad.depthScale * .5f);
+		Vector3 extents = new Vector3((newVerts[3].x - newVerts[0].x) / 2, (newVerts[0].y - newVerts[3].y) / 2, depth * TDQuad.depthScale * .5f);
 		Vector3 center = new Vector3((newVerts[3].x + newVerts[0].x) / 2, (newVerts[3].y + newVerts[0].y) / 2, depth * TDQuad.depthScale * .5f);
 
 		//Crop doesn't support tiling
