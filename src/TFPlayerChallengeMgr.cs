@@ -860,7 +860,13 @@ public class TFPlayerChallengeMgr : UtilsMonoSingleton<TFPlayerChallengeMgr>
         string param = TDPlayerPrefs.GetString("DateLast" + name, "none");
         if (!param.Equals("none"))
         {
-            System.DateTime param2 = Convert.ToDateTime(param);
+            // Text that neither culture can read counts as an earlier day.
+            System.DateTime param2;
+            if (!System.DateTime.TryParse(param, out param2) &&
+                !System.DateTime.TryParse(param, System.Globalization.CultureInfo.InvariantCulture, System.Globalization.DateTimeStyles.None, out param2))
+            {
+                return -1.0f;
+            }
             System.DateTime thisChallengeStartTime;
             UtilsMonoSingleton<TFPlayerChallengeMgr>.Instance.GetCurrentChallengeStartTime(out thisChallengeStartTime);
 
