@@ -137,9 +137,8 @@ public class FBAchievement
 		{
 			Dictionary<string, object> h = data as Dictionary<string, object>;
 			
-			if (h != null)
+			if (h != null && h.ContainsKey("data"))
 			{
-				// Assumes the response always holds a "data" list.
 				List<object> l = h["data"] as List<object>;
 				
 				foreach (object o in l)
