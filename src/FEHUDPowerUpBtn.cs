@@ -153,6 +153,11 @@ public class FEHUDPowerUpBtn : MonoBehaviour
 		}
 	}
 	
+	void OnCancel(UIUser user)
+	{
+		OnRelease(user);
+	}
+	
 	public void SetEnabled(bool enabled)
 	{
 		btnEnabled = enabled;
