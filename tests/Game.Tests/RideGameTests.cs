@@ -59,6 +59,28 @@ public class RideGameTests
 	}
 
 	[Fact]
+	public void PowerUp_Rocket_FiresAShortBurstOnEachTap()
+	{
+		PowerUps().RewardPowerUps(TFPowerUpBase.powerUpType.rocket, 1);
+		CarControl bike = RideTests.Bike();
+		CarVisuals visuals = bike.gameObject.AddComponent<CarVisuals>();
+		visuals.rocket = new GameObject("RocketFlame").AddComponent<ParticleSystem>();
+		TFPowerUpRocket rocket = bike.gameObject.AddComponent<TFPowerUpRocket>();
+		EngineLoop.Step(1);
+
+		// Each tap lights the flame for a moment; one power-up is spent for the run.
+		for (int tap = 0; tap < 2; tap++)
+		{
+			rocket.PowerUpBtnPressed();
+			rocket.PowerUpBtnReleased();
+			Assert.True(visuals.rocket.isPlaying);
+			EngineLoop.Step(30);
+			Assert.False(visuals.rocket.isPlaying);
+		}
+		Assert.Equal(0, TFPowerUpManager.Instance.GetNumPowerUpsOwned(TFPowerUpBase.powerUpType.rocket));
+	}
+
+	[Fact]
 	public void PowerUp_Stabilize_KeepsTheBikeFlat_OncePerRun()
 	{
 		PowerUps().RewardPowerUps(TFPowerUpBase.powerUpType.stabalize, 1);

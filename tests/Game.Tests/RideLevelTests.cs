@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using System.IO;
 using System.Linq;
 using UnityEngine;
@@ -422,6 +423,21 @@ public class RideLevelTests
 	}
 
 	[Fact]
+	public void Crash_TheBuyBackInOfferUnanswered_TimesOut_AndEndsTheRun()
+	{
+		Scene s = Released(x => { Creator(); Terrain(); });
+		CrashAndSettle(s);
+		EngineLoop.Step(70);
+		Assert.Equal(TFGameMgr.GameState.buyBackIn, s.mgr.GetState());
+
+		// Left unanswered for ten seconds, the offer closes and the run ends as if declined.
+		EngineLoop.Step(320);
+		Assert.False(FEPauseHUD.Instance.IsPaused());
+		Assert.Equal(TFGameMgr.GameState.waitingToContinue, s.mgr.GetState());
+		Assert.True(s.level.GetScore() > 0);
+	}
+
+	[Fact]
 	public void ReplayVideo_TagsTheRunsRecordingAndPlaysIt()
 	{
 		// J39: the run is recorded from the release; on the results after the crash, the replay
@@ -504,6 +520,13 @@ public class RideLevelTests
 		Assert.Equal(1, TFPowerUpManager.Instance.GetNumPowerUpsOwned(TFPowerUpBase.powerUpType.slowmo));
 		button.SendMessage("OnRelease", (UIUser)null);
 		Assert.Equal(1f, Time.timeScale);
+
+		// Held again, then the finger slides off the button: time is back too.
+		button.SendMessage("OnPress", (UIUser)null);
+		Assert.True(Time.timeScale < 1f);
+		button.SendMessage("OnCancel", (UIUser)null);
+		EngineLoop.Step(2);
+		Assert.Equal(1f, Time.timeScale);
 	}
 
 	[Fact]
@@ -577,6 +600,7 @@ public class RideLevelTests
 		// J9: the swipe input sits on the rider in the bike's scene (woken with the other scenes; the
 		// rider's body bone is the camera's target); the HUD pop-up turns it on. Superman is bought.
 		TFStunts.UnlockStunt(TFStunts.Stunts.superman, 1);
+		TFStunts.UnlockStunt(TFStunts.Stunts.superman, 2);
 		Scene s = Released(x => {
 			TestScene.TouchInput();
 			x.bike.gameObject.AddComponent<UtilsScene>();
@@ -611,6 +635,25 @@ public class RideLevelTests
 		Assert.False(s.stunts.IsInStunt());
 		Assert.Equal(0.2f, s.bike.rigidbody.drag);
 		Assert.True(TFJumpStats.Instance.GetCurrentScore() > 0);
+
+		// Ten seconds on in the long flight, another superman, swiped on up the middle into its
+		// second stage, tops up the petrol by more than a unit when it ends as the rider falls
+		// back to idle.
+		EngineLoop.Step(300);
+		foreach (float x in new[] { -300f, -200f, -100f, 0f })
+			TestScene.Touch(x, 0);
+		TestScene.Lift();
+		foreach (float y in new[] { -200f, -100f, 0f, 100f, 200f })
+			TestScene.Touch(0, y);
+		TestScene.Lift();
+		EngineLoop.Step(2);
+		Assert.Equal(2, s.stunts.GetCurrentStuntStage());
+		TFBikePetrol petrol = s.bike.GetComponent<TFBikePetrol>();
+		float before = petrol.Petrol;
+		s.rider.GetComponent<SmoothMoves.BoneAnimation>().Play("Idle");
+		EngineLoop.Step(1);
+		Assert.False(s.stunts.IsInStunt());
+		Assert.True(petrol.Petrol > before + 1f);
 
 		// A finger held on the HUD's forward rotation button (shown in the air) pushes the bike to
 		// rotate forward.
@@ -648,6 +691,28 @@ public class RideLevelTests
 		EngineLoop.Step(2);
 		Assert.True(boost.IsBoosting());
 		Assert.Equal("Title_PerfectLanding", boost.landingMessageText.Text);
+	}
+
+	[Fact]
+	public void ShortHops_EachScoreOnlyTheirOwnAirTime()
+	{
+		// Three equal hops, each with two seconds on the ground after it, score the same give or
+		// take one tick of air points.
+		Scene s = Released();
+		EngineLoop.Step(30);
+		int[] gains = new int[3];
+		for (int hop = 0; hop < 3; hop++)
+		{
+			int before = TFJumpStats.Instance.GetCurrentScore();
+			RideTests.Ground(s.bike, null);
+			s.bike.transform.position = new Vector3(120 + hop * 20, 5, 0);
+			EngineLoop.Step(10);
+			RideTests.Ground(s.bike, s.road);
+			EngineLoop.Step(60);
+			gains[hop] = TFJumpStats.Instance.GetCurrentScore() - before;
+		}
+		Assert.True(gains[0] > 0);
+		Assert.All(gains, g => Assert.InRange(g, gains[0] - 5, gains[0] + 5));
 	}
 
 	[Fact]
@@ -819,6 +884,61 @@ public class RideLevelTests
 		Assert.Equal(1, TFPickupMgr.Instance.PickupsCollected());
 		Assert.Equal(score + 500, TFJumpStats.Instance.GetCurrentScore());
 		Assert.Contains("BalloonPop", AudioController.Instance.PlayedAudioIDs);
+	}
+
+	[Fact]
+	public void LevelPickups_LoadedUnderACommaDecimalCulture_KeepTheirPlace()
+	{
+		// Level 1's pickup file places a green pickup at (80.5, 3); the level is played on a German
+		// machine.
+		CultureInfo culture = CultureInfo.CurrentCulture;
+		string file = Path.Combine(Application.dataPath, "Bike", "Resources", "S1group1L1Pickups.txt");
+		try
+		{
+			File.WriteAllText(file, "80.5,3,0,1;120,5,0,0;");
+			CultureInfo.CurrentCulture = new CultureInfo("de-DE");
+			Released(x => {
+				Creator();
+				PickupPrefab();
+			});
+			TFPickuUp[] pickups = UnityEngine.Object.FindObjectsOfType(typeof(TFPickuUp)).Cast<TFPickuUp>().OrderBy(p => p.GetPosition().x).ToArray();
+			Assert.Equal(2, pickups.Length);
+			Assert.Equal(new Vector3(80.5f, 3, 0), pickups[0].GetPosition());
+			Assert.Equal(TFPickuUp.PickUpType.Green, pickups[0].Type);
+			Assert.Equal(new Vector3(120, 5, 0), pickups[1].GetPosition());
+			Assert.Equal(TFPickuUp.PickUpType.Red, pickups[1].Type);
+		}
+		finally
+		{
+			CultureInfo.CurrentCulture = culture;
+			File.Delete(file);
+		}
+	}
+
+	[Fact]
+	public void PulledThrottle_LetGoAtHalfway_RevsTheHeldBikeAtAboutHalf()
+	{
+		// The rev counter's dial and the throttle under the GUI camera; the countdown runs.
+		Scene s = Level();
+		TestScene.TouchInput();
+		GameObject.Find("RevCounter").GetComponent<TFRevCounter>().revDial = C<Transform>(null, "RevDial");
+		GameObject pedal = GameObject.Find("Throttle");
+		pedal.AddComponent<BoxCollider>().size = new Vector3(100, 100, 1);
+		pedal.transform.position = new Vector3(-500, 200, 0);
+		EngineLoop.Step(1);
+		s.mgr.FinishLoad();
+		EngineLoop.Step(5);
+		GameObject.Find("Countdown").GetComponent<PlayMakerFSM>().FsmVariables.GetFsmBool("isCounting").Value = true;
+		s.mgr.SetState(TFGameMgr.GameState.startup);
+		EngineLoop.Step(2);
+
+		// Dragged up half the throttle's travel and let go: the held bike revs at about half.
+		for (int y = 0; y <= 100; y += 20)
+			TestScene.Touch(-500, 200 + y);
+		TestScene.Lift();
+		EngineLoop.Step(2);
+		Assert.Equal(TFGameMgr.GameState.waitingForLights, s.mgr.GetState());
+		Assert.InRange(s.bike.motorInput, 0.3f, 0.7f);
 	}
 
 	[Fact]
