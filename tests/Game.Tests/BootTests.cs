@@ -103,6 +103,31 @@ public class BootTests
 		Assert.True(menu.transform.GetChild(0).gameObject.activeSelf);
 	}
 
+	// Play on the menu loads its level and the menu goes with the change; a second Play tapped
+	// meanwhile goes with it too, and the level's own loader still loads the next scene.
+	[Fact]
+	public void Play_LoadsTheLevel_AndTheNextLoadIsNotHeldUp()
+	{
+		GameObject menu = new GameObject("MainMenu");
+		foreach (string level in new[] { "Level1", "Level2" })
+		{
+			GameObject play = Child(menu, "Play" + level);
+			play.AddComponent<FEButtonPlay>().stateMachine = play.AddComponent<PlayMakerFSM>();
+			play.AddComponent<TFLoad>().scene = level;
+			play.SendMessage("OnRelease", (UIUser)null);
+		}
+		EngineLoop.Step(60);
+		Assert.Equal(new[] { "Level1" }, Application.LoadedScenes);
+		Assert.True(menu == null);
+
+		TFLoad back = new GameObject("Back").AddComponent<TFLoad>();
+		back.scene = "MainMenu";
+		back.loadOnRelease = true;
+		back.SendMessage("OnRelease", (UIUser)null);
+		EngineLoop.Step(60);
+		Assert.Equal(new[] { "Level1", "MainMenu" }, Application.LoadedScenes);
+	}
+
 	[Fact]
 	public void SupportEmail_OpensTheMailWithSignedDiagnostics()
 	{

@@ -131,6 +131,47 @@ public class ProgressTests
 		Assert.True(Levels.AreUnlocksPending());
 	}
 
+	// A star reward without a level pays its coins once: after a restart the rule is not due again.
+	[Fact]
+	public void StarReward_WithoutALevel_PaysOnlyOnce()
+	{
+		Area(1, TFLevelManager.AreaType.group1, 50);
+		Ride(Bike(0, 1, true));
+		InfoBar();
+		Levels.SetCurrentLevel(1, TFLevelManager.AreaType.group1, 1);
+		Levels.SaveScore(true, true, 151, 1f, 1f);
+		TFLevelUnlockNumLevelsStars reward = new GameObject("ThreeStarsReward").AddComponent<TFLevelUnlockNumLevelsStars>();
+		reward.numLevelStarsNeeded = 3;
+		reward.coinReward = 100;
+		Levels.CheckUnlocks();
+		Levels.ShowUnlock();
+		Assert.Equal(100, TDPlayerPrefs.GetInt("SponsorshipCoins"));
+
+		Object.DestroyImmediate(reward.gameObject);
+		new GameObject("ThreeStarsReward").AddComponent<TFLevelUnlockNumLevelsStars>().numLevelStarsNeeded = 3;
+		Levels.CheckUnlocks();
+		Assert.False(Levels.AreUnlocksPending());
+	}
+
+	// A goal of any two power-ups is met by a magnet and a rocket used in the run.
+	[Fact]
+	public void DualPowerUpGoal_OfAnyTwo_IsMetByTwoPowerUpsUsed()
+	{
+		TFLevelArea area = Area(1, TFLevelManager.AreaType.group1, 50);
+		TFChallengeUseDualPowerUpInJump goal = L(area, 1).gameObject.AddComponent<TFChallengeUseDualPowerUpInJump>();
+		goal.powerUp1 = TFPowerUpBase.powerUpType.max;
+		goal.powerUp2 = TFPowerUpBase.powerUpType.max;
+		Ride(Bike(0, 1, true));
+		Levels.SetCurrentLevel(1, TFLevelManager.AreaType.group1, 1);
+		TFPowerUpManager powerUps = RideGameTests.PowerUps();
+		EngineLoop.Step(1);
+
+		powerUps.UsePowerUp(TFPowerUpBase.powerUpType.magnet);
+		Assert.False(goal.HasBeenCompleted());
+		powerUps.UsePowerUp(TFPowerUpBase.powerUpType.rocket);
+		Assert.True(goal.HasBeenCompleted());
+	}
+
 	// J13: the run's coins are paid out when the results are left, and the score is kept as the
 	// level's personal best with the bike it was made on.
 	[Fact]

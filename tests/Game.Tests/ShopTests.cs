@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using UnityEngine;
 using static TestScene;
 
@@ -168,6 +169,28 @@ public class ShopTests
 		Assert.False(icons[0].gameObject.activeSelf);
 		UnityEngine.Object.DestroyImmediate(Levels.gameObject);
 		Assert.Same(L(area, 2), Levels.CurrentLevel);
+	}
+
+	// The map is entered after the device's region changed from en-US to de-DE: the date of the
+	// last entry, saved in the old format, is still read.
+	[Fact]
+	public void MapEntry_AfterARegionChange_ReadsTheLastEntryDate()
+	{
+		CultureInfo culture = CultureInfo.CurrentCulture;
+		try
+		{
+			TDPlayerPrefs.SetString("DateLastBackToMapToday", "11/30/2026 7:00:00 PM");
+			CultureInfo.CurrentCulture = new CultureInfo("de-DE");
+			Area(1, TFLevelManager.AreaType.group1, 50);
+			Map(1, TFLevelManager.AreaType.group1);
+			UtilsHistory.Instance.GoTo("LevelSelectMap");
+			EngineLoop.Step(30);
+			Assert.DoesNotContain(Errors, e => e.StartsWith("FormatException"));
+		}
+		finally
+		{
+			CultureInfo.CurrentCulture = culture;
+		}
 	}
 
 	// A group whose first level is shut is not zoomed into.

@@ -280,6 +280,40 @@ public class SocialTests : IDisposable
 		Assert.False(results[0]);
 	}
 
+	// The received challenges of the stadium board list each friend's challenge with its setup button.
+	[Fact]
+	public void ReceivedStadiumChallenge_IsListedWithItsSetupButton()
+	{
+		SocialRig.Fresh("soc", () => Server.AddChallengeForTest("FB200", "FB100", 400, "LBleaderboard0,7_FB100,400"));
+		Area(5, TFLevelManager.AreaType.arena, 50);
+		SocialRig.LogIn("100", "Ann", new Dictionary<string, string> { { "200", "Bob" } });
+		DLeaderboard board = DLeaderboard.GetLeaderboard("leaderboard0");
+		Assert.True(SocialRig.Until(() => board.challenges.Count == 1));
+		GameObject screen = new GameObject("SendChallenge");
+		screen.SetActive(false);
+		screen.AddComponent<UtilsScene>();
+		FESendChallengeScreen list = screen.AddComponent<FESendChallengeScreen>();
+		Fill(list, "maskCamera", "pages", "message", "centeredMessage", "title", "tabs", "loginFacebookButton", "untickAll", "tickAll", "challengeButton");
+		list.tabs.tabObjects = new FETab[0];
+		list.maskCamera.maskArea = list.maskCamera.gameObject.AddComponent<BoxCollider>();
+		GameObject row = Child(list.pages.gameObject, "Row");
+		FEChallengeListEntry entry = row.AddComponent<FEChallengeListEntry>();
+		Fill(entry, "name", "score", "description", "rank", "leaderboardOffset", "setupButton");
+		entry.setupButton.AddComponent<BoxCollider>();
+		Child<CCText>(entry.setupButton, "Text");
+		entry.avatarImage = Child<TDQStretch>(Child(row, "Avatar"), "Image");
+		GameObject tick = Child(row, "Tick");
+		tick.AddComponent<BoxCollider>();
+		entry.tickQuad = Child<TDQStretch>(tick, "Quad");
+		screen.SetActive(true);
+
+		list.Open(board, FESendChallengeScreen.Modes.ReceivedChallenge);
+		EngineLoop.Step(30);
+		Assert.Equal("Bob", entry.name.Text);
+		Assert.True(entry.setupButton.activeSelf);
+		NoErrors();
+	}
+
 	[Fact]
 	public void AChallengeIsAnsweredOnlyByAHigherScoreOfTheChallengedPlayer()
 	{
@@ -291,6 +325,9 @@ public class SocialTests : IDisposable
 		Assert.False(challenge.ConsiderNewScore(400, 0)); // a tie does not beat it
 		Assert.Equal(DChallengeBase.States.Pending, challenge.GetState());
 		Assert.True(challenge.ConsiderNewScore(401, 0));
+		Assert.Equal(400, challenge.GetScore());
+		Assert.Equal(DChallengeBase.States.Completed, challenge.GetState());
+		Assert.False(challenge.ConsiderNewScore(500, 0));
 		Assert.True(SocialRig.Until(() => Server.Challenges[0].ChallengedScore == 401));
 		Assert.Equal(1, Server.Received.Count(m => m.Contains("setChallengeScore")));
 	}

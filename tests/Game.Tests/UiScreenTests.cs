@@ -84,6 +84,7 @@ public class UiScreenTests
 		EngineLoop.Step(20);
 		Assert.Equal(new[] { "2 ride" }, answers);
 		Assert.False(question.IsVisible());
+		Assert.False(question.IsOpen());
 		Assert.Null(UIPopUp.GetCurrentPopupDetails());
 		Assert.Equal(1 << 3, (int)user.LayerMask);
 	}
