@@ -834,9 +834,14 @@ public class TFPlayerChallengeMgr : UtilsMonoSingleton<TFPlayerChallengeMgr>
         string lastCompletedChallange = TDPlayerPrefs.GetString(GetLastCompletedChallangeKey(), "none");
         if (!lastCompletedChallange.Equals("none"))
         {
-            // Convert.ToDateTime parses with the current culture, which matches the culture
-            // DateTime.ToString used when saving.
-            System.DateTime lastCompleted = Convert.ToDateTime(lastCompletedChallange);
+            // The text is parsed with the current culture, then with the invariant culture. Text
+            // that neither can read is treated as no earlier completion.
+            System.DateTime lastCompleted;
+            if (!System.DateTime.TryParse(lastCompletedChallange, out lastCompleted) &&
+                !System.DateTime.TryParse(lastCompletedChallange, System.Globalization.CultureInfo.InvariantCulture, System.Globalization.DateTimeStyles.None, out lastCompleted))
+            {
+                return 0;
+            }
             System.DateTime thisChallengeStartTime;
             GetCurrentChallengeStartTime(out thisChallengeStartTime);
 
@@ -855,7 +860,13 @@ public class TFPlayerChallengeMgr : UtilsMonoSingleton<TFPlayerChallengeMgr>
         string param = TDPlayerPrefs.GetString("DateLast" + name, "none");
         if (!param.Equals("none"))
         {
-            System.DateTime param2 = Convert.ToDateTime(param);
+            // Text that neither culture can read counts as an earlier day.
+            System.DateTime param2;
+            if (!System.DateTime.TryParse(param, out param2) &&
+                !System.DateTime.TryParse(param, System.Globalization.CultureInfo.InvariantCulture, System.Globalization.DateTimeStyles.None, out param2))
+            {
+                return -1.0f;
+            }
             System.DateTime thisChallengeStartTime;
             UtilsMonoSingleton<TFPlayerChallengeMgr>.Instance.GetCurrentChallengeStartTime(out thisChallengeStartTime);
 
