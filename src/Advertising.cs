@@ -121,9 +121,9 @@ public class Advertising : UtilsMonoSingleton<Advertising>
 		{
 			return;
 		}
-		foreach (AdvertProvider current in this.providers)
+		foreach (AdvertProvider provider in this.providers)
 		{
-			current.CheckForCurrency();
+			provider.CheckForCurrency();
 		}
 		this.checkedForCurrency = true;
 	}
@@ -183,9 +183,9 @@ public class Advertising : UtilsMonoSingleton<Advertising>
 		}
 		if (this.showingProvider != null)
 		{
-			string text = "ResetAd_" + this.showingProvider.Name();
-			Debug.Log(text);
-			TFMetrics.LogEvent(text, false);
+			string eventName = "ResetAd_" + this.showingProvider.Name();
+			Debug.Log(eventName);
+			TFMetrics.LogEvent(eventName, false);
 			this.providers.Remove(this.showingProvider);
 			this.SortProviders();
 			this.showingProvider = null;
@@ -212,11 +212,11 @@ public class Advertising : UtilsMonoSingleton<Advertising>
 		}
 		if (this.showingLocation != null && this.showingLocation.Contains("Boot"))
 		{
-			int num = TDPlayerPrefs.GetInt("NumBootAdvertsShown", 0) + 1;
-			TDPlayerPrefs.SetInt("NumBootAdvertsShown", num);
-			if (num < ServerStats.GetInt("NumBootAdverts", 1))
+			int bootAdvertsShown = TDPlayerPrefs.GetInt("NumBootAdvertsShown", 0) + 1;
+			TDPlayerPrefs.SetInt("NumBootAdvertsShown", bootAdvertsShown);
+			if (bootAdvertsShown < ServerStats.GetInt("NumBootAdverts", 1))
 			{
-				Debug.Log("Show Boot " + num);
+				Debug.Log("Show Boot " + bootAdvertsShown);
 				base.StartCoroutine(this.ShowAnotherBootAdvert());
 			}
 		}
@@ -251,9 +251,9 @@ public class Advertising : UtilsMonoSingleton<Advertising>
 
 	public bool ContainsProvider<T>()
 	{
-		foreach (AdvertProvider current in this.providers)
+		foreach (AdvertProvider provider in this.providers)
 		{
-			if (current is T)
+			if (provider is T)
 			{
 				return true;
 			}
@@ -271,9 +271,9 @@ public class Advertising : UtilsMonoSingleton<Advertising>
 		{
 			return;
 		}
-		foreach (AdvertProvider current in this.providers)
+		foreach (AdvertProvider provider in this.providers)
 		{
-			current.priority = ServerStats.GetInt(current.Name() + "Priority", 1000);
+			provider.priority = ServerStats.GetInt(provider.Name() + "Priority", 1000);
 		}
 		// Subtracting the two values is fine only while SortValue stays small enough that the
 		// difference cannot overflow.
@@ -292,34 +292,34 @@ public class Advertising : UtilsMonoSingleton<Advertising>
 		{
 			this.providers.Add(LocalProvider.StartUp());
 		}
-		bool flag = false;
-		flag = (ServerStats.GetInt("AdColonyEnabled", 1) != 0);
-		Debug.Log("EAAC=" + flag);
-		if (flag && !this.ContainsProvider<AdColonyProvider>())
+		bool providerEnabled = false;
+		providerEnabled = (ServerStats.GetInt("AdColonyEnabled", 1) != 0);
+		Debug.Log("EAAC=" + providerEnabled);
+		if (providerEnabled && !this.ContainsProvider<AdColonyProvider>())
 		{
 			this.providers.Add(AdColonyProvider.StartUp());
 		}
-		flag = (ServerStats.GetInt("HeyZapEnabled", 0) != 0);
-		Debug.Log("EAHZ=" + flag);
-		if (flag && !this.ContainsProvider<HeyZapProvider>())
+		providerEnabled = (ServerStats.GetInt("HeyZapEnabled", 0) != 0);
+		Debug.Log("EAHZ=" + providerEnabled);
+		if (providerEnabled && !this.ContainsProvider<HeyZapProvider>())
 		{
 			this.providers.Add(HeyZapProvider.StartUp());
 		}
-		flag = (ServerStats.GetInt("TapJoyEnabled", 1) != 0);
-		Debug.Log("EATJ=" + flag);
-		if (flag && !this.ContainsProvider<TapJoyProvider>())
+		providerEnabled = (ServerStats.GetInt("TapJoyEnabled", 1) != 0);
+		Debug.Log("EATJ=" + providerEnabled);
+		if (providerEnabled && !this.ContainsProvider<TapJoyProvider>())
 		{
 			this.providers.Add(TapJoyProvider.StartUp());
 		}
-		flag = (ServerStats.GetInt("FlurryAdvertsEnabled", 0) != 0);
-		Debug.Log("EAFL=" + flag);
-		if (flag && !this.ContainsProvider<FlurryAndroidProvider>())
+		providerEnabled = (ServerStats.GetInt("FlurryAdvertsEnabled", 0) != 0);
+		Debug.Log("EAFL=" + providerEnabled);
+		if (providerEnabled && !this.ContainsProvider<FlurryAndroidProvider>())
 		{
 			this.providers.Add(FlurryAndroidProvider.StartUp());
 		}
-		flag = (ServerStats.GetInt("ChartBoostEnabled", 1) != 0);
-		Debug.Log("EACB=" + flag);
-		if (flag && !this.ContainsProvider<ChartBoostProvider>())
+		providerEnabled = (ServerStats.GetInt("ChartBoostEnabled", 1) != 0);
+		Debug.Log("EACB=" + providerEnabled);
+		if (providerEnabled && !this.ContainsProvider<ChartBoostProvider>())
 		{
 			this.providers.Add(ChartBoostProvider.StartUp());
 		}
@@ -400,10 +400,10 @@ public class Advertising : UtilsMonoSingleton<Advertising>
 		{
 			return location;
 		}
-		int @int = ServerStats.GetInt("ABL_" + location, 0);
+		int abMask = ServerStats.GetInt("ABL_" + location, 0);
 		// Only the B variant is chosen when the masked value equals exactly 1, meaning ABL_ has
 		// bit 0 set and the user's total is odd.
-		if ((this.UserTotal & @int) == 1)
+		if ((this.UserTotal & abMask) == 1)
 		{
 			location = "B_" + location;
 		}
@@ -446,8 +446,8 @@ public class Advertising : UtilsMonoSingleton<Advertising>
 			return;
 		}
 		Debug.Log("ShowFullScreen " + location);
-		int num;
-		location = this.ABTestLocation(location, out num);
+		int providerMask;
+		location = this.ABTestLocation(location, out providerMask);
 		if (location.Length == 0)
 		{
 			return;
@@ -461,22 +461,22 @@ public class Advertising : UtilsMonoSingleton<Advertising>
 		// limits are 0.25 and 0.5 minutes.
 		if (FEInfoBar.Exists() && FEInfoBar.GetPetrol() > 0)
 		{
-			float num2 = this.MinutesSinceLastAdvert();
+			float minutesSinceLast = this.MinutesSinceLastAdvert();
 			if (location.Contains("Boot"))
 			{
 				// Boot ads pretend 10 minutes have passed, so the cooldown cannot block them. The
 				// purchased ad-free period still can.
-				num2 = 10f;
+				minutesSinceLast = 10f;
 			}
-			int num3 = 15;
+			int defaultLimitSeconds = 15;
 			string name = "AGSSLFSA";
 			if ((this.UserTotal & 1) == 0)
 			{
-				num3 = 30;
+				defaultLimitSeconds = 30;
 				name = "AGSSLFSA_B";
 			}
-			float num4 = (float)ServerStats.GetInt(name, num3) / 60f;
-			if (num2 < num4 || this.DisabledByLastPurchase())
+			float limitMinutes = (float)ServerStats.GetInt(name, defaultLimitSeconds) / 60f;
+			if (minutesSinceLast < limitMinutes || this.DisabledByLastPurchase())
 			{
 				return;
 			}
@@ -486,36 +486,36 @@ public class Advertising : UtilsMonoSingleton<Advertising>
 			Debug.LogError("Advert ShowFullScreen called when already showing advert - " + location);
 			return;
 		}
-		int num5 = this.GetCurrent(Advertising.AdvertTypes.FullScreen, location);
-		int num6 = num5;
+		int start = this.GetCurrent(Advertising.AdvertTypes.FullScreen, location);
+		int index = start;
 		// Tries each provider once, starting at the saved index and wrapping around. The saved
 		// index ends one past the provider that was shown, or back at the start if none was.
 		do
 		{
 			this.showingType = Advertising.AdvertTypes.FullScreen;
-			this.showingProvider = this.providers[num6];
-			num6++;
-			if (num6 >= this.providers.Count)
+			this.showingProvider = this.providers[index];
+			index++;
+			if (index >= this.providers.Count)
 			{
-				num6 = 0;
+				index = 0;
 			}
 			if (!requireASync || this.showingProvider.IsASync())
 			{
-				if ((this.showingProvider.idBit() & num) != 0 && this.showingProvider.IsAvailiable(Advertising.AdvertTypes.FullScreen, location))
+				if ((this.showingProvider.idBit() & providerMask) != 0 && this.showingProvider.IsAvailiable(Advertising.AdvertTypes.FullScreen, location))
 				{
 					this.showingLocation = location;
 					this.lastAdvertTime = DateTime.Now;
 					this.PostMetrics("AdShow", 0f);
 					this.showingProvider.Show(Advertising.AdvertTypes.FullScreen, location);
-					// Sorting after Show changes the list order, so the saved num6 index is only
+					// Sorting after Show changes the list order, so the saved index is only
 					// meaningful when prioritising is off.
 					this.ReSortProviders();
 					break;
 				}
 			}
 		}
-		while (num6 != num5);
-		this.SetCurrent(Advertising.AdvertTypes.FullScreen, location, num6);
+		while (index != start);
+		this.SetCurrent(Advertising.AdvertTypes.FullScreen, location, index);
 	}
 
 	private void ReSortProviders()
@@ -535,12 +535,12 @@ public class Advertising : UtilsMonoSingleton<Advertising>
 		}
 		// A "B_" prefix is stripped in place, so showingLocation loses it for later metrics too.
 		// The variant is sent as a flag instead.
-		bool flag = this.showingLocation.StartsWith("B_");
-		if (flag)
+		bool isVariantB = this.showingLocation.StartsWith("B_");
+		if (isVariantB)
 		{
 			this.showingLocation = this.showingLocation.Substring(2);
 		}
-		TFMetrics.LogAdvert(eventName, this.showingLocation, this.showingProvider.name, flag, duration);
+		TFMetrics.LogAdvert(eventName, this.showingLocation, this.showingProvider.name, isVariantB, duration);
 	}
 
 	public Advertising.States IsShowing()
@@ -568,34 +568,34 @@ public class Advertising : UtilsMonoSingleton<Advertising>
 		{
 			return 0;
 		}
-		int current = this.GetCurrent(Advertising.AdvertTypes.V4VC, location);
-		int num = current;
-		int num2 = 0;
+		int start = this.GetCurrent(Advertising.AdvertTypes.V4VC, location);
+		int index = start;
+		int maxCoins = 0;
 		if (this.providers.Count <= 0)
 		{
 			return 0;
 		}
 		while (true)
 		{
-			AdvertProvider advertProvider = this.providers[num];
+			AdvertProvider advertProvider = this.providers[index];
 			// Providers outside the location mask count as 0. The result is the largest coin
 			// amount over all providers.
-			int num3 = ((advertProvider.idBit() & providerMask) == 0) ? 0 : advertProvider.IsV4VCAvailiable(location, alsoTryNonV4VC, expectedCoins);
-			if (num3 > num2)
+			int coins = ((advertProvider.idBit() & providerMask) == 0) ? 0 : advertProvider.IsV4VCAvailiable(location, alsoTryNonV4VC, expectedCoins);
+			if (coins > maxCoins)
 			{
-				num2 = num3;
+				maxCoins = coins;
 			}
-			num++;
-			if (num >= this.providers.Count)
+			index++;
+			if (index >= this.providers.Count)
 			{
-				num = 0;
+				index = 0;
 			}
-			if (current == num)
+			if (start == index)
 			{
 				break;
 			}
 		}
-		return num2;
+		return maxCoins;
 	}
 
 	public void ShowV4VC(string location, bool alsoTryNonV4VC, int expectedCoins, Advertising.V4VCCallBack callback, object userData = null)
@@ -611,8 +611,8 @@ public class Advertising : UtilsMonoSingleton<Advertising>
 		{
 			return;
 		}
-		int current = this.GetCurrent(Advertising.AdvertTypes.V4VC, location);
-		int num = current;
+		int start = this.GetCurrent(Advertising.AdvertTypes.V4VC, location);
+		int index = start;
 		if (this.IsShowing() == Advertising.States.Showing)
 		{
 			Debug.LogError("Advert ShowV4VC called when already showing advert - " + location);
@@ -620,16 +620,16 @@ public class Advertising : UtilsMonoSingleton<Advertising>
 		}
 		while (true)
 		{
-			AdvertProvider advertProvider = this.providers[num];
-			num++;
-			if (num >= this.providers.Count)
+			AdvertProvider advertProvider = this.providers[index];
+			index++;
+			if (index >= this.providers.Count)
 			{
-				num = 0;
+				index = 0;
 			}
-			int num2 = (advertProvider.idBit() & providerMask) != 0 ? advertProvider.IsV4VCAvailiable(location, alsoTryNonV4VC, expectedCoins) : 0;
+			int coins = (advertProvider.idBit() & providerMask) != 0 ? advertProvider.IsV4VCAvailiable(location, alsoTryNonV4VC, expectedCoins) : 0;
 			// Chooses the first provider that offers exactly the expected coins. With
 			// expectedCoins 0, the first provider is used whatever its mask or availability.
-			if (num2 == expectedCoins || expectedCoins == 0)
+			if (coins == expectedCoins || expectedCoins == 0)
 			{
 				this.showingType = Advertising.AdvertTypes.V4VC;
 				this.showingProvider = advertProvider;
@@ -638,12 +638,12 @@ public class Advertising : UtilsMonoSingleton<Advertising>
 				advertProvider.ShowV4VC(location, alsoTryNonV4VC, expectedCoins, callback, userData);
 				break;
 			}
-			if (num == current)
+			if (index == start)
 			{
 				break;
 			}
 		}
-		this.SetCurrent(Advertising.AdvertTypes.V4VC, location, num);
+		this.SetCurrent(Advertising.AdvertTypes.V4VC, location, index);
 	}
 
 	public int NumAvailiable(Advertising.AdvertTypes type, string location)
@@ -652,26 +652,26 @@ public class Advertising : UtilsMonoSingleton<Advertising>
 		{
 			return 0;
 		}
-		int num;
-		location = this.ABTestLocation(location, out num);
+		int providerMask;
+		location = this.ABTestLocation(location, out providerMask);
 		// Day number is approximate: year*365 plus day of year, which is enough for day
 		// differences within nearby years.
-		int num2 = DateTime.UtcNow.DayOfYear + DateTime.UtcNow.Year * 365;
-		int @int = TDPlayerPrefs.GetInt("LastShownDays" + type.ToString(), 0);
-		num2 -= @int;
+		int days = DateTime.UtcNow.DayOfYear + DateTime.UtcNow.Year * 365;
+		int lastShownDay = TDPlayerPrefs.GetInt("LastShownDays" + type.ToString(), 0);
+		days -= lastShownDay;
 		// On the first call, or if the clock went backwards, this stores the difference rather
 		// than today's day number and returns 0.
-		if (@int == 0 || num2 < 0)
+		if (lastShownDay == 0 || days < 0)
 		{
-			TDPlayerPrefs.SetInt("LastShownDays" + type.ToString(), num2);
+			TDPlayerPrefs.SetInt("LastShownDays" + type.ToString(), days);
 			return 0;
 		}
 		// Capped at 9 days.
-		if (num2 > 9)
+		if (days > 9)
 		{
-			num2 = 9;
+			days = 9;
 		}
-		return num2;
+		return days;
 	}
 
 	public bool InternetAvailiable()
@@ -696,21 +696,21 @@ public class Advertising : UtilsMonoSingleton<Advertising>
 		{
 			return false;
 		}
-		int current = this.GetCurrent(type, location);
-		int num2 = current;
+		int start = this.GetCurrent(type, location);
+		int index = start;
 		while (true)
 		{
-			AdvertProvider advertProvider = this.providers[num2];
+			AdvertProvider advertProvider = this.providers[index];
 			if ((advertProvider.idBit() & providerMask) != 0 && advertProvider.IsAvailiable(type, location))
 			{
 				return true;
 			}
-			num2++;
-			if (num2 >= this.providers.Count)
+			index++;
+			if (index >= this.providers.Count)
 			{
-				num2 = 0;
+				index = 0;
 			}
-			if (current == num2)
+			if (start == index)
 			{
 				break;
 			}
@@ -734,8 +734,8 @@ public class Advertising : UtilsMonoSingleton<Advertising>
 		{
 			return;
 		}
-		int current = this.GetCurrent(type, location);
-		int num = current;
+		int start = this.GetCurrent(type, location);
+		int index = start;
 		if (this.IsShowing() == Advertising.States.Showing)
 		{
 			Debug.LogError("Advert Show called when already showing advert - " + location);
@@ -743,11 +743,11 @@ public class Advertising : UtilsMonoSingleton<Advertising>
 		}
 		do
 		{
-			AdvertProvider advertProvider = this.providers[num];
-			num++;
-			if (num >= this.providers.Count)
+			AdvertProvider advertProvider = this.providers[index];
+			index++;
+			if (index >= this.providers.Count)
 			{
-				num = 0;
+				index = 0;
 			}
 			if ((advertProvider.idBit() & providerMask) != 0 && advertProvider.IsAvailiable(type, location))
 			{
@@ -757,13 +757,13 @@ public class Advertising : UtilsMonoSingleton<Advertising>
 				this.PostMetrics("AdShow" + type, 0f);
 				advertProvider.Show(type, location);
 				// Records the day the ad was shown, for NumAvailiable.
-				int num2 = DateTime.UtcNow.DayOfYear + DateTime.UtcNow.Year * 365;
-				TDPlayerPrefs.SetInt("LastShownDays" + type.ToString(), num2);
+				int today = DateTime.UtcNow.DayOfYear + DateTime.UtcNow.Year * 365;
+				TDPlayerPrefs.SetInt("LastShownDays" + type.ToString(), today);
 				break;
 			}
 		}
-		while (num != current);
-		this.SetCurrent(type, location, num);
+		while (index != start);
+		this.SetCurrent(type, location, index);
 	}
 
 	public void CacheFullScreen(string location, bool requireASync = false)
@@ -778,13 +778,13 @@ public class Advertising : UtilsMonoSingleton<Advertising>
 		{
 			return;
 		}
-		foreach (AdvertProvider current in this.providers)
+		foreach (AdvertProvider provider in this.providers)
 		{
-			if ((current.idBit() & providerMask) != 0 && (!requireASync || current.IsASync()))
+			if ((provider.idBit() & providerMask) != 0 && (!requireASync || provider.IsASync()))
 			{
 				// Called only for its side effect: asking a provider about availability starts
 				// caching there.
-				current.IsAvailiable(Advertising.AdvertTypes.FullScreen, location);
+				provider.IsAvailiable(Advertising.AdvertTypes.FullScreen, location);
 			}
 		}
 	}
@@ -857,28 +857,28 @@ public class Advertising : UtilsMonoSingleton<Advertising>
 	/// </summary>
 	public Advertising.Recommendation GetRecommendation(string location)
 	{
-		int num = 2147483647;
-		Advertising.Recommendation recommendation = null;
-		foreach (Advertising.Recommendation current in this.recommendations)
+		int fewestShows = 2147483647;
+		Advertising.Recommendation fewest = null;
+		foreach (Advertising.Recommendation candidate in this.recommendations)
 		{
-			if (TDPlayerPrefs.GetInt("AdRecDone" + current.appName, 0) == 0)
+			if (TDPlayerPrefs.GetInt("AdRecDone" + candidate.appName, 0) == 0)
 			{
-				int num2 = TDPlayerPrefs.GetInt("AdRec_" + current.appName, 0);
-				if (num2 < num)
+				int shows = TDPlayerPrefs.GetInt("AdRec_" + candidate.appName, 0);
+				if (shows < fewestShows)
 				{
-					num = num2;
-					recommendation = current;
+					fewestShows = shows;
+					fewest = candidate;
 				}
-				if (num2 == 0)
+				if (shows == 0)
 				{
 					break;
 				}
 			}
 		}
-		if (recommendation != null)
+		if (fewest != null)
 		{
-			TDPlayerPrefs.SetInt("AdRec_" + recommendation.appName, TDPlayerPrefs.GetInt("AdRec_" + recommendation.appName, 0) + 1);
+			TDPlayerPrefs.SetInt("AdRec_" + fewest.appName, TDPlayerPrefs.GetInt("AdRec_" + fewest.appName, 0) + 1);
 		}
-		return recommendation;
+		return fewest;
 	}
 }
