@@ -292,8 +292,7 @@ public class Advertising : UtilsMonoSingleton<Advertising>
 		{
 			this.providers.Add(LocalProvider.StartUp());
 		}
-		bool providerEnabled = false;
-		providerEnabled = (ServerStats.GetInt("AdColonyEnabled", 1) != 0);
+		bool providerEnabled = (ServerStats.GetInt("AdColonyEnabled", 1) != 0);
 		Debug.Log("EAAC=" + providerEnabled);
 		if (providerEnabled && !this.ContainsProvider<AdColonyProvider>())
 		{
@@ -328,8 +327,7 @@ public class Advertising : UtilsMonoSingleton<Advertising>
 
 	private void SetupParam(string name, int val)
 	{
-		int num = TDPlayerPrefs.GetInt(name, val);
-		TDPlayerPrefs.SetInt(name, num);
+		TDPlayerPrefs.SetInt(name, TDPlayerPrefs.GetInt(name, val));
 	}
 
 	public override void Init()
@@ -372,10 +370,9 @@ public class Advertising : UtilsMonoSingleton<Advertising>
 		this.UserTotal = 0;
 		// The A/B bucket is the sum of the character codes of the device id. An odd sum sets
 		// userIsA, so a device stays in the same group across runs.
-		string text = deviceUniqueIdentifier;
-		for (int i = 0; i < text.Length; i++)
+		for (int i = 0; i < deviceUniqueIdentifier.Length; i++)
 		{
-			char c = text[i];
+			char c = deviceUniqueIdentifier[i];
 			this.UserTotal += (int)c;
 		}
 		this.userIsA = ((this.UserTotal & 1) != 0);
@@ -681,12 +678,11 @@ public class Advertising : UtilsMonoSingleton<Advertising>
 
 	public bool IsAvailiable(Advertising.AdvertTypes type, string location)
 	{
-		int num = 1;
 		if (!this.InternetAvailiable())
 		{
 			return false;
 		}
-		if (type == Advertising.AdvertTypes.OfferWall && ServerStats.GetInt("SupportOfferWalls", num) != 1)
+		if (type == Advertising.AdvertTypes.OfferWall && ServerStats.GetInt("SupportOfferWalls", 1) != 1)
 		{
 			return false;
 		}
