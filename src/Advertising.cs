@@ -386,7 +386,7 @@ public class Advertising : UtilsMonoSingleton<Advertising>
 	/// </summary>
 	private string ABTestLocation(string location, out int providers)
 	{
-		providers = 2147483647;
+		providers = int.MaxValue;
 		if (location == null || location.Length == 0)
 		{
 			return location;
@@ -404,7 +404,7 @@ public class Advertising : UtilsMonoSingleton<Advertising>
 		{
 			location = "B_" + location;
 		}
-		providers = ServerStats.GetInt("AEn_" + location, 2147483647);
+		providers = ServerStats.GetInt("AEn_" + location, int.MaxValue);
 		if (providers == 0)
 		{
 			return string.Empty;
@@ -853,7 +853,7 @@ public class Advertising : UtilsMonoSingleton<Advertising>
 	/// </summary>
 	public Advertising.Recommendation GetRecommendation(string location)
 	{
-		int fewestShows = 2147483647;
+		int fewestShows = int.MaxValue;
 		Advertising.Recommendation fewest = null;
 		foreach (Advertising.Recommendation candidate in this.recommendations)
 		{
