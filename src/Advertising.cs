@@ -373,7 +373,7 @@ public class Advertising : UtilsMonoSingleton<Advertising>
 		for (int i = 0; i < deviceUniqueIdentifier.Length; i++)
 		{
 			char c = deviceUniqueIdentifier[i];
-			this.UserTotal += (int)c;
+			this.UserTotal += c;
 		}
 		this.userIsA = ((this.UserTotal & 1) != 0);
 		RenrivanTF.PassCheckpoint("AB" + this.UserTotal.ToString());
@@ -472,7 +472,7 @@ public class Advertising : UtilsMonoSingleton<Advertising>
 				defaultLimitSeconds = 30;
 				name = "AGSSLFSA_B";
 			}
-			float limitMinutes = (float)ServerStats.GetInt(name, defaultLimitSeconds) / 60f;
+			float limitMinutes = ServerStats.GetInt(name, defaultLimitSeconds) / 60f;
 			if (minutesSinceLast < limitMinutes || this.DisabledByLastPurchase())
 			{
 				return;
