@@ -43,9 +43,9 @@ public class ChartBoostProvider : AdvertProvider
 
 	public static ChartBoostProvider StartUp()
 	{
-		GameObject gameObject = new GameObject("ChartBoostProvider");
-		ChartBoostProvider chartBoostProvider = gameObject.AddComponent(typeof(ChartBoostProvider)) as ChartBoostProvider;
-		UnityEngine.Object.DontDestroyOnLoad(gameObject);
+		GameObject go = new GameObject("ChartBoostProvider");
+		ChartBoostProvider chartBoostProvider = go.AddComponent(typeof(ChartBoostProvider)) as ChartBoostProvider;
+		UnityEngine.Object.DontDestroyOnLoad(go);
 		return chartBoostProvider;
 	}
 
@@ -76,12 +76,12 @@ public class ChartBoostProvider : AdvertProvider
 	{
 		// moreAppsWasAvailiable keeps reporting available after a page was shown, until a cache
 		// failure clears it.
-		bool flag = this.moreAppsAvailiable || this.moreAppsWasAvailiable;
-		if (!flag && (DateTime.Now - this.lastRequest).TotalMinutes > 1.0)
+		bool available = this.moreAppsAvailiable || this.moreAppsWasAvailiable;
+		if (!available && (DateTime.Now - this.lastRequest).TotalMinutes > 1.0)
 		{
 			this.RequestMoreApps();
 		}
-		return flag;
+		return available;
 	}
 
 	public override void ShowMoreApps(string location)
@@ -138,21 +138,21 @@ public class ChartBoostProvider : AdvertProvider
 		{
 			return;
 		}
-		Advertising.CloseReasons reason2 = Advertising.CloseReasons.Unknown;
+		Advertising.CloseReasons closeReason = Advertising.CloseReasons.Unknown;
 		this.lastShowState = Advertising.States.Canceled;
 		if (reason.Equals("dismiss") || reason.Equals("close"))
 		{
 			this.lastShowState = Advertising.States.Canceled;
-			reason2 = Advertising.CloseReasons.Canceled;
+			closeReason = Advertising.CloseReasons.Canceled;
 		}
 		else if (reason.Equals("click"))
 		{
 			this.lastShowState = Advertising.States.Clicked;
-			reason2 = Advertising.CloseReasons.Clicked;
+			closeReason = Advertising.CloseReasons.Clicked;
 		}
 		this.RequestInterstitial(this.showing);
 		this.showing = null;
-		UtilsMonoSingleton<Advertising>.Instance.AdvertClosed(reason2);
+		UtilsMonoSingleton<Advertising>.Instance.AdvertClosed(closeReason);
 	}
 
 	private void RequestInterstitial(string location)
