@@ -25,13 +25,13 @@ public class TFSubCamera : UnityEngine.MonoBehaviour
             lastPercentHeight = percentageHeight;
             // The height is rounded to an even number of pixels, so the letterbox bars above and
             // below are whole and equal.
-            float num = UnityEngine.Mathf.Round(percentageHeight * UnityEngine.Screen.height * 0.5f);
-            num *= 2f;
-            float num2 = num / UnityEngine.Screen.height;
-            ourCamera.rect = new UnityEngine.Rect(0f, (1f - num2) / 2f, 1f, num2);
+            float heightPixels = UnityEngine.Mathf.Round(percentageHeight * UnityEngine.Screen.height * 0.5f);
+            heightPixels *= 2f;
+            float heightFraction = heightPixels / UnityEngine.Screen.height;
+            ourCamera.rect = new UnityEngine.Rect(0f, (1f - heightFraction) / 2f, 1f, heightFraction);
             // Orthographic size is half of the visible height in design pixels, scaled by the kept
             // fraction.
-            ourCamera.orthographicSize = num2 * fullHeightInPixels * 0.5f;
+            ourCamera.orthographicSize = heightFraction * fullHeightInPixels * 0.5f;
         }
     }
 }
