@@ -963,8 +963,8 @@ public class TFPlayerChallengeMgr : UtilsMonoSingleton<TFPlayerChallengeMgr>
             return false;
 
         // Don't show up more than once a day
-        int isTimeToShow = GetTimedParam("Reminder");
-        if (isTimeToShow > 0)
+        int remindersToday = GetTimedParam("Reminder");
+        if (remindersToday > 0)
             return false;
 
         int jumpsToday = GetTimedParam("FuelUsedToday");
