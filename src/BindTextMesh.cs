@@ -100,14 +100,14 @@ public class BindTextMesh : MonoBehaviour {
 		
 		BindRoot bindRoot = BindRoot.Instance;
 		if( bindRoot && parts.Length > 0 && bindRoot.bindableObjects != null ) {
-			BindRoot.Bindable gameObject = bindRoot.bindableObjects.Find( delegate( BindRoot.Bindable bindable ) {
+			BindRoot.Bindable root = bindRoot.bindableObjects.Find( delegate( BindRoot.Bindable bindable ) {
 				return bindable.gameObject && bindable.gameObject.name == parts[0];
 			} );
 			object currentValue = null;
 			Type currentType = null;
-			if( gameObject != null ) {
-				currentType = Type.GetType( gameObject.type );
-				currentValue = gameObject.gameObject.GetComponent( currentType );
+			if( root != null ) {
+				currentType = Type.GetType( root.type );
+				currentValue = root.gameObject.GetComponent( currentType );
 			
 				// A part matching no member leaves the value and type unchanged, so the next part
 				// is looked up on the same object. A null midway is logged with the path up to
@@ -217,7 +217,7 @@ public class BindTextMesh : MonoBehaviour {
 		
 		BindRoot bindRoot = BindRoot.Instance;
 		if( parts.Length > 0 && bindRoot.bindableObjects != null ) {
-			BindRoot.Bindable gameObject = bindRoot.bindableObjects.Find( delegate( BindRoot.Bindable bindable ) {
+			BindRoot.Bindable root = bindRoot.bindableObjects.Find( delegate( BindRoot.Bindable bindable ) {
 				return bindable.gameObject && bindable.gameObject.name == parts[0];
 			} );
 			object currentValue = null;
@@ -225,9 +225,9 @@ public class BindTextMesh : MonoBehaviour {
 			Type currentType = null;
 			PropertyInfo prop = null;
 			FieldInfo field = null;
-			if( gameObject != null ) {
-				currentType = Type.GetType( gameObject.type );
-				Component component = gameObject.gameObject.GetComponent( currentType );
+			if( root != null ) {
+				currentType = Type.GetType( root.type );
+				Component component = root.gameObject.GetComponent( currentType );
 				previousValue = component;
 				currentValue = component;
 				
@@ -273,16 +273,16 @@ public class BindTextMesh : MonoBehaviour {
 		
 		BindRoot bindRoot = BindRoot.Instance;
 		if( parts.Length > 0 && bindRoot.bindableObjects != null ) {
-			BindRoot.Bindable gameObject = bindRoot.bindableObjects.Find( delegate( BindRoot.Bindable bindable ) {
+			BindRoot.Bindable root = bindRoot.bindableObjects.Find( delegate( BindRoot.Bindable bindable ) {
 				return bindable.gameObject && bindable.gameObject.name == parts[0];
 			} );
 			object currentValue = null;
 			Type currentType = null;
 			PropertyInfo prop = null;
 			FieldInfo field = null;
-			if( gameObject != null ) {
-				currentType = Type.GetType( gameObject.type );
-				currentValue = gameObject.gameObject.GetComponent( currentType );
+			if( root != null ) {
+				currentType = Type.GetType( root.type );
+				currentValue = root.gameObject.GetComponent( currentType );
 				
 				for( nameStart = 1; nameStart < parts.Length; nameStart++ ) {
 					prop = currentType.GetProperty( parts[nameStart], BindingFlags.Instance | BindingFlags.IgnoreCase | BindingFlags.Public );
