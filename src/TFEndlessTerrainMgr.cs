@@ -360,15 +360,15 @@ public class TFEndlessTerrainMgr : MonoBehaviour {
         camLastPos = camCurPos;
         
         int i = 0;
-        foreach (TDQStretch text in backgroundTextures) {
+        foreach (TDQStretch backgroundLayer in backgroundTextures) {
             // Layer i scrolls at 1/(10+5i) of the camera speed, so layer 0 moves at 1/10 and layer
             // 2 at 1/20.
-            text.transform.localPosition = new Vector3(text.transform.localPosition.x - camDistance / (10 + (5*i)), text.transform.localPosition.y, text.transform.localPosition.z);
+            backgroundLayer.transform.localPosition = new Vector3(backgroundLayer.transform.localPosition.x - camDistance / (10 + (5*i)), backgroundLayer.transform.localPosition.y, backgroundLayer.transform.localPosition.z);
             // Each layer wraps once it has moved a full texture width (texels / 100) to the left.
-            if (text.transform.localPosition.x <= -text.Bitmap.SizeInTexels.x/100.0f) {
-                text.transform.localPosition = new Vector3(text.Bitmap.SizeInTexels.x/100.0f, text.transform.localPosition.y, text.transform.localPosition.z);
-            } else if (text.transform.localPosition.x > text.Bitmap.SizeInTexels.x/100.0f) {
-                 text.transform.localPosition = new Vector3(text.Bitmap.SizeInTexels.x/100.0f, text.transform.localPosition.y, text.transform.localPosition.z);
+            if (backgroundLayer.transform.localPosition.x <= -backgroundLayer.Bitmap.SizeInTexels.x/100.0f) {
+                backgroundLayer.transform.localPosition = new Vector3(backgroundLayer.Bitmap.SizeInTexels.x/100.0f, backgroundLayer.transform.localPosition.y, backgroundLayer.transform.localPosition.z);
+            } else if (backgroundLayer.transform.localPosition.x > backgroundLayer.Bitmap.SizeInTexels.x/100.0f) {
+                 backgroundLayer.transform.localPosition = new Vector3(backgroundLayer.Bitmap.SizeInTexels.x/100.0f, backgroundLayer.transform.localPosition.y, backgroundLayer.transform.localPosition.z);
             }
             
             ++i;
@@ -565,8 +565,8 @@ public class TFEndlessTerrainMgr : MonoBehaviour {
         
         //scroll back to the default stat
         
-        foreach (TDQStretch text in backgroundTextures) {
-            text.transform.localPosition = new Vector3(0, text.transform.localPosition.y, text.transform.localPosition.z);
+        foreach (TDQStretch backgroundLayer in backgroundTextures) {
+            backgroundLayer.transform.localPosition = new Vector3(0, backgroundLayer.transform.localPosition.y, backgroundLayer.transform.localPosition.z);
         }
         
         // Spawns the second piece now so Update has a previous piece to compare the bike against.
