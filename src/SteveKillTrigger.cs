@@ -45,9 +45,9 @@ public class SteveKillTrigger : MonoBehaviour {
 				}
 
 				// Fire particles play only for hoops carrying a TFRingOfFireHoopCollider.
-				TFRingOfFireHoopCollider tframeraser = gameObject.GetComponent<TFRingOfFireHoopCollider>();
+				TFRingOfFireHoopCollider fireHoop = gameObject.GetComponent<TFRingOfFireHoopCollider>();
 
-				if(tframeraser != null)
+				if(fireHoop != null)
 				{
 					fireParticles.PlayParticles();
 				}
@@ -57,19 +57,19 @@ public class SteveKillTrigger : MonoBehaviour {
 		
 	}
 
-	void OnCollisionEnter(Collision collider)
+	void OnCollisionEnter(Collision collision)
 	{
 		if(onCollision)
 		{
 			rider = UtilsMonoSceneSingleton<TFGameMgr>.Instance.Rider;
 
-			if (collider.rigidbody && collider.gameObject.name == "ScooterSteve" && rider.HasRiderCrashed() == false)
+			if (collision.rigidbody && collision.gameObject.name == "ScooterSteve" && rider.HasRiderCrashed() == false)
 			{
 				
 				
 				if(isExplosive)
 				{
-					collider.rigidbody.AddExplosionForce(50.0f, transform.position, 8.0f);
+					collision.rigidbody.AddExplosionForce(50.0f, transform.position, 8.0f);
 				}
 				
 				// This path finds the rider by the object name "Steve" instead of the cached one.
