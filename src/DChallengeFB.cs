@@ -391,18 +391,18 @@ public class DChallengeFB : DChallengeBase
         {
             string data = challengeData.Substring(2);
             string[] parts = data.Split(new char[] { ',' });
-            string l = parts[0];
+            string levelKey = parts[0];
             // With fewer than three ':' parts, the indexing below throws IndexOutOfRangeException
             // instead of returning null.
-            string[] l12 = l.Split(new char[] { ':' });
+            string[] levelParts = levelKey.Split(new char[] { ':' });
             int series = 0;
             int area = 0;
-            int num = 0;
-            if (int.TryParse(l12[0], out series)
-                && int.TryParse(l12[1], out area)
-                && int.TryParse(l12[2], out num))
+            int levelNumber = 0;
+            if (int.TryParse(levelParts[0], out series)
+                && int.TryParse(levelParts[1], out area)
+                && int.TryParse(levelParts[2], out levelNumber))
             {
-                return UtilsMonoSceneSingleton<TFLevelManager>.Instance.GetLevel(series, (TFLevelManager.AreaType)area, num);
+                return UtilsMonoSceneSingleton<TFLevelManager>.Instance.GetLevel(series, (TFLevelManager.AreaType)area, levelNumber);
             }
         }
         return null;
