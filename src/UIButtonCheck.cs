@@ -30,16 +30,16 @@ public class UIButtonCheck : MonoBehaviour
             {
                 if(value != 0)
                 {
-                    int wasInGroup = radioGroup;
+                    int oldGroup = radioGroup;
                     radioGroup = value;
                     // A button joining from group 0 is added to the list; one moving between
                     // groups leaves its old group with one checked member.
-                    if(wasInGroup == 0)
+                    if(oldGroup == 0)
                     {
                         radioButtons.Add(this);
                     } else
                     {
-                        EnsureOneRadioIsChecked(wasInGroup);
+                        EnsureOneRadioIsChecked(oldGroup);
                     }
                     EnsureOneRadioIsChecked(radioGroup);
                 } else
@@ -94,15 +94,15 @@ public class UIButtonCheck : MonoBehaviour
     /// </summary>
     bool EnsureOneRadioIsChecked(int radioGroup)
     {
-        UIButtonCheck hasRadio = null;
+        UIButtonCheck firstInGroup = null;
         bool alreadyChecked = false;
        
         foreach(UIButtonCheck b in radioButtons)
         {
             if(b.radioGroup == radioGroup)
             {
-                if(hasRadio == null)
-                    hasRadio = b;
+                if(firstInGroup == null)
+                    firstInGroup = b;
                 if(b.isChecked)
                 {
                     if(alreadyChecked)
@@ -116,10 +116,10 @@ public class UIButtonCheck : MonoBehaviour
                 }
             }
         }
-        if(!alreadyChecked && hasRadio != null)
+        if(!alreadyChecked && firstInGroup != null)
         {
-            hasRadio.isChecked = true;
-            hasRadio.gameObject.SendMessage("OnCheck", SendMessageOptions.DontRequireReceiver);
+            firstInGroup.isChecked = true;
+            firstInGroup.gameObject.SendMessage("OnCheck", SendMessageOptions.DontRequireReceiver);
             return true;
         }
         return false;
