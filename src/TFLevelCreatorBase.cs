@@ -770,9 +770,9 @@ public abstract class TFLevelCreatorBase : MonoBehaviour
 		{
 			TFLevelDefinition levelDefinition = TFLevelManager.Instance.CurrentLevel;
 			
-			PlayMakerFSM camera = mainCamera.GetComponent<PlayMakerFSM>();
-			HutongGames.PlayMaker.FsmFloat percentOnScreen = camera.FsmVariables.GetFsmFloat("PercentOfScreen");
-			HutongGames.PlayMaker.FsmFloat groundHeight = camera.FsmVariables.GetFsmFloat("GroundHeight");
+			PlayMakerFSM cameraFsm = mainCamera.GetComponent<PlayMakerFSM>();
+			HutongGames.PlayMaker.FsmFloat percentOnScreen = cameraFsm.FsmVariables.GetFsmFloat("PercentOfScreen");
+			HutongGames.PlayMaker.FsmFloat groundHeight = cameraFsm.FsmVariables.GetFsmFloat("GroundHeight");
 			
 			if (percentOnScreen != null)
 			{
