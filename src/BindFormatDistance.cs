@@ -39,28 +39,28 @@ public class BindFormatDistance : BindFormatter {
 			if( distance < 0.5f ) {
 				// Example: 0.25 gives "250mm", while 0.5 and above gives one decimal in metres,
 				// e.g. "0.5m".
-				return minus + string.Format( "{0:0}mm", distance*1000 );
+				return minus + string.Format( "{0:0}mm", distance*MillimetresPerMetre );
 			} 
 			else {
 				return minus + string.Format( "{0:0.0}m", distance );
 			}
 		case Units.Imperial:
-			float yards = distance*1.0936133f;
+			float yards = distance*YardsPerMetre;
 			
 			// If distance is > 500 yards, display in miles
 			if( yards > 500.0f ) {
-				float miles = distance*0.0006213712f;
+				float miles = distance*MilesPerMetre;
 				return minus + string.Format( "{0:0.0}mi", miles );
 			}
 			
 			// If distance is > 15 feet, use yards
-			float feet = 3.28084f*distance;
+			float feet = FeetPerMetre*distance;
 			if( feet > 15.0f ) {
 				return minus + string.Format( "{0:0.0}yd", yards );
 			}
 			
 			// Very small measurements are displayed in inches.
-			float inches = distance * 39.37008f;
+			float inches = distance * InchesPerMetre;
 			// Rounding to whole inches before splitting keeps the remainder in 0..11, e.g. 1.5 m
 			// is 59 inches and gives 4'11".
 			int inchCount = Mathf.RoundToInt(inches);
