@@ -167,7 +167,7 @@ public class LayoutBase : MonoBehaviour, IComparable {
 		}
 	}
 
-	[ExposeProperty(Labels = new string[] { "Width", "Height" }, editAsInt = true, floatNames = new string[] { "Infinity" }, floatValues = new float[] { 3.4028235E+38f }, minValue = 0f)]
+	[ExposeProperty(Labels = new string[] { "Width", "Height" }, editAsInt = true, floatNames = new string[] { "Infinity" }, floatValues = new float[] { float.MaxValue }, minValue = 0f)]
 	public Vector2 MaxSize {
 		get { return this.maxSize; }
 		set {
@@ -185,7 +185,7 @@ public class LayoutBase : MonoBehaviour, IComparable {
 		}
 	}
 
-	[ExposeProperty(Labels = new string[] { "Width", "Height" }, editAsInt = true, floatNames = new string[] { "Auto" }, floatValues = new float[] { 3.4028235E+37f }, minValue = 0f)]
+	[ExposeProperty(Labels = new string[] { "Width", "Height" }, editAsInt = true, floatNames = new string[] { "Auto" }, floatValues = new float[] { Auto }, minValue = 0f)]
 	public Vector2 ExplicitSize {
 		get { return this.explicitSize; }
 		set {
