@@ -2,7 +2,7 @@ using UnityEngine;
 
 public class TFLandingVisualiser : MonoBehaviour {
     /// <summary>
-    /// Number of seconds the slider stays visible, though Update compares against the literal 2f.
+    /// Number of seconds the slider stays visible.
     /// </summary>
     private const float totalVisibleTime = 2f;
     public FESliderBar slider;
@@ -16,7 +16,7 @@ public class TFLandingVisualiser : MonoBehaviour {
     private void Update() {
         if (this.displayingSlider) {
             this.sliderVisibleTime = this.sliderVisibleTime + Time.deltaTime;
-            if (this.sliderVisibleTime >= 2f) {
+            if (this.sliderVisibleTime >= totalVisibleTime) {
                 this.HideSlider();
             }
         }
