@@ -251,7 +251,7 @@ public class TFLevelCreatorMultiStorey : TFLevelCreatorBase
 			float xLength = (startRampPos.x - endRampPos.x);
 			float opp = yLength / xLength;
 			float calcAngle = Mathf.Atan(opp);
-			float degreeAngle = calcAngle * (180 / Mathf.PI);
+			float degreeAngle = calcAngle * Mathf.Rad2Deg;
 		
 			return degreeAngle;
 		}
@@ -261,7 +261,7 @@ public class TFLevelCreatorMultiStorey : TFLevelCreatorBase
 			float xLength = (startRampPos.x - endRampPos.x);
 			float opp = yLength / xLength;
 			float calcAngle = Mathf.Atan(opp);
-			float degreeAngle = calcAngle * (180 / Mathf.PI);
+			float degreeAngle = calcAngle * Mathf.Rad2Deg;
 		
 			return -degreeAngle;
 		}
