@@ -247,7 +247,7 @@ public class TFLevelCreatorMultiStorey : TFLevelCreatorBase
 	{
 		if (startRampPos.y > endRampPos.y)
 		{
-			float yLength = (startRampPos.y - 5) - (endRampPos.y);
+			float yLength = (startRampPos.y - startRampOffset) - (endRampPos.y);
 			float xLength = (startRampPos.x - endRampPos.x);
 			float opp = yLength / xLength;
 			float calcAngle = Mathf.Atan(opp);
@@ -257,7 +257,7 @@ public class TFLevelCreatorMultiStorey : TFLevelCreatorBase
 		}
 		else if (startRampPos.y < endRampPos.y)
 		{
-			float yLength = (endRampPos.y) - (startRampPos.y - 5);
+			float yLength = (endRampPos.y) - (startRampPos.y - startRampOffset);
 			float xLength = (startRampPos.x - endRampPos.x);
 			float opp = yLength / xLength;
 			float calcAngle = Mathf.Atan(opp);
