@@ -169,9 +169,9 @@ public class TFBikeBoost : MonoBehaviour {
 		if (velocity <= -maxFallingVelocity) {
 			return 0;
 		} else if (velocity < -10f) {
-			float mxpc = 6000 / 35f;
-			mxpc *= maxFallingVelocity - Mathf.Abs (velocity);	
-			return mxpc;
+			float slamForce = 6000 / 35f;
+			slamForce *= maxFallingVelocity - Mathf.Abs (velocity);	
+			return slamForce;
 		} else { 
 			return maxSlamForce;
 		}		
