@@ -169,7 +169,7 @@ public class TFBikeBoost : MonoBehaviour {
 		if (velocity <= -maxFallingVelocity) {
 			return 0;
 		} else if (velocity < -10f) {
-			float slamForce = 6000 / 35f;
+			float slamForce = maxSlamForce / maxFallingVelocity;
 			slamForce *= maxFallingVelocity - Mathf.Abs (velocity);	
 			return slamForce;
 		} else { 
