@@ -115,7 +115,7 @@ public abstract class TFLevelCreatorBase : MonoBehaviour
 		{
 			System.Type type = component.GetType();
 		
-			//Helper for trickyflips starting jump helper, LJHOT:11 #142
+			// Helper for the trickyflips starting jump.
 			switch (type.ToString())
 			{
 				case "TFFillGapWithObjects":
@@ -152,7 +152,7 @@ public abstract class TFLevelCreatorBase : MonoBehaviour
 			count++;
 			System.Type type = component.GetType();
 		
-			//Helper for trickyflips starting jump helper, LJHOT:11 #142
+			// Helper for the trickyflips starting jump.
 			switch (type.ToString())
 			{
 				case "TFFillGapWithObjects":
@@ -613,7 +613,7 @@ public abstract class TFLevelCreatorBase : MonoBehaviour
 					
 			if (bike != null)
 			{
-			//Set the robot's start position to the same as the characters start position. RLH:07 #88
+			//Set the robot's start position to the same as the characters start position.
 				if (bike.transform.position.x < droidMarker.transform.position.x)
 				{
 					// The marker only ever moves back to the bike, never forward. With the bike at

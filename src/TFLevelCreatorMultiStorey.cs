@@ -39,7 +39,7 @@ public class TFLevelCreatorMultiStorey : TFLevelCreatorBase
 	
 	void Update () 
 	{	
-		//Slowly fade the foreground geo in celebration mode to give a hole to the backgrounds. RLH:07 #156
+		//Slowly fade the foreground geo in celebration mode to give a hole to the backgrounds.
 		if (inCelebration && carParkForeground != null)
 		{		
 			// Alpha drops by one unit per second and stops at minForegroundAlpha, so a fade from
@@ -225,7 +225,7 @@ public class TFLevelCreatorMultiStorey : TFLevelCreatorBase
 				}
 				else
 				{
-					// workaround LJHOT:13, bug 43
+					// Workaround:
 					// the layer needs to be active and have collision as it the top level
 					// used to stop robots from falling down through level
 					
@@ -405,7 +405,7 @@ public class TFLevelCreatorMultiStorey : TFLevelCreatorBase
 	public override void SetupLevelForCelebration()
 	{
 		inCelebration = true;
-		//Store the current foreground car level transparency if there is one. RLH:07 #156
+		//Store the current foreground car level transparency if there is one.
 		if (carParkForeground != null)
 		{
 			// The fade in Update starts from the alpha at this moment.
