@@ -475,7 +475,7 @@ public class TFBikeJump : MonoBehaviour
                 // If the landing collider is a 'ramp' and rider had fuel then start up the PWeee music
                 if (landingCollider.collider.gameObject.name.Equals("Ramp"))
                 {
-                    // Update version 1.00 add audio cue when ramp hit.
+                    // Audio cue when the ramp is hit.
                     // Need to specify if music should be played or not for the ramps
                     bikeRotation.JumpStarted();
                     rampMusicTriggered = true;
