@@ -121,8 +121,8 @@ public class FEEmailSupport : MonoBehaviour
 	
 	void Answer(int ans, object userData)
 	{
-		// Shifted by one so the first button maps to 1 and the second to 2; any other answer does
-		// nothing.
+		// Answers are 1-based, so after the shift the first (e-mail) button, answer 1, maps to 2;
+		// the second ('not now') maps to 3 and does nothing.
 		ans++;
 		switch (ans) {
 		case 1:

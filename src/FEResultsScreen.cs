@@ -72,8 +72,8 @@ public class FEResultsScreen : UtilsMonoSceneSingleton<FEResultsScreen>
 		}
 
 		int bestDistance = (int)TFPlayerStats.GetStat(TFPlayerStats.StatType.bestDistance);
-		// Records the new best only when beaten. IncreaseStat is passed the whole score, so its
-		// effect depends on whether it adds or sets.
+		// Records the new best only when beaten. For a best stat such as bestDistance,
+		// IncreaseStat keeps the higher of the stored value and the score; it does not add.
 		if(bestDistance < totalScore)
 		{
 			TFPlayerStats.IncreaseStat(TFPlayerStats.StatType.bestDistance,totalScore);

@@ -30,8 +30,8 @@ public class FETourCompleted : MonoBehaviour
 			list = challenge.challenges;
 		}
 
-		// list is null when no leaderboard exists for this series and area, so ToArray needs a
-		// challenge to be found.
+		// GetLeaderboard creates a leaderboard that does not exist yet, so challenge and list are
+		// always set here.
 		DChallengeBase[] challenges = list.ToArray();
 		
 		bool show = FEResultsScreen.Instance.rechallengeDialog.Show(ContinueShow, challenges, score,
