@@ -440,19 +440,19 @@ public class TFStunts : UnityEngine.MonoBehaviour
         }
         if (IsInStunt())
         {
-            float num = 0f;
+            float drag = 0f;
             if (stuntsStage == 1)
             {
-                num = CalculateAirDrag(stageOneAirResistance[(int)currentStunt]);
-                carControl.SetAirDrag(num);
+                drag = CalculateAirDrag(stageOneAirResistance[(int)currentStunt]);
+                carControl.SetAirDrag(drag);
             }
             else if (stuntsStage == 2)
             {
-                num = CalculateAirDrag(stageTwoAirResistance[(int)currentStunt]);
-                carControl.SetAirDrag(num);
+                drag = CalculateAirDrag(stageTwoAirResistance[(int)currentStunt]);
+                carControl.SetAirDrag(drag);
             }
             // Under 0.5 the stunt makes the bike slip through the air.
-            if (num < 0.5f)
+            if (drag < 0.5f)
             {
                 ShowDragEffect();
             }
@@ -483,8 +483,8 @@ public class TFStunts : UnityEngine.MonoBehaviour
         UnityEngine.Vector3 direction = quaternion * newDrag;
         UnityEngine.Rigidbody rigidbody = carControl.BikeRigidBody();
         UnityEngine.Vector3 velocity = rigidbody.velocity;
-        float b = UnityEngine.Mathf.Abs(UnityEngine.Vector3.Dot(velocity.normalized, direction));
-        return b;
+        float drag = UnityEngine.Mathf.Abs(UnityEngine.Vector3.Dot(velocity.normalized, direction));
+        return drag;
     }
 
     /// <summary>
@@ -494,10 +494,10 @@ public class TFStunts : UnityEngine.MonoBehaviour
     /// </summary>
     private float CalculateAirDrag(UnityEngine.Vector2 stuntDrag)
     {
-        float b = CalcDrag(stuntDrag);
+        float drag = CalcDrag(stuntDrag);
         stuntDrag.x = 0f - stuntDrag.x;
-        float b2 = CalcDrag(stuntDrag);
-        float num = UnityEngine.Mathf.Max(b, b2);
+        float mirroredDrag = CalcDrag(stuntDrag);
+        float num = UnityEngine.Mathf.Max(drag, mirroredDrag);
         return num;
     }
 
@@ -526,8 +526,8 @@ public class TFStunts : UnityEngine.MonoBehaviour
                 {
                     // Created far off screen at x = -1000 so a pooled message is not seen until it
                     // is used.
-                    UnityEngine.GameObject gameObject = UnityEngine.Object.Instantiate(scoreMessagePrefab, new UnityEngine.Vector3(-1000f, 0f, 0f), UnityEngine.Quaternion.identity) as UnityEngine.GameObject;
-                    newMessageObjects[i] = gameObject.GetComponent<MessageObject>();
+                    UnityEngine.GameObject message = UnityEngine.Object.Instantiate(scoreMessagePrefab, new UnityEngine.Vector3(-1000f, 0f, 0f), UnityEngine.Quaternion.identity) as UnityEngine.GameObject;
+                    newMessageObjects[i] = message.GetComponent<MessageObject>();
                 }
                 if (newMessageObjects[i] != null)
                 {
@@ -635,12 +635,12 @@ public class TFStunts : UnityEngine.MonoBehaviour
         // Finds the locked stunt stage with the lowest unlock level and counts the total and
         // unlocked stages. It returns null when everything is unlocked. The shared static def is
         // returned, so the next call overwrites it.
-        bool result = false;
+        bool found = false;
         totalAvailiable = 0;
         numUnlocked = 0;
         // A sentinel above any unlock level, so the first locked stage found always becomes the
         // candidate.
-        int num = 10000;
+        int lowestLevel = 10000;
         for (int i = 0; i < 4; i++)
         {
             TFStunts.Stunts stunt = (TFStunts.Stunts)i;
@@ -648,16 +648,16 @@ public class TFStunts : UnityEngine.MonoBehaviour
             {
                 if (!IsStuntUnlocked(stunt, j))
                 {
-                    int num2 = stage1StuntUnlocks[i];
+                    int unlockLevel = stage1StuntUnlocks[i];
                     if (j == 2)
                     {
-                        num2 = stage2StuntUnlocks[i];
+                        unlockLevel = stage2StuntUnlocks[i];
                     }
-                    if (num2 < num)
+                    if (unlockLevel < lowestLevel)
                     {
-                        num = num2;
+                        lowestLevel = unlockLevel;
                         def.Set((TFStunts.Stunts)i, j);
-                        result = true;
+                        found = true;
                     }
                 }
                 else
@@ -667,7 +667,7 @@ public class TFStunts : UnityEngine.MonoBehaviour
                 totalAvailiable++;
             }
         }
-        if (result)
+        if (found)
         {
             return def;
         }
@@ -680,49 +680,49 @@ public class TFStunts : UnityEngine.MonoBehaviour
     /// </summary>
     public static void PickRandomStunt(bool unlockedOnly, bool includeForStage2Stunts, out TFStunts.Stunts stunt, out bool stage2)
     {
-        int num = 0;
-        int num2;
+        int eligible = 0;
+        int maxStage;
         if (includeForStage2Stunts)
         {
-            num2 = 2;
+            maxStage = 2;
         }
         else
         {
-            num2 = 1;
+            maxStage = 1;
         }
         stunt = TFStunts.Stunts.max;
         stage2 = false;
         for (int i = 0; i < 4; i++)
         {
-            for (int j = 1; j <= num2; j++)
+            for (int j = 1; j <= maxStage; j++)
             {
-                bool flag = IsStuntUnlocked((TFStunts.Stunts)i, j);
-                bool flag2 = IsStuntAvailableForPurchase((TFStunts.Stunts)i, j);
-                if ((flag2 && !unlockedOnly) || flag)
+                bool unlocked = IsStuntUnlocked((TFStunts.Stunts)i, j);
+                bool forSale = IsStuntAvailableForPurchase((TFStunts.Stunts)i, j);
+                if ((forSale && !unlockedOnly) || unlocked)
                 {
-                    num++;
+                    eligible++;
                 }
             }
         }
-        if (num <= 0)
+        if (eligible <= 0)
         {
             return;
         }
-        int num3 = UnityEngine.Random.Range(0, num);
-        num = 0;
+        int pick = UnityEngine.Random.Range(0, eligible);
+        eligible = 0;
         for (int k = 0; k < 4; k++)
         {
-            for (int l = 1; l <= num2; l++)
+            for (int l = 1; l <= maxStage; l++)
             {
-                bool flag3 = IsStuntUnlocked((TFStunts.Stunts)k, l);
-                bool flag4 = IsStuntAvailableForPurchase((TFStunts.Stunts)k, l);
+                bool unlocked = IsStuntUnlocked((TFStunts.Stunts)k, l);
+                bool forSale = IsStuntAvailableForPurchase((TFStunts.Stunts)k, l);
                 // This must use the same eligibility rule as the counting pass, or the random
                 // index could match nothing.
-                if ((!flag4 || unlockedOnly) && !flag3)
+                if ((!forSale || unlockedOnly) && !unlocked)
                 {
                     continue;
                 }
-                if (num == num3)
+                if (eligible == pick)
                 {
                     stunt = (TFStunts.Stunts)k;
                     if (l == 1)
@@ -735,7 +735,7 @@ public class TFStunts : UnityEngine.MonoBehaviour
                     }
                     return;
                 }
-                num++;
+                eligible++;
             }
         }
     }
@@ -866,12 +866,12 @@ public class TFStunts : UnityEngine.MonoBehaviour
     public static string GetStuntString(TFStunts.Stunts stunt, bool stage2)
     {
         string empty = string.Empty;
-        string text = stuntStrings[(int)stunt];
+        string key = stuntStrings[(int)stunt];
         if (stage2)
         {
-            text += "_2";
+            key += "_2";
         }
-        empty = Language.Get(text);
+        empty = Language.Get(key);
         return empty;
     }
 
@@ -893,10 +893,10 @@ public class TFStunts : UnityEngine.MonoBehaviour
     {
         // Points are added every 0.1s, giving 10 ticks per second. Example: 7 points per tick
         // makes 70 per second.
-        float num = 10f;
-        float num2 = extraStuntScore[(int)stunt];
-        num2 *= num;
-        return (int)num2;
+        float ticksPerSecond = 10f;
+        float points = extraStuntScore[(int)stunt];
+        points *= ticksPerSecond;
+        return (int)points;
     }
 
     public float GetDragChange(TFStunts.Stunts stunt, bool stage2)
@@ -913,12 +913,12 @@ public class TFStunts : UnityEngine.MonoBehaviour
         }
         // Reported as a fraction of the default drag. Under 1 it is given as the reduction,
         // otherwise as the ratio. Example: 0.3 against a default of 1 gives 0.7.
-        float num = x / defaultAirDrag;
-        if (num < 1f)
+        float ratio = x / defaultAirDrag;
+        if (ratio < 1f)
         {
-            return 1f - num;
+            return 1f - ratio;
         }
-        return num;
+        return ratio;
     }
 
     private void IncStuntStats(TFStunts.Stunts stunt, bool stage2)
@@ -926,9 +926,9 @@ public class TFStunts : UnityEngine.MonoBehaviour
         // Stunts performed in the tutorial are not counted in the saved stats.
         if (!UtilsMonoSceneSingleton<TFStuntTutorial>.Instance.IsInTutorial())
         {
-            int num = GetStuntStat(stunt, stage2);
-            num++;
-            TDPlayerPrefs.SetInt(GetStuntStatString(stunt, stage2), num);
+            int count = GetStuntStat(stunt, stage2);
+            count++;
+            TDPlayerPrefs.SetInt(GetStuntStatString(stunt, stage2), count);
         }
     }
 
@@ -950,14 +950,14 @@ public class TFStunts : UnityEngine.MonoBehaviour
         stunt = TFStunts.Stunts.max;
         for (int i = 0; i < 4; i++)
         {
-            TFStunts.Stunts stunts = (TFStunts.Stunts)i;
-            string text = stunts.ToString();
+            TFStunts.Stunts candidate = (TFStunts.Stunts)i;
+            string stuntName = candidate.ToString();
             // The enum name is capitalized to match IDs such as "Superman". Any "2" anywhere in
             // the id means stage 2.
-            text = char.ToUpper(text[0]) + text.Substring(1);
-            if (id.Contains(text))
+            stuntName = char.ToUpper(stuntName[0]) + stuntName.Substring(1);
+            if (id.Contains(stuntName))
             {
-                stunt = stunts;
+                stunt = candidate;
             }
         }
         // stage2 is set whether or not a stunt name matched.
