@@ -483,8 +483,7 @@ public class TFStunts : UnityEngine.MonoBehaviour
         UnityEngine.Vector3 direction = quaternion * newDrag;
         UnityEngine.Rigidbody rigidbody = carControl.BikeRigidBody();
         UnityEngine.Vector3 velocity = rigidbody.velocity;
-        float drag = UnityEngine.Mathf.Abs(UnityEngine.Vector3.Dot(velocity.normalized, direction));
-        return drag;
+        return UnityEngine.Mathf.Abs(UnityEngine.Vector3.Dot(velocity.normalized, direction));
     }
 
     /// <summary>
@@ -497,8 +496,7 @@ public class TFStunts : UnityEngine.MonoBehaviour
         float drag = CalcDrag(stuntDrag);
         stuntDrag.x = 0f - stuntDrag.x;
         float mirroredDrag = CalcDrag(stuntDrag);
-        float num = UnityEngine.Mathf.Max(drag, mirroredDrag);
-        return num;
+        return UnityEngine.Mathf.Max(drag, mirroredDrag);
     }
 
     private void SetDefaultAirResistance()
@@ -742,8 +740,7 @@ public class TFStunts : UnityEngine.MonoBehaviour
 
     public static bool IsStuntUnlocked(TFStunts.Stunts stunt, int stuntStage)
     {
-        int @int = TDPlayerPrefs.GetInt(GetStuntKey(stunt, stuntStage), 0);
-        return @int == 1;
+        return TDPlayerPrefs.GetInt(GetStuntKey(stunt, stuntStage), 0) == 1;
     }
 
     public static void UnlockStunt(TFStunts.Stunts stunt, int stuntStage)
@@ -809,14 +806,12 @@ public class TFStunts : UnityEngine.MonoBehaviour
     {
         // The save key is built from the PlayMaker start event name, so renaming those events
         // drops saved unlocks. Example: "StuntSuperman2".
-        string text = "Stunt" + playmakerStartEvents[(int)stunt] + stuntStage;
-        return text;
+        return "Stunt" + playmakerStartEvents[(int)stunt] + stuntStage;
     }
 
     public static bool IsRotationUnlocked(TFBikeRotation.RotationType type)
     {
-        int @int = TDPlayerPrefs.GetInt(GetRotationKey(type), 0);
-        return @int == 1;
+        return TDPlayerPrefs.GetInt(GetRotationKey(type), 0) == 1;
     }
 
     public static void UnlockRotation(TFBikeRotation.RotationType type)
@@ -865,14 +860,12 @@ public class TFStunts : UnityEngine.MonoBehaviour
 
     public static string GetStuntString(TFStunts.Stunts stunt, bool stage2)
     {
-        string empty = string.Empty;
         string key = stuntStrings[(int)stunt];
         if (stage2)
         {
             key += "_2";
         }
-        empty = Language.Get(key);
-        return empty;
+        return Language.Get(key);
     }
 
     public int GetInitialStuntPoints(TFStunts.Stunts stunt, bool stage2)
