@@ -194,7 +194,7 @@ public class TFStunts : UnityEngine.MonoBehaviour
             {
                 // Adding the interval back instead of resetting to it keeps the tick rate steady
                 // when frames overshoot.
-                timeToNextPoints += 0.1f;
+                timeToNextPoints += pointsAddedTime;
                 AddPoints();
             }
             // stuntNumber was already advanced in EnterStunt, so the message for the current stunt
@@ -247,7 +247,7 @@ public class TFStunts : UnityEngine.MonoBehaviour
     public void EnterStunt(TFStunts.Stunts stunt)
     {
         inStuntTime = 0f;
-        timeToNextPoints = 0.1f;
+        timeToNextPoints = pointsAddedTime;
         currentStunt = stunt;
         currentStuntPoints = initialStuntScores[(int)currentStunt];
         // The six message objects are reused in a ring. Wrapping here keeps the index in range
@@ -370,7 +370,7 @@ public class TFStunts : UnityEngine.MonoBehaviour
     {
         // 0.2s minimum time in a stunt before it may be exited, so a tap cannot start and end a
         // stunt in the same instant.
-        if (currentStunt != TFStunts.Stunts.max && inStuntTime >= 0.2f)
+        if (currentStunt != TFStunts.Stunts.max && inStuntTime >= minStuntTime)
         {
             return true;
         }
