@@ -518,11 +518,10 @@ public class TFRevCounter : MonoBehaviour
 	void SetPrevNeedleAngle()
 	{
 		// Set the end rev marker in the correct position
-		float tst = previousRevs;
 		// diff is -156 degrees, so 0% sits at 32 degrees and 100% at -124; e.g. 50% gives -78 + 32
 		// = -46.
 		float diff = (maxNeedleRotation - minNeedleRotation);
-		float rev = GetRevsAsPercent(tst) * diff;
+		float rev = GetRevsAsPercent(previousRevs) * diff;
 
 		float residual = rev + minNeedleRotation;
 
