@@ -1116,7 +1116,7 @@ public class FEInfoBar : UtilsMonoSceneSingleton<FEInfoBar>
             }
         }
 
-        TFPlayerStats.IncreaseStat(TFPlayerStats.StatType.moneyEarned, (int)awardCoins, -1 );
+        TFPlayerStats.IncreaseStat(TFPlayerStats.StatType.moneyEarned, awardCoins, -1 );
         if ( coinsChanged != null )
         {
             coinsChanged();
@@ -1145,7 +1145,7 @@ public class FEInfoBar : UtilsMonoSceneSingleton<FEInfoBar>
         {
             FEInfoBar.Instance.UpdateCoins2Visual();
         }
-        TFPlayerStats.IncreaseStat(TFPlayerStats.StatType.coins2Earned, (int)awardCoins2, -1 );
+        TFPlayerStats.IncreaseStat(TFPlayerStats.StatType.coins2Earned, awardCoins2, -1 );
     }
 
     public void AddSponsorshipCoins( int coins, bool requireOffer )

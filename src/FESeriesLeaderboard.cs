@@ -560,7 +560,7 @@ public class FESeriesLeaderboard : MonoBehaviour {
 			medalLocationTargets[i] = defaultMedalPositions[i].transform.GetChild(0);
 			
 			// find the first person lower than the medal score
-			for (; rank >= 0 && (medalScores[i] <= (int)leaderboard.entries.Keys[rank].Score) || (ourCurrentScoreRounded >= (int)medalScores[i]); --rank)
+			for (; rank >= 0 && (medalScores[i] <= leaderboard.entries.Keys[rank].Score) || (ourCurrentScoreRounded >= medalScores[i]); --rank)
 			{
 				int rdnRank = 0;
 				if (rank >= 0)
@@ -569,8 +569,8 @@ public class FESeriesLeaderboard : MonoBehaviour {
 				}
 				
 				bool winningEntryEqualsOrBetterThanMedal = 
-					((rank >= 0) && (!leaderboard.entries.Keys[rank].hidden) && medalScores[i] <= (int)leaderboard.entries.Keys[rank].Score) ||
-					((ourCurrentScoreRounded >= (int)medalScores [i]) && (ourCurrentScoreRounded > rdnRank));
+					((rank >= 0) && (!leaderboard.entries.Keys[rank].hidden) && medalScores[i] <= leaderboard.entries.Keys[rank].Score) ||
+					((ourCurrentScoreRounded >= medalScores [i]) && (ourCurrentScoreRounded > rdnRank));
 
 				if (winningEntryEqualsOrBetterThanMedal) 
 				{
@@ -578,7 +578,7 @@ public class FESeriesLeaderboard : MonoBehaviour {
 					bool loseableMedal = rank >= 0 && !leaderboard.entries.Keys[rank].user.IsMainUser();
 					
 					
-					if ((ourCurrentScoreRounded >= (int)medalScores [i]) && (ourCurrentScoreRounded > rdnRank))
+					if ((ourCurrentScoreRounded >= medalScores [i]) && (ourCurrentScoreRounded > rdnRank))
 					{
 						if(ourAvatarScore == ourCurrentScoreRounded)
 						{

@@ -172,7 +172,7 @@ public class FEStadiumParam : MonoBehaviour
     // Busses have a fixed cap. Other stats are capped by how many busses are placed.
     if ((int)stat == 0)
     {
-      return (int)maxObstacles[(int)stat];
+      return maxObstacles[(int)stat];
     }
     if (busParam != null)
     {

@@ -211,7 +211,7 @@ public class ListEntry : System.IComparable
 				
 				// Ascending by score; the highest score ends up at the last index, which is rank
 				// 1.
-				return (int)Score - (int)e.Score;
+				return Score - e.Score;
 			}
 			
         	// Entries with prioritySort 1 (friends challenged before) sort after those with 0, so
@@ -375,9 +375,9 @@ public class ListEntry : System.IComparable
 		{
 			// supportedModes is a bitmask indexed by the Modes value, e.g. Leaderboard (0) and
 			// ReceivedChallenge (3) give 1 + 8 = 9.
-			tabs.tabs[i].enabled = ((1 << (int)tabs.tabs[i].userData) & supportedModes) != 0;
+			tabs.tabs[i].enabled = ((1 << tabs.tabs[i].userData) & supportedModes) != 0;
 			
-			if((int)tabs.tabs[i].userData == (int)mode)
+			if(tabs.tabs[i].userData == (int)mode)
 				tabs.selected = i;
 		}
 	
@@ -662,7 +662,7 @@ public class ListEntry : System.IComparable
 			
 			// Rank counts from the end of the ascending list: with 10 entries and us at index 7,
 			// rank = 10 - 7 = 3.
-			int rank = filteredList.Count - (int)Mathf.RoundToInt(goTo);
+			int rank = filteredList.Count - Mathf.RoundToInt(goTo);
 			
 			
 			message.Text = string.Format(Language.Get("YouRank"), rank);

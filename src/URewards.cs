@@ -54,8 +54,8 @@ public class URewards : UServerConnectionBase
 					int petrol = (int) (long)data["petrol"];
 					int coins = (int) (long)data["coins"];
 					
-					FEInfoBar.AwardCoins((int)coins);
-					FEInfoBar.Instance.AwardPetrol((int)petrol);
+					FEInfoBar.AwardCoins(coins);
+					FEInfoBar.Instance.AwardPetrol(petrol);
 				}
 			}
 			catch (System.Exception e)

@@ -177,7 +177,7 @@ public class UServerConnectionBase : MonoBehaviour {
 		ulong seed = (ulong) timeSinceJan1_1900.TotalMinutes;
 		ulong randBits = ((ulong) UnityEngine.Random.Range(0x0, 0x40000000)); // limit to 30 bits to be within range supported by random.
 		
-		seed = seed ^ (ulong) randBits;
+		seed = seed ^ randBits;
 		
 		string sRands = "";
 		for (int j = 0; j < 8; j++)
