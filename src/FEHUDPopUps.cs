@@ -653,7 +653,7 @@ public class FEHUDPopUps : UtilsMonoSceneSingleton<FEHUDPopUps>
 				{
 					currentDef.requirement.Goal.BoughtChallenge();
 					
-					TFMetrics.LogEvent("BuyGoal", false, "Coins2", (double)chipCoins);
+					TFMetrics.LogEvent("BuyGoal", false, "Coins2", chipCoins);
 					
 					OnAnswer();
 				}
@@ -664,7 +664,7 @@ public class FEHUDPopUps : UtilsMonoSceneSingleton<FEHUDPopUps>
 				{
 					currentDef.requirement.Goal.BoughtChallenge();
 					OnAnswer();
-					TFMetrics.LogEvent("BuyGoal", false, "Coins", (double)coins);
+					TFMetrics.LogEvent("BuyGoal", false, "Coins", coins);
 				}
 			}
 		}

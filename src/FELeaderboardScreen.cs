@@ -61,7 +61,7 @@ public class FELeaderboardScreen : MonoBehaviour
 	void LeaderboardUpdated(DLeaderboard leaderboard)
 	{
 		// Page count rounds up, e.g. 11 entries at 5 per page gives 3 pages; no entries gives 0.
-		int		numPages = System.Convert.ToInt32(System.Math.Ceiling((decimal)leaderboard.entries.Count / (decimal)pageSize));
+		int		numPages = System.Convert.ToInt32(System.Math.Ceiling((decimal)leaderboard.entries.Count / pageSize));
 		pages.numPages = numPages;
 		pages.ResendOnSetUpPage();
 	}}

@@ -370,7 +370,7 @@ public class FELevelStadium : MonoBehaviour {
 		}
 		else if (levelObstacles[(int) FEStadiumParam.Stats.PanesOfGlass] > 1) {
 			for (int i = 0; i < levelObstacles[(int) FEStadiumParam.Stats.PanesOfGlass]; i++) {
-				float pos = (float) i / (float) (levelObstacles[(int) FEStadiumParam.Stats.PanesOfGlass] - 1);
+				float pos = (float) i / (levelObstacles[(int) FEStadiumParam.Stats.PanesOfGlass] - 1);
 				int index = Mathf.RoundToInt(pos * (itemsToAdd.Length - 1));
 				itemsToAdd[index] = FEStadiumParam.Stats.PanesOfGlass;
 			}
@@ -431,7 +431,7 @@ public class FELevelStadium : MonoBehaviour {
 				pointsIndex = points.Length / 2;
 			}
 			else {
-				pointsIndex = (float) i / (float) (itemsToAdd.Length - 1);
+				pointsIndex = (float) i / (itemsToAdd.Length - 1);
 				pointsIndex *= points.Length - 1;		
 			}
 			

@@ -203,8 +203,8 @@ public class TDQMaterial : TDQuad
 		{
             // Texture tiling scales the pixel size, e.g. a 256-wide texture with
             // mainTextureScale.x 0.5 gives 128.
-            sizeInPixels.x = (float) material.mainTexture.width * material.mainTextureScale.x;
-            sizeInPixels.y = (float) material.mainTexture.height * material.mainTextureScale.y;
+            sizeInPixels.x = material.mainTexture.width * material.mainTextureScale.x;
+            sizeInPixels.y = material.mainTexture.height * material.mainTextureScale.y;
 		} 
 		else
 		{

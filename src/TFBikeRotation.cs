@@ -491,8 +491,8 @@ public class TFBikeRotation : MonoBehaviour
 	{
 		float rot = totalRotation;
 		rot -= rot % rotationScoreGranularity;
-		float stuntCount = rot / (float)degreesForPointsAward;
-		float points = stuntCount * (float)pointsPerAward;
+		float stuntCount = rot / degreesForPointsAward;
+		float points = stuntCount * pointsPerAward;
 		return (int)points;
 	}
 

@@ -195,7 +195,7 @@ public class TFGooglePlayServices : UtilsMonoSceneSingleton<TFGooglePlayServices
 		if ( null != achievement ) {
 			// Non-incremental achievements report zero steps and are treated as one step. For
 			// example, progress 0.5 gives Round(0.5)=0, which sends nothing.
-			float amount = Mathf.Max(1f, (float)achievement.numberOfSteps);
+			float amount = Mathf.Max(1f, achievement.numberOfSteps);
 			// Example: 10 steps at progress 0.37 gives 4 steps; with 2 already completed, an
 			// increment of 2 is sent.
 			float newSteps = Mathf.Round(progress * amount);
@@ -211,8 +211,8 @@ public class TFGooglePlayServices : UtilsMonoSceneSingleton<TFGooglePlayServices
 					PlayGameServices.unlockAchievement( id, forceShowNotification);
 				}
 				else {
-					Debug.Log("GPGP31 incrementAchievement "+ id +", "+ Mathf.RoundToInt(newSteps - (float)achievement.completedSteps));
-					PlayGameServices.incrementAchievement( id, Mathf.RoundToInt(newSteps - (float)achievement.completedSteps) );
+					Debug.Log("GPGP31 incrementAchievement "+ id +", "+ Mathf.RoundToInt(newSteps - achievement.completedSteps));
+					PlayGameServices.incrementAchievement( id, Mathf.RoundToInt(newSteps - achievement.completedSteps) );
 				}
 			}
 		}
@@ -244,7 +244,7 @@ public class TFGooglePlayServices : UtilsMonoSceneSingleton<TFGooglePlayServices
 		if ( null != achievement ) {
 			// Recomputes the completed steps from the progress stored in SetAchievement rather
 			// than from the service's reply.
-			achievement.completedSteps = Mathf.Round((float)achievement.numberOfSteps * (float)achievement.progress);
+			achievement.completedSteps = Mathf.Round(achievement.numberOfSteps * achievement.progress);
 		}
 	}
 }

@@ -342,8 +342,8 @@ public class TFMetrics : UtilsMonoSingleton<TFMetrics>
 	public static void ApplicationQuit()
 	{
 		Dictionary<string, double> dict = new Dictionary<string, double>();
-		dict.Add( "Petrol Remaining", (double)FEInfoBar.GetPetrol() );
-		dict.Add( "Seconds To Next Fuel", (double)FEInfoBar.SecondsUntilNextFuel() );
+		dict.Add( "Petrol Remaining", FEInfoBar.GetPetrol() );
+		dict.Add( "Seconds To Next Fuel", FEInfoBar.SecondsUntilNextFuel() );
 		AddGeneralStatsToDictionary( dict );		
 		
 		string eventName = "Application Quit";

@@ -116,16 +116,16 @@ public class TFSoundMgr : UtilsMonoSceneSingleton<TFSoundMgr>
 	
 	public float GetVolumeAsScalar(string volumeID)
 	{
-		float volume = (float) this.GetVolume(volumeID);
-		volume = volume / ((float) 100);
+		float volume = this.GetVolume(volumeID);
+		volume = volume / 100;
 		
 		return volume;
 	}
 	
 	public void SetVolume(string volumeID, int volume)
 	{
-		float fVolume = (float)volume;
-		fVolume = fVolume / (float)100;
+		float fVolume = volume;
+		fVolume = fVolume / 100;
 	
 		TDPlayerPrefs.SetInt("Option_" + volumeID, volume);
 		

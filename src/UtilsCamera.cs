@@ -63,7 +63,7 @@ public class UtilsCamera : MonoBehaviour
 		float desiredAspect = virtualSize.x / virtualSize.y;
 		// Example: a 768x1024 portrait screen gives 0.75 against a desired 1365/2048, about 0.667,
 		// so the screen counts as wider than desired.
-		float screenAspect = (float)Screen.width / (float)Screen.height;
+		float screenAspect = (float)Screen.width / Screen.height;
 		
 		switch (scaleMethod)
 		{
@@ -75,7 +75,7 @@ public class UtilsCamera : MonoBehaviour
 				{
 					//the screen is too narrow, so I take the hieght as my 
 					//ideal measurement
-					pixelSize = (float)Screen.height / virtualSize.y;
+					pixelSize = Screen.height / virtualSize.y;
 					
 					screenHeight = virtualSize.y / 2;
 					if (resizeActualScreen)
@@ -92,7 +92,7 @@ public class UtilsCamera : MonoBehaviour
 				{
 					//the screen is too wide, so I take the width as my 
 					//ideal measurement
-					pixelSize = (float)Screen.width / virtualSize.x;
+					pixelSize = Screen.width / virtualSize.x;
 					if (resizeActualScreen)
 					{
 						actualSize.x = virtualSize.x;
@@ -114,7 +114,7 @@ public class UtilsCamera : MonoBehaviour
 				{
 					//the screen is too narrow, so I take the width as my 
 					//ideal measurement
-					pixelSize = (float)Screen.width / virtualSize.x;
+					pixelSize = Screen.width / virtualSize.x;
 					
 					if (resizeActualScreen)
 					{
@@ -130,7 +130,7 @@ public class UtilsCamera : MonoBehaviour
 				}
 				else
 				{
-					pixelSize = (float)Screen.height / virtualSize.y;
+					pixelSize = Screen.height / virtualSize.y;
 					
 					// Orthographic size is half the visible height, so the full virtual height
 					// fits exactly.
