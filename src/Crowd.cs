@@ -62,7 +62,7 @@ public class Crowd : MonoBehaviour
 			}
 
 			// apply colour on their shirt
-			SmoothMoves.Sprite body = (SmoothMoves.Sprite)crowdMember.transform.Find("Sprite Body").GetComponent<SmoothMoves.Sprite>();
+			SmoothMoves.Sprite body = crowdMember.transform.Find("Sprite Body").GetComponent<SmoothMoves.Sprite>();
 			body.SetColor(shirtColours[Random.Range(0, shirtColours.Length)]);
 			
 			// apply head image

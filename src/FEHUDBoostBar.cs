@@ -59,7 +59,7 @@ public class FEHUDBoostBar : MonoBehaviour
 		SetDefaultBarPos();
 		HideBoostBar(true);
 		
-		Camera guiCamera = ((Component)UtilsPrefabSingleton.instances["GUI_Camera"]).GetComponent<Camera>();
+		Camera guiCamera = UtilsPrefabSingleton.instances["GUI_Camera"].GetComponent<Camera>();
 		Vector3 screenRightEdgeWorld = guiCamera.ViewportToWorldPoint(new Vector3(1,1,0));
 		
 		// The viewport's top right corner in world space gives half the screen width, so doubling

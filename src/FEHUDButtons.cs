@@ -43,7 +43,7 @@ public class FEHUDButtons : MonoBehaviour
             scooterSteve = GameObject.Find("ScooterSteve");
 		}
 
-		hudCamera = ((Component)UtilsPrefabSingleton.instances["GUI_Camera"]).gameObject.GetComponent<UtilsCamera>();
+		hudCamera = UtilsPrefabSingleton.instances["GUI_Camera"].gameObject.GetComponent<UtilsCamera>();
 	}
 	
 	public void ShowHudButtons()

@@ -22,7 +22,7 @@ public class TFInstructFingerInit : MonoBehaviour
 				GameObject scene = GameObject.Find("RampAdjust");
 				if ( scene )
 				{
-					fsmObj.Value = scene.GetComponent<TFRampAdjust>() as Object;
+					fsmObj.Value = scene.GetComponent<TFRampAdjust>();
 				}
 			}
 		}

@@ -62,9 +62,9 @@ public class TFJumpStats : UtilsMonoSceneSingleton<TFJumpStats>
 
 	void Start ()
 	{
-		bike = gameObject.GetComponent<CarControl>() as CarControl;
-		bikeJump = gameObject.GetComponent<TFBikeJump>() as TFBikeJump;
-		telemetry = gameObject.GetComponent<CarTelemetry>() as CarTelemetry;
+		bike = gameObject.GetComponent<CarControl>();
+		bikeJump = gameObject.GetComponent<TFBikeJump>();
+		telemetry = gameObject.GetComponent<CarTelemetry>();
 
 		rampHighlight = FindObjectOfType(typeof(RampHighlight)) as RampHighlight;
 		TFTarget sceneRamp = FindObjectOfType(typeof(TFTarget)) as TFTarget;

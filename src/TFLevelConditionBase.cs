@@ -28,7 +28,7 @@ public abstract class TFLevelConditionBase : MonoBehaviour
             GameObject go = new GameObject("Security_BikeTier" + (i + 1).ToString());
             // Kept alive across scene loads so the static references remain valid.
             DontDestroyOnLoad(go);
-            bikeTiers[i] = go.AddComponent<TFLevelConditionBike>() as TFLevelConditionBike;
+            bikeTiers[i] = go.AddComponent<TFLevelConditionBike>();
             // These shared requirements demand the exact tier, not a higher one.
             bikeTiers[i].betterBikeAllowed = false;
             bikeTiers[i].bikeTier = i + 1;

@@ -197,8 +197,8 @@ public class TFRampAdjust : MonoBehaviour
 	}
 	void Start()
 	{
-		boxCollider = (BoxCollider) gameObject.GetComponent<BoxCollider>();
-		rampSpline = (RageSpline) ramp.GetComponent<RageSpline>();
+		boxCollider = gameObject.GetComponent<BoxCollider>();
+		rampSpline = ramp.GetComponent<RageSpline>();
 		
 		enabled = false;
 		aimPath.Visible = false;
@@ -392,7 +392,7 @@ public class TFRampAdjust : MonoBehaviour
 	
 	public void EnableRampAdjust()
 	{
-		boxCollider = (BoxCollider) gameObject.GetComponent<BoxCollider>();
+		boxCollider = gameObject.GetComponent<BoxCollider>();
 		
 		timeAdjustingRamp = 0;
 		enabled = true;
