@@ -81,7 +81,7 @@ public class FESendFBChallenge : UtilsMonoSingleton<FESendFBChallenge>
 
 			float		timeOutLength = 20.0f;
 			// Started by name so Finish can stop it with StopCoroutine using the same name.
-			StartCoroutine("FESendFBChallengeTimeOut", (object)timeOutLength);
+			StartCoroutine("FESendFBChallengeTimeOut", timeOutLength);
 
 			Debug.Log("FESendFBChallengeTimeOut started");
 		}

@@ -28,7 +28,7 @@ namespace UnityEngine
 		public byte[] bytes { get { return m_done ? m_bytes : new byte[0]; } }
 		public string text { get { return m_done ? Encoding.UTF8.GetString(m_bytes) : ""; } }
 
-		public WWW(string url) : this(url, (byte[])null) { }
+		public WWW(string url) : this(url, null) { }
 		public WWW(string url, byte[] postData)
 		{
 			this.url = url;
