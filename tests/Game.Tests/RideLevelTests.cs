@@ -20,14 +20,6 @@ public class RideLevelTests
 		Time.timeScale = 1f;
 	}
 
-	static T C<T>(GameObject parent, string name) where T : Component
-	{
-		GameObject go = new GameObject(name);
-		if (parent != null)
-			go.transform.parent = parent.transform;
-		return go.AddComponent<T>();
-	}
-
 	static PlayMakerFSM Fsm(GameObject go, params string[] bools)
 	{
 		PlayMakerFSM fsm = go.AddComponent<PlayMakerFSM>();
@@ -43,7 +35,7 @@ public class RideLevelTests
 		go.AddComponent<TDQStretch>();
 		go.AddComponent<BoxCollider>();
 		FEHUDPowerUpBtn btn = go.AddComponent<FEHUDPowerUpBtn>();
-		btn.btnImage = C<TDQStretch>(go, "Image");
+		btn.btnImage = TestScene.Child<TDQStretch>(go, "Image");
 		go.SetActive(true);
 		return btn;
 	}
@@ -55,7 +47,7 @@ public class RideLevelTests
 		go.SetActive(false);
 		go.AddComponent<TDQStretch>();
 		FESliderBar bar = go.AddComponent<FESliderBar>();
-		bar.InnerBar = C<TDQStretch>(go, "Inner");
+		bar.InnerBar = TestScene.Child<TDQStretch>(go, "Inner");
 		go.SetActive(true);
 		return bar;
 	}
@@ -66,15 +58,15 @@ public class RideLevelTests
 		GameObject anglesGo = new GameObject("Angles");
 		anglesGo.SetActive(false);
 		FEHUDAngles angles = anglesGo.AddComponent<FEHUDAngles>();
-		angles.startCollider = angles.largeCollider = C<BoxCollider>(anglesGo, "Collider");
-		angles.goToRamp = angles.setToDefaultButton = angles.pbHideObject = C<Transform>(anglesGo, "Parts").gameObject;
-		angles.pbArrow = C<TDQStretch>(anglesGo, "PBArrow");
-		angles.fiveDegrees = C<Transform>(anglesGo, "FiveDegrees");
-		angles.anglesButtonText = C<CCText>(anglesGo, "Text");
+		angles.startCollider = angles.largeCollider = TestScene.Child<BoxCollider>(anglesGo, "Collider");
+		angles.goToRamp = angles.setToDefaultButton = angles.pbHideObject = TestScene.Child<Transform>(anglesGo, "Parts").gameObject;
+		angles.pbArrow = TestScene.Child<TDQStretch>(anglesGo, "PBArrow");
+		angles.fiveDegrees = TestScene.Child<Transform>(anglesGo, "FiveDegrees");
+		angles.anglesButtonText = TestScene.Child<CCText>(anglesGo, "Text");
 		angles.pbMaxAngleOffset = 1000f;
-		angles.revHint = C<FERevHint>(anglesGo, "RevHint");
+		angles.revHint = TestScene.Child<FERevHint>(anglesGo, "RevHint");
 		anglesGo.SetActive(true);
-		C<AnglesSpinner>(null, "AnglesSpinner").anglesPivots = new Transform[0];
+		TestScene.Child<AnglesSpinner>(null, "AnglesSpinner").anglesPivots = new Transform[0];
 
 		RageSpline spline = new GameObject("LaunchRamp").AddComponent<RageSpline>();
 		spline.AddPoint(0, new Vector3(0, 0, 0), new Vector3(-2, 0, 0), new Vector3(2, 0, 0), 1f, false);
@@ -84,8 +76,8 @@ public class RideLevelTests
 		go.AddComponent<BoxCollider>();
 		TFRampAdjust ramp = go.AddComponent<TFRampAdjust>();
 		ramp.ramp = spline.gameObject;
-		ramp.particles = C<ParticleSystem>(go, "Particles");
-		ramp.aimPath = C<ParticleSystem>(go, "AimPath").gameObject.AddComponent<TFAimPath>();
+		ramp.particles = TestScene.Child<ParticleSystem>(go, "Particles");
+		ramp.aimPath = TestScene.Child<ParticleSystem>(go, "AimPath").gameObject.AddComponent<TFAimPath>();
 		ramp.aimPath.samples = new Vector2[0];
 		go.SetActive(true);
 		return ramp;
@@ -101,18 +93,18 @@ public class RideLevelTests
 		popUps.SetActive(false);
 		popUps.AddComponent<UtilsScene>();
 		UIPopUp popUp = popUps.AddComponent<UIPopUp>();
-		popUp.topBoarder = popUp.bottomBoarder = popUp.topAlpha = popUp.bottomAlpha = C<TDQuad>(popUps, "Boarder");
-		popUp.popUpBackgroundCamera = C<Camera>(popUps, "PopUpCamera");
+		popUp.topBoarder = popUp.bottomBoarder = popUp.topAlpha = popUp.bottomAlpha = TestScene.Child<TDQuad>(popUps, "Boarder");
+		popUp.popUpBackgroundCamera = TestScene.Child<Camera>(popUps, "PopUpCamera");
 		popUps.SetActive(true);
 
 		GameObject pause = new GameObject("PauseHUD");
 		pause.SetActive(false);
 		FEPauseHUD p = pause.AddComponent<FEPauseHUD>();
 		p.scene = pause.AddComponent<UtilsScene>();
-		p.noMessageButtons = p.withMessageButtons = p.buyBackInButtons = p.missions = p.message = p.distanceSummary = C<Transform>(pause, "Parts").gameObject;
+		p.noMessageButtons = p.withMessageButtons = p.buyBackInButtons = p.missions = p.message = p.distanceSummary = TestScene.Child<Transform>(pause, "Parts").gameObject;
 		p.messageChallengeTitle = p.messageChallengeNumber = p.messageJumpDistanceTitle = p.messageJumpDistanceNumber = p.messagePBTitle = p.messagePBNumber
-			= p.screenTitle = p.buyInText = p.buyInAmount = p.currentDistance = p.bestDistance = C<CCText>(pause, "Text");
-		p.messageChallengePic = p.buyInCurrency = C<TDQStretch>(pause, "Pic");
+			= p.screenTitle = p.buyInText = p.buyInAmount = p.currentDistance = p.bestDistance = TestScene.Child<CCText>(pause, "Text");
+		p.messageChallengePic = p.buyInCurrency = TestScene.Child<TDQStretch>(pause, "Pic");
 		p.missionText = new CCText[] { p.screenTitle, p.screenTitle, p.screenTitle };
 		p.activeMissionStars = p.completedMissionStars = new Transform[3];
 		p.missionsProgress = new FESliderBar[3];
@@ -145,9 +137,9 @@ public class RideLevelTests
 		GameObject background = new GameObject("CommonBackground");
 		background.SetActive(false);
 		FECommonBackground common = background.AddComponent<FECommonBackground>();
-		common.background = C<Transform>(background, "Stripes").gameObject;
-		common.triangleParent = C<Transform>(background, "Triangles").gameObject;
-		common.rootStripesRageSpline = C<RageSpline>(background, "Root");
+		common.background = TestScene.Child<Transform>(background, "Stripes").gameObject;
+		common.triangleParent = TestScene.Child<Transform>(background, "Triangles").gameObject;
+		common.rootStripesRageSpline = TestScene.Child<RageSpline>(background, "Root");
 		background.SetActive(true);
 		GameObject cam = new GameObject("GUI_Camera");
 		cam.AddComponent<Camera>().orthographic = true;
@@ -156,48 +148,48 @@ public class RideLevelTests
 		GameObject bar = new GameObject("InfoBar");
 		bar.SetActive(false);
 		FEInfoBar infoBar = bar.AddComponent<FEInfoBar>();
-		infoBar.coinsCount = infoBar.cashCount = infoBar.petrolCount = C<CCText>(bar, "Count");
+		infoBar.coinsCount = infoBar.cashCount = infoBar.petrolCount = TestScene.Child<CCText>(bar, "Count");
 		infoBar.activeInactiveObject = infoBar.petrolSegmentContainer = infoBar.petrolSegmentContainer2 = infoBar.secondTank = infoBar.coins2Container = new GameObject("Tank");
 		infoBar.petrolSegments = new System.Collections.Generic.List<RageSpline>();
-		infoBar.fromGainCoins = infoBar.gainCoins = infoBar.spendCoins = infoBar.fromGainCash = infoBar.gainCash = infoBar.spendCash = infoBar.gainPetrol = infoBar.spendPetrol = C<ParticleSystem>(bar, "Particles");
-		infoBar.coinBadge = infoBar.petrolBadge = C<FEBadge>(bar, "Badge");
-		infoBar.coins2Container = C<Transform>(bar, "Coins2").gameObject;
+		infoBar.fromGainCoins = infoBar.gainCoins = infoBar.spendCoins = infoBar.fromGainCash = infoBar.gainCash = infoBar.spendCash = infoBar.gainPetrol = infoBar.spendPetrol = TestScene.Child<ParticleSystem>(bar, "Particles");
+		infoBar.coinBadge = infoBar.petrolBadge = TestScene.Child<FEBadge>(bar, "Badge");
+		infoBar.coins2Container = TestScene.Child<Transform>(bar, "Coins2").gameObject;
 		bar.SetActive(true);
-		UtilsMonoSceneSingleton<TFSoundMgr>.Instance.audioListener = C<AudioListener>(null, "AudioListener");
+		UtilsMonoSceneSingleton<TFSoundMgr>.Instance.audioListener = TestScene.Child<AudioListener>(null, "AudioListener");
 		TestScene.OfferPopUp();
 
 		// The results screen the score goes to
 		TestScene.ResultsScreen();
 
 		// HUD
-		C<TFGameHUD>(null, "GameHUD").gameObject.AddComponent<UtilsShowHide>();
+		TestScene.Child<TFGameHUD>(null, "GameHUD").gameObject.AddComponent<UtilsShowHide>();
 		PlayMakerFSM score = Fsm(new GameObject(TFGameMgr.GetScoreItemName()));
 		score.FsmVariables.Add(new FsmInt("currentMultiplier"));
 		score.FsmVariables.Add(new FsmFloat("scoreToAdd"));
-		C<FEHUDPauseBtn>(null, "Pause");
+		TestScene.Child<FEHUDPauseBtn>(null, "Pause");
 		PauseHUD();
-		FEHUDButtons buttons = C<FEHUDButtons>(null, "HUDButtons");
+		FEHUDButtons buttons = TestScene.Child<FEHUDButtons>(null, "HUDButtons");
 		buttons.powerUpBtn1 = PowerUpButton("PowerUp1");
 		buttons.powerUpBtn2 = PowerUpButton("PowerUp2");
-		buttons.rotationButtons = C<FEHUDRotationBtns>(null, "RotationButtons");
-		buttons.rotationButtons.fwdRotation = C<FERotationBtn>(null, "Fwd");
-		buttons.rotationButtons.bwdRotation = C<FERotationBtn>(null, "Bwd");
-		Fsm(C<FEHUDCountdown>(null, "Countdown").gameObject, "isCounting");
-		FEHUDBoostBar bars = C<FEHUDBoostBar>(null, "BoostBar");
+		buttons.rotationButtons = TestScene.Child<FEHUDRotationBtns>(null, "RotationButtons");
+		buttons.rotationButtons.fwdRotation = TestScene.Child<FERotationBtn>(null, "Fwd");
+		buttons.rotationButtons.bwdRotation = TestScene.Child<FERotationBtn>(null, "Bwd");
+		Fsm(TestScene.Child<FEHUDCountdown>(null, "Countdown").gameObject, "isCounting");
+		FEHUDBoostBar bars = TestScene.Child<FEHUDBoostBar>(null, "BoostBar");
 		s.bars = bars;
 		bars.petrolSliderBar = Slider("PetrolBar");
 		bars.nitroSliderBar = Slider("NitroBar");
 		bars.showHide = bars.boostBarTweenTo = new GameObject("BarsShowHide");
-		bars.crowdIcon = C<TDQStretch>(null, "CrowdIcon");
+		bars.crowdIcon = TestScene.Child<TDQStretch>(null, "CrowdIcon");
 		bars.crowdBitmaps = new TDBitmap[] { null, null, null };
 		bars.crowdStar = new GameObject("CrowdStar");
-		bars.iconPulsingScale = C<PulsingScale>(null, "IconPulse");
-		bars.edgeGlowBad = C<TDQStretch>(null, "EdgeGlow");
-		bars.crowdOverlayFull = bars.crowdOverlayFull2 = bars.crowdOverlayDanger = bars.boostEmitter1 = bars.boostEmitter2 = C<ParticleSystem>(null, "CrowdOverlay");
-		C<TFRevCounter>(null, "RevCounter");
-		C<TFThrottle>(null, "Throttle");
-		C<TFStuntTutorial>(null, "StuntTutorial");
-		C<TFStartingBlock>(null, "StartingBlock").gameObject.AddComponent<BoxCollider>();
+		bars.iconPulsingScale = TestScene.Child<PulsingScale>(null, "IconPulse");
+		bars.edgeGlowBad = TestScene.Child<TDQStretch>(null, "EdgeGlow");
+		bars.crowdOverlayFull = bars.crowdOverlayFull2 = bars.crowdOverlayDanger = bars.boostEmitter1 = bars.boostEmitter2 = TestScene.Child<ParticleSystem>(null, "CrowdOverlay");
+		TestScene.Child<TFRevCounter>(null, "RevCounter");
+		TestScene.Child<TFThrottle>(null, "Throttle");
+		TestScene.Child<TFStuntTutorial>(null, "StuntTutorial");
+		TestScene.Child<TFStartingBlock>(null, "StartingBlock").gameObject.AddComponent<BoxCollider>();
 
 		// The bike and its rider
 		s.bike = RideTests.Bike();
@@ -208,34 +200,34 @@ public class RideLevelTests
 		b.AddComponent<CarVisuals>();
 		TFBikeBoost boost = b.AddComponent<TFBikeBoost>();
 		boost.landingMessage = new GameObject("LandingMessage").transform;
-		boost.landingMessageText = C<CCText>(null, "LandingText");
-		boost.fallParticles = C<ParticleSystem>(null, "Fall");
-		boost.boostParticles = C<ParticleSystem>(null, "Boost");
-		boost.slamParticles = C<ParticleSystem>(null, "Slam");
+		boost.landingMessageText = TestScene.Child<CCText>(null, "LandingText");
+		boost.fallParticles = TestScene.Child<ParticleSystem>(null, "Fall");
+		boost.boostParticles = TestScene.Child<ParticleSystem>(null, "Boost");
+		boost.slamParticles = TestScene.Child<ParticleSystem>(null, "Slam");
 		boost.bikeSpecificBoostEmitters = new ParticleSystem[0];
 		boost.bikeSpecificSmokeEmitters = new ParticleSystem[0];
 		b.AddComponent<TFBikePetrol>();
 		b.AddComponent<TFBikeEngineSoundsAndSkids>();
 		TFBikeSetup setup = b.AddComponent<TFBikeSetup>();
 		setup.scooterSteveBoneAnim = b.AddComponent<SmoothMoves.BoneAnimation>();
-		setup.ragdollBike = setup.ragdollWheelFront = setup.ragdollWheelBack = setup.ragdollBody = C<SmoothMoves.Sprite>(null, "RagdollSprite");
+		setup.ragdollBike = setup.ragdollWheelFront = setup.ragdollWheelBack = setup.ragdollBody = TestScene.Child<SmoothMoves.Sprite>(null, "RagdollSprite");
 		setup.frontWheelCollider = s.bike.WheelFL.wheelCollider;
 		setup.backWheelCollider = s.bike.WheelRL.wheelCollider;
-		setup.frontSphereCollider = C<SphereCollider>(b, "FrontSphere");
-		setup.backSphereCollider = C<SphereCollider>(b, "BackSphere");
+		setup.frontSphereCollider = TestScene.Child<SphereCollider>(b, "FrontSphere");
+		setup.backSphereCollider = TestScene.Child<SphereCollider>(b, "BackSphere");
 		SmoothMoves.TextureAtlas atlas = ScriptableObject.CreateInstance<SmoothMoves.TextureAtlas>();
 		atlas.material = new Material((Shader)null);
 		setup.steveAtlases = setup.headAtlases = new SmoothMoves.TextureAtlas[] { atlas, atlas, atlas, atlas, atlas, atlas };
 		TFBikeJump jump = b.AddComponent<TFBikeJump>();
-		jump.bikeSpeed = C<CCText>(null, "BikeSpeed");
+		jump.bikeSpeed = TestScene.Child<CCText>(null, "BikeSpeed");
 		b.AddComponent<TFJumpStats>();
 
 		GameObject steve = new GameObject("Steve");
 		steve.transform.parent = b.transform;
 		steve.AddComponent<SmoothMoves.BoneAnimation>();
 		steve.AddComponent<Animation>();
-		C<Transform>(steve, "Wheel Front");
-		C<Transform>(steve, "Wheel Back");
+		TestScene.Child<Transform>(steve, "Wheel Front");
+		TestScene.Child<Transform>(steve, "Wheel Back");
 		Fsm(steve).FsmVariables.Add(new FsmFloat("CarAcceleration"));
 		steve.AddComponent<TFRiderAnims>();
 		steve.AddComponent<TFRiderFace>();
@@ -256,14 +248,14 @@ public class RideLevelTests
 		s.rider.disconnectCameraFromRider = new GameObject("CameraAnchor");
 		GameObject ragdoll = new GameObject("Ragdoll");
 		s.rider.ragDoll = ragdoll.transform;
-		s.head = C<TFRagdollHead>(ragdoll, "Head");
+		s.head = TestScene.Child<TFRagdollHead>(ragdoll, "Head");
 		s.head.gameObject.AddComponent<Rigidbody>();
 
 		GameObject gm = new GameObject("GameMgr");
 		gm.SetActive(false);
 		s.mgr = gm.AddComponent<TFGameMgr>();
-		s.mgr.renderCameraPos = C<RenderCamera>(null, "RenderCamera");
-		s.mgr.duringJumpCamera = C<Camera>(null, "JumpCamera");
+		s.mgr.renderCameraPos = TestScene.Child<RenderCamera>(null, "RenderCamera");
+		s.mgr.duringJumpCamera = TestScene.Child<Camera>(null, "JumpCamera");
 		if (configure != null)
 			configure(s.mgr);
 		gm.SetActive(true);
@@ -304,7 +296,7 @@ public class RideLevelTests
 	static TFLevelCreatorBase Creator()
 	{
 		new GameObject("MinX").transform.position = new Vector3(-10, 0, 0);
-		return C<TFLevelCreatorCanyon>(null, "LevelCreator");
+		return TestScene.Child<TFLevelCreatorCanyon>(null, "LevelCreator");
 	}
 
 	// The endless terrain: four ground pieces 100 m long, each with a respawn point and a fuel can.
@@ -313,19 +305,19 @@ public class RideLevelTests
 		GameObject go = new GameObject("EndlessTerrain");
 		go.SetActive(false);
 		TFEndlessTerrainMgr t = go.AddComponent<TFEndlessTerrainMgr>();
-		C<Transform>(go, "BikeStartPosition");
-		t.starterTerrain = C<Transform>(null, "StarterTerrain");
-		t.background = C<Transform>(null, "Background");
+		TestScene.Child<Transform>(go, "BikeStartPosition");
+		t.starterTerrain = TestScene.Child<Transform>(null, "StarterTerrain");
+		t.background = TestScene.Child<Transform>(null, "Background");
 		t.backgroundTextures = new TDQStretch[0];
 		t.harsherTerrain = new GameObject[0];
 		t.terrain = new GameObject[4];
 		for (int i = 0; i < 4; i++)
 		{
-			RageSpline piece = C<RageSpline>(go, "Terrain" + i);
+			RageSpline piece = TestScene.Child<RageSpline>(go, "Terrain" + i);
 			piece.AddPoint(0, Vector3.zero, new Vector3(-1, 0, 0), new Vector3(1, 0, 0), 1f, false);
 			piece.AddPoint(1, new Vector3(100, 0, 0), new Vector3(-1, 0, 0), new Vector3(1, 0, 0), 1f, false);
-			C<Transform>(piece.gameObject, "Respawn Point").localPosition = new Vector3(20, 1, 0);
-			C<EndlessFuel>(C<EndlessCollectables>(piece.gameObject, "Collectables").gameObject, "Fuel");
+			TestScene.Child<Transform>(piece.gameObject, "Respawn Point").localPosition = new Vector3(20, 1, 0);
+			TestScene.Child<EndlessFuel>(TestScene.Child<EndlessCollectables>(piece.gameObject, "Collectables").gameObject, "Fuel");
 			t.terrain[i] = piece.gameObject;
 		}
 		go.SetActive(true);
@@ -345,7 +337,7 @@ public class RideLevelTests
 	internal static Scene FinishedRun(TFLevelDefinition level, float x)
 	{
 		Scene s = Released(r => UtilsMonoSceneSingleton<TFLevelManager>.Instance.SetCurrentLevel(level.LevelSeries, level.LevelArea, level.LevelNumber));
-		FEHUDBuyBackInCancel cancel = C<FEHUDBuyBackInCancel>(null, "BuyBackInCancel");
+		FEHUDBuyBackInCancel cancel = TestScene.Child<FEHUDBuyBackInCancel>(null, "BuyBackInCancel");
 		cancel.pauseHUD = FEPauseHUD.Instance;
 		s.bike.transform.position = new Vector3(x, 0, 0);
 		CrashAndSettle(s);
@@ -391,7 +383,7 @@ public class RideLevelTests
 		// J16: after a crash on an endless level the game pauses on the offer to buy back in for
 		// 500 coins.
 		Scene s = Released(x => { Creator(); Terrain(); });
-		FEHUDBuyBackInCancel cancel = C<FEHUDBuyBackInCancel>(null, "BuyBackInCancel");
+		FEHUDBuyBackInCancel cancel = TestScene.Child<FEHUDBuyBackInCancel>(null, "BuyBackInCancel");
 		cancel.pauseHUD = FEPauseHUD.Instance;
 		int coins = FEInfoBar.GetCoins();
 		CrashAndSettle(s);
@@ -463,7 +455,7 @@ public class RideLevelTests
 		// releases it again.
 		TDPlayerPrefs.SetInt("Coins", 7000);
 		Scene s = Released(x => { Creator(); Terrain(); });
-		FEHUDBuyBackInBtn accept = C<FEHUDBuyBackInBtn>(null, "BuyBackInBtn");
+		FEHUDBuyBackInBtn accept = TestScene.Child<FEHUDBuyBackInBtn>(null, "BuyBackInBtn");
 		accept.pauseHUD = FEPauseHUD.Instance;
 		int coins = 7000;
 		foreach (int cost in new[] { 500, 1500, 4500 })
@@ -537,7 +529,7 @@ public class RideLevelTests
 		Scene s = Released(x => {
 			GameObject level = new GameObject("Foreground");
 			level.AddComponent<UtilsScene>();
-			point = C<TutorialSlowMo>(level, "TutorialSlowMo");
+			point = TestScene.Child<TutorialSlowMo>(level, "TutorialSlowMo");
 			point.transform.position = new Vector3(75, 0, 0);
 			point.stunt = TFStunts.Stunts.superman;
 			point.stage = 1;
@@ -604,7 +596,7 @@ public class RideLevelTests
 		Scene s = Released(x => {
 			TestScene.TouchInput();
 			x.bike.gameObject.AddComponent<UtilsScene>();
-			C<Transform>(C<Transform>(C<Transform>(x.rider.gameObject, "Root").gameObject, "Bike").gameObject, "Body");
+			TestScene.Child<Transform>(TestScene.Child<Transform>(TestScene.Child<Transform>(x.rider.gameObject, "Root").gameObject, "Bike").gameObject, "Body");
 		});
 		GameObject popUps = new GameObject("HUDPopUps");
 		popUps.SetActive(false);
@@ -721,8 +713,8 @@ public class RideLevelTests
 		// J8: the aim paths of the level; each physics step of the run records the bike's place.
 		TFAimPath current = null, previous = null;
 		Scene s = Released(x => {
-			current = C<ParticleSystem>(null, "CurrentPath").gameObject.AddComponent<TFAimPath>();
-			previous = C<ParticleSystem>(null, "PreviousPath").gameObject.AddComponent<TFAimPath>();
+			current = TestScene.Child<ParticleSystem>(null, "CurrentPath").gameObject.AddComponent<TFAimPath>();
+			previous = TestScene.Child<ParticleSystem>(null, "PreviousPath").gameObject.AddComponent<TFAimPath>();
 			current.samples = previous.samples = new Vector2[0];
 		});
 		for (int i = 0; i < 10; i++)
@@ -778,7 +770,7 @@ public class RideLevelTests
 			Creator();
 			Terrain();
 			mgr.doSimulation = true;
-			sim = C<TFSimulation>(null, "Simulation");
+			sim = TestScene.Child<TFSimulation>(null, "Simulation");
 			sim.gameManager = mgr;
 			sim.rampAdjust = Ramp();
 			sim.bike = FindBike();
@@ -852,9 +844,9 @@ public class RideLevelTests
 	{
 		GameObject prefab = new GameObject("Pickup Object 01");
 		prefab.SetActive(false);
-		TFPickuUp pickup = C<TFPickuUp>(prefab, "Pickup");
+		TFPickuUp pickup = TestScene.Child<TFPickuUp>(prefab, "Pickup");
 		pickup.gameObject.AddComponent<SphereCollider>().isTrigger = true;
-		pickup.pickUpImage = C<TDQStretch>(pickup.gameObject, "Image");
+		pickup.pickUpImage = TestScene.Child<TDQStretch>(pickup.gameObject, "Image");
 		Resources.Provide("Pickup Object 01", prefab);
 		prefab.SetActive(true);
 	}
@@ -921,7 +913,7 @@ public class RideLevelTests
 		// The rev counter's dial and the throttle under the GUI camera; the countdown runs.
 		Scene s = Level();
 		TestScene.TouchInput();
-		GameObject.Find("RevCounter").GetComponent<TFRevCounter>().revDial = C<Transform>(null, "RevDial");
+		GameObject.Find("RevCounter").GetComponent<TFRevCounter>().revDial = TestScene.Child<Transform>(null, "RevDial");
 		GameObject pedal = GameObject.Find("Throttle");
 		pedal.AddComponent<BoxCollider>().size = new Vector3(100, 100, 1);
 		pedal.transform.position = new Vector3(-500, 200, 0);
@@ -947,7 +939,7 @@ public class RideLevelTests
 		// J11: a shark's near-miss trigger, entered by a trigger on one of the rider's bones; the
 		// bike lives on past it, so a near miss is scored.
 		Scene s = Released();
-		SphereCollider bone = C<SphereCollider>(s.rider.gameObject, "Spine");
+		SphereCollider bone = TestScene.Child<SphereCollider>(s.rider.gameObject, "Spine");
 		bone.isTrigger = true;
 		bone.gameObject.AddComponent<TFTrigger>();
 		GameObject shark = new GameObject("Shark");
