@@ -60,7 +60,7 @@ public class AdsAndPurchaseTests : IDisposable
 	}
 
 	[Fact]
-	public void J30_OnlyTheLocalOfferShowsOnALoadAndNoInterstitialAfterNoAds()
+	public void OnlyTheLocalOfferShowsOnALoadAndNoInterstitialAfterNoAds()
 	{
 		Start(() =>
 		{
@@ -130,7 +130,7 @@ public class AdsAndPurchaseTests : IDisposable
 	}
 
 	[Fact]
-	public void J31_NoVideoOfferedWithoutAnAdButSponsorshipCoinsPay()
+	public void NoVideoOfferedWithoutAnAdButSponsorshipCoinsPay()
 	{
 		// A five-day coin gift waits in the sponsorship pot.
 		Start(() => TDPlayerPrefs.SetString("CoinAwardNoteTime", DateTime.UtcNow.AddDays(-6).ToString()));
@@ -164,7 +164,7 @@ public class AdsAndPurchaseTests : IDisposable
 	}
 
 	[Fact]
-	public void J32_PurchaseGrantsOnlyWhenPaidAndRestoreGivesBackNoAds()
+	public void PurchaseGrantsOnlyWhenPaidAndRestoreGivesBackNoAds()
 	{
 		Start(() =>
 		{

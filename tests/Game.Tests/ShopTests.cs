@@ -80,7 +80,7 @@ public class ShopTests
 	// the shop, each dragged to in its area's list; each is paid for and unlocked, the bike becomes
 	// the current one and the part is fitted.
 	[Fact]
-	public void J17_ShopBuysABikeAPartAStuntAndAnOutfitWithCoins()
+	public void ShopBuysABikeAPartAStuntAndAnOutfitWithCoins()
 	{
 		TouchInput();
 		TFBikeDefinition bike = Bike(1, 1, false);
@@ -131,7 +131,7 @@ public class ShopTests
 	// makes that level current and saves it as current and in progress (current again when the
 	// manager starts anew), a locked one does not start, and the map remembers the group and zoom.
 	[Fact]
-	public void J3_MapGroupShowsItsLevelsAndStartsAnOpenOne()
+	public void MapGroupShowsItsLevelsAndStartsAnOpenOne()
 	{
 		TFLevelArea area = Area(1, TFLevelManager.AreaType.group1, 50, 60, 70);
 		L(area, 1).SetUnlocked(true);
@@ -260,7 +260,7 @@ public class ShopTests
 	// stadium overlay: two more busses and a pane of glass (one only: seven busses a pane), then
 	// play builds the jump.
 	[Fact]
-	public void J22_StadiumOnTheMap_OpensTheCustomJumpScreen()
+	public void StadiumOnTheMap_OpensTheCustomJumpScreen()
 	{
 		TFLevelArea arena = Area(5, TFLevelManager.AreaType.arena, 50);
 		arena.seriesTargets = new[] { 1000, 2000, 3000 };
@@ -317,7 +317,7 @@ public class ShopTests
 	// J33: a level that needs a better bike upsells one; taking the offer opens the shop on it, and
 	// buying it starts the level.
 	[Fact]
-	public void J33_UpsellOpensTheShopOnTheBike_AndBuyingItStartsTheLevel()
+	public void UpsellOpensTheShopOnTheBike_AndBuyingItStartsTheLevel()
 	{
 		TFLevelArea area = Area(1, TFLevelManager.AreaType.group2, 50);
 		TFLevelConditionBike condition = NeedTier2Bike(area);
@@ -407,7 +407,7 @@ public class ShopTests
 	// J21: the daily reward pays out through the award pop-up once; pressed again the same day it
 	// gives nothing.
 	[Fact]
-	public void J21_DailyReward_PaysOnceADay()
+	public void DailyReward_PaysOnceADay()
 	{
 		GameObject results = new GameObject("Results");
 		results.SetActive(false);
@@ -463,7 +463,7 @@ public class ShopTests
 	// bike's upgrades; the shop opens on it, moves on to the one still needed once it is bought and
 	// fitted, and buying that starts the level.
 	[Fact]
-	public void J5_LevelNeedingParts_ShopShowsEachNeededPartUntilTheLevelStarts()
+	public void LevelNeedingParts_ShopShowsEachNeededPartUntilTheLevelStarts()
 	{
 		TFLevelArea area = Area(1, TFLevelManager.AreaType.group2, 50);
 		TFLevelConditionBike condition = L(area, 1).gameObject.AddComponent<TFLevelConditionBike>();

@@ -78,7 +78,7 @@ public class SocialTests : IDisposable
 	static ScoreServer.ScoreServerStandIn Server { get { return SocialRig.Server; } }
 
 	[Fact]
-	public void J20_ServerRewardsAndCoinGiftsArePaidOnReturn()
+	public void ServerRewardsAndCoinGiftsArePaidOnReturn()
 	{
 		int coins = 0;
 		// The player left six days ago with a reward waiting on the server for this device.
@@ -97,7 +97,7 @@ public class SocialTests : IDisposable
 	}
 
 	[Fact]
-	public void J23_FacebookLoginLoadsPlayerAndFriendsAndLogoutUnloadsThem()
+	public void FacebookLoginLoadsPlayerAndFriendsAndLogoutUnloadsThem()
 	{
 		SocialRig.Fresh("soc");
 		SocialRig.LogIn("100", "Ann", new Dictionary<string, string> { { "200", "Bob" }, { "300", "Cy" } });
@@ -118,7 +118,7 @@ public class SocialTests : IDisposable
 	}
 
 	[Fact]
-	public void J24_ABeatenChallengePaysAndTheChallengerIsChallengedBack()
+	public void ABeatenChallengePaysAndTheChallengerIsChallengedBack()
 	{
 		SocialRig.Fresh("soc", () => Server.AddChallengeForTest("FB200", "FB100", 200, "LBleaderboard1,7_FB100,200"));
 		TFLevelDefinition level = SocialRig.Endless();
@@ -148,7 +148,7 @@ public class SocialTests : IDisposable
 	}
 
 	[Fact]
-	public void J26_BoastPostsAPhotoAndPaysTheBonusOnce()
+	public void BoastPostsAPhotoAndPaysTheBonusOnce()
 	{
 		SocialRig.Fresh("soc");
 		SocialRig.LogIn("100", "Ann", null, allowPosting: true);
@@ -172,7 +172,7 @@ public class SocialTests : IDisposable
 	}
 
 	[Fact]
-	public void J27_GooglePlaySignInAchievementsAndEndlessScore()
+	public void GooglePlaySignInAchievementsAndEndlessScore()
 	{
 		SocialRig.Fresh("soc");
 		GPGAchievementMetadata oneShot = new GPGAchievementMetadata { achievementId = "gp1" };
@@ -206,7 +206,7 @@ public class SocialTests : IDisposable
 	}
 
 	[Fact]
-	public void J28_GameCircleSignsInFromTheToggleAndTakesScores()
+	public void GameCircleSignsInFromTheToggleAndTakesScores()
 	{
 		SocialRig.Fresh("soc");
 		AGSClient.SetAccountForTest("Gus");
@@ -228,7 +228,7 @@ public class SocialTests : IDisposable
 	}
 
 	[Fact]
-	public void J25_AFinishedRunsScoreGoesToTheFriendsLeaderboardInOrder()
+	public void AFinishedRunsScoreGoesToTheFriendsLeaderboardInOrder()
 	{
 		SocialRig.Fresh("soc");
 		Server.SetScoreForTest("leaderboard1", "FB200", 900);

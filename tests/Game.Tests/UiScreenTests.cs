@@ -14,7 +14,7 @@ public class UiScreenTests
 	}
 
 	[Fact]
-	public void J18_CoinsAreSpentAndAwardedAndWhatCannotBeAffordedIsRefused()
+	public void CoinsAreSpentAndAwardedAndWhatCannotBeAffordedIsRefused()
 	{
 		FEInfoBar bar = InfoBar();
 		EngineLoop.Step(1);
@@ -33,7 +33,7 @@ public class UiScreenTests
 	}
 
 	[Fact]
-	public void J19_PetrolRefillsOneUnitPerIntervalPassed()
+	public void PetrolRefillsOneUnitPerIntervalPassed()
 	{
 		TDPlayerPrefs.SetInt("Petrol", 5);
 		TDPlayerPrefs.SetString("LastFillTimeS", DateTime.UtcNow.AddSeconds(-700).ToString());

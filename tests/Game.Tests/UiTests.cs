@@ -29,7 +29,7 @@ public class UiTests
 	}
 
 	[Fact]
-	public void J43_TouchPressAndReleaseOverAButtonReachesItsHandler()
+	public void TouchPressAndReleaseOverAButtonReachesItsHandler()
 	{
 		UIUser user = TouchInput();
 		GameObject b = Button("Check", 100);
@@ -79,7 +79,7 @@ public class UiTests
 	}
 
 	[Fact]
-	public void J35_OptionToggleStoresTheOptionAndSendsItsChangedMessage()
+	public void OptionToggleStoresTheOptionAndSendsItsChangedMessage()
 	{
 		TouchInput();
 		GameObject b = Button("HidePopUps", 100);
@@ -115,7 +115,7 @@ public class UiTests
 	}
 
 	[Fact]
-	public void J42_TextBindingPutsTheBoundValueIntoTheText()
+	public void TextBindingPutsTheBoundValueIntoTheText()
 	{
 		FEInfoBarComponent bar = new GameObject("Bar").AddComponent<FEInfoBarComponent>();
 		bar.width = 2.5f;
@@ -200,7 +200,7 @@ public class UiTests
 	}
 
 	[Fact]
-	public void J44_SceneryAnimationRunsItsUpdates()
+	public void SceneryAnimationRunsItsUpdates()
 	{
 		GameObject bob = new GameObject("Buoy");
 		bob.AddComponent<ObjectBobbing>().rotate = true;
