@@ -5,7 +5,7 @@ using System.Reflection;
 using UnityEngine;
 using static TestScene;
 
-// J30 interstitials, J31 earning coins and fuel, J32 in-app purchase and restore, through the
+// Interstitials, earning coins and fuel, in-app purchase and restore, through the
 // game's own classes with no outside ad ever ready (only the game's own special offer) and billing
 // answering unpaid.
 [Collection("Engine")]

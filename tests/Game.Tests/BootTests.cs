@@ -5,8 +5,8 @@ using System.Text;
 using UnityEngine;
 using static TestScene;
 
-// The jobs of the boot and the framework through the game's classes: J1 boot, splash and device
-// gate; J2 screen navigation; J34 support email; J40 analytics.
+// The boot and the framework through the game's classes: boot, splash and device gate; screen
+// navigation; support email; analytics.
 [Collection("Engine")]
 public class BootTests
 {

@@ -81,7 +81,7 @@ public class ProgressTests
 		Assert.Equal(130, TDPlayerPrefs.GetInt(Levels.GetConsecutiveScoreTotalKey(1, TFLevelManager.AreaType.group1)));
 	}
 
-	// J4: a star on level 1 opens level 2 (the default previous-level rule); the map plays the
+	// A star on level 1 opens level 2 (the default previous-level rule); the map plays the
 	// unlock on the level's icon, and the unlock keys are written.
 	[Fact]
 	public void AStarOnALevel_UnlocksTheNextOne_OnTheMap()
@@ -172,7 +172,7 @@ public class ProgressTests
 		Assert.True(goal.HasBeenCompleted());
 	}
 
-	// J13: the run's coins are paid out when the results are left, and the score is kept as the
+	// The run's coins are paid out when the results are left, and the score is kept as the
 	// level's personal best with the bike it was made on.
 	[Fact]
 	public void Results_PayTheRunsCoins_AndSaveThePersonalBest()
@@ -197,7 +197,7 @@ public class ProgressTests
 		Assert.True(Levels.IsLevelCompleted(1, TFLevelManager.AreaType.group1, 1));
 	}
 
-	// J15: a level goal is bought with coins from its pop-up; with the coins short the purchase is
+	// A level goal is bought with coins from its pop-up; with the coins short the purchase is
 	// refused. A bought goal counts as done for the level and in the player's stats.
 	[Fact]
 	public void LevelGoal_BoughtWithCoins_OnlyWhenTheyAreEnough()
@@ -276,7 +276,7 @@ public class ProgressTests
 		Assert.True(goal.HasBeenCompleted());
 	}
 
-	// J29: an achievement that follows a stat rises with the stat, never falls, and reaches Google
+	// An achievement that follows a stat rises with the stat, never falls, and reaches Google
 	// Play (signed in) step by step until complete.
 	[Fact]
 	public void StatAchievement_FollowsTheStat_OnToGooglePlay()

@@ -33,7 +33,7 @@ public class RideGameTests
 	[Fact]
 	public void PowerUp_SlowMo_SlowsTimeWhileHeld_AndChargesOneOwnedOnce()
 	{
-		// J14: an equipped slow-mo on the bike; the owned count goes down on its first use only.
+		// An equipped slow-mo on the bike; the owned count goes down on its first use only.
 		PowerUps().RewardPowerUps(TFPowerUpBase.powerUpType.slowmo, 2);
 		CarControl bike = RideTests.Bike();
 		TFPowerUpSlowMo slowMo = bike.gameObject.AddComponent<TFPowerUpSlowMo>();
@@ -110,7 +110,7 @@ public class RideGameTests
 	[Fact]
 	public void EndlessCoin_CollectedOnceByTheBike_GoesToThePayout()
 	{
-		// J12: a coin the terrain placed, touched by the bike (layer 30).
+		// A coin the terrain placed, touched by the bike (layer 30).
 		int events = 0;
 		EndlessCoins.CoinCollected listener = () => events++;
 		EndlessCoins.CoinCollectedEvent += listener;
@@ -145,7 +145,7 @@ public class RideGameTests
 	[Fact]
 	public void DebugButton_TogglesTheBikesTelemetry()
 	{
-		// J45: the debug button shows the bike's speed and acceleration on its telemetry display.
+		// The debug button shows the bike's speed and acceleration on its telemetry display.
 		CarControl bike = RideTests.Bike();
 		CarTelemetry telemetry = bike.gameObject.AddComponent<CarTelemetry>();
 		telemetry.display = new GameObject("Telemetry").AddComponent<TextMesh>();
@@ -200,7 +200,7 @@ public class RideGameTests
 	[Fact]
 	public void RagdollHeadInTheSea_Floats()
 	{
-		// J11: the ragdoll's head falls into the sea: TFOcean makes it float.
+		// The ragdoll's head falls into the sea: TFOcean makes it float.
 		GameObject sea = new GameObject("Sea");
 		sea.AddComponent<BoxCollider>().size = new Vector3(100, 10, 10);
 		sea.transform.position = new Vector3(0, -5, 0);

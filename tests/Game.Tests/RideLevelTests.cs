@@ -380,7 +380,7 @@ public class RideLevelTests
 	[Fact]
 	public void Crash_DeclineTheBuyBackIn_EndsTheRun_ThenRestart()
 	{
-		// J16: after a crash on an endless level the game pauses on the offer to buy back in for
+		// After a crash on an endless level the game pauses on the offer to buy back in for
 		// 500 coins.
 		Scene s = Released(x => { Creator(); Terrain(); });
 		FEHUDBuyBackInCancel cancel = TestScene.Child<FEHUDBuyBackInCancel>(null, "BuyBackInCancel");
@@ -432,7 +432,7 @@ public class RideLevelTests
 	[Fact]
 	public void ReplayVideo_TagsTheRunsRecordingAndPlaysIt()
 	{
-		// J39: the run is recorded from the release; on the results after the crash, the replay
+		// The run is recorded from the release; on the results after the crash, the replay
 		// button stops the recording, tags it with the level, score and attempts, and plays it.
 		Scene s = Released();
 		Assert.True(Everyplay.SharedInstance.IsRecording);
@@ -451,7 +451,7 @@ public class RideLevelTests
 	[Fact]
 	public void Crash_BuyBackIn_CostsMoreEachTime_AtMostThreeARun_AndTheRunGoesOn()
 	{
-		// J16: an endless level; accepting the offer pays, respawns the bike on the terrain and
+		// An endless level; accepting the offer pays, respawns the bike on the terrain and
 		// releases it again.
 		TDPlayerPrefs.SetInt("Coins", 7000);
 		Scene s = Released(x => { Creator(); Terrain(); });
@@ -488,7 +488,7 @@ public class RideLevelTests
 	[Fact]
 	public void EquippedPowerUp_IsOnTheBike_AndUsingItSpendsOne()
 	{
-		// J14: a slow-mo picked on the power-up screen goes on the bike at the start; play loads the level.
+		// A slow-mo picked on the power-up screen goes on the bike at the start; play loads the level.
 		Scene s = Released(x => {
 			TFPowerUpManager.Instance.RewardPowerUps(TFPowerUpBase.powerUpType.slowmo, 2);
 			new GameObject("Loading");
@@ -524,7 +524,7 @@ public class RideLevelTests
 	[Fact]
 	public void StuntSchoolPoint_SlowsTimeNearIt_UntilTheAskedSwipeIsDone()
 	{
-		// J38: a goal's help flagged the teaching point 15 m ahead of the bike.
+		// A goal's help flagged the teaching point 15 m ahead of the bike.
 		TutorialSlowMo point = null;
 		Scene s = Released(x => {
 			GameObject level = new GameObject("Foreground");
@@ -560,7 +560,7 @@ public class RideLevelTests
 	[Fact]
 	public void LoadLevel_LoadsTheLevelScene_BuildsItsObstacles_AndWaitsAtTheStart()
 	{
-		// J6: the loading screen asks the manager for the level; its scene loads additively. The
+		// The loading screen asks the manager for the level; its scene loads additively. The
 		// level asks for a bus 40 m past the ramp lip, on the ground under it.
 		Scene s = Level();
 		s.level.levelScene = "ForegroundUrban";
@@ -589,7 +589,7 @@ public class RideLevelTests
 	[Fact]
 	public void StuntInTheAir_ChangesTheBikesAirDrag_AndScores()
 	{
-		// J9: the swipe input sits on the rider in the bike's scene (woken with the other scenes; the
+		// The swipe input sits on the rider in the bike's scene (woken with the other scenes; the
 		// rider's body bone is the camera's target); the HUD pop-up turns it on. Superman is bought.
 		TFStunts.UnlockStunt(TFStunts.Stunts.superman, 1);
 		TFStunts.UnlockStunt(TFStunts.Stunts.superman, 2);
@@ -665,7 +665,7 @@ public class RideLevelTests
 	[Fact]
 	public void RidingUsesPetrol_AndAPerfectLandingBoosts()
 	{
-		// J10: riding burns petrol, shown on the petrol bar.
+		// Riding burns petrol, shown on the petrol bar.
 		Scene s = Released();
 		TFBikePetrol petrol = s.bike.GetComponent<TFBikePetrol>();
 		TFBikeBoost boost = s.bike.GetComponent<TFBikeBoost>();
@@ -710,7 +710,7 @@ public class RideLevelTests
 	[Fact]
 	public void TheShotsPath_IsDrawnWhileRiding_AndKeptAsThePreviousPath()
 	{
-		// J8: the aim paths of the level; each physics step of the run records the bike's place.
+		// The aim paths of the level; each physics step of the run records the bike's place.
 		TFAimPath current = null, previous = null;
 		Scene s = Released(x => {
 			current = TestScene.Child<ParticleSystem>(null, "CurrentPath").gameObject.AddComponent<TFAimPath>();
@@ -742,7 +742,7 @@ public class RideLevelTests
 	[Fact]
 	public void RampAngle_SetsTheRampHeight_AndTheArrowShowsTheDifferenceFromTheBest()
 	{
-		// J8: the ramp is set to a steeper angle; its top point rises.
+		// The ramp is set to a steeper angle; its top point rises.
 		TFRampAdjust ramp = null;
 		Scene s = Released(x => ramp = Ramp());
 		RageSpline spline = ramp.ramp.GetComponent<RageSpline>();
@@ -763,7 +763,7 @@ public class RideLevelTests
 	[Fact]
 	public void Simulation_RunsTheBikeAtEachRevsAndParameter_AndRecordsSamples()
 	{
-		// J45: the designer's simulation grid, on an endless level: two rev settings, motor torque
+		// The designer's simulation grid, on an endless level: two rev settings, motor torque
 		// offset by 50.
 		TFSimulation sim = null;
 		Scene s = Level(mgr => {
@@ -818,7 +818,7 @@ public class RideLevelTests
 	[Fact]
 	public void EndlessTerrain_IsLaidAheadOfTheBike_AndAReusedPieceShowsItsFuelAgain()
 	{
-		// J37: at the start, pieces lie at 0, 100 and 200 m around the bike (at 60 m).
+		// At the start, pieces lie at 0, 100 and 200 m around the bike (at 60 m).
 		TFEndlessTerrainMgr terrain = null;
 		Scene s = Released(x => terrain = Terrain());
 		Func<float[]> laid = () => terrain.terrain.Where(p => p.activeSelf).Select(p => Mathf.Round(p.transform.position.x)).OrderBy(x => x).ToArray();
@@ -854,7 +854,7 @@ public class RideLevelTests
 	[Fact]
 	public void LevelPickups_ComeFromItsPickupFile_AndOneScoresOnce()
 	{
-		// J12: level 2's pickup file, saved where the designer's TFPickFile.SavePickUpFile writes it
+		// Level 2's pickup file, saved where the designer's TFPickFile.SavePickUpFile writes it
 		// (Bike/Resources/S1group1L2Pickups.txt), places a green pickup at (80, 3) and a red one at (120, 5).
 		Scene s = Released(x => {
 			UtilsMonoSceneSingleton<TFLevelManager>.Instance.SetCurrentLevel(1, TFLevelManager.AreaType.group1, 2);
@@ -936,7 +936,7 @@ public class RideLevelTests
 	[Fact]
 	public void NearMiss_Scores_ThenAKillTriggerThrowsTheRiderIntoTheRagdoll()
 	{
-		// J11: a shark's near-miss trigger, entered by a trigger on one of the rider's bones; the
+		// A shark's near-miss trigger, entered by a trigger on one of the rider's bones; the
 		// bike lives on past it, so a near miss is scored.
 		Scene s = Released();
 		SphereCollider bone = TestScene.Child<SphereCollider>(s.rider.gameObject, "Spine");
@@ -967,7 +967,7 @@ public class RideLevelTests
 	[Fact]
 	public void Sound_RideMusicAndEffectsVolume_AndTheRidesSoundsPauseWithTheGame()
 	{
-		// J36: the scene's audio as the toolkit's categories hold it; the released ride plays its music.
+		// The scene's audio as the toolkit's categories hold it; the released ride plays its music.
 		AudioController.AddAudioItem("Music", "StartRide");
 		AudioController.AddAudioItem("SoundEffects", "Crash_Standard");
 		Scene s = Released();
@@ -995,7 +995,7 @@ public class RideLevelTests
 	[Fact]
 	public void RideAJump_RevReleaseFlyCrash_ScoresTheDistanceAndSavesTheBest()
 	{
-		// J7: loaded, the bike lands on the run-up and the manager waits at the start.
+		// Loaded, the bike lands on the run-up and the manager waits at the start.
 		Scene s = Level();
 		s.mgr.FinishLoad();
 		EngineLoop.Step(5);

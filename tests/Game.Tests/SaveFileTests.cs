@@ -5,7 +5,7 @@ using System.IO;
 using System.Reflection;
 using UnityEngine;
 
-// J41: the game's own save file (TDPlayerPrefs), written by TDPlayerPrefsTimer after frames run,
+// The game's own save file (TDPlayerPrefs), written by TDPlayerPrefsTimer after frames run,
 // read back on the next start, and refused when its bytes were altered.
 [Collection("Engine")]
 public class SaveFileTests

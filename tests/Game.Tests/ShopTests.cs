@@ -3,8 +3,8 @@ using System.Globalization;
 using UnityEngine;
 using static TestScene;
 
-// The front end's shop (J17), the start check that leads to it (J5), daily reward (J21), stadium
-// entry from the map (J22), upsell (J33) and the level map groups (J3), with the rules they rest on.
+// The front end's shop, the start check that leads to it, daily reward, stadium entry from the
+// map, upsell and the level map groups, with the rules they rest on.
 [Collection("Engine")]
 public class ShopTests
 {
@@ -76,7 +76,7 @@ public class ShopTests
 		EngineLoop.Step(30);
 	}
 
-	// J17: with coins, a bike, a level of its engine, a rotation stunt and an outfit are bought in
+	// With coins, a bike, a level of its engine, a rotation stunt and an outfit are bought in
 	// the shop, each dragged to in its area's list; each is paid for and unlocked, the bike becomes
 	// the current one and the part is fitted.
 	[Fact]
@@ -127,7 +127,7 @@ public class ShopTests
 		return condition;
 	}
 
-	// J3: a group picked on the map zooms in on it and shows an icon per level; an open level's icon
+	// A group picked on the map zooms in on it and shows an icon per level; an open level's icon
 	// makes that level current and saves it as current and in progress (current again when the
 	// manager starts anew), a locked one does not start, and the map remembers the group and zoom.
 	[Fact]
@@ -256,7 +256,7 @@ public class ShopTests
 		return stadium;
 	}
 
-	// J22: the stadium group on the map starts the arena level, whose custom jump is set up on the
+	// The stadium group on the map starts the arena level, whose custom jump is set up on the
 	// stadium overlay: two more busses and a pane of glass (one only: seven busses a pane), then
 	// play builds the jump.
 	[Fact]
@@ -314,7 +314,7 @@ public class ShopTests
 		NoErrors();
 	}
 
-	// J33: a level that needs a better bike upsells one; taking the offer opens the shop on it, and
+	// A level that needs a better bike upsells one; taking the offer opens the shop on it, and
 	// buying it starts the level.
 	[Fact]
 	public void UpsellOpensTheShopOnTheBike_AndBuyingItStartsTheLevel()
@@ -404,7 +404,7 @@ public class ShopTests
 		Assert.Equal(string.Empty, question.questionText.Text);
 	}
 
-	// J21: the daily reward pays out through the award pop-up once; pressed again the same day it
+	// The daily reward pays out through the award pop-up once; pressed again the same day it
 	// gives nothing.
 	[Fact]
 	public void DailyReward_PaysOnceADay()
@@ -459,7 +459,7 @@ public class ShopTests
 		Assert.Equal(FELoadingScreen.Loaders.StuntSchool, UtilsMonoSceneSingleton<FELoadingScreen>.Instance.loader);
 	}
 
-	// J5: a level needing two upgraded parts is refused with the shop data for the first in the
+	// A level needing two upgraded parts is refused with the shop data for the first in the
 	// bike's upgrades; the shop opens on it, moves on to the one still needed once it is bought and
 	// fitted, and buying that starts the level.
 	[Fact]

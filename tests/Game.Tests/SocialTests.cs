@@ -5,7 +5,7 @@ using UnityEngine;
 using static TestScene;
 
 // A fresh device with the front end's dialogs, and the game's score server on loopback, on which the
-// social, ads and purchase jobs rest.
+// social, ads and purchase tests rest.
 static class SocialRig
 {
 	public static ScoreServer.ScoreServerStandIn Server;
@@ -66,7 +66,8 @@ static class SocialRig
 	}
 }
 
-// J20, J23-J28 through the game's own classes, and the rules they rest on.
+// Gifts, Facebook, challenges, the friends leaderboard, boasts, Google Play and GameCircle through
+// the game's own classes, and the rules they rest on.
 [Collection("Engine")]
 public class SocialTests : IDisposable
 {

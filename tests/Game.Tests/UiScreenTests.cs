@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using UnityEngine;
 using static TestScene;
 
-// The top info bar's wallet (J18) and petrol refill (J19), and the question dialog over the pop-up
+// The top info bar's wallet and petrol refill, and the question dialog over the pop-up
 // stack, which the UI screens share.
 [Collection("Engine")]
 public class UiScreenTests

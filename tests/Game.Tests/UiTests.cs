@@ -3,8 +3,8 @@ using System.Collections.Generic;
 using UnityEngine;
 using static TestScene;
 
-// The UI layer: the input user and buttons (J43), options toggles (J35), text binding (J42),
-// scenery animation (J44), and the rules they rest on (bitmap geometry, paged lists, masks).
+// The UI layer: the input user and buttons, options toggles, text binding, scenery animation,
+// and the rules they rest on (bitmap geometry, paged lists, masks).
 [Collection("Engine")]
 public class UiTests
 {
