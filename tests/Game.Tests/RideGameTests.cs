@@ -154,7 +154,7 @@ public class RideGameTests
 		EngineLoop.Step(1);
 		Assert.Equal(string.Empty, telemetry.display.text);
 
-		button.SendMessage("OnRelease", (object)null);
+		button.SendMessage("OnRelease", null);
 		bike.rigidbody.velocity = new Vector3(10, 0, 0);
 		EngineLoop.Step(1);
 		Assert.Equal(22.37f, telemetry.GetSpeedMPH(), 2);
@@ -162,7 +162,7 @@ public class RideGameTests
 		EngineLoop.Step(1);
 		Assert.Equal(0f, telemetry.GetAcceleration());
 
-		button.SendMessage("OnRelease", (object)null);
+		button.SendMessage("OnRelease", null);
 		EngineLoop.Step(1);
 		Assert.Equal(string.Empty, telemetry.display.text);
 	}

@@ -342,7 +342,7 @@ public class RideLevelTests
 		s.bike.transform.position = new Vector3(x, 0, 0);
 		CrashAndSettle(s);
 		EngineLoop.Step(70);
-		cancel.SendMessage("OnRelease", (object)null);
+		cancel.SendMessage("OnRelease", null);
 		EngineLoop.Step(30);
 		return s;
 	}
@@ -393,7 +393,7 @@ public class RideLevelTests
 		Assert.Equal(500, TFBuyBackIn.GetCost());
 
 		// Declined: nothing is spent, the run is scored once and ends.
-		cancel.SendMessage("OnRelease", (object)null);
+		cancel.SendMessage("OnRelease", null);
 		Assert.Equal(coins, FEInfoBar.GetCoins());
 		EngineLoop.Step(30);
 		Assert.Equal(TFGameMgr.GameState.waitingToContinue, s.mgr.GetState());
@@ -463,7 +463,7 @@ public class RideLevelTests
 			CrashAndSettle(s);
 			EngineLoop.Step(70);
 			Assert.Equal(TFGameMgr.GameState.buyBackIn, s.mgr.GetState());
-			accept.SendMessage("OnRelease", (object)null);
+			accept.SendMessage("OnRelease", null);
 			coins -= cost;
 			Assert.Equal(coins, FEInfoBar.GetCoins());
 			EngineLoop.Step(2);
@@ -651,7 +651,7 @@ public class RideLevelTests
 		// rotate forward.
 		FERotationBtn fwd = GameObject.Find("HUDButtons").GetComponent<FEHUDButtons>().rotationButtons.fwdRotation;
 		fwd.gameObject.AddComponent<BoxCollider>().size = new Vector3(100, 100, 1);
-		Camera gui = ((Component)UtilsPrefabSingleton.instances["GUI_Camera"]).camera;
+		Camera gui = UtilsPrefabSingleton.instances["GUI_Camera"].camera;
 		fwd.transform.position = gui.ScreenToWorldPoint(new Vector3(640 + 450, 360 - 250, 10));
 		TFBikeRotation rotation = s.bike.GetComponent<TFBikeRotation>();
 		for (int i = 0; i < 10; i++)
@@ -947,7 +947,7 @@ public class RideLevelTests
 		shark.AddComponent<TFNearMissTrigger>().type = TFObstacleTriggerBase.ObstacleType.shark;
 		EngineLoop.Step(1);
 		int score = TFJumpStats.Instance.GetCurrentScore();
-		shark.SendMessage("OnTriggerEnter", (Collider)bone);
+		shark.SendMessage("OnTriggerEnter", bone);
 		EngineLoop.Step(10);
 		Assert.True(TFJumpStats.Instance.GetCurrentScore() > score);
 		Assert.Equal(1f, TFPlayerStats.GetStat(TFPlayerStats.StatType.nearMisses, (int)TFObstacleTriggerBase.ObstacleType.shark));
