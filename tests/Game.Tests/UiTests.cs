@@ -180,6 +180,33 @@ public class UiTests
 	}
 
 	[Fact]
+	public void TwoFingersHeldStillOnTheLevelKeepTheZoom()
+	{
+		// A loaded level's camera with its state machine and the scroll-zoom area, which the state
+		// machine turns on.
+		RideLevelTests.Level().mgr.FinishLoad();
+		TouchInput();
+		Camera cam = new GameObject("MainCamera").AddComponent<Camera>();
+		cam.orthographic = true;
+		cam.orthographicSize = 20;
+		cam.transform.position = new Vector3(0, 0, -10);
+		cam.gameObject.AddComponent<PlayMakerFSM>().FsmName = "MainCamera";
+		GameObject area = new GameObject("ScrollZoomWorld");
+		area.layer = LayerMask.NameToLayer("MainGameCamera_UInput");
+		area.AddComponent<BoxCollider>();
+		TFScrollZoomWorld world = area.AddComponent<TFScrollZoomWorld>();
+		world.camera = cam;
+		EngineLoop.Step(1);
+		world.EnableScrollWorld(true);
+		EngineLoop.Step(1);
+
+		// Two fingers go down 200 apart and stay still.
+		Input.touches = new[] { new Touch { fingerId = 0, position = new Vector2(540, 360) }, new Touch { fingerId = 1, position = new Vector2(740, 360) } };
+		EngineLoop.Step(10);
+		Assert.Equal(20f, cam.orthographicSize);
+	}
+
+	[Fact]
 	public void StretchQuadDrawsATrimmedBitmapTurnedOnItsSide()
 	{
 		TDBitmap bitmap = ScriptableObject.CreateInstance<TDBitmap>();
