@@ -227,35 +227,6 @@ public class ShopTests
 		Assert.Equal(map.zoomedOutSize, map.GetComponent<Camera>().orthographicSize);
 	}
 
-	// The stadium overlay as its scene holds it: the custom-jump screen with its texts, the three
-	// obstacle params (busses, fire rings, panes of glass) with their +/- buttons, and the stadium
-	// leaderboard with its reward, medals and avatars.
-	static FELevelStadium Stadium()
-	{
-		GameObject overlay = new GameObject("LevelMapStadiumOverlay");
-		overlay.SetActive(false);
-		FELevelStadium stadium = overlay.AddComponent<FELevelStadium>();
-		Fill(stadium, "challengesBadge", "description", "title", "leaderboard");
-		FESeriesLeaderboard board = stadium.leaderboard;
-		Fill(board, "avatarPrefab", "us", "reward", "currentScoreTrophyTransform", "leaderboardTrack");
-		board.leaderboardTrack.gameObject.AddComponent<RageSpline>();
-		Child(board.reward, "From");
-		Child<CCText>(board.reward, "Amount");
-		board.defaultMedalPositions = new GameObject[3];
-		for (int i = 0; i < 3; i++)
-		{
-			board.defaultMedalPositions[i] = Child(board.gameObject, "Medal" + i);
-			Child(board.defaultMedalPositions[i], "Graphic");
-			FEStadiumParam param = stadium.stadiumObjects[i] = Child<FEStadiumParam>(overlay, ((FEStadiumParam.Stats)i).ToString());
-			param.stat = (FEStadiumParam.Stats)i;
-			param.levelStadium = stadium;
-			param.busParam = stadium.stadiumObjects[0];
-			Fill(param, "text", "decButton", "incButton");
-		}
-		overlay.SetActive(true);
-		return stadium;
-	}
-
 	// The stadium group on the map starts the arena level, whose custom jump is set up on the
 	// stadium overlay: two more busses and a pane of glass (one only: seven busses a pane), then
 	// play builds the jump.

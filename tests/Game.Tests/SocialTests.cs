@@ -290,28 +290,74 @@ public class SocialTests : IDisposable
 		SocialRig.LogIn("100", "Ann", new Dictionary<string, string> { { "200", "Bob" } });
 		DLeaderboard board = DLeaderboard.GetLeaderboard("leaderboard0");
 		Assert.True(SocialRig.Until(() => board.challenges.Count == 1));
-		GameObject screen = new GameObject("SendChallenge");
-		screen.SetActive(false);
-		screen.AddComponent<UtilsScene>();
-		FESendChallengeScreen list = screen.AddComponent<FESendChallengeScreen>();
-		Fill(list, "maskCamera", "pages", "message", "centeredMessage", "title", "tabs", "loginFacebookButton", "untickAll", "tickAll", "challengeButton");
-		list.tabs.tabObjects = new FETab[0];
-		list.maskCamera.maskArea = list.maskCamera.gameObject.AddComponent<BoxCollider>();
-		GameObject row = Child(list.pages.gameObject, "Row");
-		FEChallengeListEntry entry = row.AddComponent<FEChallengeListEntry>();
-		Fill(entry, "name", "score", "description", "rank", "leaderboardOffset", "setupButton");
-		entry.setupButton.AddComponent<BoxCollider>();
-		Child<CCText>(entry.setupButton, "Text");
-		entry.avatarImage = Child<TDQStretch>(Child(row, "Avatar"), "Image");
-		GameObject tick = Child(row, "Tick");
-		tick.AddComponent<BoxCollider>();
-		entry.tickQuad = Child<TDQStretch>(tick, "Quad");
-		screen.SetActive(true);
+		FESendChallengeScreen list = ChallengeList();
+		FEChallengeListEntry entry = list.pages.GetComponentInChildren<FEChallengeListEntry>();
 
 		list.Open(board, FESendChallengeScreen.Modes.ReceivedChallenge);
 		EngineLoop.Step(30);
 		Assert.Equal("Bob", entry.name.Text);
 		Assert.True(entry.setupButton.activeSelf);
+		NoErrors();
+	}
+
+	// A friend's challenge on a custom stadium jump, played from the main menu's challenge list,
+	// is the friend's score to beat, not a daily challenge.
+	[Fact]
+	public void FriendsStadiumChallenge_FromTheChallengeList_AddsNoDailyGoal()
+	{
+		SocialRig.Fresh("soc", () => Server.AddChallengeForTest("FB200", "FB100", 400, "Le5:13:1,7_FB100,400"));
+		TFLevelArea arena = Area(5, TFLevelManager.AreaType.arena, 50);
+		arena.seriesTargets = new[] { 1000, 2000, 3000 };
+		arena.seriesRewards = new[] { 100, 200, 300 };
+		TFLevelDefinition jump = L(Area(5, TFLevelManager.AreaType.custom, 50), 1);
+		jump.SetUnlocked(true);
+		jump.gameObject.AddComponent<TFLevelConfigurable>();
+		TFFillGapWithObjects fill = jump.gameObject.AddComponent<TFFillGapWithObjects>();
+		fill.objectPrefab = new List<GameObject> { new GameObject("Bus") };
+		fill.overrideObstacleWidths = new[] { 12f };
+		Ride(Bike(0, 1, true));
+		SocialRig.LogIn("100", "Ann", new Dictionary<string, string> { { "200", "Bob" } });
+		Assert.True(SocialRig.Until(() => DChallengeBase.weWereChallenged.Count == 1));
+
+		GameObject background = new GameObject("CommonBackground");
+		background.SetActive(false);
+		Fill(background.AddComponent<FECommonBackground>(), "background", "triangleParent", "rootStripesRageSpline");
+		background.SetActive(true);
+		GameObject shop = new GameObject("Shop");
+		shop.SetActive(false);
+		Fill(shop.AddComponent<FEShop>(), "pages", "homeArea", "bikesArea");
+		shop.SetActive(true);
+		GameObject menu = new GameObject("MainMenu");
+		Child(menu, "MainMenuContent");
+		Fill(menu.AddComponent<FEMainMenuScreen>(), "challengesBadge");
+		menu.AddComponent<UtilsLoadScene>().scenes = new[] { "SendChallenge" };
+		EngineLoop.Step(1);
+		FESendChallengeScreen list = ChallengeList();
+		FELevelSelectMapScreen map = Map(5, TFLevelManager.AreaType.custom);
+		FEMapStadiumFriends friends = map.stadiumFriends = Child<FEMapStadiumFriends>(map.gameObject, "StadiumFriends");
+		Func<int, FEMapStadiumFriend[]> rows = n => Enumerable.Range(0, n).Select(i => Child<FEMapStadiumFriend>(friends.gameObject, "Friend" + n + i)).ToArray();
+		(friends.friends1, friends.friends2, friends.friends3) = (rows(1), rows(2), rows(3));
+		Fill(map, "encoreVisible", "dailyVisible", "dailyCoins", "dailyDay");
+		UtilsMonoSceneSingleton<TFSoundMgr>.Instance.audioListener = Child<AudioListener>(null, "AudioListener");
+		GameObject overlay = Stadium().gameObject;
+		new GameObject("PowerUpSelect").AddComponent<UtilsScene>();
+		GameObject challenges = Child(menu, "Challenges");
+		challenges.AddComponent<UtilsHistoryGoToButton>().gotoScene = "SendChallenge";
+		EngineLoop.Step(30);
+		UtilsHistory.Instance.ResetAndTransitionTo("MainMenu");
+		EngineLoop.Step(30);
+
+		challenges.SendMessage("OnRelease", (UIUser)null);
+		EngineLoop.Step(60);
+		Assert.Same(list.gameObject, UtilsHistory.Instance.CurrentHistory());
+		list.pages.GetComponentInChildren<FEChallengeListEntry>().SendMessage("OnSetup", (UIUser)null);
+		EngineLoop.Step(90);
+		Assert.Same(overlay, UtilsHistory.Instance.CurrentHistory());
+		Assert.Equal("ChallengeTitle", overlay.GetComponent<FELevelStadium>().title.Text);
+		overlay.SendMessage("OnPlay", (UIUser)null);
+		EngineLoop.Step(30);
+		Assert.NotNull(jump.GetComponent<TFStadiumLevelDefinition>());
+		Assert.Null(jump.GetComponent<TFDailyChallange>());
 		NoErrors();
 	}
 

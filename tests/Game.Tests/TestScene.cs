@@ -29,6 +29,7 @@ static class TestScene
 		TDPlayerPrefs.filename = Path.Combine(Application.persistentDataPath, "TDPlayerPrefs.dat");
 		TDPlayerPrefs.DeleteAll();
 		TFLevelManager.SetConsecutiveModeProgress(0);
+		FELevelStadium.PlayUserChallenge = null;
 	}
 
 	public static void NoErrors()
@@ -233,6 +234,58 @@ static class TestScene
 		}
 		map.SetActive(true);
 		return screen;
+	}
+
+	// The challenge list screen (a scene of its own, "SendChallenge") with a row and its setup button.
+	public static FESendChallengeScreen ChallengeList()
+	{
+		GameObject screen = new GameObject("SendChallenge");
+		screen.SetActive(false);
+		screen.AddComponent<UtilsScene>();
+		FESendChallengeScreen list = screen.AddComponent<FESendChallengeScreen>();
+		Fill(list, "maskCamera", "pages", "message", "centeredMessage", "title", "tabs", "loginFacebookButton", "untickAll", "tickAll", "challengeButton");
+		list.tabs.tabObjects = new FETab[0];
+		list.maskCamera.maskArea = list.maskCamera.gameObject.AddComponent<BoxCollider>();
+		GameObject row = Child(list.pages.gameObject, "Row");
+		FEChallengeListEntry entry = row.AddComponent<FEChallengeListEntry>();
+		Fill(entry, "name", "score", "description", "rank", "leaderboardOffset", "setupButton");
+		entry.setupButton.AddComponent<BoxCollider>();
+		Child<CCText>(entry.setupButton, "Text");
+		entry.avatarImage = Child<TDQStretch>(Child(row, "Avatar"), "Image");
+		GameObject tick = Child(row, "Tick");
+		tick.AddComponent<BoxCollider>();
+		entry.tickQuad = Child<TDQStretch>(tick, "Quad");
+		screen.SetActive(true);
+		return list;
+	}
+
+	// The stadium overlay as its scene holds it: the custom-jump screen with its texts, the three
+	// obstacle params (busses, fire rings, panes of glass) with their +/- buttons, and the stadium
+	// leaderboard with its reward, medals and avatars.
+	public static FELevelStadium Stadium()
+	{
+		GameObject overlay = new GameObject("LevelMapStadiumOverlay");
+		overlay.SetActive(false);
+		FELevelStadium stadium = overlay.AddComponent<FELevelStadium>();
+		Fill(stadium, "challengesBadge", "description", "title", "leaderboard");
+		FESeriesLeaderboard board = stadium.leaderboard;
+		Fill(board, "avatarPrefab", "us", "reward", "currentScoreTrophyTransform", "leaderboardTrack");
+		board.leaderboardTrack.gameObject.AddComponent<RageSpline>();
+		Child(board.reward, "From");
+		Child<CCText>(board.reward, "Amount");
+		board.defaultMedalPositions = new GameObject[3];
+		for (int i = 0; i < 3; i++)
+		{
+			board.defaultMedalPositions[i] = Child(board.gameObject, "Medal" + i);
+			Child(board.defaultMedalPositions[i], "Graphic");
+			FEStadiumParam param = stadium.stadiumObjects[i] = Child<FEStadiumParam>(overlay, ((FEStadiumParam.Stats)i).ToString());
+			param.stat = (FEStadiumParam.Stats)i;
+			param.levelStadium = stadium;
+			param.busParam = stadium.stadiumObjects[0];
+			Fill(param, "text", "decButton", "incButton");
+		}
+		overlay.SetActive(true);
+		return stadium;
 	}
 
 	// A button of the power-up select screen (a scene of its own) that sends the screen message.
