@@ -12,17 +12,6 @@ public class ProgressTests
 		Fresh("lvl");
 	}
 
-	// RideLevelTests builds its level with these.
-	internal static TFLevelArea Area(int series, TFLevelManager.AreaType type, params int[] targets)
-	{
-		return TestScene.Area(series, type, targets);
-	}
-
-	internal static TFBikeDefinition Bike(int id, int tier, bool owned)
-	{
-		return TestScene.Bike(id, tier, owned);
-	}
-
 	// The area button picks the first open level not yet completed.
 	[Fact]
 	public void AreaButton_PicksTheFirstOpenLevelNotCompleted()

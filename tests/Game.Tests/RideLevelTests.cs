@@ -127,10 +127,10 @@ public class RideLevelTests
 	internal static Scene Level(Action<TFGameMgr> configure = null)
 	{
 		Scene s = new Scene();
-		TFLevelArea area = ProgressTests.Area(1, TFLevelManager.AreaType.group1, 50, 50);
+		TFLevelArea area = TestScene.Area(1, TFLevelManager.AreaType.group1, 50, 50);
 		UtilsMonoSceneSingleton<TFLevelManager>.Instance.SetCurrentLevel(1, TFLevelManager.AreaType.group1, 1);
 		s.level = UtilsMonoSceneSingleton<TFLevelManager>.Instance.CurrentLevel;
-		UtilsMonoSceneSingleton<TFBikeManager>.Instance.CurrentBike = ProgressTests.Bike(0, 1, true);
+		UtilsMonoSceneSingleton<TFBikeManager>.Instance.CurrentBike = TestScene.Bike(0, 1, true);
 		RideGameTests.PowerUps();
 
 		// Common: the GUI camera, the striped background and the info bar
