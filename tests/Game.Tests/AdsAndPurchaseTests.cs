@@ -146,7 +146,7 @@ public class AdsAndPurchaseTests : IDisposable
 		label.transform.parent = earn.transform;
 		earn.SetActive(true);
 		Assert.False(label.activeSelf);        // hidden: no rewarded video is ready
-		earn.SendMessage("OnRelease", (UIUser)null);
+		earn.SendMessage("OnRelease", null);
 		EngineLoop.Step(3);
 		Assert.Equal(coins, FEInfoBar.GetCoins());
 
@@ -200,7 +200,7 @@ public class AdsAndPurchaseTests : IDisposable
 		GameObject restore = new GameObject("Restore");
 		restore.AddComponent<IAPRestorePurchases>();
 		EngineLoop.Step(1);
-		restore.SendMessage("OnRelease", (UIUser)null);
+		restore.SendMessage("OnRelease", null);
 		EngineLoop.Step(30);
 		Assert.True(IAPItems.IsOwned(IAPItem.Items.NoAdverts));
 		Assert.Equal(coins + 1000, FEInfoBar.GetCoins());

@@ -114,7 +114,7 @@ public class BootTests
 			GameObject play = Child(menu, "Play" + level);
 			play.AddComponent<FEButtonPlay>().stateMachine = play.AddComponent<PlayMakerFSM>();
 			play.AddComponent<TFLoad>().scene = level;
-			play.SendMessage("OnRelease", (UIUser)null);
+			play.SendMessage("OnRelease", null);
 		}
 		EngineLoop.Step(60);
 		Assert.Equal(new[] { "Level1" }, Application.LoadedScenes);
@@ -123,7 +123,7 @@ public class BootTests
 		TFLoad back = new GameObject("Back").AddComponent<TFLoad>();
 		back.scene = "MainMenu";
 		back.loadOnRelease = true;
-		back.SendMessage("OnRelease", (UIUser)null);
+		back.SendMessage("OnRelease", null);
 		EngineLoop.Step(60);
 		Assert.Equal(new[] { "Level1", "MainMenu" }, Application.LoadedScenes);
 	}

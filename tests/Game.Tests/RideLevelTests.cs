@@ -370,7 +370,7 @@ public class RideLevelTests
 			EngineLoop.Step(70);
 			s.mgr.RestartLevel(false);
 			EngineLoop.Step(80);
-			play.SendMessage("OnRelease", (UIUser)null);
+			play.SendMessage("OnRelease", null);
 		}
 		EngineLoop.Step(60);
 		Application.LoadLevel("MainMenu");
@@ -409,7 +409,7 @@ public class RideLevelTests
 		Assert.Equal(BikeState.RUNUP, s.bike.GetBikeState());
 		Assert.Equal(0f, s.bike.motorInput);
 		Assert.Equal(TFGameMgr.GameState.restartPowerUpSelect, s.mgr.GetState());
-		TestScene.PowerUpSelectButton("OnPlay").SendMessage("OnRelease", (UIUser)null);
+		TestScene.PowerUpSelectButton("OnPlay").SendMessage("OnRelease", null);
 		EngineLoop.Step(2);
 		Assert.Equal(TFGameMgr.GameState.prestart, s.mgr.GetState());
 	}
@@ -440,7 +440,7 @@ public class RideLevelTests
 		EngineLoop.Step(100);
 		int plays = Everyplay.SharedInstance.PlaybackRequests;
 
-		FEResultsScreen.Instance.SendMessage("OnReplayVideo", (UIUser)null);
+		FEResultsScreen.Instance.SendMessage("OnReplayVideo", null);
 		Assert.False(Everyplay.SharedInstance.IsRecording);
 		Assert.Equal(TFLevelManager.GetLevelName(s.level), Everyplay.SharedInstance.Metadata["level_name"]);
 		Assert.Equal(s.level.GetScore(), Convert.ToInt32(Everyplay.SharedInstance.Metadata["score"]));
@@ -492,8 +492,8 @@ public class RideLevelTests
 		Scene s = Released(x => {
 			TFPowerUpManager.Instance.RewardPowerUps(TFPowerUpBase.powerUpType.slowmo, 2);
 			new GameObject("Loading");
-			TestScene.PowerUpSelectButton("OnPickSlowMo").SendMessage("OnRelease", (UIUser)null);
-			TestScene.PowerUpSelectButton("OnPlay").SendMessage("OnRelease", (UIUser)null);
+			TestScene.PowerUpSelectButton("OnPickSlowMo").SendMessage("OnRelease", null);
+			TestScene.PowerUpSelectButton("OnPlay").SendMessage("OnRelease", null);
 			EngineLoop.Step(2);
 			Assert.Equal("Loading", UtilsHistory.Instance.CurrentHistory().name);
 		});
@@ -507,16 +507,16 @@ public class RideLevelTests
 		s.bike.transform.position = new Vector3(120, 20, 0);
 		EngineLoop.Step(3);
 		GameObject button = GameObject.Find("PowerUp1");
-		button.SendMessage("OnPress", (UIUser)null);
+		button.SendMessage("OnPress", null);
 		Assert.True(Time.timeScale < 1f);
 		Assert.Equal(1, TFPowerUpManager.Instance.GetNumPowerUpsOwned(TFPowerUpBase.powerUpType.slowmo));
-		button.SendMessage("OnRelease", (UIUser)null);
+		button.SendMessage("OnRelease", null);
 		Assert.Equal(1f, Time.timeScale);
 
 		// Held again, then the finger slides off the button: time is back too.
-		button.SendMessage("OnPress", (UIUser)null);
+		button.SendMessage("OnPress", null);
 		Assert.True(Time.timeScale < 1f);
-		button.SendMessage("OnCancel", (UIUser)null);
+		button.SendMessage("OnCancel", null);
 		EngineLoop.Step(2);
 		Assert.Equal(1f, Time.timeScale);
 	}
@@ -602,7 +602,7 @@ public class RideLevelTests
 		popUps.SetActive(false);
 		TestScene.Fill(popUps.AddComponent<FEHUDPopUps>(), "challenge", "coach");
 		popUps.SetActive(true);
-		popUps.SendMessage("OnEnableStuntInput", (UIUser)null);
+		popUps.SendMessage("OnEnableStuntInput", null);
 		s.bike.airDrag = 0.2f;
 		s.bike.ResetAirDrag();
 		RideTests.Ground(s.bike, null);

@@ -58,7 +58,7 @@ static class SocialRig
 		FacebookAndroid.SetAccountForTest(id, name, friends);
 		GameObject button = new GameObject("FBLogin");
 		button.AddComponent<FELoginToFacebookButton>();
-		button.SendMessage("OnRelease", (UIUser)null);
+		button.SendMessage("OnRelease", null);
 		Assert.True(Until(() => UtilsMonoSingleton<SocialSystemManager>.Instance.IsFBLoggedIn() && UtilsMonoSceneSingleton<UIQuestion>.Instance.IsOpen()));
 		Answer(allowPosting ? 2 : 1); // "No" or "Yes" to posting
 		int users = 1 + (friends != null ? friends.Count : 0);
@@ -109,7 +109,7 @@ public class SocialTests : IDisposable
 
 		GameObject logout = new GameObject("FBLogout");
 		logout.AddComponent<FELogoutOfFacebookButton>();
-		logout.SendMessage("OnRelease", (UIUser)null);
+		logout.SendMessage("OnRelease", null);
 		EngineLoop.Step(2);
 		Assert.False(SocialSystemManager.Instance.IsFBLoggedIn());
 		Assert.Null(DFaceBook.mainUser);
@@ -161,7 +161,7 @@ public class SocialTests : IDisposable
 		int coins = FEInfoBar.GetCoins();
 		for (int i = 1; i <= 2; i++)
 		{
-			boast.SendMessage("OnRelease", (UIUser)null);
+			boast.SendMessage("OnRelease", null);
 			Assert.True(SocialRig.Until(() => Prime31.Facebook.Posts.Count == i));
 			Answer(1); // the "posted" message
 		}
@@ -191,7 +191,7 @@ public class SocialTests : IDisposable
 		EngineLoop.Step(2);
 		Assert.False(signedIn.activeSelf);
 
-		button.SendMessage("OnRelease", (UIUser)null);
+		button.SendMessage("OnRelease", null);
 		Assert.True(SocialRig.Until(() => signedIn.activeSelf));
 		Assert.Equal("Gail", TFGooglePlayServices.UserName);
 		TFAchievementManager.SetProgress(0, 100f);
@@ -200,7 +200,7 @@ public class SocialTests : IDisposable
 		Assert.Equal((0, 4f), (oneShot.state, stepped.completedSteps));
 		Assert.Equal(new[] { new KeyValuePair<string, long>("YOUR_LEADERBOARD_ID", 250) }, PlayGameServices.SubmittedScores);
 
-		button.SendMessage("OnRelease", (UIUser)null);
+		button.SendMessage("OnRelease", null);
 		Assert.True(SocialRig.Until(() => signedOut.activeSelf));
 		Assert.False(TFGooglePlayServices.IsSignedIn());
 		NoErrors();
@@ -220,7 +220,7 @@ public class SocialTests : IDisposable
 		login.visibleWhenSignedOut = new GameObject[0];
 		button.SetActive(true);
 		Assert.False(TFGameCircleManager.ShouldLogin);
-		button.SendMessage("OnRelease", (UIUser)null);
+		button.SendMessage("OnRelease", null);
 		Assert.True(SocialRig.Until(() => TFGameCircleManager.CanUseGameCircle()));
 		Assert.Equal(1, TDPlayerPrefs.GetInt("LoginToGameCircle", 0));
 		RideLevelTests.FinishedRun(SocialRig.Endless(), 500); // an endless run of 250
@@ -347,14 +347,14 @@ public class SocialTests : IDisposable
 		UtilsHistory.Instance.ResetAndTransitionTo("MainMenu");
 		EngineLoop.Step(30);
 
-		challenges.SendMessage("OnRelease", (UIUser)null);
+		challenges.SendMessage("OnRelease", null);
 		EngineLoop.Step(60);
 		Assert.Same(list.gameObject, UtilsHistory.Instance.CurrentHistory());
-		list.pages.GetComponentInChildren<FEChallengeListEntry>().SendMessage("OnSetup", (UIUser)null);
+		list.pages.GetComponentInChildren<FEChallengeListEntry>().SendMessage("OnSetup", null);
 		EngineLoop.Step(90);
 		Assert.Same(overlay, UtilsHistory.Instance.CurrentHistory());
 		Assert.Equal("ChallengeTitle", overlay.GetComponent<FELevelStadium>().title.Text);
-		overlay.SendMessage("OnPlay", (UIUser)null);
+		overlay.SendMessage("OnPlay", null);
 		EngineLoop.Step(30);
 		Assert.NotNull(jump.GetComponent<TFStadiumLevelDefinition>());
 		Assert.Null(jump.GetComponent<TFDailyChallange>());
