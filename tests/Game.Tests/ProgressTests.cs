@@ -24,7 +24,7 @@ public class ProgressTests
 		Levels.SaveScore(true, true, 55, 1f, 1f);
 
 		Levels.SetLevelToNextInArea(1, TFLevelManager.AreaType.group1);
-		Assert.Same(L(area, 2), Levels.CurrentLevel);
+		Assert.Same(LevelOf(area, 2), Levels.CurrentLevel);
 		Assert.Equal(1f, Levels.GetNumLevelsCompleted(1, TFLevelManager.AreaType.group1));
 		Assert.Equal(0, Levels.GetNumLevels(2, TFLevelManager.AreaType.group1));
 	}
@@ -35,9 +35,9 @@ public class ProgressTests
 	public void LoadedLevel_ListensOnlyToItsOwnGoals()
 	{
 		TFLevelArea area = Area(1, TFLevelManager.AreaType.group1, 50, 60);
-		TFChallengeBeatPB first = L(area, 1).gameObject.AddComponent<TFChallengeBeatPB>();
-		TFChallengeBeatPB second = L(area, 2).gameObject.AddComponent<TFChallengeBeatPB>();
-		L(area, 1).levelScene = "Foreground";
+		TFChallengeBeatPB first = LevelOf(area, 1).gameObject.AddComponent<TFChallengeBeatPB>();
+		TFChallengeBeatPB second = LevelOf(area, 2).gameObject.AddComponent<TFChallengeBeatPB>();
+		LevelOf(area, 1).levelScene = "Foreground";
 		Levels.SetCurrentLevel(1, TFLevelManager.AreaType.group1, 1);
 		AsyncOperation load = Levels.LoadLevel();
 		EngineLoop.Step(2);
@@ -45,11 +45,11 @@ public class ProgressTests
 
 		Levels.LevelLoaded();
 		Assert.False(second.enabled);
-		Assert.Same(first, L(area, 1).GetGoals()[0]);
+		Assert.Same(first, LevelOf(area, 1).GetGoals()[0]);
 		Levels.SetCurrentLevel(1, TFLevelManager.AreaType.group1, 2);
 		Levels.LevelLoaded();
 		Assert.False(first.enabled);
-		Assert.Same(second, L(area, 2).GetGoals()[0]);
+		Assert.Same(second, LevelOf(area, 2).GetGoals()[0]);
 	}
 
 	// A whole area played level after level: each score moves the run on, the next load plays the
@@ -63,7 +63,7 @@ public class ProgressTests
 		Levels.SaveScore(true, true, 60, 1f, 1f);
 		Assert.Equal(2, TFLevelManager.GetConsecutiveModeProgress());
 		Levels.LoadLevel();
-		Assert.Same(L(area, 2), Levels.CurrentLevel);
+		Assert.Same(LevelOf(area, 2), Levels.CurrentLevel);
 
 		Levels.SaveScore(true, true, 70, 1f, 1f);
 		Assert.Equal(0, TFLevelManager.GetConsecutiveModeProgress());
@@ -76,7 +76,7 @@ public class ProgressTests
 	public void AStarOnALevel_UnlocksTheNextOne_OnTheMap()
 	{
 		TFLevelArea area = Area(1, TFLevelManager.AreaType.group1, 50, 60);
-		L(area, 1).SetUnlocked(true);
+		LevelOf(area, 1).SetUnlocked(true);
 		Ride(Bike(0, 1, true));
 		Dialogs();
 		Map(1, TFLevelManager.AreaType.group1);
@@ -89,7 +89,7 @@ public class ProgressTests
 		Assert.Equal(1, Levels.GetNumPendingUnlocks());
 
 		Levels.ShowUnlock();
-		Assert.True(L(area, 2).GetNewlyUnlocked());
+		Assert.True(LevelOf(area, 2).GetNewlyUnlocked());
 		EngineLoop.Step(60);
 		Assert.True(Levels.IsLevelUnLocked(1, TFLevelManager.AreaType.group1, 2));
 		Assert.False(Levels.IsLevelNewlyUnLocked(1, TFLevelManager.AreaType.group1, 2));
@@ -105,7 +105,7 @@ public class ProgressTests
 	{
 		Area(1, TFLevelManager.AreaType.group1, 50);
 		TFLevelArea next = Area(1, TFLevelManager.AreaType.group2, 50);
-		L(next, 1).gameObject.AddComponent<TFLevelUnlockNumLevelsStars>().numLevelStarsNeeded = 3;
+		LevelOf(next, 1).gameObject.AddComponent<TFLevelUnlockNumLevelsStars>().numLevelStarsNeeded = 3;
 		Ride(Bike(0, 1, true));
 		Levels.SetCurrentLevel(1, TFLevelManager.AreaType.group1, 1);
 
@@ -147,7 +147,7 @@ public class ProgressTests
 	public void DualPowerUpGoal_OfAnyTwo_IsMetByTwoPowerUpsUsed()
 	{
 		TFLevelArea area = Area(1, TFLevelManager.AreaType.group1, 50);
-		TFChallengeUseDualPowerUpInJump goal = L(area, 1).gameObject.AddComponent<TFChallengeUseDualPowerUpInJump>();
+		TFChallengeUseDualPowerUpInJump goal = LevelOf(area, 1).gameObject.AddComponent<TFChallengeUseDualPowerUpInJump>();
 		goal.powerUp1 = TFPowerUpBase.powerUpType.max;
 		goal.powerUp2 = TFPowerUpBase.powerUpType.max;
 		Ride(Bike(0, 1, true));
@@ -179,10 +179,10 @@ public class ProgressTests
 		results.AwardCoins();
 
 		Assert.Equal(coins + 2, FEInfoBar.GetCoins());
-		Assert.Equal(140, L(area, 1).GetScore());
+		Assert.Equal(140, LevelOf(area, 1).GetScore());
 		Assert.Equal(140, TDPlayerPrefs.GetInt("S1group1L1Sco"));
-		Assert.Equal(0, L(area, 1).GetPBBikeID());
-		Assert.Equal(2.5f, L(area, 1).GetPBRamp());
+		Assert.Equal(0, LevelOf(area, 1).GetPBBikeID());
+		Assert.Equal(2.5f, LevelOf(area, 1).GetPBRamp());
 		Assert.True(Levels.IsLevelCompleted(1, TFLevelManager.AreaType.group1, 1));
 	}
 
@@ -192,9 +192,9 @@ public class ProgressTests
 	public void LevelGoal_BoughtWithCoins_OnlyWhenTheyAreEnough()
 	{
 		TFLevelArea area = Area(1, TFLevelManager.AreaType.group1, 50);
-		TFChallengeBeatPB goal = L(area, 1).gameObject.AddComponent<TFChallengeBeatPB>();
+		TFChallengeBeatPB goal = LevelOf(area, 1).gameObject.AddComponent<TFChallengeBeatPB>();
 		goal.numberPBsToBeat = 1;
-		L(area, 1).UpdateLevelGoals();
+		LevelOf(area, 1).UpdateLevelGoals();
 		Ride(Bike(0, 1, true));
 		Levels.SetCurrentLevel(1, TFLevelManager.AreaType.group1, 1);
 		UIUser user = Dialogs();
@@ -208,12 +208,12 @@ public class ProgressTests
 
 		TDPlayerPrefs.SetInt("Coins", cost - 1);
 		BuyGoal(popUps, user);
-		Assert.False(L(area, 1).LevelGoalCompleted());
+		Assert.False(LevelOf(area, 1).LevelGoalCompleted());
 		Assert.Equal(cost - 1, FEInfoBar.GetCoins());
 
 		TDPlayerPrefs.SetInt("Coins", cost + 10);
 		BuyGoal(popUps, user);
-		Assert.True(L(area, 1).LevelGoalCompleted());
+		Assert.True(LevelOf(area, 1).LevelGoalCompleted());
 		Assert.Equal(10, FEInfoBar.GetCoins());
 		Assert.Equal(1f, TFPlayerStats.GetStat(TFPlayerStats.StatType.levelGoals));
 	}
@@ -243,7 +243,7 @@ public class ProgressTests
 	public void LowerScore_KeepsTheBest_BetterOneOnUpgradedPartsMeetsThePBGoal()
 	{
 		TFLevelArea area = Area(1, TFLevelManager.AreaType.group1, 50);
-		TFChallengeBeatPB goal = L(area, 1).gameObject.AddComponent<TFChallengeBeatPB>();
+		TFChallengeBeatPB goal = LevelOf(area, 1).gameObject.AddComponent<TFChallengeBeatPB>();
 		goal.numberPBsToBeat = 1;
 		goal.pbChallengeType = TFChallengeBeatPB.BeatPBType.SameBikeUpgradedParts;
 		TFBikeDefinition bike = Bike(0, 1, true);
@@ -254,14 +254,14 @@ public class ProgressTests
 		Levels.SaveScore(true, true, 100, 1f, 1f);
 		Levels.SaveScore(true, true, 80, 1f, 1f);
 		Levels.SaveScore(false, true, 300, 1f, 1f);
-		Assert.Equal(100, L(area, 1).GetScore());
+		Assert.Equal(100, LevelOf(area, 1).GetScore());
 		Levels.SaveScore(true, true, 110, 1f, 1f);
-		Assert.Equal(110, L(area, 1).GetScore());
+		Assert.Equal(110, LevelOf(area, 1).GetScore());
 		Assert.False(goal.HasBeenCompleted());
 
 		bike.parts[0].Unlock(bike, 2);
 		Levels.SaveScore(true, true, 120, 1f, 1f);
-		Assert.Equal(2, L(area, 1).GetPBBikeParts()[0]);
+		Assert.Equal(2, LevelOf(area, 1).GetPBBikeParts()[0]);
 		Assert.True(goal.HasBeenCompleted());
 	}
 

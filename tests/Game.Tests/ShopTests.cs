@@ -120,7 +120,7 @@ public class ShopTests
 	// The shop as opened for a level that needs something: its data names what is needed.
 	static TFLevelConditionBike NeedTier2Bike(TFLevelArea area)
 	{
-		TFLevelConditionBike condition = L(area, 1).gameObject.AddComponent<TFLevelConditionBike>();
+		TFLevelConditionBike condition = LevelOf(area, 1).gameObject.AddComponent<TFLevelConditionBike>();
 		condition.bikeTier = 2;
 		condition.buyBikeMessageID = "NeedBike";
 		condition.switchBikeMessageID = "SwitchBike";
@@ -134,10 +134,10 @@ public class ShopTests
 	public void MapGroupShowsItsLevelsAndStartsAnOpenOne()
 	{
 		TFLevelArea area = Area(1, TFLevelManager.AreaType.group1, 50, 60, 70);
-		L(area, 1).SetUnlocked(true);
-		L(area, 2).SetUnlocked(true);
-		L(area, 2).ClearNewlyUnlocked();
-		L(area, 1).ClearNewlyUnlocked();
+		LevelOf(area, 1).SetUnlocked(true);
+		LevelOf(area, 2).SetUnlocked(true);
+		LevelOf(area, 2).ClearNewlyUnlocked();
+		LevelOf(area, 1).ClearNewlyUnlocked();
 		Ride(Bike(0, 1, true));
 		FELevelSelectMapScreen screen = Map(1, TFLevelManager.AreaType.group1);
 		UtilsHistory.Instance.GoTo("LevelSelectMap");
@@ -161,14 +161,14 @@ public class ShopTests
 		icons[1].SendMessage("OnRelease", user);
 		Assert.Equal("S1group1L2", TDPlayerPrefs.GetString("LevelInProgress"));
 		Assert.Equal("S1group1L2", TDPlayerPrefs.GetString("CurrentLevel"));
-		Assert.Same(L(area, 2), Levels.CurrentLevel);
+		Assert.Same(LevelOf(area, 2), Levels.CurrentLevel);
 		Assert.Equal(TFLevelManager.AreaType.group1, Levels.CurrentArea);
 
 		screen.scrollMap.ZoomOut();
 		EngineLoop.Step(1);
 		Assert.False(icons[0].gameObject.activeSelf);
 		UnityEngine.Object.DestroyImmediate(Levels.gameObject);
-		Assert.Same(L(area, 2), Levels.CurrentLevel);
+		Assert.Same(LevelOf(area, 2), Levels.CurrentLevel);
 	}
 
 	// The map is entered after the device's region changed from en-US to de-DE: the date of the
@@ -236,12 +236,12 @@ public class ShopTests
 		TFLevelArea arena = Area(5, TFLevelManager.AreaType.arena, 50);
 		arena.seriesTargets = new[] { 1000, 2000, 3000 };
 		arena.seriesRewards = new[] { 100, 200, 300 };
-		L(arena, 1).SetUnlocked(true);
-		L(arena, 1).gameObject.AddComponent<TFLevelConfigurable>();
-		TFFillGapWithObjects fill = L(arena, 1).gameObject.AddComponent<TFFillGapWithObjects>();
+		LevelOf(arena, 1).SetUnlocked(true);
+		LevelOf(arena, 1).gameObject.AddComponent<TFLevelConfigurable>();
+		TFFillGapWithObjects fill = LevelOf(arena, 1).gameObject.AddComponent<TFFillGapWithObjects>();
 		fill.objectPrefab = new System.Collections.Generic.List<GameObject> { new GameObject("Bus") };
 		fill.overrideObstacleWidths = new[] { 12f };
-		TFPlaceObjectInLevel glass = L(arena, 1).gameObject.AddComponent<TFPlaceObjectInLevel>();
+		TFPlaceObjectInLevel glass = LevelOf(arena, 1).gameObject.AddComponent<TFPlaceObjectInLevel>();
 		glass.objectPrefab = new GameObject("Glass");
 		glass.position = new Vector3(0, 5, 0);
 		Ride(Bike(0, 1, true));
@@ -254,7 +254,7 @@ public class ShopTests
 
 		FELevelSelectMapScreen.GoToStadium();
 		EngineLoop.Step(30);
-		Assert.Same(L(arena, 1), Levels.CurrentLevel);
+		Assert.Same(LevelOf(arena, 1), Levels.CurrentLevel);
 		Assert.Same(overlay, UtilsMonoSingleton<UtilsHistory>.Instance.CurrentHistory());
 		Assert.Equal(FEArenaParam.Area.Arena_0, Levels.CurrentArea);
 
@@ -274,12 +274,12 @@ public class ShopTests
 		// Play builds the level with them and moves on to power-up select.
 		overlay.SendMessage("OnPlay", user);
 		EngineLoop.Step(30);
-		TFStadiumLevelDefinition jump = L(arena, 1).GetComponent<TFStadiumLevelDefinition>();
+		TFStadiumLevelDefinition jump = LevelOf(arena, 1).GetComponent<TFStadiumLevelDefinition>();
 		Assert.Equal(10, jump.GetNumObjects(FEStadiumParam.Stats.Busses));
 		Assert.Equal(1, jump.GetNumObjects(FEStadiumParam.Stats.PanesOfGlass));
 		float[] gaps;
-		Assert.Equal(fill.SizeNeededForNumObjects(10, out gaps), L(arena, 1).jumpDistance);
-		Assert.Single(L(arena, 1).GetComponents<TFPlaceObjectInLevel>(), p => p.enabled);
+		Assert.Equal(fill.SizeNeededForNumObjects(10, out gaps), LevelOf(arena, 1).jumpDistance);
+		Assert.Single(LevelOf(arena, 1).GetComponents<TFPlaceObjectInLevel>(), p => p.enabled);
 		Assert.Equal((ulong)(10 | 1 << 9), FELevelStadium.PackedSettings);
 		Assert.Same(powerUps, UtilsMonoSingleton<UtilsHistory>.Instance.CurrentHistory());
 		NoErrors();
@@ -419,14 +419,14 @@ public class ShopTests
 	public void StuntSchool_LoadsTheLevelTeachingTheStunt()
 	{
 		TFLevelArea school = Area(1, TFLevelManager.AreaType.challenges, 50, 60);
-		TFStuntSchool teaches = L(school, 2).gameObject.AddComponent<TFStuntSchool>();
+		TFStuntSchool teaches = LevelOf(school, 2).gameObject.AddComponent<TFStuntSchool>();
 		teaches.showRotation = true;
 		teaches.rotationType = TFBikeRotation.RotationType.backward;
 		Shop();
 
 		Assert.False(FEShopStunt.GoToStuntSchool(new TFStunts.StuntDef(TFBikeRotation.RotationType.forward)));
 		Assert.True(FEShopStunt.GoToStuntSchool(new TFStunts.StuntDef(TFBikeRotation.RotationType.backward)));
-		Assert.Same(L(school, 2), Levels.CurrentLevel);
+		Assert.Same(LevelOf(school, 2), Levels.CurrentLevel);
 		Assert.Equal(FELoadingScreen.Loaders.StuntSchool, UtilsMonoSceneSingleton<FELoadingScreen>.Instance.loader);
 	}
 
@@ -437,7 +437,7 @@ public class ShopTests
 	public void LevelNeedingParts_ShopShowsEachNeededPartUntilTheLevelStarts()
 	{
 		TFLevelArea area = Area(1, TFLevelManager.AreaType.group2, 50);
-		TFLevelConditionBike condition = L(area, 1).gameObject.AddComponent<TFLevelConditionBike>();
+		TFLevelConditionBike condition = LevelOf(area, 1).gameObject.AddComponent<TFLevelConditionBike>();
 		condition.bikeTier = 1;
 		condition.buyPartMessageID = "NeedPart";
 		condition.minimumConditions = new[] {

@@ -48,7 +48,7 @@ static class SocialRig
 	/// ride's scene (RideLevelTests.Level) adds an area to series 1.</summary>
 	public static TFLevelDefinition Endless()
 	{
-		return L(Area(2, TFLevelManager.AreaType.endless, 10000), 1);
+		return LevelOf(Area(2, TFLevelManager.AreaType.endless, 10000), 1);
 	}
 
 	/// <summary>The player taps the Facebook login button with this account on the device, and
@@ -309,7 +309,7 @@ public class SocialTests : IDisposable
 		TFLevelArea arena = Area(5, TFLevelManager.AreaType.arena, 50);
 		arena.seriesTargets = new[] { 1000, 2000, 3000 };
 		arena.seriesRewards = new[] { 100, 200, 300 };
-		TFLevelDefinition jump = L(Area(5, TFLevelManager.AreaType.custom, 50), 1);
+		TFLevelDefinition jump = LevelOf(Area(5, TFLevelManager.AreaType.custom, 50), 1);
 		jump.SetUnlocked(true);
 		jump.gameObject.AddComponent<TFLevelConfigurable>();
 		TFFillGapWithObjects fill = jump.gameObject.AddComponent<TFFillGapWithObjects>();

@@ -185,7 +185,7 @@ static class TestScene
 
 	public static TFLevelManager Levels { get { return UtilsMonoSceneSingleton<TFLevelManager>.Instance; } }
 
-	public static TFLevelDefinition L(TFLevelArea area, int level)
+	public static TFLevelDefinition LevelOf(TFLevelArea area, int level)
 	{
 		return Levels.GetLevel(area.transform.parent.GetComponent<TFLevelSeries>().seriesNum, area.areaType, level);
 	}
