@@ -460,9 +460,6 @@ public class TFBikeRotation : MonoBehaviour
 			//Stats
 			TFPlayerStats.IncreaseStat(TFPlayerStats.StatType.rotation, rotation, -1);
 			IncrementRotationStat(currentRotationType);
-			totalRotation = 0;
-			lastRotationUpdate = 0;
-			previousRotationPoints = 0;
 		}
 		if (displayingScore)
 		{
