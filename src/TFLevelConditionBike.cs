@@ -136,7 +136,7 @@ public class TFLevelConditionBike : TFLevelConditionBase
                     {
                         TFBikeDefinition.BikePart shopPart = UtilsMonoSceneSingleton<TFBikeManager>.Instance.CurrentBike.GetPartByID(part.part);
                         int fittedLevel = shopPart.FittedLevel(UtilsMonoSceneSingleton<TFBikeManager>.Instance.CurrentBike);
-                        int ownedLevel = shopPart.FittedLevel(UtilsMonoSceneSingleton<TFBikeManager>.Instance.CurrentBike);
+                        int ownedLevel = shopPart.MaxLevelOwned(UtilsMonoSceneSingleton<TFBikeManager>.Instance.CurrentBike);
                         FEShop.OpenShopPart needed = new FEShop.OpenShopPart();
                         needed.part = shopPart;
                         needed.level = part.level;

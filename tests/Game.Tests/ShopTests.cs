@@ -430,6 +430,27 @@ public class ShopTests
 		Assert.Equal(FELoadingScreen.Loaders.StuntSchool, UtilsMonoSceneSingleton<FELoadingScreen>.Instance.loader);
 	}
 
+	// A part bought at the level needed but swapped back for a lower one is asked to be
+	// switched, not bought.
+	[Fact]
+	public void LevelNeedingAPartOwnedButNotFitted_AsksToSwitchIt()
+	{
+		TFLevelArea area = Area(1, TFLevelManager.AreaType.group2, 50);
+		TFLevelConditionBike condition = LevelOf(area, 1).gameObject.AddComponent<TFLevelConditionBike>();
+		condition.bikeTier = 1;
+		condition.buyPartMessageID = "NeedPart";
+		condition.switchPartMessageID = "SwitchPart";
+		condition.minimumConditions = new[] {
+			new TFLevelConditionBike.BikePartLevel { part = TFBikeDefinition.BikePart.Parts.Engine, level = 2, bikeID = -1 } };
+		TFBikeDefinition bike = Bike(0, 1, true);
+		Ride(bike);
+		Shop();
+		bike.parts[0].Unlock(bike, 2);
+		bike.parts[0].Fit(bike, 1);
+		Map(1).StartLevel(user, 1, TFLevelManager.AreaType.group2, 1, false);
+		Assert.Equal("SwitchPart", UtilsMonoSceneSingleton<UIQuestion>.Instance.questionText.Text);
+	}
+
 	// A level needing two upgraded parts is refused with the shop data for the first in the
 	// bike's upgrades; the shop opens on it, moves on to the one still needed once it is bought and
 	// fitted, and buying that starts the level.
