@@ -127,6 +127,16 @@ public class ShopTests
 		return condition;
 	}
 
+	// A tier-1 level that needs the given parts at level 2.
+	static TFLevelConditionBike NeedLevel2Parts(TFLevelArea area, params TFBikeDefinition.BikePart.Parts[] parts)
+	{
+		TFLevelConditionBike condition = LevelOf(area, 1).gameObject.AddComponent<TFLevelConditionBike>();
+		condition.bikeTier = 1;
+		condition.buyPartMessageID = "NeedPart";
+		condition.minimumConditions = Array.ConvertAll(parts, p => new TFLevelConditionBike.BikePartLevel { part = p, level = 2, bikeID = -1 });
+		return condition;
+	}
+
 	// A group picked on the map zooms in on it and shows an icon per level; an open level's icon
 	// makes that level current and saves it as current and in progress (current again when the
 	// manager starts anew), a locked one does not start, and the map remembers the group and zoom.
@@ -436,12 +446,7 @@ public class ShopTests
 	public void LevelNeedingAPartOwnedButNotFitted_AsksToSwitchIt()
 	{
 		TFLevelArea area = Area(1, TFLevelManager.AreaType.group2, 50);
-		TFLevelConditionBike condition = LevelOf(area, 1).gameObject.AddComponent<TFLevelConditionBike>();
-		condition.bikeTier = 1;
-		condition.buyPartMessageID = "NeedPart";
-		condition.switchPartMessageID = "SwitchPart";
-		condition.minimumConditions = new[] {
-			new TFLevelConditionBike.BikePartLevel { part = TFBikeDefinition.BikePart.Parts.Engine, level = 2, bikeID = -1 } };
+		NeedLevel2Parts(area, TFBikeDefinition.BikePart.Parts.Engine).switchPartMessageID = "SwitchPart";
 		TFBikeDefinition bike = Bike(0, 1, true);
 		Ride(bike);
 		Shop();
@@ -458,12 +463,7 @@ public class ShopTests
 	public void LevelNeedingParts_ShopShowsEachNeededPartUntilTheLevelStarts()
 	{
 		TFLevelArea area = Area(1, TFLevelManager.AreaType.group2, 50);
-		TFLevelConditionBike condition = LevelOf(area, 1).gameObject.AddComponent<TFLevelConditionBike>();
-		condition.bikeTier = 1;
-		condition.buyPartMessageID = "NeedPart";
-		condition.minimumConditions = new[] {
-			new TFLevelConditionBike.BikePartLevel { part = TFBikeDefinition.BikePart.Parts.Engine, level = 2, bikeID = -1 },
-			new TFLevelConditionBike.BikePartLevel { part = TFBikeDefinition.BikePart.Parts.Tyres, level = 2, bikeID = -1 } };
+		NeedLevel2Parts(area, TFBikeDefinition.BikePart.Parts.Engine, TFBikeDefinition.BikePart.Parts.Tyres);
 		TFBikeDefinition bike = Bike(0, 1, true);
 		Ride(bike);
 		FEShop shop = Shop();
