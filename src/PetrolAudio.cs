@@ -27,13 +27,15 @@ public class PetrolAudio : MonoBehaviour
         timeToPetrolPlay -= Time.deltaTime;
         if (timeToPetrolPlay <= 0 && UtilsMonoSceneSingleton<TFSoundMgr>.Exists())
         {
-          // When the timer runs out it restarts every 0.14 s, but only while the sound manager
-          // exists.
+          // When the timer runs out the fuel-can sound plays again, every 0.14 s, but only while
+          // the sound manager exists.
+          UtilsMonoSceneSingleton<TFSoundMgr>.Instance.PlayFESound(petrolSound);
           timeToPetrolPlay = petrolSoundTime;
         }
       }
       else if (UtilsMonoSceneSingleton<TFSoundMgr>.Exists())
       {
+        UtilsMonoSceneSingleton<TFSoundMgr>.Instance.PlayFESound(petrolSound);
         timeToPetrolPlay = petrolSoundTime;
       }
     }

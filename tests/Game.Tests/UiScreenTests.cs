@@ -47,6 +47,20 @@ public class UiScreenTests
 		Assert.InRange(FEInfoBar.SecondsUntilNextFuel(), 190, 200);
 	}
 
+	// The bar's fuel-gain sound plays the fuel-can sound while the gain particles emit. (The bar
+	// itself never starts it: the game runs with infinite fuel, so no gain is shown.)
+	[Fact]
+	public void PetrolGainParticlesEmitting_PlayTheFuelCanSound()
+	{
+		Child<TFSoundMgr>(null, "SoundMgr");
+		ParticleSystem gain = Child<ParticleSystem>(null, "GainPetrol");
+		Child<PetrolAudio>(null, "GainFuelAudio").petrolGainedParticles = gain;
+		gain.Play();
+		EngineLoop.Step(2);
+
+		Assert.Contains("FuelCan", AudioController.Instance.PlayedAudioIDs);
+	}
+
 	[Fact]
 	public void PetrolStopsAtAFullTank()
 	{
