@@ -12,9 +12,9 @@ public class UtilsColor : MonoBehaviour
 	/// </summary>
 	private TDQuad quad;
 	/// <summary>
-	/// Starts at 0, so SetBaseCol before any SetAlpha makes the quad fully transparent.
+	/// Starts at 1, so SetBaseCol before any SetAlpha shows the base color as it is.
 	/// </summary>
-	private float alpha;
+	private float alpha = 1;
 	
 	/// <summary>
 	/// Replaces the alpha value in a color

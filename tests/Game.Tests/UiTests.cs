@@ -226,6 +226,27 @@ public class UiTests
 		Assert.False(quad.TileX);
 	}
 
+	// The tap hint's ring shows on its frame and fades out over the swap.
+	[Fact]
+	public void TapHintRingShowsAndFadesOut()
+	{
+		GameObject hint = new GameObject("FingerTap");
+		hint.SetActive(false);
+		hint.AddComponent<TDQStretch>();
+		FingerTap tap = hint.AddComponent<FingerTap>();
+		tap.textures = new TDBitmap[2];
+		tap.swapRate = 0.2f;
+		TDQuad ring = Child<TDQuad>(hint, "Ring");
+		ring.gameObject.AddComponent<MeshRenderer>();
+		ring.gameObject.AddComponent<UtilsColor>();
+		tap.scaleUpTexture = ring.transform;
+		hint.SetActive(true);
+		EngineLoop.Step(15);   // past the swap to the ring's frame, half way through its fade
+
+		NoErrors();
+		Assert.InRange(ring.Color.a, 0.1f, 0.9f);
+	}
+
 	[Fact]
 	public void SceneryAnimationRunsItsUpdates()
 	{
