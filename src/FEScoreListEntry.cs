@@ -41,17 +41,17 @@ public class FEScoreListEntry : MonoBehaviour
 		
 		if (scoreList.AnimateOnItem(page.page))
 		{
-			Vector3 newPos = startPos;
-			// Starts 20 units to the left and slides into place.
-			newPos.x -= 20;
-			text.transform.localPosition = newPos;
-			
 			if (tween != null)
 			{
 				// Completes any running tween first so it does not fight the new one for the
 				// position.
 				tween.complete();
 			}
+			
+			Vector3 newPos = startPos;
+			// Starts 20 units to the left and slides into place.
+			newPos.x -= 20;
+			text.transform.localPosition = newPos;
 			
 			tween = Go.to(text.transform, scoreList.showScoreDuration, new GoTweenConfig().localPosition(startPos).setEaseType(scoreList.easeType));
 			

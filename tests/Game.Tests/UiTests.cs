@@ -226,6 +226,42 @@ public class UiTests
 		Assert.False(quad.TileX);
 	}
 
+	// A run's score list slides each score in from the left, the next run's results too.
+	[Fact]
+	public void ScoreListSlidesItsScoresInOnEachShowing()
+	{
+		GameObject cam = new GameObject("GUI_Camera");
+		cam.AddComponent<Camera>();
+		cam.AddComponent<UtilsPrefabSingleton>();
+		GameObject list = new GameObject("ScoresList");
+		list.SetActive(false);
+		list.AddComponent<TFPages>();
+		FEScoresList scores = list.AddComponent<FEScoresList>();
+		scores.scoreChangeFSM = list.AddComponent<PlayMakerFSM>();
+		scores.scoreChangeFSM.FsmVariables.Add(new HutongGames.PlayMaker.FsmFloat("scoreCurrentTar"));
+		scores.scoreChangeFSM.FsmVariables.Add(new HutongGames.PlayMaker.FsmBool("scoreFinishedAddingElements"));
+		scores.cameraMask = Child<UtilsCameraMask>(null, "Mask");
+		scores.cameraMask.maskArea = Child<BoxCollider>(null, "MaskArea");
+		FEScoreListEntry entry = Child<FEScoreListEntry>(list, "Entry");
+		entry.text = Child<CCText>(entry.gameObject, "Text");
+		entry.icon = Child<TDQStretch>(entry.gameObject, "Icon");
+		list.SetActive(true);
+		EngineLoop.Step(1);
+		List<TFJumpStats.ScoreElement> elements = new List<TFJumpStats.ScoreElement> {
+			new TFJumpStats.ScoreElement { name = "Jump", baseScore = 10, multiplier = 1 } };
+
+		for (int run = 0; run < 2; run++)
+		{
+			scores.BeginShowingScores(elements);
+			EngineLoop.Step(5);   // the score is set up and on its way in
+			float early = entry.text.transform.localPosition.x;
+			EngineLoop.Step(30);
+			// It came from about 20 to the left of where it rests.
+			Assert.InRange(early - entry.text.transform.localPosition.x, -25f, -15f);
+		}
+		NoErrors();
+	}
+
 	// The tap hint's ring shows on its frame and fades out over the swap.
 	[Fact]
 	public void TapHintRingShowsAndFadesOut()
