@@ -22,11 +22,11 @@ public class RenrivanTF : MonoBehaviour
 		    if (instance.showCheckpointsLocally)
 		    {
 	            Debug.Log("RenrivanTF.PassCheckpoint('" + checkpoint + "');");			
+		    }
 
 #if UNITY_ANDROID && !UNITY_EDITOR
-		        testFlightClass.CallStatic("passCheckpoint", checkpoint);	
+		    testFlightClass.CallStatic("passCheckpoint", checkpoint);	
 #endif
-		    }
         }
         else
         {
@@ -41,11 +41,11 @@ public class RenrivanTF : MonoBehaviour
             if (instance.showLogLocally)
             {
                 Debug.Log("RenrivanTF.Log'" + message + "');");
+            }
 
 #if UNITY_ANDROID && !UNITY_EDITOR
-	            testFlightClass.CallStatic("log", message);	
+	        testFlightClass.CallStatic("log", message);	
 #endif
-            }
         }
 		else
         {
