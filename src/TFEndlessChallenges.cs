@@ -354,10 +354,11 @@ public class TFEndlessChallenges : MonoBehaviour
     {
         ChallengeType newChallenge = ChallengeType.None;
         timeToCompleteChallenge = 0.0f;
-        // Range excludes the upper bound, so this picks 0 to Max-2; the increment below shifts
-        // values at or above previousChallenge up by one, skipping the previous type. E.g.
-        // previous Rotation (2): a roll of 2 becomes Multiplier, a roll of 1 stays Stunt.
-        newChallenge = (ChallengeType)Random.Range(0, (int)ChallengeType.Max - 1);
+        // Range excludes the upper bound, so this picks 0 to Max-2, or 1 to Max-2 once there was a
+        // previous type; the increment below shifts values at or above previousChallenge up by
+        // one, skipping the previous type. E.g. previous Rotation (2): a roll of 2 becomes
+        // Multiplier, a roll of 1 stays Stunt.
+        newChallenge = (ChallengeType)Random.Range(previousChallenge == ChallengeType.None ? 0 : 1, (int)ChallengeType.Max - 1);
 
         //Don't pick the same as the previous one
         if (newChallenge >= previousChallenge)
@@ -369,8 +370,14 @@ public class TFEndlessChallenges : MonoBehaviour
 
         if (newChallenge == ChallengeType.Stunt)
         {
-            GenerateStuntChallenge();
-            timeToCompleteChallenge = challengeTimes[(int)newChallenge];
+            if (GenerateStuntChallenge())
+            {
+                timeToCompleteChallenge = challengeTimes[(int)newChallenge];
+            }
+            else
+            {
+                newChallenge = ChallengeType.None;
+            }
         }
         else if (newChallenge == ChallengeType.Rotation)
         {
@@ -409,7 +416,7 @@ public class TFEndlessChallenges : MonoBehaviour
         return newChallenge;
     }
 
-    void GenerateStuntChallenge()
+    bool GenerateStuntChallenge()
     {
         TFStunts.Stunts stunt;
         bool performStage2;
@@ -436,7 +443,7 @@ public class TFEndlessChallenges : MonoBehaviour
         //We might get back a failure if all the stunts have been performed
         if (stunt == TFStunts.Stunts.max)
         {
-            return;
+            return false;
         }
 
         TFChallengePerformStunt performStuntChallenge = gameObject.GetComponent<TFChallengePerformStunt>();
@@ -444,6 +451,7 @@ public class TFEndlessChallenges : MonoBehaviour
         performStuntChallenge.ResetEndlessChallenge();
         performStuntChallenge.stuntToPerform = stunt;
         performStuntChallenge.performStage2 = performStage2;
+        return true;
     }
 
     void GenerateRotationChallenge()

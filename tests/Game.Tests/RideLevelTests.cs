@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Globalization;
 using System.IO;
 using System.Linq;
@@ -837,6 +838,97 @@ public class RideLevelTests
 		Assert.Equal(new float[] { 100, 200, 300, 400 }, laid());
 		Assert.Equal(400f, first.transform.position.x, 3);
 		Assert.Equal(Vector3.one, can.localScale);
+	}
+
+	// An endless run on the endless level, with its goals; the HUD's goal row (its entry prefab and
+	// the goal icons it loads from Resources) and the goals-boost panel: three requirement slots,
+	// each with its flare and tick.
+	static Scene EndlessRun()
+	{
+		TFLevelDefinition endless = null;
+		Scene s = Released(r => {
+			endless = SocialRig.Endless();
+			endless.gameObject.AddComponent<TFEndlessChallenges>();
+			UtilsMonoSceneSingleton<TFLevelManager>.Instance.SetCurrentLevel(endless.LevelSeries, endless.LevelArea, endless.LevelNumber);
+			GameObject hud = new GameObject("HUDRequirements");
+			hud.SetActive(false);
+			FEHUDRequirements requirements = hud.AddComponent<FEHUDRequirements>();
+			GameObject prefab = new GameObject("HUDRequirement");
+			prefab.SetActive(false);
+			requirements.HUDRequirementPreFab = prefab.AddComponent<FEHUDRequirement>();
+			prefab.AddComponent<FESendMessageOnRelease>();
+			TestScene.Fill(requirements.HUDRequirementPreFab, "tick", "cross", "frameGlow", "timeBar", "payoffEmitter", "remainingTime", "timeBarTDQ");
+			requirements.HUDRequirementPreFab.timeBar.InnerBar = TestScene.Child<TDQStretch>(prefab, "Inner");
+			foreach (string icon in new[] { "MinimumScore", "Stunt", "Rotation", "ScoreMultiplier", "Obstacle", "Coins" })
+			{
+				GameObject iconPrefab = new GameObject(icon);
+				iconPrefab.AddComponent<TDQStretch>();
+				TestScene.Child<CCText>(iconPrefab, "Text");
+				Resources.Provide("GoalIcons/" + icon, iconPrefab);
+			}
+			GameObject panel = TestScene.Child<Transform>(hud, "GoalsBoost").gameObject;
+			EndlessGoalsBoost boost = panel.AddComponent<EndlessGoalsBoost>();
+			TestScene.Fill(boost, "boostText", "boostButton", "requirementsContainer", "nitroDestination", "iconCrowdDest", "iconNitroDest", "iconCrowd", "iconNitro", "buttonBackground");
+			boost.completedRequirements = new Transform[3];
+			for (int i = 0; i < 3; i++)
+			{
+				boost.completedRequirements[i] = TestScene.Child<Transform>(panel, "Requirement" + i);
+				TestScene.Child<ParticleSystem>(boost.completedRequirements[i].gameObject, "Flare Emitter");
+				TestScene.Child<Transform>(boost.completedRequirements[i].gameObject, "Tick");
+			}
+			hud.SetActive(true);
+			UtilsMonoSceneSingleton<TFChallengeMgr>.Instance.obstacles = new TFChallengeMgr.ObstacleBitmap[0];
+			UtilsMonoSceneSingleton<TFChallengeMgr>.Instance.stunts = new TFChallengeMgr.StuntBitmap[0];
+		});
+		s.level = endless;
+		return s;
+	}
+
+	// The player rides the endless run on, picking up a fuel can each second, until the given
+	// number of goals have come up; returns the seconds without a goal before each.
+	static List<float> WaitsForGoals(Scene s, int goals)
+	{
+		List<float> waits = new List<float>();
+		int frames = 0;
+		bool wasOn = s.level.GetComponents<TFChallengeBase>().Any(g => g.enabled);
+		EndlessFuel can = null;
+		for (int f = 0; waits.Count < goals; f++)
+		{
+			if (f % 30 == 0)
+			{
+				if (can != null)
+					UnityEngine.Object.Destroy(can.gameObject);
+				can = TestScene.Child<EndlessFuel>(null, "Fuel");
+				can.SendMessage("OnTriggerEnter", s.bike.collider);
+			}
+			s.bike.rigidbody.velocity = new Vector3(30, 0, 0);
+			s.bike.transform.position += new Vector3(1, 0, 0);
+			EngineLoop.Step(1);
+			bool on = s.level.GetComponents<TFChallengeBase>().Any(g => g.enabled);
+			if (on && !wasOn)
+				waits.Add(frames * EngineLoop.FrameTime);
+			frames = on ? 0 : frames + 1;
+			wasOn = on;
+		}
+		return waits;
+	}
+
+	// The endless run's goals come one at a time, each 5 s after the last has ended. A goal that
+	// can't be made (a stunt while the player owns none) is tried again 10 s later; with stunts
+	// owned, every try makes a goal.
+	[Fact]
+	public void EndlessGoals_EachFollowsTheLastAfterTheGap()
+	{
+		Scene s = EndlessRun();
+		foreach (float wait in WaitsForGoals(s, 20))
+		{
+			float retries = (wait - 5f) / 10f;
+			Assert.Equal(Mathf.Round(retries), retries, 1);
+		}
+
+		for (int stunt = 0; stunt < 4; stunt++)
+			TFStunts.UnlockStunt((TFStunts.Stunts)stunt, 1);
+		Assert.All(WaitsForGoals(s, 20), wait => Assert.Equal(5f, wait, 1));
 	}
 
 	// The pickup prefab TFPickupMgr loads from Resources: a root with the pickup on a child.
