@@ -6,13 +6,14 @@ public class FEScoreListEntry : MonoBehaviour
 	public TDQStretch icon;
 	
 	/// <summary>
-	/// The resting position captured in Start. Each slide-in animates back to it.
+	/// The resting position captured in Awake, before the first page setup moves the text. Each
+	/// slide-in animates back to it.
 	/// </summary>
 	Vector3 startPos;
 	
 	GoTween tween;
 	
-	void Start()
+	void Awake()
 	{
 		startPos = text.transform.localPosition;
 	}

@@ -226,7 +226,8 @@ public class UiTests
 		Assert.False(quad.TileX);
 	}
 
-	// A run's score list slides each score in from the left, the next run's results too.
+	// A run's score list slides each score in from the left to its place, the next run's results
+	// too.
 	[Fact]
 	public void ScoreListSlidesItsScoresInOnEachShowing()
 	{
@@ -256,8 +257,9 @@ public class UiTests
 			EngineLoop.Step(5);   // the score is set up and on its way in
 			float early = entry.text.transform.localPosition.x;
 			EngineLoop.Step(30);
-			// It came from about 20 to the left of where it rests.
-			Assert.InRange(early - entry.text.transform.localPosition.x, -25f, -15f);
+			// It came from about 20 to the left of where it rests, the place the scene gave it.
+			Assert.Equal(0f, entry.text.transform.localPosition.x);
+			Assert.InRange(early, -25f, -15f);
 		}
 		NoErrors();
 	}
