@@ -890,7 +890,8 @@ public class RideLevelTests
 	{
 		List<float> waits = new List<float>();
 		int frames = 0;
-		bool wasOn = s.level.GetComponents<TFChallengeBase>().Any(g => g.enabled);
+		Func<bool> goalOn = () => s.level.GetComponents<TFChallengeBase>().Any(g => g.enabled);
+		bool wasOn = goalOn();
 		EndlessFuel can = null;
 		for (int f = 0; waits.Count < goals; f++)
 		{
@@ -904,7 +905,7 @@ public class RideLevelTests
 			s.bike.rigidbody.velocity = new Vector3(30, 0, 0);
 			s.bike.transform.position += new Vector3(1, 0, 0);
 			EngineLoop.Step(1);
-			bool on = s.level.GetComponents<TFChallengeBase>().Any(g => g.enabled);
+			bool on = goalOn();
 			if (on && !wasOn)
 				waits.Add(frames * EngineLoop.FrameTime);
 			frames = on ? 0 : frames + 1;
