@@ -101,12 +101,18 @@ static class TestScene
 		EngineLoop.Step(1);
 	}
 
-	// The top info bar with the GUI camera prefab.
-	public static FEInfoBar InfoBar()
+	// The GUI camera prefab, found by name through UtilsPrefabSingleton.
+	public static void GuiCamera()
 	{
 		GameObject cam = new GameObject("GUI_Camera");
 		cam.AddComponent<Camera>().orthographic = true;
 		cam.AddComponent<UtilsPrefabSingleton>();
+	}
+
+	// The top info bar with the GUI camera prefab.
+	public static FEInfoBar InfoBar()
+	{
+		GuiCamera();
 		GameObject go = new GameObject("InfoBar");
 		go.SetActive(false);
 		FEInfoBar bar = go.AddComponent<FEInfoBar>();

@@ -231,9 +231,7 @@ public class UiTests
 	[Fact]
 	public void ScoreListSlidesItsScoresInOnEachShowing()
 	{
-		GameObject cam = new GameObject("GUI_Camera");
-		cam.AddComponent<Camera>();
-		cam.AddComponent<UtilsPrefabSingleton>();
+		GuiCamera();
 		GameObject list = new GameObject("ScoresList");
 		list.SetActive(false);
 		list.AddComponent<TFPages>();
